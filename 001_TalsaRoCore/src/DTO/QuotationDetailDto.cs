@@ -1,0 +1,47 @@
+using System;
+using SQLite;
+
+namespace TalsaRo.Core.DTO
+{
+    /// <summary>
+    /// One plan line in a quotation. The nullable fields only apply to some plans, and FundType,
+    /// AnnualReturn and Nav are used for unit-linked plans.
+    /// </summary>
+    [Table("QuotationDetail")]
+    public class QuotationDetailDto : IDto
+    {
+        [PrimaryKey]
+        public string Id { get; set; }
+
+        public string QuotationId { get; set; }
+        public DateTime Doc { get; set; }
+        public int PlanId { get; set; }
+        public int Term { get; set; }
+        public int Ppt { get; set; }
+        public long Sa { get; set; }
+        public int Mode { get; set; }
+        public decimal Premium { get; set; }
+        public decimal BonusRate { get; set; }
+        public decimal BonusIncreaseRate { get; set; }
+        public decimal BonusRateAfterPpt { get; set; }
+        public int? ChildAge { get; set; }
+        public decimal MaturityAmount { get; set; }
+        public int? AnnuityOptionId { get; set; }
+        public int? AnnuityMode { get; set; }
+        public decimal? Annuity { get; set; }
+        public decimal? Nco { get; set; }
+        public int? LoyaltyBasedOn { get; set; }
+        public decimal? LoyaltyRate { get; set; }
+        public int? Installment { get; set; }
+        public int? InstallmentMode { get; set; }
+        public decimal? ExtraPremium { get; set; }
+        public int? ClassType { get; set; }
+        public int? SurvivalBenefitOption { get; set; }
+        public int? FundType { get; set; }
+        public decimal AnnualReturn { get; set; }
+        public decimal Nav { get; set; }
+        public int? CancerCoverOption { get; set; }
+
+        public int PayPremiumForYears { get; set; }
+    }
+}

@@ -1,0 +1,53 @@
+using AngleSharp;
+using AngleSharp.Dom;
+using AngleSharp.Network.Default;
+using TalsaRo.Core.Database;
+using TalsaRo.Core.Entities;
+using TalsaRo.Core.Helpers;
+using TalsaRo.Core.NavigationEntities;
+using TalsaRo.Core.Net;
+using TalsaRo.Core.Service;
+using TalsaRo.Core.Service.Logger;
+using Cirrious.MvvmCross.Community.Plugins.Sqlite;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace TalsaRo.Core.Helpers
+{
+    public class PolicyStatusNew
+    {
+        private async Task DownloadNormal(IList<Agency> lstAgency, IList<PortalDataImportPolicyRecord> policies, bool imageOnly, CancellationToken token)
+        {
+            var cookieProvider = new ImprovedMemoryCookieProvider();
+            // Cookie support keeps the portal's sign-in session across requests made through this
+            // context.
+            IConfiguration config = Configuration.Default.WithDefaultLoader().WithCookies();
+
+            // Provide a shared browsing context, AngleSharp handles the rest
+            IBrowsingContext context = BrowsingContext.New(config);
+
+            // Create a default document loader for the context
+            DocumentLoader loader = new DocumentLoader(context, null);
+
+            // Progress<T> captures the synchronization context at construction, so ReportProgress
+            // callbacks are posted back to the thread that created it.
+            var progress = new Progress<string>(ReportProgress);
+
+            // Agencies sign in one after another through the same context, so cookies left by one
+            // agency's sign-in remain in place for the next.
+            foreach (Agency objAgency in lstAgency)
+            {
+                await Login.LoginToPortal(context, objAgency.UserName, objAgency.Password, progress);
+            }
+        }
+        private void ReportProgress(string s)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TalsaRo.Core.Entities;
+using System.Collections.Generic;
+
+namespace TalsaRo.Core.Repositories
+{
+    /// <summary>
+    /// Bonus rate table.
+    /// </summary>
+    public interface IBonusRepository
+    {
+        IEnumerable<Bonus> Table { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using TalsaRo.Core.Entities;
+
+
+namespace TalsaRo.Core.Services
+{
+    /// <summary>
+    /// Holds a single settings record, so the lookup takes no key.
+    /// </summary>
+    public interface ICombinationSettingService
+    {
+        CombinationSetting FindById();
+        void Save(CombinationSetting setting);
+    }
+}
