@@ -1,11 +1,6 @@
 using System;
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities.Plans;
-using TalsaRo.Core.Entities.Policies;
-using TalsaRo.Core.Entities.Policies.Agents;
-using TalsaRo.Core.Entities.Policies.Benefits;
-using TalsaRo.Core.Entities.Policies.Loyalty;
-using TalsaRo.Core.Entities.Policies.Riders;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
 using MvvmCross;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Collections.Generic;
 using MvvmCross;
-using MvvmCross.Binding;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Helpers;

@@ -1,5 +1,4 @@
 using System;
-using TalsaRo.Core.Entities.Members;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
 

@@ -24,7 +24,6 @@ using MvvmCross.Plugin.File;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.Plugin.Share;
 using MvvmCross.ViewModels;
-using MvvmCross.WeakSubscription;
 
 namespace TalsaRo.Core.ViewModels
 {

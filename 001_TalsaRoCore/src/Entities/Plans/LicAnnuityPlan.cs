@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalsaRo.Core.Entities.Members;
-using TalsaRo.Core.Entities.Policies;
-using TalsaRo.Core.Entities.Policies.Benefits;
-using TalsaRo.Core.Entities.Policies.Riders;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;

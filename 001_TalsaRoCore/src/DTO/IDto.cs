@@ -1,0 +1,9 @@
+namespace TalsaRo.Core.DTO
+{
+    /// <summary>
+    /// Marker for rows mapped to the data database.
+    /// </summary>
+    public interface IDto
+    {
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TalsaRo.Core.Entities.Rules;
+using TalsaRo.Core.Helpers;
+
+namespace TalsaRo.Core.Entities
+{
+    /// <summary>
+    /// Base for combination plans: the member ages are worked out here on the plan's birthday basis.
+    /// </summary>
+    public abstract class CombinationPlan : ICombinationPlan
+    {
+        public abstract int Id { get; }
+        public abstract string Name { get; }
+        public abstract DateTime StartDate { get; }
+        public abstract DateTime ApplicableFrom { get; }
+        public abstract DateTime EndDate { get; }
+        public abstract bool MaleAllowed { get; }
+        public abstract bool FemaleAllowed { get; }
+        public abstract int MinEntryAge { get; }
+        public abstract int MaxEntryAge { get; }
+        public abstract bool NearBirthday { get; }
+        public abstract CombinationBasedOn BasedOn { get; }
+        public abstract bool DabApplicable { get; }
+        public abstract IList<string> Highlights { get; }
+        public abstract EntityValidatorBase<Combination> Validator { get; }
+
+        public abstract IList<int> Term(Combination combination);
+        public abstract IList<int> TermWithoutInstallment(Combination combination);
+        public abstract bool IsTermValid(Combination combination, int term);
+        public abstract int MinTerm();
+        public abstract int MaxTerm(Combination combination);
+        public abstract int MaturityAge();
+        public abstract decimal MinPremium(Combination combination);
+        public abstract IList<PolicyDetail> Compute(Combination combination);
+        public abstract int BenefitStartAge(Combination combination);
+
+        public virtual int Age(Combination combination, DateTime calculationOn)
+        {
+            return HolderAge(combination, calculationOn);
+        }
+
+        public virtual int AgeLastBirthday(Combination combination, DateTime calculationOn)
+        {
+            var holder = combination?.Holder?.Member;
+            return holder == null ? 0 : Helper.Age(false, holder.Dob, calculationOn);
+        }
+
+        public virtual int ProposerAge(Combination combination, DateTime calculationOn)
+        {
+            return MemberAge(combination, calculationOn, MemberType.Proposer, 0);
+        }
+
+        public virtual int HolderAge(Combination combination, DateTime calculationOn)
+        {
+            return MemberAge(combination, calculationOn, MemberType.Holder, 0);
+        }
+
+        public virtual int JointHolderAge(Combination combination, DateTime calculationOn)
+        {
+            return MemberAge(combination, calculationOn, MemberType.JointHolder, 0);
+        }
+
+        /// <summary>
+        /// Age of the n-th (0-based) member of the type; 0 when there is no such member.
+        /// </summary>
+        public virtual int MemberAge(Combination combination, DateTime calculationOn, MemberType memberType, int PositionOfMemberInListWhenMultiple)
+        {
+            var member = combination?.Members.Where(x => x.MemberType == memberType).ElementAtOrDefault(PositionOfMemberInListWhenMultiple)?.Member;
+            return member == null ? 0 : Helper.Age(NearBirthday, member.Dob, calculationOn);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalsaRo.Core.Entities.Plans
+{
+    /// <summary>
+    /// Marker for pure term assurance plans.
+    /// </summary>
+    public interface ITerm
+    {
+    }
+}
