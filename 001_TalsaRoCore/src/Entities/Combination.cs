@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalsaRo.Core.DomainBase;
+using TalsaRo.Core.Entities.Rules;
 
 namespace TalsaRo.Core.Entities
 {
@@ -26,9 +27,24 @@ namespace TalsaRo.Core.Entities
         public decimal Sa { get; set; }
         public PromotionalSms PromotionalSms { get; set; }
 
+        /// <summary>
+        /// Holder's age at Doc on the plan's birthday basis, and last birthday.
+        /// </summary>
+        public int Age => CombinationPlan?.Age(this, Doc) ?? 0;
+        public int AgeLastBirthday => CombinationPlan?.AgeLastBirthday(this, Doc) ?? 0;
+
+        // Entry fields the validators name their messages after.
+        public DateTime CalculationDate => Doc;
+        public string HolderName => Holder?.Member?.Name;
+        public DateTime HolederDob => Holder?.Member?.Dob ?? DateTime.MinValue;
+        public int StartAge => CombinationDetails.FirstOrDefault()?.StartAge ?? 0;
+        public int EndAge => CombinationDetails.FirstOrDefault()?.EndAge ?? 0;
+
+        public EntityValidatorBase<Combination> Validator => CombinationPlan.Validator;
+
         public IList<CombinationMember> Members { get; } = new List<CombinationMember>();
         public IList<CombinationDetail> CombinationDetails { get; } = new List<CombinationDetail>();
-        public IList<PolicyDetail> Plans { get; } = new List<PolicyDetail>();
+        public IList<PolicyDetail> Plans { get; set; } = new List<PolicyDetail>();
 
         /// <summary>
         /// The client the combination is for; the holder's member unless set from a stored row.

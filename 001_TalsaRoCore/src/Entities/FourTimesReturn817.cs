@@ -12,7 +12,7 @@ namespace TalsaRo.Core.Entities
     /// </summary>
     public class FourTimesReturn817 : CombinationPlan
     {
-        public override int Id => 1;
+        public override int Id => 4;
         public override string Name => "4 Times Return";
         public override DateTime StartDate => new DateTime(2013, 4, 1);
         public override DateTime ApplicableFrom => new DateTime(2013, 4, 1);
@@ -163,17 +163,16 @@ namespace TalsaRo.Core.Entities
         public override CombinationBasedOn BasedOn => CombinationBasedOn.InvestmentSingle;
 
         /// <summary>
-        /// Entries dated before 1 Feb 2020 use the plan under FTR817.Value, and later entries use
-        /// the one under AnslUIN.
+        /// Entries dated before 1 Feb 2020 use plan "817", and later entries use "917".
         /// </summary>
         private IPlan GetPlan(Combination combination)
         {
             var planFactory = Mvx.IoCProvider.Resolve<IPlanFactory>();
             if (combination.Doc.Ticks < new DateTime(2020, 2, 1).Ticks)
             {
-                return planFactory.CreateInstance(PlanUIN.FTR817.Value);
+                return planFactory.CreateInstance("817");
             }
-            return planFactory.CreateInstance(PlanUIN.FTR817.AnslUIN);
+            return planFactory.CreateInstance("917");
         }
     }
 }

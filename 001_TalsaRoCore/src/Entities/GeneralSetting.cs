@@ -5,8 +5,8 @@ namespace TalsaRo.Core.Entities
     /// </summary>
     public class GeneralSetting
     {
-        public string PdfDirectory { get; set; }
-        public string SmsSignature { get; set; }
+        public string PdfDirectory { get; set; } = string.Empty;
+        public string SmsSignature { get; set; } = string.Empty;
         public bool UseKeralaCess { get; set; }
         public bool UseIllustrationBonusForJeevanUmang { get; set; }
     }

@@ -85,13 +85,13 @@ namespace TalsaRo.Core.Entities
         /// </summary>
         decimal PremiumRate(PolicyDetail policyDetail, DateTime calculationOn);
 
-        decimal Premium(PolicyDetail policyDetail, DateTime calculationOn, decimal rate);
+        decimal Premium(PolicyDetail policyDetail, DateTime calculationOn, decimal rate = 0);
 
         /// <summary>
         /// Rounding is on by default; pass false to keep the unrounded figure for further
         /// arithmetic.
         /// </summary>
-        decimal PremiumWithoutRider(PolicyDetail policyDetail, DateTime calculationOn, decimal rate, bool round = true);
+        decimal PremiumWithoutRider(PolicyDetail policyDetail, DateTime calculationOn, decimal rate = 0, bool round = true);
 
         /// <summary>
         /// Tax is worked out from the due date as well as the calculation date, so the same premium

@@ -7,7 +7,6 @@ using TalsaRo.Core.Services;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.ViewModels;
-using TalsaRo.Core.ViewModels.Masters;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Messages;
 using MvvmCross.Plugin.Messenger;
@@ -283,7 +282,7 @@ namespace TalsaRo.Core.Entities
         /// Total instalment premium, including rider premiums that are still payable. Returns 0
         /// once PayPremiumForYears (when non-zero) have passed from Doc.
         /// </summary>
-        public virtual Decimal Premium(PolicyDetail policyDetail, DateTime calculationOn, Decimal rate)
+        public virtual Decimal Premium(PolicyDetail policyDetail, DateTime calculationOn, Decimal rate = 0)
         {
             Decimal premium = Decimal.Zero;            
             if (policyDetail.PayPremiumForYears == 0 || calculationOn < policyDetail.Doc.AddYears(policyDetail.PayPremiumForYears))
@@ -318,7 +317,7 @@ namespace TalsaRo.Core.Entities
         /// Instalment premium for the base plan. Rates are per 1000 of Sa. A rate of 0 means "look
         /// it up".
         /// </summary>
-        public virtual Decimal PremiumWithoutRider(PolicyDetail policyDetail, DateTime calculationOn, Decimal rate, Boolean round = true)
+        public virtual Decimal PremiumWithoutRider(PolicyDetail policyDetail, DateTime calculationOn, Decimal rate = 0, Boolean round = true)
         {
             Decimal premiumRate = rate;
             Decimal premium = 0;
@@ -1923,7 +1922,7 @@ namespace TalsaRo.Core.Entities
                     {
                         foreach (RiderDetail rd in policyDetail.Riders)
                         {
-                            if (rd.Rider.Id == Entities.Constants.DabRiderId || rd.Rider.Id == Entities.Constants.AccidentRiderId)
+                            if (rd.Rider.Id == Constants.DabRiderId || rd.Rider.Id == Constants.AccidentRiderId)
                             {
                                 if (calculationOn >= policyDetail.Doc && calculationOn < Helper.AddYears(policyDetail.Doc, rd.Term))
                                 {
@@ -2186,7 +2185,7 @@ namespace TalsaRo.Core.Entities
             PolicyStatus status = policyDetail.Status(calculationOn);
             foreach (RiderDetail rd in policyDetail.Riders)
             {
-                if (rd.Rider.Id == Entities.Constants.DabRiderId)
+                if (rd.Rider.Id == Constants.DabRiderId)
                 {
                     rider = rd;
                     if (policyDetail.Doc <= calculationOn && Helper.AddYears(policyDetail.Doc, rd.Term) > calculationOn)

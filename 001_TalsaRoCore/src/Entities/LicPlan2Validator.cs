@@ -1,10 +1,7 @@
-using TalsaRo.Core.Candidates;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Exceptions;
-using TalsaRo.Core.Exceptions.VM;
 using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Resources.Strings;
 using System;
 using System.Linq;
 

@@ -154,6 +154,10 @@ namespace TalsaRo.Core.Entities
         {
             get { return MemberAge(MemberType.Proposer); }
         }
+        // Holder's birth date; validators key age messages on both spellings.
+        public DateTime HolderDob => Holder?.Dob ?? DateTime.MinValue;
+        public DateTime HolederDob => HolderDob;
+        public decimal Annuity => Plan.Annuity(this, Plan.AnnuityStartDate(this), false);
         public DateTime Doc
         {
             get { return _doc; }
@@ -946,7 +950,7 @@ namespace TalsaRo.Core.Entities
             return p;
         }
 
-        public PolicyDetail Copy(bool newId)
+        public PolicyDetail Copy(bool newId = false)
         {
             PolicyDetail p;
             if (!newId)

@@ -22,7 +22,7 @@ namespace TalsaRo.Core.Entities
         {
             if (address.DefaultAddress)
                 foreach (var a in Addresses) a.DefaultAddress = false;
-            var i = Addresses.IndexOf(Addresses.FirstOrDefault(a => a.Id.Equals(address.Id)));
+            var i = Addresses.IndexOf(address);
             if (i >= 0) Addresses[i] = address; else Addresses.Add(address);
         }
 
@@ -38,7 +38,7 @@ namespace TalsaRo.Core.Entities
         {
             if (contact.DefaultForContactType)
                 foreach (var c in Contacts.Where(c => c.ContactType == contact.ContactType)) c.DefaultForContactType = false;
-            var i = Contacts.IndexOf(Contacts.FirstOrDefault(c => c.Id.Equals(contact.Id)));
+            var i = Contacts.IndexOf(contact);
             if (i >= 0) Contacts[i] = contact; else Contacts.Add(contact);
         }
 

@@ -1,6 +1,5 @@
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities.Plans;
-using TalsaRo.Core.Interface;
 using MvvmCross;
 
 namespace TalsaRo.Core.Entities

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MvvmCross;
-using TalsaRo.Core.Mvvm.Interface.Plans;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;

@@ -24,7 +24,7 @@ namespace TalsaRo.Core.Helpers
                 DateTime maxBackDate = policyDetail.Plan.MaxBackDatingAllowed(policyDetail);
                 int originalAge = policyDetail.Age;
                 // The search works on a copy so that the caller's Doc and Fup are never changed.
-                PolicyDetail backDatedPolicy = policyDetail.Copy(includeIntermediaryInfo: false);
+                PolicyDetail backDatedPolicy = policyDetail.Copy();
                 backDatedPolicy.Doc = maxBackDate;
                 if (backDatedPolicy.Age < originalAge)
                 {
@@ -119,7 +119,7 @@ namespace TalsaRo.Core.Helpers
             DateTime backDate = policyDetail.Doc;
             DateTime maxBackDate = policyDetail.Plan.MaxBackDatingAllowed(policyDetail);
             int daysToCompare = (policyDetail.Doc - maxBackDate).Days;
-            PolicyDetail policy = policyDetail.Copy(includeIntermediaryInfo: false);
+            PolicyDetail policy = policyDetail.Copy();
 
             //Check for each day
             for (int day = 1; day < daysToCompare; day++)

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Security.Cryptography;
 using TalsaRo.Core.Entities;
 using System.Collections.Generic;
-using Xirr;
+using static TalsaRo.Core.Helpers.Xirr;
 using System.Linq;
 using TalsaRo.Core.NavigationEntities;
 using System.IO;
@@ -45,7 +45,7 @@ namespace TalsaRo.Core.Helpers
         /// the full year; from 3 to 8 whole months it adds 0.5; from 9 months on it adds 1. For
         /// example, 40 years and 4 months gives 40.5.
         /// </summary>
-        public static decimal AgeHalfYear(DateTime dob, DateTime calculationOn)
+        public static decimal AgeHalfYear(this DateTime dob, DateTime calculationOn)
         {
             decimal ageHalf;
 
@@ -162,7 +162,7 @@ namespace TalsaRo.Core.Helpers
         /// unknown mode returns 0, which would make the divisions in Installments and NextFup
         /// throw.
         /// </summary>
-        public static byte MonthsInMode(Mode mode)
+        public static byte MonthsInMode(this Mode mode)
         {
             switch (mode)
             {
@@ -196,7 +196,7 @@ namespace TalsaRo.Core.Helpers
         /// Instalments per year; multiplied by the modal premium this gives the annual premium. An
         /// unknown mode counts as 1.
         /// </summary>
-        public static byte InstallmentInMode(Mode mode)
+        public static byte InstallmentInMode(this Mode mode)
         {
             switch (mode)
             {
@@ -226,14 +226,14 @@ namespace TalsaRo.Core.Helpers
             }
         }
 
-        public static int AnnualPremium(decimal premium, Mode mode)
+        public static int AnnualPremium(this decimal premium, Mode mode)
         {
             // The annual premium is rounded to the nearest whole amount using banker's rounding,
             // so 1234.5 becomes 1234.
             return (int)(Math.Round(premium * InstallmentInMode(mode)));
         }
 
-        public static DateTime FinancialYearStartDate(DateTime date)
+        public static DateTime FinancialYearStartDate(this DateTime date)
         {
             //April 1 to March 31
             var year = date.Year;
@@ -273,7 +273,7 @@ namespace TalsaRo.Core.Helpers
             return interest;
         }
 
-        public static string CurrencyFormat(decimal amount, bool showCurrency, bool showDecimal)
+        public static string CurrencyFormat(this decimal amount, bool showCurrency, bool showDecimal)
         {
             // The hi-IN culture gives Indian digit grouping, as in 12,34,567.00. Clearing the
             // currency symbol keeps that grouping but drops the rupee sign.
@@ -297,7 +297,7 @@ namespace TalsaRo.Core.Helpers
             return ans;
         }
 
-        public static string AnnuityOptionDescripton(AnnuityOption annuityOption)
+        public static string AnnuityOptionDescripton(this AnnuityOption annuityOption)
         {
             switch (annuityOption)
             {
@@ -408,6 +408,9 @@ namespace TalsaRo.Core.Helpers
         /// The list must not be null. Items are compared with the default equality of T.
         /// </summary>
         public static bool In<T>(this T item, params T[] list) => list.Contains(item);
+
+        public static string FormatWith(this string format, params object[] args) => string.Format(format, args);
+
         public static string RemoveTab(string s)
         {
             return s.Replace('\t'.ToString(), "");

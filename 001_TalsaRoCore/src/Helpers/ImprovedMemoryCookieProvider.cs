@@ -3,7 +3,8 @@ using System.Net;
 
 namespace TalsaRo.Core.Helpers
 {
-    using AngleSharp.Services;
+    using AngleSharp;
+    using AngleSharp.Io;
 
     public class ImprovedMemoryCookieProvider : ICookieProvider
     {
@@ -19,12 +20,12 @@ namespace TalsaRo.Core.Helpers
         /// </summary>
         public CookieContainer Container => _container;
 
-        public string GetCookie(string origin)
+        public string GetCookie(Url origin)
         {
-            return _container.GetCookieHeader(new Uri(origin));
+            return _container.GetCookieHeader(new Uri(origin.Href));
         }
 
-        public void SetCookie(string origin, string value)
+        public void SetCookie(Url origin, string value)
         {
             // A value starting with "$Version" has the version part moved behind the rest, with
             // its "$" dropped, before the container parses it.
@@ -47,7 +48,7 @@ namespace TalsaRo.Core.Helpers
                 }
             }
 
-            _container.SetCookies(new Uri(origin), value);
+            _container.SetCookies(new Uri(origin.Href), value);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace TalsaRo.Core.Helpers
     /// </summary>
     public static class MaturityInstallment
     {
-        public static decimal Factor(int installment, Mode mode)
+        public static decimal Factor(this int installment, Mode mode)
         {
             switch (mode)
             {

@@ -6,15 +6,14 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
-using AngleSharp.Network.Default;
+using AngleSharp.Html.Dom;
+using AngleSharp.Io;
 
 namespace TalsaRo.Core.Helpers
 {
     public static class PolicyStatusDownload
     {
-        private static AngleSharp.Network.IDocumentLoader _loader;
+        private static AngleSharp.Io.IDocumentLoader _loader;
 
         public async static Task<IList<String>> Download(IBrowsingContext context, IList<String> policies, IProgress<String> progress)
         {
@@ -41,7 +40,7 @@ namespace TalsaRo.Core.Helpers
             {
                 progress.Report("Policy Status Link Found");
                 int index = 0;
-                var loader = new DocumentLoader(context);
+                var loader = new DefaultDocumentLoader(context);
                 foreach (var policy in policies)
                 {
                     index ++;
@@ -71,7 +70,7 @@ namespace TalsaRo.Core.Helpers
             {
                 progress.Report("Policy Status Link Found");
                 int index = 0;
-                var loader = new DocumentLoader(context);
+                var loader = new DefaultDocumentLoader(context);
                 foreach (var policy in policies)
                 {
                     index ++;
@@ -104,7 +103,7 @@ namespace TalsaRo.Core.Helpers
 
         }
 
-        private async static Task<String> DownloadImage(IBrowsingContext context, AngleSharp.Network.IDocumentLoader loader, String policyno, IProgress<String> progress)
+        private async static Task<String> DownloadImage(IBrowsingContext context, AngleSharp.Io.IDocumentLoader loader, String policyno, IProgress<String> progress)
         {
             var doc = String.Empty;
             // The field name carries the portlet prefix and is matched case-insensitively. A
@@ -119,13 +118,13 @@ namespace TalsaRo.Core.Helpers
             // Only the "JSESSIONID=" prefix is stripped. The rest of the cookie text goes into the
             // path as the ;jsessionid= segment of the next two requests.
             cookie = cookie.Replace("JSESSIONID=", string.Empty);
-            var url = String.Format("https://customer.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={0}?policyNo={1}", cookie, policyno);
+            var url = Constants.ServerUrl(String.Format("https://customer.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={0}?policyNo={1}", cookie, policyno));
             await context.OpenAsync(url);
 
             // The cookie is read again because the previous page may have issued a new session id.
             cookie = context.Active.Cookie.ToString();
             cookie = cookie.Replace("JSESSIONID=", string.Empty);
-            url = String.Format("https://customer.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={0}?polNo={1}", cookie, policyno);
+            url = Constants.ServerUrl(String.Format("https://customer.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={0}?polNo={1}", cookie, policyno));
             await context.OpenAsync(url);
 
             // This span holds the security question text. If the page has no question, this policy
@@ -153,7 +152,7 @@ namespace TalsaRo.Core.Helpers
             var request = questionElem.SetValues(details).GetSubmission();
             if (request != null)
             {
-                    using (var response = await loader.DownloadAsync(request).Task)
+                    using (var response = await loader.FetchAsync(request).Task)
                     {
                         using (var memory = new MemoryStream())
                         {
@@ -168,7 +167,7 @@ namespace TalsaRo.Core.Helpers
             return doc;
         }
 
-        private async static Task<String> DownloadImageForClia(IBrowsingContext context, AngleSharp.Network.IDocumentLoader loader ,String policyno, IProgress<String> progress)
+        private async static Task<String> DownloadImageForClia(IBrowsingContext context, AngleSharp.Io.IDocumentLoader loader ,String policyno, IProgress<String> progress)
         {
             var doc = String.Empty;
             // This is the CLIA variant of the same flow. Only the portlet field name and the form
@@ -182,12 +181,12 @@ namespace TalsaRo.Core.Helpers
             // and is read again after the first one.
             var cookie = context.Active.Cookie.ToString();
             cookie = cookie.Replace("JSESSIONID=", string.Empty);
-            var url = String.Format("https://customer.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={0}?policyNo={1}", cookie, policyno);
+            var url = Constants.ServerUrl(String.Format("https://customer.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={0}?policyNo={1}", cookie, policyno));
             await context.OpenAsync(url);
 
             cookie = context.Active.Cookie.ToString();
             cookie = cookie.Replace("JSESSIONID=", string.Empty);
-            url = String.Format("https://customer.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={0}?polNo={1}", cookie, policyno);
+            url = Constants.ServerUrl(String.Format("https://customer.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={0}?polNo={1}", cookie, policyno));
             await context.OpenAsync(url);
 
             var labelElem = context.Active.QuerySelector<IHtmlElement>("body > table > tbody > tr > td > form > span.inputFieldLabel");
@@ -213,7 +212,7 @@ namespace TalsaRo.Core.Helpers
             var request = questionElem.SetValues(details).GetSubmission();
             if (request != null)
             {
-                        using (var response = await loader.DownloadAsync(request).Task)
+                        using (var response = await loader.FetchAsync(request).Task)
                         {
                             using (var memory = new MemoryStream())
                             {

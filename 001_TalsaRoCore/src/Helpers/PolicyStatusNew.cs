@@ -1,14 +1,9 @@
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Network.Default;
-using TalsaRo.Core.Database;
+using AngleSharp.Io;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Net;
-using TalsaRo.Core.Service;
-using TalsaRo.Core.Service.Logger;
-using Cirrious.MvvmCross.Community.Plugins.Sqlite;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -26,13 +21,13 @@ namespace TalsaRo.Core.Helpers
             var cookieProvider = new ImprovedMemoryCookieProvider();
             // Cookie support keeps the portal's sign-in session across requests made through this
             // context.
-            IConfiguration config = Configuration.Default.WithDefaultLoader().WithCookies();
+            IConfiguration config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
             // Provide a shared browsing context, AngleSharp handles the rest
             IBrowsingContext context = BrowsingContext.New(config);
 
             // Create a default document loader for the context
-            DocumentLoader loader = new DocumentLoader(context, null);
+            DefaultDocumentLoader loader = new DefaultDocumentLoader(context, null);
 
             // Progress<T> captures the synchronization context at construction, so ReportProgress
             // callbacks are posted back to the thread that created it.

@@ -1,6 +1,7 @@
 using AngleSharp;
-using AngleSharp.Dom.Html;
-using AngleSharp.Network;
+using AngleSharp.Dom;
+using AngleSharp.Html.Dom;
+using AngleSharp.Io;
 using TalsaRo.Core.NavigationEntities;
 using System;
 using System.Collections.Generic;
@@ -48,7 +49,7 @@ namespace TalsaRo.Core.Helpers
             // into the URL path because the next pages are opened as new addresses.
             var sessionid = context.Active.Cookie.ToString();
             sessionid = sessionid.Replace("JSESSIONID=", string.Empty);
-            string licstageurl = $"http://services.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={sessionid}?policyNo={policyno}";
+            string licstageurl = Constants.ServerUrl($"http://services.onlinelic.in/LICEPS/appmanager/PolicyLookup/PolicyLookupHome;jsessionid={sessionid}?policyNo={policyno}");
             _currentStep++;
             _progressRecord.Percentage = _currentStep * 100 / _totalSteps;
             progress.Report(_progressRecord);
@@ -60,7 +61,7 @@ namespace TalsaRo.Core.Helpers
             _currentStep++;
             _progressRecord.Percentage = _currentStep * 100 / _totalSteps;
             progress.Report(_progressRecord);
-            licstageurl = $"http://services.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={sessionid}?polNo={policyno}";
+            licstageurl = Constants.ServerUrl($"http://services.onlinelic.in/LICEPS/portlets/util/polView/getPolData.do;jsessionid={sessionid}?polNo={policyno}");
             await context.OpenAsync(licstageurl);
             _currentStep++;
             _progressRecord.Percentage = _currentStep * 100 / _totalSteps;
@@ -90,7 +91,7 @@ namespace TalsaRo.Core.Helpers
                                       .GetSubmission();
                 if (submission != null)
                 {
-                    using (var response = await loader.DownloadAsync(submission).Task)
+                    using (var response = await loader.FetchAsync(submission).Task)
                     {
                         using (var stream = new MemoryStream())
                         {

@@ -6,22 +6,15 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
-using MVVMUiInteraction.ViewModels;
-
 using Newtonsoft.Json;
 
 using AngleSharp;
-using AngleSharp.Extensions;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
-using AngleSharp.Network;
-using AngleSharp.Network.Default;
-using AngleSharp.Services;
-using AngleSharp.Services.Default;
+using AngleSharp.Html.Dom;
+using AngleSharp.Io;
 
 using TalsaRo.Core.Services;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.BackgroundServices;
 
 namespace TalsaRo.Core.Helpers
 {
@@ -39,12 +32,12 @@ namespace TalsaRo.Core.Helpers
 
             // Setup the configuration to support document loading
             var requesters = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
             // Create a new context for evaluating webpages with the given config
             var context = BrowsingContext.New(config);
 
-            var loader = new DocumentLoader(context, null);
+            var loader = new DefaultDocumentLoader(context, null);
 
             // Loaing and checking user name,passowrd.
             if (await Login.LoginToPortal(context, username, password, progress))
@@ -105,12 +98,12 @@ namespace TalsaRo.Core.Helpers
         {
             // Setup the configuration to support document loading
             var requesters = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
             // Create a new context for evaluating webpages with the given config
             var context = BrowsingContext.New(config);
 
-            var loader = new DocumentLoader(context, null);
+            var loader = new DefaultDocumentLoader(context, null);
 
             // Loaing and checking user name,passowrd.
             if (await Login.LoginToPortal(context, username, password, progress))
@@ -176,7 +169,7 @@ namespace TalsaRo.Core.Helpers
             progress.Report(new ProgressRecord { DisplayText = "Converting Policy Image to text", Percentage = 10 });
             var serializedObject = JsonConvert.SerializeObject(data);
 
-            var result = await DownloadAsync($"http://{Constants.FIXED_IP}/api/ocr/policy", serializedObject, token);
+            var result = await DownloadAsync(Constants.ServerUrl($"http://{Constants.FIXED_IP}/api/ocr/policy"), serializedObject, token);
 
             var policy = JsonConvert.DeserializeObject<OcrPolicy>(result);
 

@@ -1,4 +1,3 @@
-using TalsaRo.Core.Common;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using System;

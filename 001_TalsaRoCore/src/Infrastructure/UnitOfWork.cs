@@ -2,7 +2,6 @@ using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Infrastructure.Database;
 using TalsaRo.Core.Infrastructure.RepositoryFramework;
 using TalsaRo.Core.Infrastructure.Transactions;
-using TalsaRo.Core.NotificationRelated;
 using SQLite;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace TalsaRo.Core.Messages
     /// </summary>
     public class SelectedMessage : MvxMessage
     {
-        public SelectedMessage(object sender, string tag, string stringValue, int intValue)
+        public SelectedMessage(object sender, string tag, string stringValue, int intValue = 0)
             :base(sender)
         {
             StringValue = stringValue;

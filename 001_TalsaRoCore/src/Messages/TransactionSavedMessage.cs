@@ -8,7 +8,7 @@ namespace TalsaRo.Core.Messages
     /// </summary>
     public class TransactionSavedMessage : MvxMessage
     {
-        public TransactionSavedMessage(object sender, BaseEntity entity)
+        public TransactionSavedMessage(object sender, BaseEntity entity = null)
             : base(sender)
         {
             Entity = entity;

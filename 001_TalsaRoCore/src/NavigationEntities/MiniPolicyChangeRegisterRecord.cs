@@ -6,7 +6,7 @@ namespace TalsaRo.Core.NavigationEntities
     public class MiniPolicyChangeRegisterRecord
     {
         public string PolicyNo { get; set; }
-        public Entities.MiniPolicy NewPolicyRecord { get; set; }
+        public MiniPolicy NewPolicyRecord { get; set; }
         public string Remark { get; set; }
         public bool RemarkVisible { get { return !string.IsNullOrEmpty(Remark); } }
     }

@@ -10,7 +10,7 @@ namespace TalsaRo.Core.NavigationEntities
     public class MiniPolicyRecord
     {
         public bool Selected { get; set; }
-        public Entities.MiniPolicy MiniPolicy { get; set; }
+        public MiniPolicy MiniPolicy { get; set; }
         /// <summary>
         /// Reads MiniPolicy without a null check; MiniPolicy must be set first.
         /// </summary>

@@ -1,4 +1,4 @@
-using TalsaRo.Core.Helpers;
+using TalsaRo.Core.Helpers.Enums;
 
 namespace TalsaRo.Core.Repositories
 {
@@ -7,8 +7,8 @@ namespace TalsaRo.Core.Repositories
     /// </summary>
     public interface IIdGeneratorRepository
     {
-        int NextNo(Enums.BookType bookType);
+        int NextNo(BookType bookType);
 
-        int NextTempNo(Enums.BookType bookType);
+        int NextTempNo(BookType bookType);
     }
 }

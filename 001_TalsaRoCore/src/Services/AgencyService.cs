@@ -4,7 +4,6 @@ using TalsaRo.Core.Entities;
 using TalsaRo.Core.Infrastructure;
 using TalsaRo.Core.Infrastructure.RepositoryFramework;
 using TalsaRo.Core.Repositories;
-using TalsaRo.Core.Services.Interface;
 
 namespace TalsaRo.Core.Services
 {

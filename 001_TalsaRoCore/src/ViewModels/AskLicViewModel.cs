@@ -5,7 +5,6 @@ using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Helpers.PortalDownload;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Phone;
 using TalsaRo.Core.Services;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.File;

@@ -1,4 +1,3 @@
-using TalsaRo.Core.Codes;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Messages;

@@ -1,4 +1,3 @@
-using TalsaRo.Core.Codes;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;

@@ -510,6 +510,8 @@ namespace TalsaRo.Core.ViewModels
             Sms = sms;
         }
 
+        public override void Refresh() => GenerateReportAsync();
+
         public void ShareMessage()
         {
             // The share task is resolved from the container each time a message is shared.

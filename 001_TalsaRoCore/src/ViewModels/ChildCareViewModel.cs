@@ -8,7 +8,7 @@ using TalsaRo.Core.Services;
 using MvvmCross.Plugin.Messenger;
 using TalsaRo.Core.Messages;
 using MvvmCross.Navigation;
-using static TalsaRo.Core.Helpers.Enums;
+using TalsaRo.Core.Helpers.Enums;
 using System.Windows.Input;
 using MvvmCross;
 using MvvmCross.Commands;

@@ -3,7 +3,6 @@ using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
-using TalsaRo.Core.Utils;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

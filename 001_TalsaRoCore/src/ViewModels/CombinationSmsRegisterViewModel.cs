@@ -1,4 +1,3 @@
-using TalsaRo.Core.Components;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;

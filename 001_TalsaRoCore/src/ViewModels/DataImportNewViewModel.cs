@@ -12,13 +12,11 @@ using AngleSharp;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;
-using TalsaRo.Core.Enums;
 using TalsaRo.Core.Exceptions;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Helpers.PortalDownload;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Resources.CachedResources;
 using TalsaRo.Core.Services;
 using MvvmCross;
 using MvvmCross.Commands;
@@ -1257,37 +1255,37 @@ namespace TalsaRo.Core.ViewModels
 							var PolicyStatus = wordList[14].Trim();
 							if (PolicyStatus == "I")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Inforce;
+								mp.PolicyStatus = Core.PolicyStatus.Inforce;
 							}
 							else if (PolicyStatus == "L")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Lapsed;
+								mp.PolicyStatus = Core.PolicyStatus.Lapsed;
 							}
 							else if (PolicyStatus == "E")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.ExtendedClaimConcession;
+								mp.PolicyStatus = Core.PolicyStatus.ExtendedClaimConcession;
 							}
 							else if (PolicyStatus == "R")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Paidup;
+								mp.PolicyStatus = Core.PolicyStatus.Paidup;
 							}
 							else if (PolicyStatus == "F")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.FullyPaidup;
+								mp.PolicyStatus = Core.PolicyStatus.FullyPaidup;
 							}
 							else if (PolicyStatus == "M")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Matured;
+								mp.PolicyStatus = Core.PolicyStatus.Matured;
 								mp.InUse = false;
 							}
 							else if (PolicyStatus == "S")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Surrendered;
+								mp.PolicyStatus = Core.PolicyStatus.Surrendered;
 								mp.InUse = false;
 							}
 							else if (PolicyStatus == "C")
 							{
-								mp.PolicyStatus = Enums.PolicyStatus.Claimed;
+								mp.PolicyStatus = Core.PolicyStatus.Claimed;
 								mp.InUse = false;
 							}
 						}
@@ -1296,7 +1294,7 @@ namespace TalsaRo.Core.ViewModels
 						// term gives 2025.
 						if (mp.Fup == DateTime.MinValue && mp.Ppt > 0)
 						{
-							if (mp.PolicyStatus == Enums.PolicyStatus.FullyPaidup || mp.PolicyStatus == Enums.PolicyStatus.Matured)
+							if (mp.PolicyStatus == Core.PolicyStatus.FullyPaidup || mp.PolicyStatus == Core.PolicyStatus.Matured)
 							{
 								mp.Fup = mp.Doc.AddYears(mp.Ppt);
 							}

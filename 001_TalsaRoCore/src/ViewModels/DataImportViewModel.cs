@@ -321,7 +321,7 @@ namespace TalsaRo.Core.ViewModels
             }
 
             ImprovedMemoryCookieProvider improvedMemoryCookieProvider = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
             var context = BrowsingContext.New(config);
             IProgress<ProgressRecord> progress = new Progress<ProgressRecord>(ReportProgress);
             ViewType = ShowView.ProgressView;
@@ -394,7 +394,7 @@ namespace TalsaRo.Core.ViewModels
             }
 
             ImprovedMemoryCookieProvider improvedMemoryCookieProvider = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
             var context = BrowsingContext.New(config);
             using (_cts = new CancellationTokenSource())
             {
@@ -452,7 +452,7 @@ namespace TalsaRo.Core.ViewModels
             }
 
             ImprovedMemoryCookieProvider improvedMemoryCookieProvider = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
             var context = BrowsingContext.New(config);
             using (_cts = new CancellationTokenSource())
             {

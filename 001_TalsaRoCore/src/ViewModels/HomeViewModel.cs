@@ -14,8 +14,6 @@ using MvvmCross.Plugin.Messenger;
 using MvvmCross.Plugin.PhoneCall;
 using MvvmCross.Plugin.WebBrowser;
 using SQLite;
-using DataAnnotation = TalsaRo.Core.DTO.DataAnnotation;
-using MenuSetting = TalsaRo.Core.DTO.MenuSetting;
 using SettingDto = TalsaRo.Core.DTO.SettingDto;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

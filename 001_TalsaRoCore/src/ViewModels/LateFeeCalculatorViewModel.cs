@@ -12,7 +12,6 @@ using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Helpers.Calculator;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
 

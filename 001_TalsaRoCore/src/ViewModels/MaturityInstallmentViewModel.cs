@@ -288,8 +288,8 @@ namespace TalsaRo.Core.ViewModels
         {
             // These results are set on a worker thread from DoSummaryAsync, so property-change
             // notifications are raised off the UI thread.
-            YlyInstallment = MaturityInstallment.InstallmentAmount(_maturityAmount, _installment, Entities.Mode.Yly);
-            HlyInstallment = MaturityInstallment.InstallmentAmount(_maturityAmount, _installment, Entities.Mode.Hly);
+            YlyInstallment = MaturityInstallment.InstallmentAmount(_maturityAmount, _installment, Core.Mode.Yly);
+            HlyInstallment = MaturityInstallment.InstallmentAmount(_maturityAmount, _installment, Core.Mode.Hly);
         }
         #endregion
         #endregion

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TalsaRo.Core.Entities.Repositories;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.Services;

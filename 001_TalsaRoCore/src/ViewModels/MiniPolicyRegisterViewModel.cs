@@ -1038,7 +1038,7 @@ namespace TalsaRo.Core.ViewModels
         {
             IsBusy = true;
             var policyDownloadCookies = new ImprovedMemoryCookieProvider();
-            var portalDownloadConfig = Configuration.Default.WithDefaultLoader().WithCookies();
+            var portalDownloadConfig = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
             var portalDownloadContext = BrowsingContext.New(portalDownloadConfig);
             var premiumCertificateDownload = new PremiumCertificateDownload(portalDownloadContext);

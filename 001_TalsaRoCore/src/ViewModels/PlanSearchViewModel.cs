@@ -1,5 +1,4 @@
 using TalsaRo.Core.Entities;
-using TalsaRo.Core.Interfaces;
 using TalsaRo.Core.Messages;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

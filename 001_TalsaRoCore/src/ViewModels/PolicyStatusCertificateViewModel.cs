@@ -747,7 +747,7 @@ namespace TalsaRo.Core.ViewModels
 
             // Cookies are enabled so the session set up by the login carries over to the download,
             // which uses this same browsing context.
-            var browsingContext = BrowsingContext.New(Configuration.Default.WithDefaultLoader().WithCookies());
+            var browsingContext = BrowsingContext.New(Configuration.Default.WithDefaultLoader().WithDefaultCookies());
 
             var progress = new Progress<ProgressRecord>(ReportProgress);
 

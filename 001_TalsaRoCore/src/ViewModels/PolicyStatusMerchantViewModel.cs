@@ -13,7 +13,6 @@ using Plugin.Permissions.Abstractions;
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Rules;
-using TalsaRo.Core.Entities.lookupRecords;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.Services;
@@ -21,7 +20,6 @@ using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Exceptions;
 using MvvmCross.Plugin.Share;
 using MvvmCross;
-using AngleSharp.Parser.Html;
 
 namespace TalsaRo.Core.ViewModels
 {

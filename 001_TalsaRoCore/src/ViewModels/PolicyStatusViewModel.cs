@@ -10,7 +10,6 @@ using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
-using TalsaRo.Core.Validations;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.File;
@@ -29,7 +28,7 @@ namespace TalsaRo.Core.ViewModels
         private IPolicyStatusSettingService _settingService;
 
         string _url = string.Empty;
-        private readonly string _baseUrl = "http://portal.example/";
+        private readonly string _baseUrl = Constants.ServerUrl("http://portal.example/");
         private DownloadType _downloadType;
 
         private bool _isBusy;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using AngleSharp;
-using AngleSharp.Network;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;
@@ -812,7 +811,7 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         private void UpdateAgencyList()
         {
-            var agencyList = _agencyService.FindAll();
+            var agencyList = _agencyService.FindAll(0, int.MaxValue);
 
             if (agencyList.Count > 0)
             {
@@ -965,7 +964,7 @@ namespace TalsaRo.Core.ViewModels
             var _cts = new CancellationTokenSource();
 
             var cookieContainer = new ImprovedMemoryCookieProvider();
-            var config = Configuration.Default.WithDefaultLoader().WithCookies();
+            var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
             var context = BrowsingContext.New(config);
             if (DownloadType == PortalDataImportOption.FupAndNewPolicy)

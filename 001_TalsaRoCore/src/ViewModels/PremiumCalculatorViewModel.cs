@@ -3,7 +3,6 @@ using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Properties;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;

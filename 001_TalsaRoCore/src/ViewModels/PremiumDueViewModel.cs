@@ -13,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using TalsaRo.Core.Extensions;
 using TalsaRo.Core.Messages;
 using System.Linq.Expressions;
 using Xamarin.Essentials;

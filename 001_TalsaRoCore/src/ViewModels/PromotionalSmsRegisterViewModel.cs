@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Resources;
 using TalsaRo.Core.Services;
 using MvvmCross;
 using MvvmCross.Commands;

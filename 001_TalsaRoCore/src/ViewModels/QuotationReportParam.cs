@@ -1,4 +1,3 @@
-using TalsaRo.Core.Device.Services;
 
 namespace TalsaRo.Core.ViewModels
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TalsaRo.Core.Device.Services;
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
@@ -671,7 +670,7 @@ namespace TalsaRo.Core.ViewModels
                         }
                         // The first copy that fails validation stops the run; copies made before
                         // it are kept.
-                        IValidationResult valResult = policyDetail.Validator.Validate(policyDetail);
+                        ValidationResult valResult = policyDetail.Validator.Validate(policyDetail);
                         if (!valResult.IsValid)
                         {
                             break;

@@ -4,7 +4,7 @@ using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Services;
 using MvvmCross.Commands;
-using static TalsaRo.Core.Helpers.Enums;
+using TalsaRo.Core.Helpers.Enums;
 
 namespace TalsaRo.Core.ViewModels
 {

@@ -2,7 +2,6 @@ using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
-using TalsaRo.Core.Properties;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;

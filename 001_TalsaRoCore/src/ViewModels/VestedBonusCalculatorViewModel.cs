@@ -1,7 +1,6 @@
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
 using TalsaRo.Core.Messages;
-using TalsaRo.Core.Properties;
 using System;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;

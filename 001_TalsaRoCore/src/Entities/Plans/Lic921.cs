@@ -4,7 +4,6 @@ using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
-using TalsaRo.Core.Xml;
 using System;
 using System.Collections.Generic;
 using System.Linq;

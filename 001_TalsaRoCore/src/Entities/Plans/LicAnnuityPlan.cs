@@ -96,24 +96,24 @@ namespace TalsaRo.Core.Entities.Plans
                         gsv = gsv * (decimal.One + new decimal(3, 0, 0, false, 2) * noOfYears);
                     }
 
-                    if (policyDetail.AnnuityMode == global::TalsaRo.Core.Entities.Policies.Mode.Yly)
+                    if (policyDetail.AnnuityMode == TalsaRo.Core.Mode.Yly)
                     {
                         // Modes other than these four leave the yearly amount unrounded.
                         gsv = Math.Round(gsv, 0, MidpointRounding.AwayFromZero);
                     }
-                    else if (policyDetail.AnnuityMode == global::TalsaRo.Core.Entities.Policies.Mode.Hly)
+                    else if (policyDetail.AnnuityMode == TalsaRo.Core.Mode.Hly)
                     {
                         // Each instalment is rounded on its own, so for example 40001 a year gives
                         // 20001 per half-year.
                         var amount = Math.Round(gsv / 2, 0, MidpointRounding.AwayFromZero);
                         gsv = amount;
                     }
-                    else if (policyDetail.AnnuityMode == global::TalsaRo.Core.Entities.Policies.Mode.Qly)
+                    else if (policyDetail.AnnuityMode == TalsaRo.Core.Mode.Qly)
                     {
                         var amount = Math.Round(gsv/4, 0, MidpointRounding.AwayFromZero);
                         gsv = amount;
                     }
-                    else if (policyDetail.AnnuityMode == global::TalsaRo.Core.Entities.Policies.Mode.Mly)
+                    else if (policyDetail.AnnuityMode == TalsaRo.Core.Mode.Mly)
                     {
                         var amount = Math.Round(gsv/12, 0, MidpointRounding.AwayFromZero);
                         gsv = amount;

@@ -7,7 +7,7 @@ using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
-using Constants = TalsaRo.Core.Helpers.Constants;
+using Constants = TalsaRo.Core.Constants;
 using PermanentDisability = TalsaRo.Core.Helpers.PermanentDisability;
 using static TalsaRo.Core.Helpers.Helper;
 
@@ -363,7 +363,7 @@ namespace TalsaRo.Core.Entities.Plans
         {           
             // The table index is the number of policy years, rounded to the nearest, from Doc to
             // Fup. Despite the variable name, it is not the holder's age.
-            int ageNearBirthday = Age(false, policyDetail.Doc, policyDetail.Fup);
+            int ageNearBirthday = Helper.Age(false, policyDetail.Doc, policyDetail.Fup);
             decimal paidupValue = 0;
             // The rates climb within each block of four years and drop back after each survival
             // payment (years 4, 8, 12). In a year that is a multiple of four, the value depends on
@@ -479,7 +479,7 @@ namespace TalsaRo.Core.Entities.Plans
             // The premium is priced at Doc with no rider, and the final flag is set to true, so
             // rider premiums never count toward GSV.
             decimal basicPremiumOnly = this.PremiumWithoutRider(policyDetail, policyDetail.Doc, decimal.Zero, true);
-            decimal totalPremInOneYear = (decimal) AnnualPremium(basicPremiumOnly, policyDetail.Mode);                         
+            decimal totalPremInOneYear = (decimal) Helper.AnnualPremium(basicPremiumOnly, policyDetail.Mode);                         
             int completedPremiumYear = policyDetail.YearsCompleted(policyDetail.Fup);
             int noOfInstallments = policyDetail.NoOfPremiumPaid;
             // For paid of term gsv is calculated differently

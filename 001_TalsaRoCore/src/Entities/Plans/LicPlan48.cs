@@ -269,6 +269,14 @@ namespace TalsaRo.Core.Entities.Plans
         {
             return Core.Helpers.PermanentDisability.General(policyDetail, calculationOn);
         }
+
+        public override DateTime SuggestBackDate(PolicyDetail policyDetail) => BackDating.SuggestedDateLeanMonth(policyDetail);
+
+        public override int BackDateMonth(DateTime newDoc, DateTime oldDoc) => BackDating.BackDateMonthLeanPeriod(newDoc, oldDoc);
+
+        protected override IList<string> GetHighlights() => new List<string>();
+
+        public override string HighlightsImage => "familystate.png";
     }
 
     /// <summary>
@@ -300,5 +308,6 @@ namespace TalsaRo.Core.Entities.Plans
             AddValidation("SAWithinRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Sa >= x.Plan.MinSa(x) && x.Sa <= x.Plan.MaxSa(x)), string.Format("Sum Assured should be >= {0} for single premium and >= {1} for regular premium", 30000, 50000), "Sa"));
             AddValidation("SAMultipleOf", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0), string.Format("Sa must be multiple of {0}", 5000), "Sa"));
         }
+
     }
 }

@@ -424,6 +424,14 @@ namespace TalsaRo.Core.Entities.Plans
         {
             return Helpers.PermanentDisability.General(policyDetail, calculationOn);
         }
+
+        public override DateTime SuggestBackDate(PolicyDetail policyDetail) => BackDating.SuggestedDateLeanMonth(policyDetail);
+
+        public override int BackDateMonth(DateTime newDoc, DateTime oldDoc) => BackDating.BackDateMonthLeanPeriod(newDoc, oldDoc);
+
+        protected override IList<string> GetHighlights() => new List<string>();
+
+        public override string HighlightsImage => "moneybackstate.png";
     }
 
     public class LicPlan75Validator : EntityValidatorBase<PolicyDetail>
@@ -461,5 +469,6 @@ namespace TalsaRo.Core.Entities.Plans
                 new Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0),
                 $"Sa must be multiple of {5000}", "Sa"));
         }
+
     }
 }

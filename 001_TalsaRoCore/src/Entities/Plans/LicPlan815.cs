@@ -79,7 +79,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
@@ -195,10 +195,10 @@ namespace TalsaRo.Core.Entities.Plans
         {
             return new List<RequiredFieldRecord>
             {
-                new RequiredFieldRecord{Field = Rules.Field.Holder, Required = true},
-                new RequiredFieldRecord{Field = Rules.Field.Term, Required = true},
-                new RequiredFieldRecord{Field = Rules.Field.Mode, Required = true},
-                new RequiredFieldRecord{Field = Rules.Field.Sa, Required = true},
+                new RequiredFieldRecord{Field = Field.Holder, Required = true},
+                new RequiredFieldRecord{Field = Field.Term, Required = true},
+                new RequiredFieldRecord{Field = Field.Mode, Required = true},
+                new RequiredFieldRecord{Field = Field.Sa, Required = true},
             };
         }
 

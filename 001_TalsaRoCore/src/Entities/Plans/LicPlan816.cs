@@ -3,16 +3,10 @@ namespace TalsaRo.Core.Entities.Plans
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using TalsaRo.Core.Entities.Bonuses;
-    using TalsaRo.Core.Entities.Fabs;
-    using TalsaRo.Core.Entities.Loadings;
     using TalsaRo.Core.Entities.Rules;
     using TalsaRo.Core.Entities.Specifications;
-    using TalsaRo.Core.Entities.Surrenders;
     using TalsaRo.Core.Helpers;
-    using TalsaRo.Core.Messages.UseCaseResponses;
     using TalsaRo.Core.NavigationEntities;
-    using TalsaRo.Core.Resources;
     using TalsaRo.Core.Services;
 
     /// <summary>
@@ -191,7 +185,7 @@ namespace TalsaRo.Core.Entities.Plans
         /// <returns>A decimal.</returns>
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         /// <summary>

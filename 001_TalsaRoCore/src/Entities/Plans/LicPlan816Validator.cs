@@ -4,8 +4,6 @@ namespace TalsaRo.Core.Entities.Plans
     using TalsaRo.Core.Entities.Rules;
     using TalsaRo.Core.Entities.Specifications;
     using TalsaRo.Core.Helpers;
-    using TalsaRo.Core.Messages.UseCaseResponses;
-    using TalsaRo.Core.Resources;
 
     /// <summary>
     /// Entity validator for New Bima Bachat (Plan No. 816).

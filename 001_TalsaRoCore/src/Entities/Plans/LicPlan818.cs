@@ -99,7 +99,7 @@ namespace TalsaRo.Core.Entities.Plans
             }; 
         }
 
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) { return ServiceTax.General(policyDetail, dueDate, calculationOn); }
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) { return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn); }
 
         #region Rebates
 

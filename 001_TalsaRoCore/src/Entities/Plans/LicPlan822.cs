@@ -115,7 +115,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate (PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.FullServiceTax(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.FullServiceTax(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate (PolicyDetail policyDetail, DateTime calculationOn)

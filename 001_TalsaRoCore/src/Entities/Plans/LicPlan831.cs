@@ -64,7 +64,7 @@ namespace TalsaRo.Core.Entities.Plans
         }
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
@@ -178,9 +178,9 @@ namespace TalsaRo.Core.Entities.Plans
         {
             // Rebate bands on MSA: below 2 lakh there is no rebate, from 2 lakh up to but not
             // including 4 lakh it is -15, and from 4 lakh upward it is -20.
-            if (msa >= 2 * Plan.LakhsToNum && msa < 4 * Plan.LakhsToNum)
+            if (msa >= 2 * Constants.Lakh && msa < 4 * Constants.Lakh)
                 return -15;
-            else if (msa >= 4 * Plan.LakhsToNum)
+            else if (msa >= 4 * Constants.Lakh)
                 return -20;
             else
                 return 0;
@@ -523,7 +523,7 @@ namespace TalsaRo.Core.Entities.Plans
             return LaRateHelper.RateCommon(LoyaltyService, policyDetail, Math.Min(age, policyDetail.Term));
         }
 
-        public override int LaApplicableAfterYears(TalsaRo.Core.PolicyDetail policyDetail)
+        public override int LaApplicableAfterYears(PolicyDetail policyDetail)
         {
             return 5;
         }

@@ -103,7 +103,7 @@ namespace TalsaRo.Core.Entities.Plans
         }
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
         {

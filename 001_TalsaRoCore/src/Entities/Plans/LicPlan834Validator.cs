@@ -1,5 +1,4 @@
 using System;
-using TalsaRo.Core.Entities.Enums;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Helpers;

@@ -109,7 +109,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
@@ -557,7 +557,7 @@ namespace TalsaRo.Core.Entities.Plans
         /// </summary>
         protected override long GsvCalculation(PolicyDetail policyDetail, DateTime calculationOn, bool includeFractionYear)
         {
-            decimal premiumWithoutRider = PremiumWithoutRider(policyDetail, policyDetail.Doc, decimal.Zero, includeTax: true);
+            decimal premiumWithoutRider = PremiumWithServiceTax(policyDetail, policyDetail.Doc, policyDetail.Doc, PremiumWithoutRider(policyDetail, policyDetail.Doc));
             decimal annualPremium = premiumWithoutRider.AnnualPremium(policyDetail.Mode);
 
             decimal gsv = premiumWithoutRider * policyDetail.NoOfPremiumPaid * GsvFactor(policyDetail, calculationOn);
@@ -629,7 +629,7 @@ namespace TalsaRo.Core.Entities.Plans
             //Risk cover is the total of installments due up to the earlier of FUP and the calculation date
             if (policyDetail.Plan != null)
             {
-                foreach (PaymentRecord p in policyDetail.Plan.PaymentSchedule(policyDetail, includeTax: true, includeAll: true))
+                foreach (PaymentRecord p in policyDetail.Plan.PaymentSchedule(policyDetail, withoutrider: false, withoutServiceTax: false))
                 {
                     if (p.Date <= tillDate)
                     {

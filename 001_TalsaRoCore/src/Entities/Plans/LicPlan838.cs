@@ -67,7 +67,7 @@ namespace TalsaRo.Core.Entities.Plans
         #region Service Tax
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
         #endregion
 

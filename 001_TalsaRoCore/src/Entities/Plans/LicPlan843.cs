@@ -74,7 +74,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
@@ -119,7 +119,7 @@ namespace TalsaRo.Core.Entities.Plans
             var status = policyDetail.Status(calculationOn);
             // In-force and fully paid-up policies get a loan factor of 0.9. Every other status,
             // including lapsed and paid-up, gets 0.8.
-            if (status == Entities.PolicyStatus.Inforce || status == Entities.PolicyStatus.FullyPaidup)
+            if (status == Core.PolicyStatus.Inforce || status == Core.PolicyStatus.FullyPaidup)
             {
                 loan = new decimal(9, 0, 0, false, 1);
             }
@@ -261,8 +261,8 @@ namespace TalsaRo.Core.Entities.Plans
             // first unpaid premium date (Fup), so a lapsed policy stops accruing loyalty years.
             var policyStatus = Status(policyDetail, calculationOn);
             var age = 0;
-            if (policyStatus == Entities.PolicyStatus.Inforce || policyStatus == Entities.PolicyStatus.FullyPaidup
-                || policyStatus == Entities.PolicyStatus.ExtendedClaimConcession || policyStatus == Entities.PolicyStatus.Matured)
+            if (policyStatus == Core.PolicyStatus.Inforce || policyStatus == Core.PolicyStatus.FullyPaidup
+                || policyStatus == Core.PolicyStatus.ExtendedClaimConcession || policyStatus == Core.PolicyStatus.Matured)
             {
                 var age1 = Helpers.Helper.Age(false, policyDetail.Doc, calculationOn);
                 // On a death claim, a policy on or past its latest anniversary counts the running

@@ -75,7 +75,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
@@ -117,7 +117,7 @@ namespace TalsaRo.Core.Entities.Plans
             // fully paid-up policies get 0.9 and every other status gets 0.8.
             var loan = new decimal(0, 0, 0, false, 1);
             var status = policyDetail.Status(calculationOn);
-            if (status == Entities.PolicyStatus.Inforce || status == Entities.PolicyStatus.FullyPaidup)
+            if (status == Core.PolicyStatus.Inforce || status == Core.PolicyStatus.FullyPaidup)
             {
                 loan = new decimal(9, 0, 0, false, 1);
             }
@@ -264,8 +264,8 @@ namespace TalsaRo.Core.Entities.Plans
             // the running year. The result is capped at the term.
             var policyStatus = Status(policyDetail, calculationOn);
             var age = 0;
-            if (policyStatus == Entities.PolicyStatus.Inforce || policyStatus == Entities.PolicyStatus.FullyPaidup 
-                || policyStatus == Entities.PolicyStatus.ExtendedClaimConcession || policyStatus == Entities.PolicyStatus.Matured)
+            if (policyStatus == Core.PolicyStatus.Inforce || policyStatus == Core.PolicyStatus.FullyPaidup 
+                || policyStatus == Core.PolicyStatus.ExtendedClaimConcession || policyStatus == Core.PolicyStatus.Matured)
             {
                 var age1 = Helpers.Helper.Age(false, policyDetail.Doc, calculationOn);
                 if (death)

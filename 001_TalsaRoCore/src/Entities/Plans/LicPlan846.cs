@@ -33,7 +33,7 @@ namespace TalsaRo.Core.Entities.Plans
         public override int PremiumRateType => Id;
         protected override int RiskCoverTimesOfAnnualPremium => 10;
         public override IList<Mode> Mode(int ppt) => new List<Mode> { Core.Mode.Single };
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.General(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         #region BonusRate
         /// <summary>
         /// Rebate per slab of sum assured; the slabs are contiguous from 75,000 upward, and a sum

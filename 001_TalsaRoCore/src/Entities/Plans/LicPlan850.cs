@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities.Rules;
-using TalsaRo.Core.Entities.Rules.Computations;
-using TalsaRo.Core.Extensions;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.NavigationEntities;
@@ -120,7 +118,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)

@@ -130,7 +130,7 @@ namespace TalsaRo.Core.Entities.Plans
             }
             return rate;
         }
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.General(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) => TalsaRo.Core.Helpers.ModeRebate.NavJeevan(policyDetail, calculationOn);
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn) => SaRebate.NavJeevan(policyDetail, calculationOn);
         public override PolicyStatus Status(PolicyDetail policyDetail, DateTime calculationOn) => TalsaRo.Core.Helpers.Status.PaidUpNavJeevan(policyDetail, calculationOn);

@@ -61,7 +61,7 @@ namespace TalsaRo.Core.Entities.Plans
             => ppt == 1 ? new List<Mode> { TalsaRo.Core.Mode.Single } : new List<Mode> { TalsaRo.Core.Mode.Yly, TalsaRo.Core.Mode.Hly };
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
-            => ServiceTax.FullServiceTax(policyDetail, dueDate, calculationOn);
+            => Helpers.ServiceTax.FullServiceTax(policyDetail, dueDate, calculationOn);
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
             => Helpers.ModeRebate.AnmolJeevan2(policyDetail, calculationOn);
@@ -287,7 +287,7 @@ namespace TalsaRo.Core.Entities.Plans
             var saOnDeath = 0L;
             // The annual premium is priced at Doc with back-dating, not at calculationOn, so the
             // cover base stays fixed over the policy life.
-            var annualPremium = (decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0.0M, useBackDate: true), policyDetail.Mode);
+            var annualPremium = (decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0.0M), policyDetail.Mode);
             var multipliyingRate = 7.0M;
             var saOption = 0.0M;
 

@@ -71,7 +71,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         public override IList<Mode> Mode(int ppt) => new List<Mode> { TalsaRo.Core.Mode.Single };
 
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) => decimal.Zero;
 

@@ -1,13 +1,11 @@
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
-using TalsaRo.Core.Extensions;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Services;
 using System;
 using System.Linq.Expressions;
 using System.Linq;
 using TalsaRo.Core.DomainBase;
-using TalsaRo.Core.FormulaeBase;
 using TalsaRo.Core.NavigationEntities;
 
 namespace TalsaRo.Core.Entities.Plans

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
-using TalsaRo.Core.FormulaeBase;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;

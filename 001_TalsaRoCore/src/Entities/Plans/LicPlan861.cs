@@ -87,7 +87,7 @@ namespace TalsaRo.Core.Entities.Plans
                 return new List<Mode> { TalsaRo.Core.Mode.Yly, TalsaRo.Core.Mode.Hly, TalsaRo.Core.Mode.Qly, TalsaRo.Core.Mode.MlyECS, TalsaRo.Core.Mode.SSS };
             }
         }
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.General(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) => Helpers.ModeRebate.BachatPlus(policyDetail, calculationOn);
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn) => Helpers.SaRebate.BachatPlus(policyDetail, calculationOn);
         public override int SaMultipleOf(PolicyDetail policyDetail)

@@ -84,7 +84,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.Plan189(policyDetail, dueDate, calculationOn);
         }
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)
         {

@@ -274,5 +274,13 @@ namespace TalsaRo.Core.Entities.Plans
         {
             return Helpers.PermanentDisability.General(policyDetail, calculationOn);
         }
+
+        public override DateTime SuggestBackDate(PolicyDetail policyDetail) => BackDating.SuggestedDateLeanMonth(policyDetail);
+
+        public override int BackDateMonth(DateTime newDoc, DateTime oldDoc) => BackDating.BackDateMonthLeanPeriod(newDoc, oldDoc);
+
+        protected override IList<string> GetHighlights() => new List<string>();
+
+        public override string HighlightsImage => "familystate.png";
     }
 }

@@ -2,7 +2,6 @@ using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
-using TalsaRo.Core.Shared;
 using MvvmCross;
 using System;
 using System.Collections.Generic;
@@ -45,7 +44,7 @@ namespace TalsaRo.Core.Entities.Plans
         protected override int RiskCoverTimesOfAnnualPremium => 7;
         public override int PremiumRateType => 815;
         public override IList<Mode> Mode(int ppt) => new List<Mode> { Core.Mode.Yly, Core.Mode.Hly, Core.Mode.Qly, Core.Mode.MlyECS, Core.Mode.SSS };
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.General(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) => Helpers.ModeRebate.TwoOne(policyDetail, calculationOn);
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn) => SaRebate.NewJeevanAnand(policyDetail, calculationOn);
         public override int SaMultipleOf(PolicyDetail policyDetail) => 5000; // Sum assured of multiples of Rs.5,000/-

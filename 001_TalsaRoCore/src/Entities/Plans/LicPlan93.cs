@@ -508,6 +508,14 @@ namespace TalsaRo.Core.Entities.Plans
         {
             return Helpers.PermanentDisability.General(policyDetail, calculationOn);
         }
+
+        public override DateTime SuggestBackDate(PolicyDetail policyDetail) => BackDating.SuggestedDateLeanMonth(policyDetail);
+
+        public override int BackDateMonth(DateTime newDoc, DateTime oldDoc) => BackDating.BackDateMonthLeanPeriod(newDoc, oldDoc);
+
+        protected override IList<string> GetHighlights() => new List<string>();
+
+        public override string HighlightsImage => "moneybackstate.png";
     }
 
     public class LicPlan93Validator : EntityValidatorBase<PolicyDetail>
@@ -557,5 +565,6 @@ namespace TalsaRo.Core.Entities.Plans
                 new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0),
                 "Sa must be multiple of 5000", "Sa"));
         }
+
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Localization;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.Services;
 
@@ -124,7 +123,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn)
         {
-            return ServiceTax.General(policyDetail, dueDate, calculationOn);
+            return Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         }
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn)

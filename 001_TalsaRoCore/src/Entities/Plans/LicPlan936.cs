@@ -50,7 +50,7 @@ namespace TalsaRo.Core.Entities.Plans
         #region PUBLIC METHODS
         protected override int RiskCoverTimesOfAnnualPremium => 7;
         public override IList<Mode> Mode(int ppt) => new List<Mode> { Core.Mode.Yly, Core.Mode.Hly, Core.Mode.Qly, Core.Mode.MlyECS, Core.Mode.SSS };
-        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => ServiceTax.General(policyDetail, dueDate, calculationOn);
+        protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) => Helpers.ModeRebate.TwoOne(policyDetail, calculationOn);
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn) => SaRebate.Plan836(policyDetail, calculationOn);
         public override int SaMultipleOf(PolicyDetail policyDetail) => 10000;

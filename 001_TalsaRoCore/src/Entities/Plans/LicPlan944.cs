@@ -55,7 +55,7 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         protected override decimal ServiceTaxRate(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn) => 
-            ServiceTax.General(policyDetail, dueDate, calculationOn);
+            Helpers.ServiceTax.General(policyDetail, dueDate, calculationOn);
 
         public override decimal ModeRebate(PolicyDetail policyDetail, DateTime calculationOn) =>
             TalsaRo.Core.Helpers.ModeRebate.TwoOne(policyDetail, calculationOn);

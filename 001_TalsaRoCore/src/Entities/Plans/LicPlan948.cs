@@ -156,9 +156,9 @@ namespace TalsaRo.Core.Entities.Plans
                 else if (calculationOn == policyDetail.MaturityDate)
                 {
                     // At maturity, GA counts the fraction of the current year but LA does not.
-                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                     else if (status == PolicyStatus.Lapsed) amount = 0;
-                    else amount = (long)Math.Round(policyDetail.Sa * 0.4 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    else amount = (long)Math.Round(policyDetail.Sa * 0.4 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                 }
             }
             else if (policyDetail.Term == 16)
@@ -171,9 +171,9 @@ namespace TalsaRo.Core.Entities.Plans
                 }
                 else if (calculationOn == policyDetail.MaturityDate)
                 {
-                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                     else if (status == PolicyStatus.Lapsed) amount = 0;
-                    else amount = (long)Math.Round(policyDetail.Sa * 0.3 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    else amount = (long)Math.Round(policyDetail.Sa * 0.3 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                 }
             }
             else if (policyDetail.Term == 18)
@@ -186,9 +186,9 @@ namespace TalsaRo.Core.Entities.Plans
                 }
                 else if (calculationOn == policyDetail.MaturityDate)
                 {
-                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                     else if (status == PolicyStatus.Lapsed) amount = 0;
-                    else amount = (long)Math.Round(policyDetail.Sa * 0.2 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    else amount = (long)Math.Round(policyDetail.Sa * 0.2 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                 }
             }
             else if (policyDetail.Term == 20)
@@ -201,9 +201,9 @@ namespace TalsaRo.Core.Entities.Plans
                 }
                 else if (calculationOn == policyDetail.MaturityDate)
                 {
-                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    if (status == PolicyStatus.Paidup) amount = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                     else if (status == PolicyStatus.Lapsed) amount = 0;
-                    else amount = (long)Math.Round(policyDetail.Sa * 0.1 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, includeFractionYear: false));
+                    else amount = (long)Math.Round(policyDetail.Sa * 0.1 + GaAmount(policyDetail, calculationOn: calculationOn, includeFractionYear: true) + LaAmount(policyDetail, calculationOn, death: false));
                 }
             }
             return amount;
@@ -640,7 +640,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // not apply to single-premium policies.
                     if (policyDetail.Ppt != 1)
                     {
-                        var minRiskCover = TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, includePremiumRebate: true), policyDetail.Mode) * RiskCoverTimesOfAnnualPremium;
+                        var minRiskCover = TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0), policyDetail.Mode) * RiskCoverTimesOfAnnualPremium;
                         totalRisk = Math.Max(totalRisk, minRiskCover);
                     }
                     totalRisk += bonus + fab + ga + la;
@@ -682,7 +682,7 @@ namespace TalsaRo.Core.Entities.Plans
         {
             long amount = (long)(policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn));
             //Risk cover amount>=7*Ann. Prem
-            int minRiskCover = TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, includePremiumRebate: true), policyDetail.Mode) * RiskCoverTimesOfAnnualPremium;
+            int minRiskCover = TalsaRo.Core.Helpers.Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0), policyDetail.Mode) * RiskCoverTimesOfAnnualPremium;
             return Math.Max(amount, minRiskCover);
         }
         /// <summary>

@@ -87,7 +87,7 @@ namespace TalsaRo.Core.Entities.Plans
 
             // Priced at the commencement date, so later premium rates do not change the surrender
             // base.
-            var originalPremium = PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, isForInsured: true);
+            var originalPremium = PremiumWithoutRider(policyDetail, policyDetail.Doc, 0);
             var gsvFactor = GsvFactor(policyDetail, calculationOn);
             // Example: premium 10,000 × 5 paid × 0.30 = 15,000, plus the two cash values.
             var gsv = originalPremium * policyDetail.NoOfPremiumPaid * gsvFactor + VestedBonusGsvCashValue(policyDetail, calculationOn, includeFractionYear)+ GaAmountCashValue(policyDetail, calculationOn, includeFractionYear);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TalsaRo.Core.DomainBase;
 using TalsaRo.Core.Entities.Rules;
-using TalsaRo.Core.Entities.UI;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.NavigationEntities;
 

@@ -36,7 +36,7 @@ namespace TalsaRo.Core.Entities.Riders
         /// The other policies are passed in so the limit can take account of cover the person
         /// already holds.
         /// </summary>
-        long MaxAmount(PolicyDetail policyDetail, IList<PolicyDetail> policyDetails);
+        long MaxAmount(PolicyDetail policyDetail, IList<PolicyDetail> policyDetails = null);
 
         long MinAmount(PolicyDetail policyDetail);
 

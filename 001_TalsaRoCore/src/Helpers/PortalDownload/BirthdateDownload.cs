@@ -1,5 +1,6 @@
 using AngleSharp;
-using AngleSharp.Dom.Html;
+using AngleSharp.Dom;
+using AngleSharp.Html.Dom;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.NavigationEntities;
 using Newtonsoft.Json;

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
+using AngleSharp.Html.Dom;
 using TalsaRo.Core.Exceptions;
 using TalsaRo.Core.NavigationEntities;
 using MvvmCross;
@@ -26,7 +26,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         private DateTime _lastExecutionTime = System.DateTime.Now;
 
         public int TotalSteps => _totalSteps;
-        public const string FORGOT_PASSWORD_URL = "https://customer.onlinelic.in/LICEPS/portlets/util/forgotPassword/begin.do";
+        public static readonly string FORGOT_PASSWORD_URL = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/portlets/util/forgotPassword/begin.do");
         public const string FORGOT_PASSWORD_SUCCESS_MESSAGE = "Your password has been reset successfully";
         private int _currentStep = 0;
         public const int DELAY_TIME = 1000;

@@ -1,5 +1,5 @@
 using AngleSharp;
-using AngleSharp.Dom.Html;
+using AngleSharp.Html.Dom;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
 using MvvmCross.Plugin.Messenger;
@@ -10,10 +10,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using AngleSharp.Dom;
 using MvvmCross;
-using AngleSharp.Network;
+using AngleSharp.Io;
 using TalsaRo.Core.Entities;
 using MvvmCross.ViewModels;
-using AngleSharp.Network.Default;
 
 namespace TalsaRo.Core.Helpers.PortalDownload
 {
@@ -37,9 +36,9 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         private DateTime lastExecutionDateTime = System.DateTime.Now;
         private ProgressRecord _progressRecord = new ProgressRecord();
         private string _agencyCode = string.Empty;
-        private const string CLIA_HOME_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome";
-        private const string CLIA_NEW_POLICY_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_search_own_policies_page";
-        private const string CLIA_FUP_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_agt_pol_track";
+        private static readonly string CLIA_HOME_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome");
+        private static readonly string CLIA_NEW_POLICY_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_search_own_policies_page");
+        private static readonly string CLIA_FUP_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_agt_pol_track");
 
         public FupDownload(MvxViewModel vm, IBrowsingContext context)
         {
@@ -227,7 +226,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
             // context, before the loop opens it directly on each pass.
             var searchFUPAdvanceRequest = DocumentRequest.Get(Url.Create(CLIA_FUP_PAGE));
             searchFUPAdvanceRequest.Referer = CLIA_HOME_PAGE;
-            var response = await context.Loader.DownloadAsync(searchFUPAdvanceRequest).Task;
+            var response = await context.GetService<IDocumentLoader>().FetchAsync(searchFUPAdvanceRequest).Task;
             await context.OpenAsync(response,token);
 
             var downloadMore = true;
@@ -375,12 +374,12 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         private async Task<string> GetCaptchaValueAsync(IBrowsingContext context, IHtmlImageElement captcha, CancellationToken token)
         {
             var captchaText = string.Empty;
-            var loader = new DocumentLoader(context);
+            var loader = new DefaultDocumentLoader(context);
             var bytes = Array.Empty<byte>();
             using (var ms = new System.IO.MemoryStream())
             {
                 var request = new DocumentRequest(new Url(captcha.Source));
-                using (var response = await loader.DownloadAsync(request).Task)
+                using (var response = await loader.FetchAsync(request).Task)
                 {
                     await response.Content.CopyToAsync(ms);
                 }

@@ -1,7 +1,7 @@
 using AngleSharp;
-using AngleSharp.Dom.Html;
-using AngleSharp.Extensions;
-using AngleSharp.Network;
+using AngleSharp.Dom;
+using AngleSharp.Html.Dom;
+using AngleSharp.Io;
 using TalsaRo.Core.NavigationEntities;
 using System;
 using System.Collections.Generic;
@@ -22,11 +22,11 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         private int _currentStep;
         private int _totalSteps = 5;
         private ProgressRecord _progressRecord = new ProgressRecord();
-        const string CLIA_HOME_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome";
-        const string CLIA_NEW_POLICY_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_search_own_policies_page";
-        const string CLIA_FUP_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_agt_pol_track";
-        const string CLIA_PREMIUM_CERTIFICATE_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=cliaPremPaidCertPage";
-        const string CLIA_POLICY_STATUS_PAGE = "https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=cliaPolicyLookupPage";
+        static readonly string CLIA_HOME_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome");
+        static readonly string CLIA_NEW_POLICY_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_search_own_policies_page");
+        static readonly string CLIA_FUP_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=clia_agt_pol_track");
+        static readonly string CLIA_PREMIUM_CERTIFICATE_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=cliaPremPaidCertPage");
+        static readonly string CLIA_POLICY_STATUS_PAGE = Constants.ServerUrl("https://customer.onlinelic.in/LICEPS/appmanager/CLIA/CLIAHome?_nfpb=true&_pageLabel=cliaPolicyLookupPage");
 
         public PremiumCertificateDownload(IBrowsingContext context)
         {
@@ -285,7 +285,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
             var req = DocumentRequest.Get(Url.Create(CLIA_PREMIUM_CERTIFICATE_PAGE));
 
             req.Referer = CLIA_HOME_PAGE;
-            var resp = await context.Loader.DownloadAsync(req).Task;
+            var resp = await context.GetService<IDocumentLoader>().FetchAsync(req).Task;
             await context.OpenAsync(resp, token);
 
             int iTotalLoop = 0;

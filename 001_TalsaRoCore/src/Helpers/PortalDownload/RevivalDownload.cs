@@ -4,10 +4,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
 using AngleSharp;
-using AngleSharp.Extensions;
 using TalsaRo.Core.NavigationEntities;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
+using AngleSharp.Html.Dom;
 
 namespace TalsaRo.Core.Helpers.PortalDownload
 {

@@ -58,17 +58,17 @@ namespace TalsaRo.Core.Helpers.Report
                     {
                         if (scenario == 1)
                         {
-                            existingRecord.Scenario1Premium = existingRecord.Scenario1Premium + item.Premium;
+                            existingRecord.Scenario1Premium = existingRecord.Scenario1Premium + (long)item.Premium;
                             existingRecord.Scenario1Return = existingRecord.Scenario1Return + item.Return;
                         }
                         else if (scenario == 2)
                         {
-                            existingRecord.Scenario2Premium = existingRecord.Scenario2Premium + item.Premium;
+                            existingRecord.Scenario2Premium = existingRecord.Scenario2Premium + (long)item.Premium;
                             existingRecord.Scenario2Return = existingRecord.Scenario2Return + item.Return;
                         }
                         else if (scenario == 3)
                         {
-                            existingRecord.Scenario3Premium = existingRecord.Scenario3Premium + item.Premium;
+                            existingRecord.Scenario3Premium = existingRecord.Scenario3Premium + (long)item.Premium;
                             existingRecord.Scenario3Return = existingRecord.Scenario3Return + item.Return;
                         }
 

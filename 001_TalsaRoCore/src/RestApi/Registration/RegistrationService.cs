@@ -20,7 +20,7 @@ namespace TalsaRo.Core.RestApi.Registration
 
         public Task<RegistrationApiResult> GetRegistrationAsyn(RegistrationInputRecord registrationInput)
         {
-            string registrationUrl = $"http://{Constants.FIXED_IP}:21021/api/services/app/Registration/FindRegistrationBySystemId";
+            string registrationUrl = Constants.ServerUrl($"http://{Constants.FIXED_IP}:21021/api/services/app/Registration/FindRegistrationBySystemId");
             // Posts the input as the request body; the returned task is passed through unawaited.
             return _restClient.MakeApiCall<RegistrationApiResult>(registrationUrl, HttpMethod.Post, registrationInput);
         }

@@ -104,7 +104,7 @@ namespace TalsaRo.Core.ViewModels.PremiumCertificate
             ProgressVisible = true;
             try
             {
-                var context = BrowsingContext.New(Configuration.Default.WithDefaultLoader().WithCookies());
+                var context = BrowsingContext.New(Configuration.Default.WithDefaultLoader().WithDefaultCookies());
                 var progress = new Progress<ProgressRecord>();
                 await new Login().LoginToPortalAsync(context, userName, CancellationToken.None, progress);
                 var policy = await new PremiumCertificateDownload(context).DownloadAsync(_policyNo, null, CancellationToken.None, progress);

@@ -1,0 +1,55 @@
+namespace TalsaRo.Core
+{
+    /// <summary>
+    /// Home menu ids (MenuService's Id values). 1 (Presentation) is matched by a literal case and has no member; the import, 823 and 16-year entries that the menu does not list, OtherMenu and TalsaRoRegistration take unused ids.
+    /// </summary>
+    public enum MenuIndex
+    {
+        PremiumDue = 3,
+        PolicyRegisterData = 4,
+        OtherMenu = 6,
+        PolicyStatus = 7,
+        PromotionalSummery = 8,
+        ReadyReckoner = 10,
+        ClientRegisterData = 11,
+        PlanSummary = 12,
+        UpdateRegistration = 13,
+        TalsaRoRegistration = 15,
+        AgencyRegisterData = 16,
+        PremiumCalculator = 100,
+        SurrenderLoanCalculator = 200,
+        LateFeeCalculator = 300,
+        BackDatingCalculator = 400,
+        MedicalCalculator = 500,
+        ImportPolicyData = 510,
+        ImportFUP = 520,
+        ImportBirthDay = 530,
+        ImportTalsaRoFile = 531,
+        ImportPolicyItData = 541,
+        ImportFUPIt = 551,
+        MaturiytInstallment = 600,
+        YieldCalculator = 800,
+        VestedBonusCalculator = 900,
+        BmiCalculator = 910,
+        CombinationPlan814 = 1100,
+        CombinationPlan815 = 1110,
+        CombinationPlan833 = 1120,
+        CombinationPlan823 = 1130,
+        CombinationPlan817FOUR = 1140,
+        CombinationPlan817SIX = 1150,
+        RegularIncome13 = 1160,
+        RegularIncome16 = 1170,
+        Backup = 1400,
+        Restore = 1410,
+        MyTalsaRoAccounts = 1420,
+        AskLic = 1460,
+        RegistrationInformation = 1470,
+        NewPortal = 1501,
+        VersionHistory = 1600,
+        ContactUs = 1610,
+        EmailUs = 1620,
+        AboutUs = 1630,
+        Settings = 1670,
+        BirthdayReport = 1940
+    }
+}

@@ -1,0 +1,9 @@
+using TalsaRo.Core.Entities;
+using TalsaRo.Core.Infrastructure.RepositoryFramework;
+
+namespace TalsaRo.Core.Repositories
+{
+    public interface IMemberRepository : IRepository<Member>
+    {
+    }
+}
