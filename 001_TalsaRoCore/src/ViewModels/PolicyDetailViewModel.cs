@@ -158,7 +158,7 @@ namespace TalsaRo.Core.ViewModels
             {
                 var pd = _policyDetail;
                 if (pd.Plan == null || pd.Holder == null) return new List<RiderApplicable>();
-                return pd.Plan.Riders.Where(r => !r.Inbuilt && Try(() => r.Rider.IsAvailable(pd, pd.Holder, pd.Doc))).ToList();
+                return pd.Plan.Riders.Where(r => !r.Inbuilt && r.Rider != null && Try(() => r.Rider.IsAvailable(pd, pd.Holder, pd.Doc))).ToList();
             }
         }
 
@@ -254,8 +254,18 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         public void TransferFromDto(PolicyDetailRecord r)
         {
-            var pd = r.Id == null ? new PolicyDetail() : new PolicyDetail(r.Id);
             _riderIds.Clear();
+            // A policy already in PolicyDetails is edited itself, so the caller can find it again by
+            // reference when the edit is stored.
+            var listed = r.Id == null ? null : PolicyDetails?.FirstOrDefault(x => x.Id.ToString() == r.Id.ToString());
+            if (listed != null)
+            {
+                _policyDetail = listed;
+                foreach (var rd in listed.Riders) _riderIds.Add(rd.Rider.Id);
+                UpdateViewModel();
+                return;
+            }
+            var pd = r.Id == null ? new PolicyDetail() : new PolicyDetail(r.Id);
             pd.Plan = string.IsNullOrWhiteSpace(r.PlanNo) ? null : _planFactory.CreateInstance(r.PlanNo);
             pd.Doc = r.Doc;
             pd.Term = r.Term;
@@ -539,7 +549,7 @@ namespace TalsaRo.Core.ViewModels
             _policyDetail.Plan = plan;
             _policyDetail.Riders.Clear();
             _riderIds.Clear();
-            foreach (var r in plan.Riders.Where(x => x.AutoAdd))
+            foreach (var r in plan.Riders.Where(x => x.AutoAdd && x.Rider != null))
                 _riderIds.Add(r.Rider.Id);
             RaisePropertyChanged(() => PlanName);
             RaisePropertyChanged(() => IsHealthPlan);
@@ -605,7 +615,7 @@ namespace TalsaRo.Core.ViewModels
                 foreach (var ra in pd.Plan.Riders)
                 {
                     var rider = ra.Rider;
-                    if (!(ra.Inbuilt || _riderIds.Contains(rider.Id)) || pd.Rider(rider.Id) != null) continue;
+                    if (rider == null || !(ra.Inbuilt || _riderIds.Contains(rider.Id)) || pd.Rider(rider.Id) != null) continue;
                     try
                     {
                         var member = rider.Member(pd) ?? pd.Holder;
