@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xfinium.Pdf;
 using Xfinium.Pdf.Graphics;
-using Xfinium.Pdf.Tables;
 using Xfinium.Pdf.Graphics.FormattedContent;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.ViewModels;

@@ -10,7 +10,6 @@ using TalsaRo.Core.ViewModels;
 using Xfinium.Pdf;
 using Xfinium.Pdf.Graphics;
 using Xfinium.Pdf.Graphics.FormattedContent;
-using Xfinium.Pdf.Graphics.Tables;
 
 namespace TalsaRo.Droid.Report
 {

@@ -1,0 +1,11 @@
+// Stands in for Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.
+namespace Xfinium.Pdf.Graphics
+{
+    public enum PdfStringHorizontalAlign
+    {
+        Left,
+        Center,
+        Right,
+        Justified
+    }
+}
