@@ -61,6 +61,21 @@ namespace MvvmCross.ViewModels
         public abstract void Prepare(TParameter parameter);
     }
 
+    public class MvxViewModelRequest
+    {
+        public MvxViewModelRequest(Type viewModelType) => ViewModelType = viewModelType;
+
+        public Type ViewModelType { get; }
+    }
+
+    /// <summary>Asks for a view showing this very view model (e.g. the pages of a tabbed screen).</summary>
+    public class MvxViewModelInstanceRequest : MvxViewModelRequest
+    {
+        public MvxViewModelInstanceRequest(IMvxViewModel viewModelInstance) : base(viewModelInstance?.GetType()) => ViewModelInstance = viewModelInstance;
+
+        public IMvxViewModel ViewModelInstance { get; }
+    }
+
     public abstract class MvxNavigationViewModel : MvxViewModel
     {
         protected MvxNavigationViewModel(IMvxLogProvider logProvider, IMvxNavigationService navigationService)
@@ -87,6 +102,11 @@ namespace MvvmCross.Converters
     public interface IMvxValueConverter
     {
         object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+
+    public abstract class MvxValueConverter : IMvxValueConverter
+    {
+        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
     }
 
     public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter

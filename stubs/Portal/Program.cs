@@ -2,7 +2,7 @@
 // tries: one HTTP server on 127.0.0.1 serving, from portal-data.json, the old HTML portal that the
 // app's AngleSharp scrapers read (OldPortal.cs), the new JSON portal that the new-portal clients call
 // (NewPortal.cs), and the registration endpoint, which always refuses.
-// Usage: Portal PORT [DATAFILE]; the app reaches it when TALSARO_PORTAL=http://127.0.0.1:PORT.
+// Usage: Portal PORT [DATAFILE]; the app reaches it when TALSARO_SERVER=127.0.0.1:PORT.
 using System.Net;
 using System.Text;
 using System.Text.Json;

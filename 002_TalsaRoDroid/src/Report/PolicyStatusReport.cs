@@ -2,7 +2,6 @@ using System.IO;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.ViewModels;
-using Android.Print;
 using Xfinium.Pdf;
 using Xfinium.Pdf.Graphics;
 using Xfinium.Pdf.Graphics.FormattedContent;

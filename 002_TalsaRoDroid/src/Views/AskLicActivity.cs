@@ -10,7 +10,6 @@ using TalsaRo.Core.Messages;
 using TalsaRo.Core.ViewModels;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Plugin.Messenger;
-using ActionBar = AndroidX.AppCompat.App.ActionBar;
 
 namespace TalsaRo.Droid.Views
 {

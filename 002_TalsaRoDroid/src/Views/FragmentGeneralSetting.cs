@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 
 using AndroidX.Fragment.App;
-using AndroidX.AppCompat.Widget;
 
 using MvvmCross.Plugin.File;
 using MvvmCross.Droid.Support.V4;

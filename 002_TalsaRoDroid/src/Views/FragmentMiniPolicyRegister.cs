@@ -4,7 +4,6 @@ using TalsaRo.Core.Messages;
 using TalsaRo.Core.ViewModels;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
-using MvvmCross.Platforms.Android.Presenters.Attributes;
 using TalsaRo.Core.Helpers;
 using MvvmCross.Plugin.Messenger;
 using Android.Widget;

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using MvvmCross;
-using MvvmCross.Core;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;

@@ -10,11 +10,9 @@ using Android.Views;
 using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 using MvvmCross;
-using MvvmCross.Droid.Support.Fragment;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.ViewModels;
 using Google.Android.Material.Tabs;
-using Google.Android.Material.FloatingActionButton;
 using TalsaRo.Core.ViewModels;
 
 namespace TalsaRo.Droid.Views

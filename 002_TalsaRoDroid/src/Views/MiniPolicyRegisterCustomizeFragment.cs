@@ -13,7 +13,6 @@ using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using TalsaRo.Core;
 using TalsaRo.Core.Helpers;
-using MvvmCross.UI;
 using AndroidX.Fragment.App;
 
 namespace TalsaRo.Droid.Views

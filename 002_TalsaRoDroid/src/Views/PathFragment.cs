@@ -51,7 +51,7 @@ namespace TalsaRo.Droid.Views
         public override Android.App.Dialog OnCreateDialog(Android.OS.Bundle savedInstanceState)
         {
             Android.App.Dialog dialog = base.OnCreateDialog(savedInstanceState);
-            dialog.RequestWindowFeature((int)Android.App.WindowFeatures.NoTitle);
+            dialog.RequestWindowFeature((int)Android.Views.WindowFeatures.NoTitle);
 
             return dialog;
         }

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Plugin.Messenger;
-using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.Snackbar;
 using TalsaRo.Core.ViewModels;
 using TalsaRo.Core.Messages;

@@ -7,7 +7,6 @@ using TalsaRo.Core.Entities;
 using TalsaRo.Core.ViewModels;
 using Android.Content.PM;
 using Android.OS;
-using AndroidX.Core.App;
 
 namespace TalsaRo.Droid.Views
 {

@@ -5,7 +5,6 @@ using Android.Widget;
 using TalsaRo.Core;
 using TalsaRo.Core.ViewModels;
 using MvvmCross.Platforms.Android;
-using ActionBar = AndroidX.AppCompat.App.ActionBar;
 
 namespace TalsaRo.Droid.Views
 {

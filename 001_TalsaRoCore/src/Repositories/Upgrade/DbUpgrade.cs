@@ -189,6 +189,10 @@ namespace TalsaRo.Core.Repositories.Upgrade
             _db.Execute("Alter Table MiniPolicy Add Add3 Char(35) null");
             _db.Execute("Alter Table MiniPolicy Add Zip  Zip(10) null");
             _db.Execute("COMMIT");
+
+            // Fills the SearchContent column added at 1.05 only after COMMIT, here rather than at
+            // 1.05 because the repository reads and writes Add1-Add3 and Zip, which exist from now.
+            _miniPolicyRepository.UpdateSearchContent();
             _settingRepository.Save(DataEntryType.Version, "1.14");
         }
 
@@ -300,11 +304,6 @@ namespace TalsaRo.Core.Repositories.Upgrade
             _db.Execute("Alter Table MiniPolicy Add InUse boolean NOT NULL DEFAULT 1");
             _db.Execute("Alter Table MiniPolicy Add SearchContent TEXT NULL");
             _db.Execute("COMMIT");
-
-            // Fills the new SearchContent column only after COMMIT, so the column exists when the
-            // repository writes to it.
-            _miniPolicyRepository.UpdateSearchContent();
-            
             _settingRepository.Save(DataEntryType.Version, "1.05");
         }
 

@@ -1,0 +1,183 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Input;
+using MvvmCross;
+using TalsaRo.Core;
+using TalsaRo.Core.Services;
+using TalsaRo.Core.ViewModels;
+
+namespace TalsaRo.Example
+{
+    /// <summary>
+    /// Shows the current screen as text and takes lines: menu &lt;id&gt;, set &lt;property&gt; &lt;value&gt;,
+    /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, back, quit.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            ExampleApp.Start();
+            Print();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                    continue;
+                if (words[0] == "quit")
+                    break;
+                try
+                {
+                    if (!Do(words))
+                        break;
+                }
+                catch (Exception ex)
+                {
+                    while (ex is TargetInvocationException && ex.InnerException != null)
+                        ex = ex.InnerException;
+                    Console.WriteLine("! " + ex.Message);
+                }
+                // Like a screen, wait while the view model says it is busy with work it started.
+                for (var i = 0; i < 1200 && (i == 0 || Property(ExampleApp.Current, "IsBusy", false)?.GetValue(ExampleApp.Current) is true); i++)
+                    Thread.Sleep(50);
+                Print();
+            }
+        }
+
+        static bool Do(string[] w)
+        {
+            var vm = ExampleApp.Current;
+            switch (w[0])
+            {
+                case "menu":
+                    var id = int.Parse(w[1]);
+                    var home = ExampleApp.Home;
+                    home.DoMenuCommand.Execute(home.Items.FirstOrDefault(m => m.Id == id) ?? Mvx.Resolve<IMenuService>().GetById(id)
+                        ?? throw new ArgumentException("No menu " + id));
+                    break;
+                case "set":
+                    var property = Property(vm, w[1]);
+                    property.SetValue(vm, To(property.PropertyType, w.Length > 2 ? w[2] : null));
+                    break;
+                case "run":
+                    var command = (ICommand)Property(vm, w[1]).GetValue(vm);
+                    var type = command.GetType().IsGenericType ? command.GetType().GetGenericArguments()[0] : typeof(object);
+                    object argument = null;
+                    if (w.Length > 2)
+                        argument = Simple(type) ? To(type, w[2]) : Item(vm, w[2].Split(' ')[0], w[2].Split(' ')[1]);
+                    command.Execute(argument);
+                    break;
+                case "select":
+                    Select(vm, Item(vm, w[1], w[2]));
+                    break;
+                case "back":
+                    if (vm is BaseHomeViewModel menu)
+                    {
+                        // HomeView's back: up the menu tree, and out of the app at the top.
+                        if (menu.SelectedParent == null)
+                            return false;
+                        menu.BackCommand.Execute(null);
+                    }
+                    else
+                        ExampleApp.Navigation.Close(vm).Wait();
+                    break;
+                default:
+                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | back | quit");
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>A list item picked as a tap would: the list's select command, else a property of its type (a spinner), else its Selected flag.</summary>
+        static void Select(object vm, object item)
+        {
+            var commands = Commands(vm).Select(p => (p.Name, Command: p.GetValue(vm) as ICommand))
+                .Where(c => c.Command != null && c.Command.GetType().IsGenericType && c.Command.GetType().GetGenericArguments()[0].IsInstanceOfType(item)).ToList();
+            var command = commands.Where(c => c.Name.Contains("Select") || commands.Count == 1).Select(c => c.Command).FirstOrDefault();
+            var property = vm.GetType().GetProperties().Where(p => p.CanWrite && p.PropertyType != typeof(object) && p.PropertyType.IsInstanceOfType(item))
+                .OrderBy(p => !p.Name.StartsWith("Selected")).FirstOrDefault();
+            if (command != null)
+                command.Execute(item);
+            else if (property != null)
+                property.SetValue(vm, item);
+            else
+                item.GetType().GetProperty("Selected")?.SetValue(item, true);
+        }
+
+        static object Item(object vm, string list, string index)
+            => ((IEnumerable)Property(vm, list).GetValue(vm)).Cast<object>().ElementAt(int.Parse(index));
+
+        static PropertyInfo Property(object vm, string name, bool required = true)
+            => vm?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
+               ?? (required ? throw new ArgumentException("No property " + name) : (PropertyInfo)null);
+
+        static IEnumerable<PropertyInfo> Properties(object o)
+            => o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0);
+
+        static IEnumerable<PropertyInfo> Commands(object vm) => Properties(vm).Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType));
+
+        static object To(Type type, string text)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (text == null || text == "null")
+                return null;
+            if (type.IsEnum)
+                return Enum.Parse(type, text, true);
+            if (type == typeof(DateTime))
+                return DateTime.ParseExact(text, Constants.DATEFORMAT, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        static bool Simple(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(object);
+        }
+
+        static void Print()
+        {
+            var vm = ExampleApp.Current;
+            if (vm == null)
+                return;
+            Console.WriteLine("== " + vm.GetType().Name);
+            if (vm is BaseHomeViewModel home)
+                foreach (var m in home.Items)
+                    Console.WriteLine($"  {m.Id} {m.Title}");
+            foreach (var p in Properties(vm).Where(p => !typeof(ICommand).IsAssignableFrom(p.PropertyType) && p.DeclaringType != typeof(BaseViewModel)
+                && !(vm is BaseHomeViewModel && p.Name == "Items")))
+                Console.WriteLine($"  {p.Name} = {Value(() => p.GetValue(vm), true)}");
+            Console.WriteLine("  commands: " + string.Join(", ", Commands(vm).Select(p => p.Name)));
+        }
+
+        static string Value(Func<object> get, bool list)
+        {
+            object v;
+            try
+            {
+                v = get();
+            }
+            catch (Exception ex)
+            {
+                return "(" + (ex.InnerException ?? ex).Message + ")";
+            }
+            if (v == null)
+                return "null";
+            var type = v.GetType();
+            if (v is DateTime d)
+                return d.ToString(d.TimeOfDay == TimeSpan.Zero ? Constants.DATEFORMAT : Constants.DATEFORMAT + " HH:mm");
+            if (Simple(type) || type.GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(object))
+                return Convert.ToString(v, CultureInfo.InvariantCulture);
+            if (v is IEnumerable e)
+            {
+                var items = e.Cast<object>().ToList();
+                return list ? items.Count + " items" + string.Concat(items.Take(5).Select((x, i) => $"\n      [{i}] {Value(() => x, false)}")) : items.Count + " items";
+            }
+            return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Select(p => p.Name + "=" + Value(() => p.GetValue(v), false))) + "}";
+        }
+    }
+}
