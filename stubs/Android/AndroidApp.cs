@@ -257,6 +257,11 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
+    public class ApplicationAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
     public class ServiceAttribute : Attribute
     {
     }
@@ -510,6 +515,19 @@ namespace Android.App
                 return dialog;
             }
         }
+    }
+
+    public class ProgressDialog : Dialog
+    {
+        private string _message;
+
+        public ProgressDialog(Context context) : base(context)
+        {
+        }
+
+        public void SetMessage(string message) => _message = message;
+
+        internal override string Describe() => "progress " + _message;
     }
 
     public class DatePickerDialog : Dialog

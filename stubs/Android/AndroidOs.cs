@@ -38,6 +38,12 @@ namespace Android.OS
     {
         public static string Model { get; set; } = "Stand-in";
 
+        public static string Manufacturer { get; set; } = "Stand-in";
+
+        public static string Device { get; set; } = "standin";
+
+        public static string Product { get; set; } = "standin";
+
         public static class VERSION
         {
             public static string Release { get; set; } = "10";
@@ -226,6 +232,11 @@ namespace Android
         public static class Style
         {
             public const int ThemeHoloLightDialog = 16973939;
+        }
+
+        public static class Layout
+        {
+            public const int SimpleListItem1 = 0x01090003;
         }
     }
 }

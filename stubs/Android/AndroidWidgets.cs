@@ -1,6 +1,7 @@
 // Stands in for Android.Widget (text, buttons, images, layouts, lists, Toast), Android.Webkit.WebView and
 // Android.Graphics (Bitmap writes real PNG files). Toasts and pages print through HostLog.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -107,6 +108,38 @@ namespace Android.Widget
         public ListView(Context context) : base(context)
         {
         }
+
+        public IListAdapter Adapter { get; set; }
+
+        public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
+
+        /// <summary>Stand-in for the user tapping the row at position.</summary>
+        public void PerformItemClick(int position) => ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(position));
+    }
+
+    public static class AdapterView
+    {
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(int position) => Position = position;
+
+            public int Position { get; }
+        }
+    }
+
+    public interface IListAdapter
+    {
+        int Count { get; }
+    }
+
+    /// <summary>Keeps its rows (Items) for the host to show.</summary>
+    public class ArrayAdapter<T> : Java.Lang.Object, IListAdapter
+    {
+        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) => Items = objects;
+
+        public IList<T> Items { get; }
+
+        public int Count => Items.Count;
     }
 
     public class DatePicker : FrameLayout

@@ -273,7 +273,7 @@ namespace TalsaRo.Core.Helpers
             return interest;
         }
 
-        public static string CurrencyFormat(this decimal amount, bool showCurrency, bool showDecimal)
+        public static string CurrencyFormat(this decimal amount, bool showCurrency = false, bool showDecimal = false)
         {
             // The hi-IN culture gives Indian digit grouping, as in 12,34,567.00. Clearing the
             // currency symbol keeps that grouping but drops the rupee sign.

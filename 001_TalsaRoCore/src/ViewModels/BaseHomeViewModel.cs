@@ -79,7 +79,7 @@ namespace TalsaRo.Core.ViewModels
 
         public Menu SelectedParent { get; set; }
 
-        public ICommand BackCommand
+        public IMvxCommand BackCommand
         {
             get
             {

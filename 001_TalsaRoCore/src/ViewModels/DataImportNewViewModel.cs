@@ -420,7 +420,7 @@ namespace TalsaRo.Core.ViewModels
 			}
 		}
 
-		public ICommand DeleteCahceCommand
+		public IMvxCommand DeleteCahceCommand
 		{
 			get
 			{
@@ -434,7 +434,7 @@ namespace TalsaRo.Core.ViewModels
 			Messenger.Publish(new TextMessage(this, "Cache Deleted Successfully"));
 		}
 
-		public ICommand DeleteAccessToken
+		public IMvxCommand DeleteAccessToken
 		{
 			get
 			{
@@ -460,7 +460,7 @@ namespace TalsaRo.Core.ViewModels
 
 		}
 
-		public ICommand AddUpdateAgencyCommand
+		public IMvxCommand AddUpdateAgencyCommand
 		{
 			get
 			{
@@ -480,7 +480,7 @@ namespace TalsaRo.Core.ViewModels
 			}
 		}
 
-		public ICommand DownloadCommand
+		public IMvxCommand DownloadCommand
 		{
 			get
 			{
@@ -1054,7 +1054,7 @@ namespace TalsaRo.Core.ViewModels
 				StringEndDate = DateTime.Today.ToString(Constants.DATEFORMAT);
 			}
 		}
-		public ICommand DoCancel
+		public IMvxCommand DoCancel
 		{
 			get
 			{
@@ -1097,7 +1097,7 @@ namespace TalsaRo.Core.ViewModels
 		{
 			_cts = new CancellationTokenSource();
 			await Task.Factory.StartNew(() => TalsaRo2MiniPolicy(items, _cts.Token));
-			Messenger.Publish(new TextMessage(this, string.Format("Successfully Imported {0} Policies", items.Count)));
+			Messenger.Publish(new TextMessage(this, string.Format("Successfully Imported {0} Policies", items.Count - 1)));
 			_navigationService.Close(this);
 		}
 

@@ -699,7 +699,7 @@ namespace TalsaRo.Core.ViewModels
 
         private CancellationTokenSource _cts = new CancellationTokenSource();
         private bool _loginUsingMPin = true;
-        public ICommand DownloadCommand => new MvxCommand(() => DownloadCommandExecute());
+        public IMvxCommand DownloadCommand => new MvxCommand(() => DownloadCommandExecute());
 
         private async Task DownloadCommandExecute()
         {
@@ -1069,7 +1069,7 @@ namespace TalsaRo.Core.ViewModels
             }
         }
 
-        public ICommand ShareCommand => new MvxCommand(() => this.DoShare());
+        public IMvxCommand ShareCommand => new MvxCommand(() => this.DoShare());
 
         private void DoShare()
         {
@@ -1169,7 +1169,7 @@ namespace TalsaRo.Core.ViewModels
             }
         }
 
-        public ICommand DoCancel => new MvxCommand(() =>
+        public IMvxCommand DoCancel => new MvxCommand(() =>
         {
             // Cancelling is only attempted while a download is in progress, and _cts is expected
             // to be non-null then.

@@ -223,7 +223,7 @@ namespace TalsaRo.Droid.Report
                     // branches place the same four columns (50, 90, 50 and 60 wide) in different
                     // orders. Each branch therefore adds 256 to X, and the columns after it land
                     // in the same place for every sort order.
-                    if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.CommenceDate)
+                    if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.DOC)
                     {
                         currentX += 32;
                         DrawRectangle(_page, blueLightBrush, blackPen, currentX, currentY, 50, 30, 0, _printerFriendlyPdf);
@@ -250,7 +250,7 @@ namespace TalsaRo.Droid.Report
                         _page.Graphics.DrawString("Policy No", options, layout);
                         currentX += 62;
                     }
-                    else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.CustomerName)
+                    else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.Name)
                     {
                         currentX += 32;
                         DrawRectangle(_page, blueLightBrush, blackPen, currentX, currentY, 90, 30, 0, _printerFriendlyPdf);
@@ -277,7 +277,7 @@ namespace TalsaRo.Droid.Report
                         _page.Graphics.DrawString("Commence Date", options, layout);
                         currentX += 52;
                     }
-                    else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.PolicyNumber)
+                    else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.PolicyNo)
                     {
                         currentX += 32;
                         DrawRectangle(_page, blueLightBrush, blackPen, currentX, currentY, 60, 30, 0, _printerFriendlyPdf);
@@ -371,7 +371,7 @@ namespace TalsaRo.Droid.Report
                 layout.Height = 10;
                 _page.Graphics.DrawString(counter.ToString(), options, layout);
 
-                if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.CommenceDate)
+                if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.DOC)
                 {
                     currentX += 32;
                     layout.X = currentX;
@@ -399,7 +399,7 @@ namespace TalsaRo.Droid.Report
                     _page.Graphics.DrawString(item.MiniPolicy.PolicyNo, options, layout);
                     currentX += 62;
                 }
-                else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.CustomerName)
+                else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.Name)
                 {
                     currentX += 32;
                     layout.X = currentX;
@@ -426,7 +426,7 @@ namespace TalsaRo.Droid.Report
                     _page.Graphics.DrawString(item.MiniPolicy.Doc.ToString("dd/MM/yyyy"), options, layout);
                     currentX += 52;
                 }
-                else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.PolicyNumber)
+                else if (_sortOrder == MiniPolicyRegisterViewModel.SortOrder.PolicyNo)
                 {
                     currentX += 32;
                     layout.X = currentX;

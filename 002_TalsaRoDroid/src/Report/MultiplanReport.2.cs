@@ -58,9 +58,9 @@ namespace TalsaRo.Droid.Report
             var formattedContent = new PdfFormattedContent();
             formattedContent.Paragraphs.Add(addressParagraph);
 
-            // An empty mobile number falls back to the same unregistered constant. The Mobile line
+            // An empty mobile number falls back to the unregistered phone constant. The Mobile line
             // is skipped only when the resulting text is blank.
-            str = !string.IsNullOrEmpty(Setting.Mobile) ? Setting.Mobile : Constants.LETTER_HEAD_NAME_WHEN_UNREGISTERED;
+            str = !string.IsNullOrEmpty(Setting.Mobile) ? Setting.Mobile : Constants.LETTER_HEAD_PHONE_WHEN_UNREGISTERED;
             if (!string.IsNullOrWhiteSpace(str))
             {
                 var mobileTextBlock = new PdfFormattedTextBlock($"Mobile : {str}", textFont);
@@ -421,7 +421,7 @@ namespace TalsaRo.Droid.Report
                 // annuity start date instead of the maturity amount.
                 if (row.Plan is IAnnuity)
                 {
-                    maturity = row.Plan.Annuity(row, row.AnnuityStartDate);
+                    maturity = row.Plan.Annuity(row, row.AnnuityStartDate, false);
                 }
                 premium = Helper.CurrencyFormat(maturity);
                 _page.Graphics.DrawString(premium, stringStyle, stringLayoutOptions);

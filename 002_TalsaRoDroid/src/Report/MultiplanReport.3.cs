@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
-using TalsaRo.Core.Contracts.Services;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Helpers.Extensions;
 using TalsaRo.Core.ViewModels;
 using MvvmCross;
 using Xfinium.Pdf;

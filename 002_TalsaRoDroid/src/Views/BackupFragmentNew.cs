@@ -18,7 +18,6 @@ using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.ViewModels;
 
-using TalsaRo.Droid.ViewHolders;
 
 using TalsaRo.Core.ViewModels;
 

@@ -72,7 +72,7 @@ namespace TalsaRo.Droid.Views
                 return "edtDate";
             if (value == nameof(Quotation.IncomeTaxRate))
                 return "edtIncomeTaxRate";
-            if (value == nameof(QuotationViewModel.PlanDetailList))
+            if (value == nameof(QuotationViewModel.Fields.PlanDetailList))
                 return "lstPlanDetail";
 
             return "";

@@ -16,7 +16,6 @@ using TalsaRo.Core.Messages;
 using TalsaRo.Core.NavigationEntities;
 using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid.Report;
-using TalsaRo.Droid.Services;
 using Google.Android.Material.Snackbar;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -513,7 +512,7 @@ namespace TalsaRo.Droid.Views
             {
                 edt.RequestFocus(); //It is to trigger focus change event
             }
-            ((PremiumDueViewModel)ViewModel).Validate(includeOption: false);
+            ((PremiumDueViewModel)ViewModel).Validate(limitedValidation: false);
             if (((PremiumDueViewModel)ViewModel).ErrorCount == 0 && Activity is IBaseDataEntry)
             {
                 ((IBaseDataEntry)Activity).Save();

@@ -16,7 +16,6 @@ using Android.Views.InputMethods;
 using System.Collections.Generic;
 using MvvmCross;
 using TalsaRo.Core.Services;
-using TalsaRo.Core.Interfaces;
 
 namespace TalsaRo.Droid.Views
 {
@@ -123,7 +122,7 @@ namespace TalsaRo.Droid.Views
         private string MapFocussedNameToControlName(string value)
         {
             // PlanNo and Plan both focus the same plan field.
-            if (value == nameof(ViewModel.PlanNo) || value == nameof(ViewModel.Plan))
+            if (value == nameof(ViewModel.PlanNo) || value == "Plan")
                 return "edtPlan";
 
             if (value == nameof(ViewModel.PlanName))

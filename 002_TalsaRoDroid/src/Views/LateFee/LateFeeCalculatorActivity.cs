@@ -160,11 +160,11 @@ namespace TalsaRo.Droid.Views.LateFee
             {
                 return "edtDoc";
             }
-            else if (value == LateFeeCalculatorViewModel.Fields.Plan.ToString())
+            else if (value == LateFeeCalculatorViewModel.Fields.PlanNo.ToString())
             {
                 return "edtPlan";
             }
-            else if (value == LateFeeCalculatorViewModel.Fields.Mode.ToString())
+            else if (value == LateFeeCalculatorViewModel.Fields.PlanMode.ToString())
             {
                 // The Mode field is edited through the view with id "spinner".
                 return "spinner";

@@ -13,7 +13,7 @@ using AndroidX.ViewPager.Widget;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.ViewModels;
-using TalsaRo.Droid.Resources.layout;
+using TalsaRo.Droid.Views;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.Tabs;
 using MvvmCross;
@@ -23,7 +23,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using BaseActivity = TalsaRo.Droid.Resources.layout.BaseActivity;
+using BaseActivity = TalsaRo.Droid.Views.BaseActivity;
 
 namespace TalsaRo.Droid.Views.PlanSummary
 {
@@ -70,12 +70,12 @@ namespace TalsaRo.Droid.Views.PlanSummary
                 new MvxViewPagerFragmentInfo(
                     "Active",
                     null,
-                    typeof(Fragments.ActivePlanFragment),
+                    typeof(ActivePlanFragment),
                     new MvxViewModelInstanceRequest(this.ViewModel)),
                 new MvxViewPagerFragmentInfo(
                     "Inactive",
                     null,
-                    typeof(Fragments.InactivePlanFragment),
+                    typeof(InactivePlanFragment),
                     new MvxViewModelInstanceRequest(this.ViewModel))
             };
 
