@@ -66,6 +66,7 @@ namespace TalsaRo.Example
             CopyDatabase(Constants.DBDATANAME, false);
 
             new App().Initialize();
+            ExampleLogin.Start();
             ioc.Resolve<IMvxAppStart>().Start();
         }
 

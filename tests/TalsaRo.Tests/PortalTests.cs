@@ -38,7 +38,7 @@ namespace TalsaRo.Tests
         public async Task OldPortalLogsInAndReadsPremiumCertificate()
         {
             var context = OldPortal();
-            Assert.True(await Login.LoginToPortal(context, "ramesh01", "Old@Pass1", Progress));
+            Assert.True(await Login.LoginToPortal(context, "0123456K", "Old@Pass1", Progress));
             var p = await new PremiumCertificateDownload(context).DownloadAsync("851234568", null, None, Progress);
             Assert.Equal(("Kavita Joshi", "851234568", "914", 21, 21, Mode.Hly, 7420.50m, new DateTime(2019, 7, 15), new DateTime(2025, 1, 15)),
                 (p.HolderName, p.PolicyNo, p.PlanNo, p.Term, p.Ppt, p.Mode, p.Premium, p.Doc, p.Fup));
@@ -52,7 +52,7 @@ namespace TalsaRo.Tests
                 var e = await Assert.ThrowsAsync<InvalidUsernamePasswordException>(() => login.LoginAsync("AG0123456K", "New@Pass2", None, Progress));
                 Assert.Equal("Invalid User ID or Password", e.Message);
             }
-            Assert.False(await Login.LoginToPortal(OldPortal(), "ramesh01", "Old@Pass2", Progress));
+            Assert.False(await Login.LoginToPortal(OldPortal(), "0123456K", "Old@Pass2", Progress));
         }
     }
 }

@@ -4,7 +4,7 @@ namespace TalsaRo.Core.DomainBase
 {
     /// <summary>
     /// Entity with an Id; a null key gets a new Guid. Two entities of one type with the same Id
-    /// (compared as text, so a Guid and its string match) are equal.
+    /// (compared as text, so a Guid and its string match) are equal, by Equals and by ==.
     /// </summary>
     public abstract class BaseEntity : IEntity
     {
@@ -29,6 +29,10 @@ namespace TalsaRo.Core.DomainBase
             var other = obj as BaseEntity;
             return other != null && other.GetType() == GetType() && other.Id.ToString() == Id.ToString();
         }
+
+        public static bool operator ==(BaseEntity a, BaseEntity b) => a is null ? b is null : a.Equals(b);
+
+        public static bool operator !=(BaseEntity a, BaseEntity b) => !(a == b);
 
         public override int GetHashCode()
         {

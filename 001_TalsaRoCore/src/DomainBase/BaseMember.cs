@@ -14,9 +14,13 @@ namespace TalsaRo.Core.DomainBase
             Contacts = new List<ContactDetail>();
         }
 
-        public string Name { get; set; }
+        private string _name;
+        private string _title;
 
-        public string Title { get; set; }
+        /// <summary>Setting the name or the title rebuilds the print name ("Title Name").</summary>
+        public string Name { get => _name; set { _name = value; PrintName = $"{Title} {value}".Trim(); } }
+
+        public string Title { get => _title; set { _title = value; PrintName = $"{value} {Name}".Trim(); } }
 
         public string PrintName { get; set; }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Helpers;
+using TalsaRo.Core.Services;
+using MvvmCross;
 
 namespace TalsaRo.Core.Entities
 {
@@ -49,26 +51,50 @@ namespace TalsaRo.Core.Entities
 
         public virtual int ProposerAge(Combination combination, DateTime calculationOn)
         {
-            return MemberAge(combination, calculationOn, MemberType.Proposer, 0);
+            return MemberAge(combination, calculationOn, MemberType.Proposer, 1);
         }
 
         public virtual int HolderAge(Combination combination, DateTime calculationOn)
         {
-            return MemberAge(combination, calculationOn, MemberType.Holder, 0);
+            return MemberAge(combination, calculationOn, MemberType.Holder, 1);
         }
 
         public virtual int JointHolderAge(Combination combination, DateTime calculationOn)
         {
-            return MemberAge(combination, calculationOn, MemberType.JointHolder, 0);
+            return MemberAge(combination, calculationOn, MemberType.JointHolder, 1);
         }
 
         /// <summary>
-        /// Age of the n-th (0-based) member of the type; 0 when there is no such member.
+        /// Age of the n-th (1 = first) member of the type; -1 when there is no such member, as the
+        /// reports that ask for the first child expect.
         /// </summary>
         public virtual int MemberAge(Combination combination, DateTime calculationOn, MemberType memberType, int PositionOfMemberInListWhenMultiple)
         {
-            var member = combination?.Members.Where(x => x.MemberType == memberType).ElementAtOrDefault(PositionOfMemberInListWhenMultiple)?.Member;
-            return member == null ? 0 : Helper.Age(NearBirthday, member.Dob, calculationOn);
+            var member = combination?.Members.Where(x => x.MemberType == memberType).ElementAtOrDefault(PositionOfMemberInListWhenMultiple - 1)?.Member;
+            return member == null ? -1 : Helper.Age(NearBirthday, member.Dob, calculationOn);
+        }
+
+        /// <summary>
+        /// Adds the accident benefit rider at its largest amount when the combination includes it;
+        /// a rider the policy rejects is left out, as in Retirement814.
+        /// </summary>
+        protected void AddDab(Combination combination, PolicyDetail policyDetail, IList<PolicyDetail> policyDetails)
+        {
+            if (!combination.IncludeDab)
+                return;
+            var rider = Mvx.Resolve<IRiderService>().FindRiderById(Constants.DabRiderId);
+            try
+            {
+                policyDetail.AddRiderDetail(new RiderDetail()
+                {
+                    Rider = rider,
+                    Member = combination.Holder.Member,
+                    Term = rider.Term(policyDetail, combination.Holder.Member, policyDetail.Doc),
+                    Ppt = rider.Ppt(policyDetail, combination.Holder.Member, policyDetail.Doc),
+                    Sa = rider.MaxAmount(policyDetail, policyDetails)
+                });
+            }
+            catch { }
         }
     }
 }

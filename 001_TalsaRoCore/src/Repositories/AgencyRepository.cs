@@ -25,7 +25,7 @@ namespace TalsaRo.Core.Repositories
 
         public Agency FindByPortalId(string value)
         {
-            return ToAgency(Db.Table<AgencyDto>().Where(x => x.UserName == value).FirstOrDefault());
+            return ToAgency(Db.Table<AgencyDto>().Where(x => x.UserName == value || x.NewPortalUserName == value).FirstOrDefault());
         }
 
         public Agency FindByName(string name)

@@ -64,9 +64,7 @@ namespace TalsaRo.Core.ViewModels
             PolicyDetailViewModel.Validate();
             if (PolicyDetailViewModel.Errors.Count > 0)
             {
-                // Reads this form's own Errors, not those of PolicyDetailViewModel, which the
-                // check above uses; an empty collection here would throw.
-                Messenger.Publish(new ApplicationExceptionMessage(this, Errors[0].Property, Errors[0].Message));
+                Messenger.Publish(new ApplicationExceptionMessage(this, PolicyDetailViewModel.Errors[0].Property, PolicyDetailViewModel.Errors[0].Message));
             }
             else
             {

@@ -232,7 +232,7 @@ namespace TalsaRo.Core.ViewModels
                     _navigationService.Navigate<DataImportViewModel, PortalDataImportOption>(PortalDataImportOption.Birthday);
                     break;
                 case (int)MenuIndex.ImportTalsaRoFile:
-                    _navigationService.Navigate<DataImportViewModel, PortalDataImportOption>(PortalDataImportOption.TalsaRoFile);
+                    _navigationService.Navigate<DataImportNewViewModel, PortalDataImportOption>(PortalDataImportOption.TalsaRoFile);
                     break;
                 case (int)MenuIndex.ImportPolicyItData:
                     _navigationService.Navigate<DataImportNewViewModel, PortalDataImportOption>(PortalDataImportOption.Newpolicy);

@@ -183,7 +183,7 @@ namespace TalsaRo.Core.ViewModels
             {
                 return new MvxCommand(() =>
                 {
-                    _navigationService.Navigate<PlanSearchViewModel>();
+                    _navigationService.Navigate<PlanSearchViewModel, PlanSearchViewModelParam>(null);
                 });
             }
         }

@@ -101,9 +101,7 @@ namespace TalsaRo.Core.ViewModels
         {
             get
             {
-                // Bypasses Calculate, so this path neither forces the FUP nor validates before
-                // computing the premium.
-                return new MvxCommand(() => { DoSummaryAsync(); });
+                return new MvxCommand(() => { Calculate(); });
 
             }
         }

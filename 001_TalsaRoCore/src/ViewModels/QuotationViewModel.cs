@@ -934,6 +934,7 @@ namespace TalsaRo.Core.ViewModels
                     _policyDetailRecords.Remove(_policyDetailRecords[i]);
                 }
             }
+            UpdateList();
         }
         #endregion
 

@@ -353,6 +353,8 @@ namespace TalsaRo.Core.ViewModels
         public override void Refresh()
         {
             base.Refresh();
+            // The shown default rate goes into the new combination too.
+            ValidateInflationRate();
 
             IncludeDab = true;
             FocussedName = "No";

@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using MvvmCross;
+using MvvmCross.Host;
+using MvvmCross.Plugin.Messenger;
+using TalsaRo.Core.Messages;
+using TalsaRo.Core.Services;
+using TalsaRo.Core.ViewModels;
+using TalsaRo.Example;
+using Xunit;
+
+namespace TalsaRo.Tests
+{
+    /// <summary>
+    /// The calculators, Ready Reckoner and Plan Summary, each opened through the home menu of the app as the
+    /// example starts it, on the system DB's sample rates.
+    /// </summary>
+    [Collection("App")]
+    public class CalculatorJobTests
+    {
+        readonly List<MvxMessage> _heard = new List<MvxMessage>();
+        readonly MvxSubscriptionToken[] _tokens;
+
+        public CalculatorJobTests()
+        {
+            ExampleApp.Start();
+            var m = Mvx.Resolve<IMvxMessenger>();
+            _tokens = new[] { m.Subscribe<ApplicationExceptionMessage>(_heard.Add), m.Subscribe<SelectedMessage>(_heard.Add) };
+        }
+
+        string Told => _heard.OfType<ApplicationExceptionMessage>().LastOrDefault()?.Message;
+
+        static T Menu<T>(int id)
+        {
+            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
+            return Shown<T>();
+        }
+
+        /// <summary>The screen shown once the work its command started on a worker thread is done.</summary>
+        static T Shown<T>() => Until(() => ExampleApp.Current is T t && !Busy(t) ? t : default);
+
+        static T Until<T>(Func<T> get)
+        {
+            for (var i = 0; i < 200 && get() == null; i++)
+                Thread.Sleep(50);
+            return Assert.IsType<T>(get());
+        }
+
+        static bool Busy(object vm) => vm.GetType().GetProperty("IsBusy")?.GetValue(vm) is true;
+
+        static T Child<T>(Func<CalculatorResultViewModel, T> child) where T : class
+            => Until(() => child(Shown<CalculatorResultViewModel>()) is T c && !Busy(c) ? c : null);
+
+        static void Policy(PolicyDetailViewModel pd, string doc, string plan, string age, string term, string sa)
+        {
+            pd.Doc = doc;
+            pd.PlanNo = plan;
+            pd.HolderAge = age;
+            pd.Term = term;
+            pd.Sa = sa;
+        }
+
+        [Fact]
+        public void PremiumMaturityRefusesAnAgeOutOfRangeAndGivesPremiumsByModeMaturityYieldAndCommission()
+        {
+            var vm = Menu<PremiumCalculatorViewModel>(100);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Select Plan", Told);
+            Policy(vm.PolicyDetailViewModel, "01/06/2025", "914", "60", "15", "1000000");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Age must be between 8 years completed and 55 near birthday", Told);
+            vm.PolicyDetailViewModel.HolderAge = "40";
+            vm.ShowYield = vm.ShowCommission = true;
+            try
+            {
+                vm.SummaryCommand.Execute(null);
+                var r = Shown<PremiumCalculatorResultViewModel>();
+                Assert.Equal((58887m, 2650m), (r.Premium, r.ServiceTax));
+                Assert.Equal(new[] { 61537m, 31098m, 15715m, 5238m, 5238m }, r.ModePremiums.Select(m => m.Premium));
+                Assert.Equal((600000L, 25000L, 1625000L), (r.Bonus, r.Fab, r.MaturityAmount));
+                Assert.Equal((0.0701m, 14722m, 5889m), (Math.Round(r.Yield, 4), r.FirstYearCommission, r.BonusCommission));
+            }
+            finally
+            {
+                vm.ShowYield = vm.ShowCommission = false;
+            }
+        }
+
+        [Fact]
+        public void SurrenderLoanWantsTheFupThenGivesSurrenderSsvGsvLoanBonusAndPaidUpValue()
+        {
+            var vm = Menu<SurrenderLoanCalculatorViewModel>(200);
+            Policy(vm.PolicyDetailViewModel, "01/06/2014", "814", "30", "21", "500000");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Enter FUP", Told);
+            vm.PolicyDetailViewModel.Fup = "01/06/2024";
+            vm.PolicyDetailViewModel.CalculationDate = "01/12/2025";
+            vm.SummaryCommand.Execute(null);
+            var r = Shown<SurrenderLoanCalculatorResultViewModel>();
+            Assert.Equal("Premium Paid (Yly) - 10", r.PremiumPaidCount);
+            Assert.Equal(new[] { 294322m, 294322m, 235978m, 212214m, 191000m, 238095m }, new[] { r.SurrenderValue, r.Ssv, r.Gsv, r.Loan, r.VestedBonus, r.PaidupValue });
+        }
+
+        [Fact]
+        public void LateFeeTakesThePlanFromPlanSearchAndGivesTheTotalDueWithLateFeeAndGst()
+        {
+            var vm = Menu<LateFeeCalculatorViewModel>(300);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Doc should not be empty", Told);
+            vm.PlanSearchCommand.Execute(null);
+            var search = Shown<PlanSearchViewModel>();
+            search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
+            Assert.Same(vm, ExampleApp.Current);
+            Assert.Equal("New Endowment Plan", vm.PlanName);
+            vm.Doc = "01/06/2021";
+            vm.Premium = "21787";
+            vm.Fup = "01/06/2025";
+            vm.CalculationDate = "15/11/2025";
+            vm.SummaryCommand.Execute(null);
+            var r = Shown<CalculatorResultViewModel>().LateFeeCalculatorResultViewModel;
+            Assert.Equal(new[] { 21787m, 490m, 1035m, 186m, 23498m }, new[] { r.TotalPremiumDue, r.ServiceTaxAmount, r.LateFeeAmount, r.LateFeeGST, r.TotalDue });
+            Assert.Equal("14/12/2025", r.ValidUpto);
+        }
+
+        [Fact]
+        public void BackDatingTellsTheFirstErrorThenSuggestsTheDateBeforeTheAgeRises()
+        {
+            var vm = Menu<BackDatingCalculatorViewModel>(400);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Select Plan", Told);
+            Policy(vm.PolicyDetailViewModel, "15/12/2025", "914", null, "21", "500000");
+            vm.PolicyDetailViewModel.HolderDob = "01/05/1995";
+            vm.SummaryCommand.Execute(null);
+            var r = Child(c => c.BackDatingCalculatorResultViewModel);
+            Assert.Equal(("15/12/2025", "15/08/2025", "Suggested"), (r.OldDoc, r.NewDoc, r.Verdict));
+            Assert.Equal(new[] { 21859m, 21787m, 166m, 1326m }, new[] { r.OldPremium, r.NewPremium, r.InterestAmount, r.Saving });
+        }
+
+        [Fact]
+        public void MedicalRequirementAddsUpTheSucOfThePoliciesListedAndNamesTheReports()
+        {
+            var vm = Menu<MedicalCalculatorViewModel>(500);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Holder Birthdate should not be empty", Told);
+            vm.HolderAge = "45";
+            foreach (var (plan, sa) in new[] { ("914", "2500000"), ("855", "110000000") })
+            {
+                vm.AddNewPolicyCommand.Execute(null);
+                vm.PolicyDetailViewModel.PlanNo = plan;
+                vm.PolicyDetailViewModel.Term = "20";
+                vm.PolicyDetailViewModel.Sa = sa;
+                // The policy dialog's Save, as QuotationActivity.Save does for a quotation's policies.
+                vm.AddToList();
+            }
+            vm.SummaryCommand.Execute(null);
+            var r = Shown<CalculatorResultViewModel>().MedicalCalculatorResultViewModel;
+            Assert.Equal((0m, 195000000m, 0m), (r.HealthSuc, r.NonHealthSuc, r.CdaSuc));
+            Assert.Equal(new[] { "General", "Special / Professional" }, r.MedicalReports.Select(x => x.Heading));
+            Assert.StartsWith("MER,ECG,SBT-13,", r.MedicalReports[0].Report);
+        }
+
+        [Fact]
+        public void MaturityInstallmentRefusesYearsOutsideTwoToTenAndSplitsTheAmount()
+        {
+            var vm = Menu<MaturityInstallmentViewModel>(600);
+            vm.Amount = "1000000";
+            vm.Year = "11";
+            Assert.Equal("Year must be between 2-10", Told);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Invalid Years. Valid Range 2 - 10", vm.ErrorMessage);
+            vm.Year = "5";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal((218820m, 110670m), (Shown<MaturityInstallmentViewModel>().YlyInstallment, vm.HlyInstallment));
+        }
+
+        [Fact]
+        public void YieldIsTheXirrOfTheRowsCashFlows()
+        {
+            var vm = Menu<YieldCalculatorViewModel>(800);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Invalid Years", vm.ErrorMessage);
+            vm.PlanMode = vm.Modes[0];
+            vm.StartDate = "01/01/2020";
+            vm.Year = "5";
+            Assert.Equal(6, vm.Items.Count);
+            foreach (var (row, cashIn, cashOut) in new[] { (0, "10000", "0"), (5, "0", "65000") })
+            {
+                vm.ItemSelectCommand.Execute(vm.Items[row]);
+                vm.CashIn = cashIn;
+                vm.CashOut = cashOut;
+                // The row dialog's Save.
+                vm.Validate(true);
+                vm.AddToList();
+            }
+            Assert.Equal(new[] { 10000m, 10000m, 10000m, 10000m, 10000m, 0m }, vm.Items.Select(i => i.CashIn));
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal(0.0887m, Math.Round(Shown<YieldCalculatorViewModel>().Yield, 4));
+        }
+
+        [Fact]
+        public void VestedBonusWantsTheFupThenGivesTheBonusToTheLastValuation()
+        {
+            var vm = Menu<VestedBonusCalculatorViewModel>(900);
+            Policy(vm.PolicyDetailViewModel, "28/03/2016", "814", "35", "20", "200000");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Enter FUP", Told);
+            vm.PolicyDetailViewModel.Fup = "28/03/2026";
+            vm.PolicyDetailViewModel.CalculationDate = "01/06/2026";
+            vm.SummaryCommand.Execute(null);
+            var r = Child(c => c.VestedBonusCalculatorResultViewModel);
+            Assert.Equal(("814 - 20/20", 52600m), (r.PlanDetail, r.VestedBonus));
+        }
+
+        [Fact]
+        public void BmiGivesTheIndexAndTheStandardRangeAndForAMinorBothRanges()
+        {
+            var vm = Menu<BmiCalculatorViewModel>(910);
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Invalid Age", vm.ErrorMessage);
+            vm.Age = "35";
+            vm.Feet = "5";
+            vm.Inches = "7";
+            vm.Weight = "70";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal((24.2m, "17 - 29", false), (Shown<BmiCalculatorViewModel>().BmiResult, vm.StandardBmi, vm.Minor));
+            vm.Age = "12";
+            vm.Unit = vm.Units[1];
+            vm.Cm = "150";
+            vm.Weight = "40";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal((17.8m, true, "15.5 - 22.5", "15 - 24"), (Shown<BmiCalculatorViewModel>().BmiResult, vm.Minor, vm.StandardBmiBoys, vm.StandardBmiGirls));
+        }
+
+        [Fact]
+        public void ReadyReckonerListsPremiumsForEachTermInPagesAndARowOpensItsPremiumResult()
+        {
+            var vm = Menu<ReadyReckonerViewModel>(10);
+            vm.DoGenerateReportCommand.Execute(null);
+            Assert.Equal("Invalid Plan No", vm.ErrorMessage);
+            vm.PlanSearchCommand.Execute(null);
+            var search = Shown<PlanSearchViewModel>();
+            search.Name = "Endowment";
+            search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
+            vm.HolderAge = "30";
+            vm.Sa = "500000";
+            vm.DoGenerateReportCommand.Execute(null);
+            Assert.Equal(Enumerable.Range(12, 16), Shown<ReadyReckonerViewModel>().Items.Select(i => i.Term));
+            Assert.True(vm.CanLoadMore);
+            vm.LoadMoreCommand.Execute(null);
+            Assert.Equal((24, false), (vm.Items.Count, vm.CanLoadMore));
+            var row = vm.Items.Single(i => i.Term == 21);
+            vm.DoItemSelectCommand.Execute(row);
+            var r = Shown<PremiumCalculatorResultViewModel>();
+            Assert.Equal(("914 - 21/21", row.YlyPremiumWithServiceTax), (r.PlanDetail, r.PremiumWithTax));
+            r.ShareCommand.Execute(null);
+            Assert.StartsWith("[share] Premium / Maturity Quotation", HostLog.Entries.Last());
+        }
+
+        [Fact]
+        public void PlanSummaryListsActiveAndInactivePlansFiltersByNameAndAsksForTheBrochure()
+        {
+            var vm = Menu<PlanSummaryViewModel>(12);
+            Assert.Contains(vm.ActivePlans, p => p.No == "914");
+            Assert.Contains(vm.InactivePlans, p => p.No == "814");
+            vm.Name = "Endowment";
+            Assert.All(vm.ActivePlans.Concat(vm.InactivePlans), p => Assert.Contains("Endowment", p.Name));
+            Assert.Contains(vm.InactivePlans, p => p.No == "814");
+            vm.DoPlanSelectCommand.Execute(vm.ActivePlans.Single(p => p.No == "914"));
+            var picked = _heard.OfType<SelectedMessage>().Single();
+            Assert.Equal(("PlanSummary", 914), (picked.Tag, picked.IntValue));
+        }
+    }
+}

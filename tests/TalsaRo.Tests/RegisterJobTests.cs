@@ -1,0 +1,347 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Acr.UserDialogs;
+using MvvmCross;
+using MvvmCross.Host;
+using TalsaRo.Core;
+using TalsaRo.Core.Entities;
+using TalsaRo.Core.Services;
+using TalsaRo.Core.ViewModels;
+using TalsaRo.Example;
+using Xunit;
+
+namespace TalsaRo.Tests
+{
+    /// <summary>
+    /// The register jobs of the home menu (prospective clients, agencies, policy register, premium due,
+    /// birthdays, promotional SMS), on records each test makes through the app's own screens.
+    /// </summary>
+    [Collection("App")]
+    public class RegisterJobTests
+    {
+        static string Day(int days) => DateTime.Today.AddDays(days).ToString(Constants.DATEFORMAT);
+
+        public RegisterJobTests()
+        {
+            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
+                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
+            ExampleApp.Start();
+            Answer("Yes");
+        }
+
+        static void Answer(string answer) => ((HostUserDialogs)UserDialogs.Instance).Answer = q => answer;
+
+        static T Menu<T>(int id)
+        {
+            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
+            return Shown<T>();
+        }
+
+        static T Shown<T>()
+        {
+            for (var i = 0; i < 200 && ExampleApp.Current.GetType().GetProperty("IsBusy")?.GetValue(ExampleApp.Current) is true; i++)
+                Thread.Sleep(50);
+            return Assert.IsType<T>(ExampleApp.Current);
+        }
+
+        static string Shared() => HostLog.Entries.LastOrDefault(e => e.StartsWith("[share] "))?.Substring(8);
+
+        static void Signature(string signature)
+        {
+            var settings = Menu<GeneralSettingViewModel>(1670);
+            settings.SmsSignature = signature;
+            settings.SaveCommand.Execute(null);
+        }
+
+        /// <summary>A prospective client saved through the register's add screen.</summary>
+        static ProspectiveClientRegisterViewModel AddClient(string name, string dob, string address = "12 MG Road")
+        {
+            var register = Menu<ProspectiveClientRegisterViewModel>(MenuService.PROSPECTIVE_CLIENT);
+            register.AddCommand.Execute(null);
+            var client = Shown<ProspectiveClientViewModel>();
+            client.Name = name;
+            client.Title = "Mr";
+            client.GenderValue = client.GenderItems[0];
+            client.Dob = dob;
+            if (address != null)
+            {
+                client.AddressAddCommand.Execute(null);
+                client.Address = address;
+                client.Area = "Pune";
+                client.DefaultAddress = true;
+                client.AddressSaveCommand.Execute(null);
+            }
+            client.SaveCommand.Execute(null);
+            Assert.Empty(client.Errors);
+            return Shown<ProspectiveClientRegisterViewModel>();
+        }
+
+        /// <summary>A policy added through the policy register's add dialog, saved as the dialog's Save does.</summary>
+        static MiniPolicyRegisterViewModel AddPolicy(string no, string name, string dob, string doc, string fup, string agency = "0123456A", Mode mode = Mode.Yly, int premium = 10000)
+        {
+            var register = ExampleApp.Current as MiniPolicyRegisterViewModel ?? Menu<MiniPolicyRegisterViewModel>(MenuService.POLICY_REGISTER);
+            register.AddCommand.Execute(null);
+            var policy = register.MiniPolicyViewModel;
+            policy.PolicyNo = no;
+            policy.HolderName = name;
+            policy.FamilyName = "";
+            policy.Doc = doc;
+            policy.PlanNo = "814";
+            policy.HolderDob = dob;
+            policy.Term = "20";
+            policy.Ppt = "20";
+            policy.PlanMode = policy.Modes.Single(m => m.Id == mode);
+            policy.Sa = "500000";
+            policy.Premium = premium.ToString();
+            policy.Fup = fup;
+            policy.Agency = agency;
+            register.Save();
+            Assert.Empty(policy.Errors);
+            return register;
+        }
+
+        [Fact]
+        public void ProspectiveClientIsAddedWithAddressesAndContactsFoundEditedAndDeleted()
+        {
+            var register = AddClient("Ramesh Kumar", "12/05/1980");
+            var row = Assert.Single(register.Items).ProspectiveClient;
+            Assert.Equal(("Mr Ramesh Kumar", "12 MG Road"), (row.PrintName, row.Addresses.Single().Address));
+
+            register.DoItemSelectCommand.Execute(register.Items[0]);
+            var client = Shown<ProspectiveClientViewModel>();
+            Assert.Equal(("Ramesh Kumar", "Mr", "12/05/1980", Gender.Male), (client.Name, client.Title, client.Dob, client.GenderValue.Id));
+            client.Age = "40";
+            Assert.Equal(DateTime.Today.AddYears(-40).ToString(Constants.DATEFORMAT), client.Dob);
+            client.WeddingDate = "01/02/2005";
+            client.AddressAddCommand.Execute(null);
+            client.Address = "5 Station Road";
+            client.DefaultAddress = true;
+            client.AddressSaveCommand.Execute(null);
+            Assert.Equal(new[] { false, true }, client.AddressItems.Select(a => a.DefaultAddress));
+            client.AddressItems[0].Selection = true;
+            client.AddressDeleteCommand.Execute(null);
+            client.AddContactCommand.Execute(null);
+            client.ContactNo = "9876543210";
+            client.DefaultForContactType = true;
+            client.ContactSaveCommand.Execute(null);
+            client.AddContactCommand.Execute(null);
+            client.ContactTypeRecord = client.ContactTypeItems.Single(c => c.Id == ContactType.Email);
+            client.ContactNo = "ramesh@mail.example";
+            client.ContactSaveCommand.Execute(null);
+            client.ContactItemSelectCommand.Execute(client.ContactItems[0]);
+            client.ContactNo = "9000000001";
+            client.ContactSaveCommand.Execute(null);
+            client.ContactItems[1].Selection = true;
+            client.DeleteContactCommand.Execute(null);
+            client.SaveCommand.Execute(null);
+
+            register = Shown<ProspectiveClientRegisterViewModel>();
+            var saved = Mvx.Resolve<IProspectiveClientService>().FindById(register.Items.Single().ProspectiveClient.Id);
+            Assert.Equal("5 Station Road", saved.Addresses.Single().Address);
+            Assert.Equal(("9000000001", ContactType.Mobile, true), (saved.Contacts.Single().No, saved.Contacts.Single().ContactType, saved.Contacts.Single().DefaultForContactType));
+            Assert.Equal((new DateTime(2005, 2, 1), DateTime.Today.AddYears(-40)), (saved.WeddingDate, saved.Dob));
+
+            AddClient("Suresh Patil", "01/01/1990");
+            register.SearchValue = "sures";
+            Assert.Equal("Suresh Patil", Assert.Single(register.Items).ProspectiveClient.Name);
+            register.SearchValue = "";
+            register.Items.First(i => i.ProspectiveClient.Name == "Suresh Patil").Selected = true;
+            register.DeleteCommand.Execute(null);
+            Assert.Equal("Ramesh Kumar", Assert.Single(register.Items).ProspectiveClient.Name);
+        }
+
+        [Fact]
+        public void QuotationAndCombinationPickTheirHolderFromTheProspectiveClientRegister()
+        {
+            AddClient("Ramesh Kumar", "12/05/1980");
+            var quotation = Menu<QuotationRegisterViewModel>(MenuService.PRESENTATION);
+            quotation.AddCommand.Execute(null);
+            var entry = Shown<QuotationViewModel>();
+            entry.HolderNameSearchCommand.Execute(null);
+            var pick = Shown<ProspectiveClientRegisterViewModel>();
+            pick.LoadMoreCommand.Execute(20);
+            pick.DoItemSelectCommand.Execute(pick.Items.Single());
+            Assert.Same(entry, ExampleApp.Current);
+            Assert.Equal(("Ramesh Kumar", "12/05/1980"), (entry.HolderName, entry.HolderDob));
+
+            Menu<CombinationRegisterViewModel>(1100).AddCommand.Execute(null);
+            var combination = Shown<RetirementViewModel>();
+            combination.HolderNameSearchCommand.Execute(null);
+            pick = Shown<ProspectiveClientRegisterViewModel>();
+            pick.LoadMoreCommand.Execute(20);
+            pick.DoItemSelectCommand.Execute(pick.Items.Single());
+            Assert.Equal(("Ramesh Kumar", "12/05/1980"), (combination.HolderName, combination.HolderDob));
+        }
+
+        [Fact]
+        public void AgencyIsSavedReopenedAndDeletedAndSaveRefusesAMissingNameATakenCodeAndAnMPinWithoutKey()
+        {
+            var register = Menu<AgencyRegisterViewModel>(MenuService.AGENCY);
+            register.AddCommand.Execute(null);
+            var agency = Shown<AgencyViewModel>();
+            agency.AgencyCode = "0123456A";
+            agency.SaveCommand.Execute(null);
+            Assert.Equal("Agency Name can not be empty", agency.ErrorMessage);
+            agency.Name = "Pune Agency";
+            agency.InUse = false;
+            agency.NewPortalUserId = "agent1";
+            agency.NewPortalPassword = "secret";
+            agency.Dob = "01/01/1975";
+            agency.MobileNo = "9999988888";
+            agency.SaveCommand.Execute(null);
+
+            register = Shown<AgencyRegisterViewModel>();
+            register.DoItemSelectCommand.Execute(Assert.Single(register.Items));
+            agency = Shown<AgencyViewModel>();
+            Assert.Equal(("Pune Agency", "0123456A", false, "agent1", "secret", "01/01/1975", "9999988888"),
+                (agency.Name, agency.AgencyCode, agency.InUse, agency.NewPortalUserId, agency.NewPortalPassword, agency.Dob, agency.MobileNo));
+            agency.MPin = "1234";
+            agency.SaveCommand.Execute(null);
+            Assert.Equal("You have not Set MPIN. Please Press Set MPIN Button.", agency.ErrorMessage);
+            ExampleApp.Navigation.Close(agency);
+
+            register.AddCommand.Execute(null);
+            agency = Shown<AgencyViewModel>();
+            agency.Name = "Other Agency";
+            agency.AgencyCode = "0123456A";
+            Assert.Equal("Agency Code alread assigned to Pune Agency", agency.ErrorMessage);
+            agency.AgencyCode = "7777777B";
+            agency.SaveCommand.Execute(null);
+            Assert.Equal(2, register.Items.Count);
+
+            register.Items.Single(i => i.Agency.Name == "Pune Agency").Selected = true;
+            register.DeleteCommand.Execute(null);
+            Assert.Equal("Other Agency", Assert.Single(register.Items).Agency.Name);
+        }
+
+        [Fact]
+        public void PolicyRegisterAddsEditsSearchesSortsFiltersAndDeletesPolicies()
+        {
+            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", Day(20));
+            AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", Day(40), "7777777B", Mode.Hly, 6000);
+            AddPolicy("333333333", "Chitra Nair", "20/11/1975", "20/11/2010", "20/11/2011", mode: Mode.Qly, premium: 3000);
+            Assert.Equal(new[] { "222222222", "111111111", "333333333" }, register.Items.Select(i => i.MiniPolicy.PolicyNo));
+            Assert.Equal(new[] { PolicyStatus.Inforce, PolicyStatus.Inforce, PolicyStatus.Lapsed }, register.Items.Select(i => i.PolicyStatus));
+
+            register.DoItemSelectCommand.Execute(register.Items[1]);
+            var policy = register.MiniPolicyViewModel;
+            Assert.Equal(("Anil Joshi", "28/03/2015", "814", "20", "30"), (policy.HolderName, policy.Doc, policy.PlanNo, policy.Term, policy.HolderAge));
+            policy.Premium = "12000";
+            policy.SelectedPolicyStatus = policy.PolicyStatus.Single(p => p.Id == PolicyStatus.Surrendered);
+            register.Save();
+            Assert.Equal((12000m, PolicyStatus.Surrendered), (register.Items[1].MiniPolicy.Premium, register.Items[1].PolicyStatus));
+            Assert.Equal(3, Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue).Count);
+
+            register = Menu<MiniPolicyRegisterViewModel>(MenuService.POLICY_REGISTER);
+            Assert.Equal(new[] { "All", "0123456A", "7777777B" }, register.Agencies.Select(a => a.Caption));
+            register.SearchValue = "chitra";
+            Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
+            register.SearchValue = "";
+            register.SortColumn = register.SortColumns[3];
+            register.FilterList();
+            Assert.Equal(new[] { "Anil Joshi", "Bharat Rao", "Chitra Nair" }, register.Items.Select(i => i.MiniPolicy.Name));
+            register.SelectedAgency = register.Agencies.Single(a => a.Caption == "7777777B");
+            register.FilterList();
+            Assert.Equal("222222222", Assert.Single(register.Items).MiniPolicy.PolicyNo);
+            register.SelectedAgency = register.Agencies[0];
+            register.SelectedMode = register.Modes.Single(m => m.Id == Mode.Qly);
+            register.FilterList();
+            Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
+            register.SelectedMode = register.Modes[0];
+            register.FromDateString = "01/01/2012";
+            register.ToDateString = "31/12/2016";
+            register.FilterList();
+            Assert.Equal("111111111", Assert.Single(register.Items).MiniPolicy.PolicyNo);
+            register.FromDateString = "01/01/2000";
+            register.ToDateString = "31/12/2030";
+            register.Inforce = false;
+            register.Surrendered = false;
+            register.FilterList();
+            Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
+            register.Inforce = register.Surrendered = true;
+            register.FilterList();
+
+            register.Items.Single(i => i.MiniPolicy.PolicyNo == "111111111").Selected = true;
+            Answer("No");
+            register.DeleteCommand.Execute(null);
+            Assert.Equal(3, register.Items.Count);
+            Answer("Yes");
+            register.DeleteCommand.Execute(null);
+            Assert.Equal(new[] { "Bharat Rao", "Chitra Nair" }, register.Items.Select(i => i.MiniPolicy.Name));
+            register.DeleteAllCommand.Execute(null);
+            Assert.Empty(register.Items);
+            Assert.Empty(Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue));
+        }
+
+        [Fact]
+        public void PolicyRegisterPutsSelectedPoliciesInAFamilyAndTheEditorPicksItToo()
+        {
+            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", Day(20));
+            AddPolicy("222222222", "Asha Joshi", "15/07/1990", "15/07/2020", Day(40));
+            register.FamilySearchCommand.Execute(null);
+            Assert.Same(register, ExampleApp.Current);
+            Assert.Contains("[alert] : Please select atleast one policy", HostLog.Entries);
+
+            foreach (var item in register.Items)
+                item.Selected = true;
+            register.FamilySearchCommand.Execute(null);
+            var family = Shown<FamilyRegisterViewModel>();
+            family.SearchValue = "Joshi Family";
+            Assert.Empty(family.Items);
+            family.SaveCommand.Execute(null);
+            Assert.Same(register, ExampleApp.Current);
+            Assert.Equal(new[] { "Joshi Family", "Joshi Family" }, register.Items.Select(i => i.MiniPolicy.FamilyName));
+
+            register.AddCommand.Execute(null);
+            register.MiniPolicyViewModel.FamilySearchCommand.Execute(null);
+            family = Shown<FamilyRegisterViewModel>();
+            family.SearchValue = "Jos";
+            Assert.Equal("Joshi Family", Assert.Single(family.Items).Caption);
+            family.SearchValue = "Joshi Family";
+            family.SaveCommand.Execute(null);
+            Assert.Equal("Joshi Family", register.MiniPolicyViewModel.FamilyName);
+        }
+
+        [Fact]
+        public void PolicyRegisterBottomSheetOpensSurrenderLateFeeVestedBonusStatusAndCertificate()
+        {
+            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
+            var policy = register.Items.Single();
+            register.DoShowBottomSheetCommand.Execute(policy);
+            Shown<MiniPolicyBottomSheetViewModel>().SurrenderCommand.Execute(null);
+            var surrender = Shown<SurrenderLoanCalculatorResultViewModel>();
+            Assert.Equal(("Premium Paid (Yly) - 10", 250000m), (surrender.PremiumPaidCount, surrender.PaidupValue));
+            Assert.True(surrender.SurrenderValue > 0 && surrender.VestedBonus > 0);
+            ExampleApp.Navigation.Close(ExampleApp.Current);
+            register.DoShowBottomSheetCommand.Execute(policy);
+            Shown<MiniPolicyBottomSheetViewModel>().LateFeeCommand.Execute(null);
+            var lateFee = Shown<CalculatorResultViewModel>().LateFeeCalculatorResultViewModel;
+            Assert.Equal((0m, 0m, 0m, 0m), (lateFee.TotalPremiumDue, lateFee.LateFeeAmount, lateFee.ServiceTaxAmount, lateFee.TotalDue));
+            ExampleApp.Navigation.Close(ExampleApp.Current);
+            register.DoShowBottomSheetCommand.Execute(policy);
+            Shown<MiniPolicyBottomSheetViewModel>().VestedBonusCommand.Execute(null);
+            Assert.Equal(surrender.VestedBonus, Shown<CalculatorResultViewModel>().VestedBonusCalculatorResultViewModel.VestedBonus);
+            ExampleApp.Navigation.Close(ExampleApp.Current);
+            register.DoShowBottomSheetCommand.Execute(policy);
+            Shown<MiniPolicyBottomSheetViewModel>().PolicyStatusCommand.Execute(null);
+            Assert.Equal("111111111", Shown<PolicyStatusNewPortalViewModel>().PolicyNo);
+            ExampleApp.Navigation.Close(ExampleApp.Current);
+            register.DoShowBottomSheetCommand.Execute(policy);
+            Shown<MiniPolicyBottomSheetViewModel>().PremiumCertificateCommand.Execute(null);
+            Assert.Equal("111111111", Shown<PremiumCertificateNewPortalViewModel>().PolicyNo);
+        }
+
+        [Fact]
+        public void PolicyRegisterExportsEveryPolicyAsAFixedWidthLine()
+        {
+            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
+            var line = Assert.Single(register.ExportPolicy());
+            Assert.Equal(258, line.Length);
+            Assert.StartsWith("O0000111111111" + new string(' ', 20), line);
+            Assert.Contains("28032015814202000050000" + "0Y" + "0001000000" + "10031985" + "032025" + "30", line);
+            Assert.EndsWith("Anil Joshi".PadRight(40) + new string(' ', 113) + "0123456A".PadLeft(9, '0') + new string(' ', 7), line);
+        }
+    }
+}
