@@ -76,16 +76,12 @@ namespace TalsaRo.Example
                     Select(vm, Item(vm, w[1], w[2]));
                     break;
                 case "back":
-                    if (vm is BaseHomeViewModel menu)
-                    {
-                        // HomeView's back: up the menu tree, and out of the app at the top.
-                        if (menu.SelectedParent == null)
-                            return false;
-                        menu.BackCommand.Execute(null);
-                    }
+                    // The screen's own back (HomeView's goes up the menu tree, and out of the app at the top).
+                    if (ExampleApp.View != null)
+                        ExampleApp.View.OnBackPressed();
                     else
                         ExampleApp.Navigation.Close(vm).Wait();
-                    break;
+                    return ExampleApp.Current != null;
                 default:
                     Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | back | quit");
                     break;
@@ -144,7 +140,7 @@ namespace TalsaRo.Example
             var vm = ExampleApp.Current;
             if (vm == null)
                 return;
-            Console.WriteLine("== " + vm.GetType().Name);
+            Console.WriteLine("== " + vm.GetType().Name + (ExampleApp.View != null ? " (" + ExampleApp.View.GetType().Name + ")" : ""));
             if (vm is BaseHomeViewModel home)
                 foreach (var m in home.Items)
                     Console.WriteLine($"  {m.Id} {m.Title}");

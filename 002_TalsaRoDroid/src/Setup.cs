@@ -9,6 +9,7 @@ using MvvmCross.Base;
 using MvvmCross.IoC;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
+using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Plugin.Email;
 using MvvmCross.Plugin.File;
 using MvvmCross.Plugin.Json;
@@ -32,7 +33,7 @@ namespace TalsaRo.Droid
         {
             var ioc = MvxIoCProvider.Initialize();
             var log = new MvxConsoleLog();
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService());
+            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService { Presenter = new MvxAndroidViewPresenter(GetType().Assembly) });
             ioc.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             ioc.RegisterSingleton<IMvxJsonConverter>(new MvxJsonConverter());
             ioc.RegisterSingleton<IMvxFileStore>(new MvxFileStore());

@@ -40,6 +40,20 @@ namespace MvvmCross.Host
 
         public static Dialog LastDialog { get; internal set; }
 
+        /// <summary>Raised when an activity has finished (the presenter closes its view model).</summary>
+        internal static event Action<Activity> ActivityFinished;
+
+        /// <summary>A new process: no activities, intents or presenters from an earlier start.</summary>
+        public static void Reset()
+        {
+            lock (Activities)
+                Activities.Clear();
+            lock (Intents)
+                Intents.Clear();
+            LastDialog = null;
+            ActivityFinished = null;
+        }
+
         public static Activity Launch(Intent intent, IMvxViewModel viewModel = null) => Launch(intent, viewModel, null, -1);
 
         private static Activity Launch(Intent intent, IMvxViewModel viewModel, Activity caller, int requestCode)
@@ -74,6 +88,7 @@ namespace MvvmCross.Host
             HostLog.Write("[activity] " + activity.GetType().Name + " finished");
             if (activity.Caller != null && activity.RequestCode >= 0)
                 activity.Caller.DeliverResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+            ActivityFinished?.Invoke(activity);
         }
 
         /// <summary>An outside activity started for a result (e.g. a document picker) returns.</summary>

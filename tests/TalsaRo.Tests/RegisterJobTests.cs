@@ -307,7 +307,8 @@ namespace TalsaRo.Tests
         [Fact]
         public void PolicyRegisterBottomSheetOpensSurrenderLateFeeVestedBonusStatusAndCertificate()
         {
-            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
+            var fup = DateTime.Today.AddDays(-375);
+            var register = AddPolicy("111111111", "Anil Joshi", Day(-375 - 40 * 365), fup.AddYears(-10).ToString(Constants.DATEFORMAT), fup.ToString(Constants.DATEFORMAT));
             var policy = register.Items.Single();
             register.DoShowBottomSheetCommand.Execute(policy);
             Shown<MiniPolicyBottomSheetViewModel>().SurrenderCommand.Execute(null);
@@ -318,11 +319,16 @@ namespace TalsaRo.Tests
             register.DoShowBottomSheetCommand.Execute(policy);
             Shown<MiniPolicyBottomSheetViewModel>().LateFeeCommand.Execute(null);
             var lateFee = Shown<CalculatorResultViewModel>().LateFeeCalculatorResultViewModel;
-            Assert.Equal((0m, 0m, 0m, 0m), (lateFee.TotalPremiumDue, lateFee.LateFeeAmount, lateFee.ServiceTaxAmount, lateFee.TotalDue));
+            Assert.Equal((20000m, 450m), (lateFee.TotalPremiumDue, lateFee.ServiceTaxAmount));
+            Assert.True(lateFee.LateFeeAmount > 0);
+            Assert.Equal(lateFee.TotalPremiumDue + lateFee.ServiceTaxAmount + lateFee.LateFeeAmount + lateFee.LateFeeGST, lateFee.TotalDue);
             ExampleApp.Navigation.Close(ExampleApp.Current);
             register.DoShowBottomSheetCommand.Execute(policy);
             Shown<MiniPolicyBottomSheetViewModel>().VestedBonusCommand.Execute(null);
-            Assert.Equal(surrender.VestedBonus, Shown<CalculatorResultViewModel>().VestedBonusCalculatorResultViewModel.VestedBonus);
+            var bonus = Shown<CalculatorResultViewModel>().VestedBonusCalculatorResultViewModel;
+            for (var i = 0; i < 200 && (bonus.IsBusy || !bonus.ShowLogo); i++)
+                Thread.Sleep(50);
+            Assert.Equal(surrender.VestedBonus, bonus.VestedBonus);
             ExampleApp.Navigation.Close(ExampleApp.Current);
             register.DoShowBottomSheetCommand.Execute(policy);
             Shown<MiniPolicyBottomSheetViewModel>().PolicyStatusCommand.Execute(null);

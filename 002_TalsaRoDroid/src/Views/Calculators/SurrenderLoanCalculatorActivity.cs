@@ -1,0 +1,24 @@
+using Android.App;
+using TalsaRo.Core.ViewModels;
+
+namespace TalsaRo.Droid.Views.Calculators
+{
+    /// <summary>
+    /// The policy is entered in PolicyDetailFragment, whose save (once the policy validates) calls Save here.
+    /// </summary>
+    [Activity(Label = "Surrender / Loan")]
+    public class SurrenderLoanCalculatorActivity : BaseActivity, IBaseDataEntry
+    {
+        private SurrenderLoanCalculatorViewModel _viewModel;
+        public new SurrenderLoanCalculatorViewModel ViewModel => _viewModel ?? (_viewModel = (SurrenderLoanCalculatorViewModel)base.ViewModel);
+
+        protected override void OnViewModelSet()
+        {
+            SetContentView(Resource.Layout.policy_calculator);
+            var frag = new PolicyDetailFragment { ViewModel = ViewModel.PolicyDetailViewModel };
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, frag).Commit();
+        }
+
+        public void Save() => ViewModel.SummaryCommand.Execute(null);
+    }
+}
