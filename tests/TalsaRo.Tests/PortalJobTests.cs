@@ -205,8 +205,9 @@ namespace TalsaRo.Tests
             certificate.PolicyNo = Policy;
             certificate.Date = certificate.Dates[1];
             Download(certificate, 1);
-            WaitFor(() => file != null);
-            var pdf = Encoding.ASCII.GetString(File.ReadAllBytes(file));
+            // PremiumCertificateNewPortalActivity moves the download to the screen's destination folder and opens it there.
+            WaitFor(() => file != null && !File.Exists(file));
+            var pdf = Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(certificate.DestinationDirectory, Path.GetFileName(file))));
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Financial Year: " + certificate.Dates[1].Caption, pdf);
             Assert.Contains("Policy No: " + Policy, pdf);

@@ -3,12 +3,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Acr.UserDialogs;
+using Android.App;
+using Android.Content;
+using Android.Views;
 using MvvmCross;
 using MvvmCross.Host;
 using TalsaRo.Core;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
+using TalsaRo.Droid;
 using TalsaRo.Example;
 using Xunit;
 
@@ -41,10 +45,14 @@ namespace TalsaRo.Tests
 
         static T Shown<T>()
         {
-            for (var i = 0; i < 200 && ExampleApp.Current.GetType().GetProperty("IsBusy")?.GetValue(ExampleApp.Current) is true; i++)
+            // Like a screen, wait while the view model says it is busy (or loading) with work it started.
+            for (var i = 0; i < 200 && new[] { "IsBusy", "Loading" }.Any(p => ExampleApp.Current.GetType().GetProperty(p)?.GetValue(ExampleApp.Current) is true); i++)
                 Thread.Sleep(50);
             return Assert.IsType<T>(ExampleApp.Current);
         }
+
+        /// <summary>The user picks an item of the current screen's options menu.</summary>
+        static void Option(int id) => ((Activity)ExampleApp.View).OnOptionsItemSelected(new HostMenuItem(id));
 
         static string Shared() => HostLog.Entries.LastOrDefault(e => e.StartsWith("[share] "))?.Substring(8);
 
@@ -348,6 +356,29 @@ namespace TalsaRo.Tests
             Assert.StartsWith("O0000111111111" + new string(' ', 20), line);
             Assert.Contains("28032015814202000050000" + "0Y" + "0001000000" + "10031985" + "032025" + "30", line);
             Assert.EndsWith("Anil Joshi".PadRight(40) + new string(' ', 113) + "0123456A".PadLeft(9, '0') + new string(' ', 7), line);
+        }
+
+        [Fact]
+        public void PolicyRegisterWritesTheTextExportAndThePdfAndSharesIt()
+        {
+            AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
+            AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", "15/07/2026", "7777777B", Mode.Hly, 6000);
+            Option(Resource.Id.menu_mini_policyregister_export);
+            var text = File.ReadAllLines(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Constants.EXTERNAL_STORAGE_BIMITRA_FOLDER_NAME,
+                "PolicyRegiter" + DateTime.Today.ToString("yyyyMMdd") + ".txt"));
+            Assert.Equal(new[] { "111111111", "222222222" }, text.Select(l => l.Substring(5, 9)).OrderBy(n => n));
+
+            Option(Resource.Id.menu_mini_policyregister_pdf);
+            var view = AndroidHost.Intents.Last();
+            Assert.Equal(Intent.ActionView, view.Action);
+            var pdf = Path.Combine(Shown<MiniPolicyRegisterViewModel>().DestinationDirectory, "PolicyRegister.pdf");
+            File.Copy(pdf, "/tmp/j12-register.pdf", true);
+            var content = File.ReadAllText(pdf);
+            Assert.StartsWith("%PDF", content);
+            Assert.Contains("Anil Joshi", content);
+            Assert.Contains("Bharat Rao", content);
+            Option(Resource.Id.menu_mini_policyregister_share);
+            Assert.Equal(Intent.ActionSend, AndroidHost.Intents.Last().Action);
         }
     }
 }

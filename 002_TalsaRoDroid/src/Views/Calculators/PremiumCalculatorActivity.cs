@@ -19,6 +19,6 @@ namespace TalsaRo.Droid.Views.Calculators
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, frag).Commit();
         }
 
-        public void Save() => ViewModel.Calculate();
+        public void Save() => ViewModel.SummaryCommand.Execute(null);
     }
 }
