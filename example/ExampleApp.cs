@@ -37,7 +37,6 @@ namespace TalsaRo.Example
             AndroidHost.Reset();
             new MainApplication().OnCreate();
             Navigation = (MvxNavigationService)Mvx.IoCProvider.Resolve<IMvxNavigationService>();
-            ExampleLogin.Start();
             AndroidHost.Launch(new Intent(Application.Context, typeof(SplashScreen)));
         }
     }

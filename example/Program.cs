@@ -43,7 +43,7 @@ namespace TalsaRo.Example
                     Console.WriteLine("! " + ex.Message);
                 }
                 // Like a screen, wait while the view model says it is busy with work it started.
-                for (var i = 0; i < 1200 && (i == 0 || new[] { "IsBusy", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
+                for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { "IsBusy", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
                     Thread.Sleep(50);
                 Print();
             }

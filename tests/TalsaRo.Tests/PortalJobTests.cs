@@ -8,6 +8,7 @@ using Acr.UserDialogs;
 using MvvmCross;
 using MvvmCross.Host;
 using MvvmCross.Plugin.Messenger;
+using TalsaRo.Droid;
 using TalsaRo.Core;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
@@ -21,7 +22,7 @@ namespace TalsaRo.Tests
     /// <summary>
     /// The portal jobs (data import, policy status, premium certificate, MPIN, the policy register's old-portal
     /// download) against the portal stand-in, each from the home menu on a fresh install. The screens' login goes
-    /// through the example's stand-in for LoginActivity, the OTP typed by the test. The new-portal jobs use the
+    /// through Droid's LoginActivity, the OTP typed into its dialog from the test's answer. The new-portal jobs use the
     /// stand-in's second agent (one policy, 861234570), so that PortalTests' logins of the first don't race them.
     /// </summary>
     [Collection("App")]
@@ -49,9 +50,10 @@ namespace TalsaRo.Tests
             return Assert.IsType<T>(ExampleApp.Current);
         }
 
+        /// <summary>Waits (typing the OTP into LoginActivity's dialog when it asks) until done.</summary>
         static void WaitFor(Func<bool> done)
         {
-            for (var i = 0; i < 400 && !done(); i++)
+            for (var i = 0; i < 400 && (ExampleLogin.LoggingIn() || !done()); i++)
                 Thread.Sleep(50);
             Assert.True(done());
         }
@@ -84,18 +86,12 @@ namespace TalsaRo.Tests
             agency.SaveCommand.Execute(null);
         }
 
-        /// <summary>A screen's download run so often: without a token the first run asks for the login, and the next (as after LoginActivity) downloads.</summary>
-        static void Download(dynamic screen, int runs)
-        {
-            for (var i = 0; i < runs; i++)
-                screen.DownloadCommand.Execute(null);
-            WaitFor(() => !screen.ProgressVisible);
-        }
+        static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
 
-        static DataImportNewViewModel Import(int menu, int runs = 2)
+        static DataImportNewViewModel Import(int menu)
         {
             var import = Menu<DataImportNewViewModel>(menu);
-            Download(import, runs);
+            import.DownloadCommand.Execute(null);
             return import;
         }
 
@@ -112,7 +108,7 @@ namespace TalsaRo.Tests
             Assert.Equal(1, _asked);
 
             ExampleApp.Navigation.Close(ExampleApp.Current);
-            Import(541, 1);
+            Import(541);
             Assert.Equal("No New Policies Found...", Message());
             Assert.Equal(1, _asked);
         }
@@ -129,7 +125,7 @@ namespace TalsaRo.Tests
             (p.Fup, p.PolicyStatus) = (new DateTime(2024, 2, 1), PolicyStatus.Lapsed);
             policies.Save(p);
 
-            var fup = Import(551, 1);
+            var fup = Import(551);
             Assert.Equal("Successfully Updated 1 Policies", Message());
             p = policies.FindByPolicyNo(Policy);
             Assert.Equal((new DateTime(2025, 2, 1), PolicyStatus.Inforce), (p.Fup, p.PolicyStatus));
@@ -141,7 +137,8 @@ namespace TalsaRo.Tests
         {
             AddAgency();
             Answer("000000");
-            var import = Import(541, 1);
+            var import = Import(541);
+            WaitFor(() => import.Errors.Any());
             Assert.Equal("Invalid OTP", import.Errors.First().Message);
             Assert.True(string.IsNullOrEmpty(Agency().PortalToken));
             Assert.Equal(0, Mvx.Resolve<IMiniPolicyService>().TotalPolicies(string.Empty));
@@ -157,9 +154,8 @@ namespace TalsaRo.Tests
             var agency = Assert.IsType<AgencyViewModel>(ExampleApp.Current);
             (agency.MobileNo, agency.MPin) = ("9000000002", "4321");
             agency.SetMPinCommand.Execute(null);
-            Assert.False(string.IsNullOrEmpty(Agency().PortalToken));
-            agency.SetMPinCommand.Execute(null);
             Assert.Equal("MPIN Generated & Agency Saved Successfully", Message());
+            Assert.Equal(2, _asked);
             Assert.True(Agency().UseMPin && !string.IsNullOrEmpty(Agency().MPinKey));
             ExampleApp.Navigation.Close(agency);
 
@@ -178,7 +174,8 @@ namespace TalsaRo.Tests
             AddAgency();
             var status = Menu<PolicyStatusNewPortalViewModel>(7);
             status.PolicyNo = Policy;
-            Download(status, 2);
+            status.DownloadCommand.Execute(null);
+            WaitFor(() => status.DownloadSuccessful && !status.ProgressVisible);
             Assert.Equal(("Farida Shaikh", "01/02/2025", "Inforce", "16 / 10"), (status.Holder, status.Fup, status.PolicyStatus, status.Term));
             Assert.True(status.InstallmentsPending > 0 && status.LateFee > 0);
             Assert.Equal(status.InstallmentsPending * 3300m, status.TotalPremiumDue);
@@ -188,8 +185,12 @@ namespace TalsaRo.Tests
             WaitFor(() => Mvx.Resolve<IMiniPolicyService>().FindByPolicyNo(Policy) != null);
             Assert.Equal(Code, Mvx.Resolve<IMiniPolicyService>().FindByPolicyNo(Policy).Agency);
             var mark = HostLog.Entries.Count;
-            status.ShareCommand.Execute(null);
+            Option(Resource.Id.menu_share);
             Assert.Contains("Net Premium Due: ", Logged(mark, "[share] "));
+            Option(Resource.Id.menu_print);
+            var pdf = File.ReadAllText(Path.Combine(status.DestinationDirectory, "PolicyStatus" + Policy + ".pdf"));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("Farida Shaikh", pdf);
         }
 
         [Fact]
@@ -204,7 +205,7 @@ namespace TalsaRo.Tests
             var certificate = Menu<PremiumCertificateNewPortalViewModel>(1501);
             certificate.PolicyNo = Policy;
             certificate.Date = certificate.Dates[1];
-            Download(certificate, 1);
+            certificate.DownloadCommand.Execute(null);
             // PremiumCertificateNewPortalActivity moves the download to the screen's destination folder and opens it there.
             WaitFor(() => file != null && !File.Exists(file));
             var pdf = Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(certificate.DestinationDirectory, Path.GetFileName(file))));

@@ -3,11 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Acr.UserDialogs;
+using Android.Content;
+using Android.Widget;
 using MvvmCross;
 using MvvmCross.Host;
 using TalsaRo.Core;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
+using TalsaRo.Droid;
+using TalsaRo.Droid.Views;
 using TalsaRo.Example;
 using Xunit;
 
@@ -40,12 +44,13 @@ namespace TalsaRo.Tests
             return Assert.IsType<T>(ExampleApp.Current);
         }
 
-        /// <summary>Menu 1; the list asks for its first page as the screen does when it shows.</summary>
+        /// <summary>Menu 1; the list shows ten rows, so its scroll listener asks for the first page.</summary>
         static QuotationRegisterViewModel Register()
         {
             ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(1));
             var register = Shown<QuotationRegisterViewModel>();
-            register.LoadMoreCommand.Execute(10);
+            ExampleApp.View.FindViewById<AbsListView>(Resource.Id.register_list).Scroll(0, 10, 0);
+            Assert.False(register.CanLoadMore);
             return register;
         }
 
@@ -221,6 +226,27 @@ namespace TalsaRo.Tests
             Assert.True(report.FirstYearCommission > 0);
             Assert.Equal("During 6th Year", report.EarlyDeathScenario1Heading);
             Assert.NotEmpty(report.EarlyDeathBenefitItems);
+        }
+
+        [Fact]
+        public void ExportWritesThePresentationPdfAndEmailSendsIt()
+        {
+            var report = Save(Enter(Register(), "Ravi Kumar", FourPlans));
+            var activity = Assert.IsType<QuotationReportActivity>(ExampleApp.View);
+            activity.OnOptionsItemSelected(new HostMenuItem(Resource.Id.action_export_pdf));
+            var file = Path.Combine(report.DestinationDirectory, "Presentation1.pdf");
+            Assert.Equal("%PDF", File.ReadAllText(file).Substring(0, 4));
+            Assert.True(new FileInfo(file).Length > 20000);
+            Assert.Equal(Intent.ActionView, AndroidHost.Intents.Last().Action);
+
+            File.Delete(file);
+            activity.OnOptionsItemSelected(new HostMenuItem(Resource.Id.action_email_pdf));
+            report.EmailId = "client@example.com";
+            activity.SupportFragmentManager.FindFragmentByTag("ExportPdf").View.FindViewById<Button>(Resource.Id.btSave).PerformClick();
+            Assert.True(File.Exists(file));
+            var mail = (Intent)AndroidHost.Intents.Last().Extras.Get(Intent.ExtraIntent);
+            Assert.Equal((Intent.ActionSend, "client@example.com"), (mail.Action, ((string[])mail.Extras.Get(Intent.ExtraEmail))[0]));
+            Assert.EndsWith(file, mail.Extras.Get(Intent.ExtraStream).ToString());
         }
     }
 }

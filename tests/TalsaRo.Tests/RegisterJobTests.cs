@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Acr.UserDialogs;
 using Android.App;
@@ -54,6 +57,28 @@ namespace TalsaRo.Tests
         /// <summary>The user picks an item of the current screen's options menu.</summary>
         static void Option(int id) => ((Activity)ExampleApp.View).OnOptionsItemSelected(new HostMenuItem(id));
 
+        /// <summary>The words a PDF shows, read back through its ToUnicode maps (text drawn as glyph ids).</summary>
+        static string PdfText(string path)
+        {
+            var streams = Regex.Matches(Encoding.Latin1.GetString(File.ReadAllBytes(path)), "stream\r?\n(.*?)\r?\nendstream", RegexOptions.Singleline).Select(m =>
+            {
+                try { return new StreamReader(new ZLibStream(new MemoryStream(Encoding.Latin1.GetBytes(m.Groups[1].Value)), CompressionMode.Decompress), Encoding.Latin1).ReadToEnd(); }
+                catch (InvalidDataException) { return ""; }
+            }).ToList();
+            var map = streams.SelectMany(s => Regex.Matches(s, "<(\\w{4})><\\w{4}><(\\w{4})>")).GroupBy(m => m.Groups[1].Value).ToDictionary(g => g.Key, g => (char)Convert.ToInt32(g.First().Groups[2].Value, 16));
+            return string.Join(" ", streams.SelectMany(s => Regex.Matches(s, "<(\\w+)> Tj")).Select(m => string.Concat(m.Groups[1].Value.Chunk(4).Select(c => map[new string(c)]))));
+        }
+
+        /// <summary>The open dialog's save button of the policy register (the policy editor's or the filter's).</summary>
+        static void Dialog() => ((Droid.Views.MiniPolicyRegisterActivity)ExampleApp.View).Save();
+
+        /// <summary>The policy register's filter dialog, closed with its save button after the filters are set.</summary>
+        static void Customize()
+        {
+            Option(Resource.Id.menu_mini_policyregister_customize);
+            Dialog();
+        }
+
         static string Shared() => HostLog.Entries.LastOrDefault(e => e.StartsWith("[share] "))?.Substring(8);
 
         static void Signature(string signature)
@@ -105,7 +130,7 @@ namespace TalsaRo.Tests
             policy.Premium = premium.ToString();
             policy.Fup = fup;
             policy.Agency = agency;
-            register.Save();
+            Dialog();
             Assert.Empty(policy.Errors);
             return register;
         }
@@ -238,7 +263,7 @@ namespace TalsaRo.Tests
             Assert.Equal(("Anil Joshi", "28/03/2015", "814", "20", "30"), (policy.HolderName, policy.Doc, policy.PlanNo, policy.Term, policy.HolderAge));
             policy.Premium = "12000";
             policy.SelectedPolicyStatus = policy.PolicyStatus.Single(p => p.Id == PolicyStatus.Surrendered);
-            register.Save();
+            Dialog();
             Assert.Equal((12000m, PolicyStatus.Surrendered), (register.Items[1].MiniPolicy.Premium, register.Items[1].PolicyStatus));
             Assert.Equal(3, Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue).Count);
 
@@ -248,28 +273,28 @@ namespace TalsaRo.Tests
             Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
             register.SearchValue = "";
             register.SortColumn = register.SortColumns[3];
-            register.FilterList();
+            Customize();
             Assert.Equal(new[] { "Anil Joshi", "Bharat Rao", "Chitra Nair" }, register.Items.Select(i => i.MiniPolicy.Name));
             register.SelectedAgency = register.Agencies.Single(a => a.Caption == "7777777B");
-            register.FilterList();
+            Customize();
             Assert.Equal("222222222", Assert.Single(register.Items).MiniPolicy.PolicyNo);
             register.SelectedAgency = register.Agencies[0];
             register.SelectedMode = register.Modes.Single(m => m.Id == Mode.Qly);
-            register.FilterList();
+            Customize();
             Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
             register.SelectedMode = register.Modes[0];
             register.FromDateString = "01/01/2012";
             register.ToDateString = "31/12/2016";
-            register.FilterList();
+            Customize();
             Assert.Equal("111111111", Assert.Single(register.Items).MiniPolicy.PolicyNo);
             register.FromDateString = "01/01/2000";
             register.ToDateString = "31/12/2030";
             register.Inforce = false;
             register.Surrendered = false;
-            register.FilterList();
+            Customize();
             Assert.Equal("333333333", Assert.Single(register.Items).MiniPolicy.PolicyNo);
             register.Inforce = register.Surrendered = true;
-            register.FilterList();
+            Customize();
 
             register.Items.Single(i => i.MiniPolicy.PolicyNo == "111111111").Selected = true;
             Answer("No");
@@ -362,23 +387,116 @@ namespace TalsaRo.Tests
         public void PolicyRegisterWritesTheTextExportAndThePdfAndSharesIt()
         {
             AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
-            AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", "15/07/2026", "7777777B", Mode.Hly, 6000);
+            AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", Day(40), "7777777B", Mode.Hly, 6000);
             Option(Resource.Id.menu_mini_policyregister_export);
-            var text = File.ReadAllLines(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Constants.EXTERNAL_STORAGE_BIMITRA_FOLDER_NAME,
+            var lines = File.ReadAllLines(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Constants.EXTERNAL_STORAGE_BIMITRA_FOLDER_NAME,
                 "PolicyRegiter" + DateTime.Today.ToString("yyyyMMdd") + ".txt"));
-            Assert.Equal(new[] { "111111111", "222222222" }, text.Select(l => l.Substring(5, 9)).OrderBy(n => n));
+            Assert.Equal(new[] { "111111111", "222222222" }, lines.Select(l => l.Substring(5, 9)).OrderBy(n => n));
 
             Option(Resource.Id.menu_mini_policyregister_pdf);
             var view = AndroidHost.Intents.Last();
             Assert.Equal(Intent.ActionView, view.Action);
             var pdf = Path.Combine(Shown<MiniPolicyRegisterViewModel>().DestinationDirectory, "PolicyRegister.pdf");
-            File.Copy(pdf, "/tmp/j12-register.pdf", true);
-            var content = File.ReadAllText(pdf);
-            Assert.StartsWith("%PDF", content);
-            Assert.Contains("Anil Joshi", content);
-            Assert.Contains("Bharat Rao", content);
+            var text = PdfText(pdf);
+            Assert.Contains("1 15/07/2020 Bharat Rao 15/07/1990 222222222 814/20/20 Hly 5,00,000 6,000 " + Day(40) + " 7777777B Inforce", text);
+            Assert.Contains("2 28/03/2015 Anil Joshi", text);
             Option(Resource.Id.menu_mini_policyregister_share);
             Assert.Equal(Intent.ActionSend, AndroidHost.Intents.Last().Action);
+        }
+
+        [Fact]
+        public void PremiumDueSortsPoliciesIntoOverdueMonthsAndTodayWithTotalsRemindsSavesItsSettingsAndPrints()
+        {
+            Signature("Agent Ravi");
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string Due(string no, DateTime fup, string agency = "0123456A")
+            {
+                AddPolicy(no, "Holder " + no, fup.AddYears(-35).ToString(Constants.DATEFORMAT), fup.AddYears(-5).ToString(Constants.DATEFORMAT), fup.ToString(Constants.DATEFORMAT), agency);
+                return no;
+            }
+            var overdue = Due("111111111", DateTime.Today.AddDays(-90));
+            var today = Due("222222222", DateTime.Today);
+            var next = Due("333333333", month.AddMonths(1), "7777777B");
+            // A due date of the previous month is still in its grace period (30 days) on every day but the 31st.
+            var previous = DateTime.Today.Day < 31 ? Due("444444444", month.AddDays(-1)) : null;
+
+            var due = Menu<PremiumDueViewModel>(MenuService.PREMIUM_DUE);
+            var activity = (Droid.Views.PremiumDueActivity)ExampleApp.View;
+            var late = Assert.Single(due.OverdueItems);
+            Assert.Equal((overdue, 225m), (late.MiniPolicy.PolicyNo, late.ServiceTax));
+            Assert.True(late.LateFee > 0);
+            Assert.Equal(10000 + late.LateFee + 225 + late.LateFeeServiceTax, late.TotalDue);
+            Assert.Equal(today, Assert.Single(due.TodayItems).MiniPolicy.PolicyNo);
+            Assert.Contains(today, due.CurrentMonthItems.Select(i => i.MiniPolicy.PolicyNo));
+            Assert.Equal(next, Assert.Single(due.NextMonthItems).MiniPolicy.PolicyNo);
+            Assert.Equal(previous, due.PreviousMonthItems.SingleOrDefault()?.MiniPolicy.PolicyNo);
+            Assert.Equal(due.Items.Count, due.TotalPolicies);
+            Assert.Equal(late.TotalDue + 3 * 10225 - (previous == null ? 10225 : 0), due.TotalDue);
+            Assert.Equal((late.TotalDue, 10225m), (due.TotalOverdue, due.TotalNextMonthDue));
+
+            due.DoItemSelectCommand.Execute(late);
+            activity.Save();
+            Assert.Equal($"Premium on Policy No. {overdue} Of Holder {overdue} Due on {Day(-90)}. Premium Amt : 10000, G.S.T. : 225, Late Fee + G.S.T : {late.LateFee + late.LateFeeServiceTax}, Total Due : {late.TotalDue}. Pls ignore if paid\n - Agent Ravi",
+                Shared().Replace("\r", ""));
+
+            activity.FindViewById<Google.Android.Material.Tabs.TabLayout>(Resource.Id.tabs).GetTabAt(5).Select();
+            Option(Resource.Id.menu_export_pdf);
+            Assert.Equal(Intent.ActionView, AndroidHost.Intents.Last().Action);
+            var text = PdfText(Path.Combine(due.DestinationDirectory, "PremiumDue.pdf"));
+            Assert.Contains($"Due Date Wise Premium Due Report ({due.FromDateString} - {due.ToDateString})", text);
+            Assert.Contains("Holder 333333333", text);
+
+            Option(Resource.Id.menu_setting);
+            due.SelectedAgency = due.Agencies.Single(a => a.Caption == "7777777B");
+            due.IncludeMoreThan5Yeaers = true;
+            activity.Save();
+            Assert.Equal(next, Assert.Single(Shown<PremiumDueViewModel>().Items).MiniPolicy.PolicyNo);
+            Option(Resource.Id.menu_setting);
+            due.Yly = false;
+            activity.Save();
+            Assert.Empty(Shown<PremiumDueViewModel>().Items);
+            Assert.False(Menu<PremiumDueViewModel>(MenuService.PREMIUM_DUE).Yly);
+            Assert.True(ExampleApp.Current is PremiumDueViewModel again && again.IncludeMoreThan5Yeaers && again.Items.Count == 0);
+        }
+
+        [Fact]
+        public void BirthdayListsHoldersAndProspectiveClientsInTheRangeByDateAndSharesTheWish()
+        {
+            Signature("Agent Ravi");
+            AddPolicy("111111111", "Anil Joshi", DateTime.Today.AddDays(20).AddYears(-40).ToString(Constants.DATEFORMAT), "28/03/2015", "28/03/2025");
+            AddPolicy("222222222", "Bharat Rao", DateTime.Today.AddDays(60).AddYears(-30).ToString(Constants.DATEFORMAT), "15/07/2020", "15/07/2025");
+            AddClient("Chitra Nair", DateTime.Today.AddDays(5).AddYears(-25).ToString(Constants.DATEFORMAT));
+            AddClient("Dinesh Shah", DateTime.Today.AddDays(20).AddYears(-50).ToString(Constants.DATEFORMAT));
+
+            var birthdays = Menu<BirthdayReportViewModel>(1940);
+            Assert.Equal(new[] { ("Chitra Nair", "Prospective Client", 5), ("Anil Joshi", "", 20), ("Dinesh Shah", "Prospective Client", 20) },
+                birthdays.Items.Select(b => (b.Name, b.FamilyName, b.Days)));
+            birthdays.ToDateString = Day(90);
+            birthdays.Refresh();
+            Shown<BirthdayReportViewModel>();
+            Assert.Equal("Bharat Rao", birthdays.Items.Last().Name);
+            birthdays.SearchValue = "din";
+            Assert.Equal("Dinesh Shah", Assert.Single(birthdays.Items).Name);
+
+            birthdays.DoItemSelectCommand.Execute(birthdays.Items[0]);
+            birthdays.ShowSummarizedMessage = true;
+            birthdays.ShareMessage();
+            Assert.Equal("Wishing you a day that is as special in every way as you are. Happy Birthday!!! - Agent Ravi", Shared());
+        }
+
+        [Fact]
+        public void PromotionalSmsGivesTheMessagesAndSharesThePickedOneWithTheSignature()
+        {
+            Signature("Agent Ravi");
+            var sms = Menu<PromotionalSmsRegisterViewModel>(MenuService.PROMOTIONAL_SMS);
+            sms.LoadMoreCommand.Execute(10);
+            Assert.Equal(8, sms.Items.Count);
+            sms.SearchValue = "4 times";
+            var pick = Assert.Single(sms.Items);
+            sms.DoItemSelectCommand.Execute(pick);
+            Assert.Equal(pick.PromotionalSms.Sms + " - Agent Ravi", sms.Sms);
+            ((Droid.Views.PromotionalSms.PromotionalSmsRegisterActivity)ExampleApp.View).Save();
+            Assert.Equal(pick.PromotionalSms.Sms + " - Agent Ravi", Shared());
         }
     }
 }
