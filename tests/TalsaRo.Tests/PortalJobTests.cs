@@ -8,12 +8,12 @@ using Acr.UserDialogs;
 using MvvmCross;
 using MvvmCross.Host;
 using MvvmCross.Plugin.Messenger;
-using TalsaRo.Droid;
 using TalsaRo.Core;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
+using TalsaRo.Droid;
 using TalsaRo.Example;
 using Xunit;
 
@@ -159,13 +159,12 @@ namespace TalsaRo.Tests
             Assert.True(Agency().UseMPin && !string.IsNullOrEmpty(Agency().MPinKey));
             ExampleApp.Navigation.Close(agency);
 
-            var asked = _asked;
             var saved = Agency();
             (saved.PortalToken, saved.PortalTokenDate) = (null, null);
             Mvx.Resolve<IAgencyService>().Save(saved);
             Import(541);
             Assert.Equal("Successfully Saved 1 Policies", Message());
-            Assert.Equal(asked, _asked);
+            Assert.Equal(2, _asked);
         }
 
         [Fact]
@@ -188,9 +187,8 @@ namespace TalsaRo.Tests
             Option(Resource.Id.menu_share);
             Assert.Contains("Net Premium Due: ", Logged(mark, "[share] "));
             Option(Resource.Id.menu_print);
-            var pdf = File.ReadAllText(Path.Combine(status.DestinationDirectory, "PolicyStatus" + Policy + ".pdf"));
-            Assert.StartsWith("%PDF", pdf);
-            Assert.Contains("Farida Shaikh", pdf);
+            var pdf = RegisterJobTests.PdfText(Path.Combine(status.DestinationDirectory, "PolicyStatus" + Policy + ".pdf"));
+            Assert.Contains("Holder Name Farida Shaikh", pdf);
         }
 
         [Fact]
@@ -201,7 +199,7 @@ namespace TalsaRo.Tests
             Message();
             ExampleApp.Navigation.Close(ExampleApp.Current);
             string file = null;
-            var token = Mvx.Resolve<IMvxMessenger>().Subscribe<PolicyDownloadSuccessMessage>(m => file = m.Content, MvxReference.Strong);
+            Mvx.Resolve<IMvxMessenger>().Subscribe<PolicyDownloadSuccessMessage>(m => file = m.Content, MvxReference.Strong);
             var certificate = Menu<PremiumCertificateNewPortalViewModel>(1501);
             certificate.PolicyNo = Policy;
             certificate.Date = certificate.Dates[1];

@@ -8,11 +8,9 @@ using System.Threading;
 using Acr.UserDialogs;
 using Android.App;
 using Android.Content;
-using Android.Views;
 using MvvmCross;
 using MvvmCross.Host;
 using TalsaRo.Core;
-using TalsaRo.Core.Entities;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
@@ -58,7 +56,7 @@ namespace TalsaRo.Tests
         static void Option(int id) => ((Activity)ExampleApp.View).OnOptionsItemSelected(new HostMenuItem(id));
 
         /// <summary>The words a PDF shows, read back through its ToUnicode maps (text drawn as glyph ids).</summary>
-        static string PdfText(string path)
+        internal static string PdfText(string path)
         {
             var streams = Regex.Matches(Encoding.Latin1.GetString(File.ReadAllBytes(path)), "stream\r?\n(.*?)\r?\nendstream", RegexOptions.Singleline).Select(m =>
             {
@@ -198,12 +196,17 @@ namespace TalsaRo.Tests
             pick.DoItemSelectCommand.Execute(pick.Items.Single());
             Assert.Same(entry, ExampleApp.Current);
             Assert.Equal(("Ramesh Kumar", "12/05/1980"), (entry.HolderName, entry.HolderDob));
+            entry.CreateProsectiveClientCommand.Execute(null);
+            var created = Shown<ProspectiveClientViewModel>();
+            (created.Name, created.Dob) = ("Suresh Patil", "01/01/1990");
+            created.SaveCommand.Execute(null);
+            Assert.Equal(("Suresh Patil", "01/01/1990"), (Shown<QuotationViewModel>().HolderName, entry.HolderDob));
 
             Menu<CombinationRegisterViewModel>(1100).AddCommand.Execute(null);
             var combination = Shown<RetirementViewModel>();
             combination.HolderNameSearchCommand.Execute(null);
             pick = Shown<ProspectiveClientRegisterViewModel>();
-            pick.LoadMoreCommand.Execute(20);
+            pick.SearchValue = "Ramesh";
             pick.DoItemSelectCommand.Execute(pick.Items.Single());
             Assert.Equal(("Ramesh Kumar", "12/05/1980"), (combination.HolderName, combination.HolderDob));
         }
@@ -230,10 +233,14 @@ namespace TalsaRo.Tests
             agency = Shown<AgencyViewModel>();
             Assert.Equal(("Pune Agency", "0123456A", false, "agent1", "secret", "01/01/1975", "9999988888"),
                 (agency.Name, agency.AgencyCode, agency.InUse, agency.NewPortalUserId, agency.NewPortalPassword, agency.Dob, agency.MobileNo));
+            agency.AgencyCode = "0123456B";
+            agency.AgencyCode = "0123456A";
+            Assert.Empty(agency.Errors);
             agency.MPin = "1234";
             agency.SaveCommand.Execute(null);
             Assert.Equal("You have not Set MPIN. Please Press Set MPIN Button.", agency.ErrorMessage);
-            ExampleApp.Navigation.Close(agency);
+            agency.MPin = "";
+            agency.SaveCommand.Execute(null);
 
             register.AddCommand.Execute(null);
             agency = Shown<AgencyViewModel>();
@@ -242,7 +249,7 @@ namespace TalsaRo.Tests
             Assert.Equal("Agency Code alread assigned to Pune Agency", agency.ErrorMessage);
             agency.AgencyCode = "7777777B";
             agency.SaveCommand.Execute(null);
-            Assert.Equal(2, register.Items.Count);
+            Assert.Equal(new[] { "0123456A", "7777777B" }, register.Items.Select(i => i.Agency.AgencyCode).OrderBy(c => c));
 
             register.Items.Single(i => i.Agency.Name == "Pune Agency").Selected = true;
             register.DeleteCommand.Execute(null);
@@ -373,18 +380,7 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
-        public void PolicyRegisterExportsEveryPolicyAsAFixedWidthLine()
-        {
-            var register = AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
-            var line = Assert.Single(register.ExportPolicy());
-            Assert.Equal(258, line.Length);
-            Assert.StartsWith("O0000111111111" + new string(' ', 20), line);
-            Assert.Contains("28032015814202000050000" + "0Y" + "0001000000" + "10031985" + "032025" + "30", line);
-            Assert.EndsWith("Anil Joshi".PadRight(40) + new string(' ', 113) + "0123456A".PadLeft(9, '0') + new string(' ', 7), line);
-        }
-
-        [Fact]
-        public void PolicyRegisterWritesTheTextExportAndThePdfAndSharesIt()
+        public void PolicyRegisterExportsFixedWidthTextAndWritesThePdfAndSharesIt()
         {
             AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
             AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", Day(40), "7777777B", Mode.Hly, 6000);
@@ -392,12 +388,13 @@ namespace TalsaRo.Tests
             var lines = File.ReadAllLines(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Constants.EXTERNAL_STORAGE_BIMITRA_FOLDER_NAME,
                 "PolicyRegiter" + DateTime.Today.ToString("yyyyMMdd") + ".txt"));
             Assert.Equal(new[] { "111111111", "222222222" }, lines.Select(l => l.Substring(5, 9)).OrderBy(n => n));
+            var line = lines.Single(l => l.Contains("111111111"));
+            Assert.Equal("O0000111111111" + new string(' ', 20) + "28032015814202000050000" + "0Y" + "0001000000" + "10031985" + "032025" + "30" + new string(' ', 4)
+                + "Anil Joshi".PadRight(40) + new string(' ', 113) + "0123456A".PadLeft(9, '0') + new string(' ', 7), line);
 
             Option(Resource.Id.menu_mini_policyregister_pdf);
-            var view = AndroidHost.Intents.Last();
-            Assert.Equal(Intent.ActionView, view.Action);
-            var pdf = Path.Combine(Shown<MiniPolicyRegisterViewModel>().DestinationDirectory, "PolicyRegister.pdf");
-            var text = PdfText(pdf);
+            Assert.Equal(Intent.ActionView, AndroidHost.Intents.Last().Action);
+            var text = PdfText(Path.Combine(Shown<MiniPolicyRegisterViewModel>().DestinationDirectory, "PolicyRegister.pdf"));
             Assert.Contains("1 15/07/2020 Bharat Rao 15/07/1990 222222222 814/20/20 Hly 5,00,000 6,000 " + Day(40) + " 7777777B Inforce", text);
             Assert.Contains("2 28/03/2015 Anil Joshi", text);
             Option(Resource.Id.menu_mini_policyregister_share);
@@ -455,8 +452,8 @@ namespace TalsaRo.Tests
             due.Yly = false;
             activity.Save();
             Assert.Empty(Shown<PremiumDueViewModel>().Items);
-            Assert.False(Menu<PremiumDueViewModel>(MenuService.PREMIUM_DUE).Yly);
-            Assert.True(ExampleApp.Current is PremiumDueViewModel again && again.IncludeMoreThan5Yeaers && again.Items.Count == 0);
+            var again = Menu<PremiumDueViewModel>(MenuService.PREMIUM_DUE);
+            Assert.Equal((false, true, 0), (again.Yly, again.IncludeMoreThan5Yeaers, again.Items.Count));
         }
 
         [Fact]

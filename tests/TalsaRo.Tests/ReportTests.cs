@@ -6,11 +6,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Acr.UserDialogs;
-using Android.App;
 using Google.Android.Material.Tabs;
 using MvvmCross;
 using MvvmCross.Host;
-using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.Content;
 using PdfSharpCore.Pdf.Content.Objects;
 using PdfSharpCore.Pdf.IO;
@@ -56,49 +54,80 @@ namespace TalsaRo.Tests
 
         static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
 
+        /// <summary>The pages, and the words the pages show (glyph ids read back through the fonts' ToUnicode maps).</summary>
         static (int Pages, string Text) Read(string path)
         {
             var document = PdfReader.Open(path, PdfDocumentOpenMode.ReadOnly);
             var text = new StringBuilder();
             foreach (var page in document.Pages)
             {
-                var fonts = page.Resources.Elements.GetDictionary("/Font");
-                File.AppendAllText("/tmp/hd3-dbg.txt", "PAGE\n" + string.Join("\n", fonts.Elements.Keys.Select(k => k + " " + fonts.Elements.GetDictionary(k))) + "\n" + string.Join("\n", ContentReader.ReadContent(page).OfType<COperator>().ToList().Take(40).Select(o => o.OpCode.Name + " " + string.Join(" ", o.Operands.OfType<CObject>().ToList()))));
                 Dictionary<int, char> map = null;
                 foreach (var op in ContentReader.ReadContent(page).OfType<COperator>())
                     if (op.OpCode.Name == "Tf")
-                        map = Regex.Matches(Encoding.Latin1.GetString(fonts.Elements.GetDictionary(((CName)op.Operands[0]).Name).Elements.GetDictionary("/ToUnicode").Stream.UnfilteredValue),
-                                "<(\\w{4})>\\s*<\\w{4}>\\s*<(\\w{4})>").ToDictionary(m => Convert.ToInt32(m.Groups[1].Value, 16), m => (char)Convert.ToInt32(m.Groups[2].Value, 16));
+                    {
+                        var unicode = page.Resources.Elements.GetDictionary("/Font").Elements.GetDictionary(((CName)op.Operands[0]).Name).Elements.GetDictionary("/ToUnicode");
+                        map = unicode == null ? null : Regex.Matches(Encoding.Latin1.GetString(unicode.Stream.UnfilteredValue), "<(\\w{4})>\\s*<\\w{4}>\\s*<(\\w{4})>")
+                            .ToDictionary(m => Convert.ToInt32(m.Groups[1].Value, 16), m => (char)Convert.ToInt32(m.Groups[2].Value, 16));
+                    }
                     else if (op.OpCode.Name == "Tj")
-                        text.Append(((CString)op.Operands[0]).Value.Chunk(2).Select(g => map[g[0] << 8 | g[1]]).ToArray()).Append(' ');
+                    {
+                        var value = ((CString)op.Operands[0]).Value;
+                        text.Append(map == null ? value : new string(value.Chunk(2).Select(g => map[g[0] << 8 | g[1]]).ToArray())).Append(' ');
+                    }
             }
             return (document.PageCount, text.ToString());
         }
 
         [Fact]
-        public void PresentationPdf()
+        public void PresentationPdfHoldsItsPagesAndTheReportsFigures()
         {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(1));
-            Shown<QuotationRegisterViewModel>().AddCommand.Execute(null);
+            Menu<QuotationRegisterViewModel>(1).AddCommand.Execute(null);
             var quotation = Shown<QuotationViewModel>();
             quotation.CreateProsectiveClientCommand.Execute(null);
             var client = Shown<ProspectiveClientViewModel>();
-            client.Name = "Ravi Kumar";
-            client.Dob = DateTime.Today.AddYears(-36).AddDays(-10).ToString(Constants.DATEFORMAT);
+            (client.Name, client.Dob) = ("Ravi Kumar", DateTime.Today.AddYears(-36).AddDays(-10).ToString(Constants.DATEFORMAT));
             client.SaveCommand.Execute(null);
             quotation.AddNewPolicyCommand.Execute(null);
             (quotation.PolicyDetailViewModel.PlanNo, quotation.PolicyDetailViewModel.Term, quotation.PolicyDetailViewModel.Sa) = ("814", "21", "500000");
             quotation.AddToList();
             quotation.SaveCommand.Execute(null);
             var report = Shown<QuotationReportViewModel>();
+
             Option(Resource.Id.action_export_pdf);
             var (pages, text) = Read(Path.Combine(report.DestinationDirectory, report.DestinationFileName));
-            File.WriteAllText("/tmp/hd3-pres.txt", pages + "\n" + text);
+            // Cover, the plan's brochure, plan details with the cash flow, the charts, the summary.
+            Assert.Equal(5, pages);
+            Assert.Contains("Specially Designed For Ravi Kumar", text);
+            Assert.Contains("Total Premium Paid " + Helper.CurrencyFormat(report.TotalPremium), text);
+            Assert.Contains("Total Maturity " + Helper.CurrencyFormat(report.TotalMaturityAmount), text);
         }
 
         [Fact]
-        public void PremiumDuePdf()
+        public void PremiumDuePdfListsThisMonthsDuesAndTheirTotal()
         {
+            var register = Menu<MiniPolicyRegisterViewModel>(MenuService.POLICY_REGISTER);
+            foreach (var (no, name, premium) in new[] { ("851234501", "Asha Patil", "12000"), ("851234502", "Vijay Rao", "8000") })
+            {
+                register.AddCommand.Execute(null);
+                var p = register.MiniPolicyViewModel;
+                (p.PolicyNo, p.HolderName, p.FamilyName, p.PlanNo, p.Term, p.Ppt, p.Sa, p.Premium, p.Agency) = (no, name, "", "814", "20", "20", "500000", premium, "0123456A");
+                (p.Doc, p.HolderDob, p.PlanMode) = (DateTime.Today.AddYears(-3).ToString(Constants.DATEFORMAT), "01/01/1980", p.Modes.Single(m => m.Id == Mode.Yly));
+                p.Fup = DateTime.Today.ToString(Constants.DATEFORMAT);
+                register.Save();
+                Assert.Empty(p.Errors);
+            }
+            ExampleApp.View.OnBackPressed();
+
+            var due = Menu<PremiumDueViewModel>(3);
+            ExampleApp.View.FindViewById<TabLayout>(Resource.Id.tabs).GetTabAt(3).Select();
+            Option(Resource.Id.menu_export_pdf);
+            var (pages, text) = Read(Path.Combine(due.DestinationDirectory, "PremiumDue.pdf"));
+            Assert.Equal(1, pages);
+            Assert.Contains($"Wise Premium Due Report For {DateTime.Today:MMMM}, {DateTime.Today.Year}", text);
+            Assert.Contains($"851234501 Asha Patil {DateTime.Today.AddYears(-3):dd/MM/yyyy} 814/20/20 Yly 5,00,000 12,000", text);
+            Assert.Contains("851234502 Vijay Rao", text);
+            // The total row: the premiums' GST (2.25%), the late fees' GST, the amount due.
+            Assert.EndsWith("Total 450 0 " + Helper.CurrencyFormat(due.TotalCurrentMonthDue) + " ", text);
         }
     }
 }

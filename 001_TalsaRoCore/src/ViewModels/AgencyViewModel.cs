@@ -388,13 +388,14 @@ namespace TalsaRo.Core.ViewModels
             if (existingAgency != null)
             {
                 // A code held by another agency is rejected, and _agency keeps its previous code.
-                // A code already held by this same agency is not copied again.
-                if (_agency.Id != existingAgency.Id)
+                // A code already held by this same agency is taken back.
+                if (!_agency.Id.Equals(existingAgency.Id))
                 {
 
                     Errors.Add(new ValidationError("Agency Code alread assigned to " + existingAgency.Name, Fields.AgencyCode.ToString()));
                     return false;
                 }
+                _agency.AgencyCode = _agencyCode;
             }
             else
             {

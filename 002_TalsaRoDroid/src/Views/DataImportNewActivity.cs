@@ -56,6 +56,7 @@ namespace TalsaRo.Droid.Views
 
         protected override void OnViewModelSet()
         {
+            SetContentView(Resource.Layout.main);
             _btnImportFromTalsaRo = FindViewById<Button>(Resource.Id.btnImportFromTalsaRo);
             if (_btnImportFromTalsaRo != null)
             {
@@ -76,7 +77,6 @@ namespace TalsaRo.Droid.Views
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(Resource.Layout.main);
 
             _mvxMessageTokenShowMessage = Messenger.Subscribe<TextMessage>((msg) => {
                 TextMessageReceived(msg);
