@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Acr.UserDialogs;
 using Google.Android.Material.Tabs;
 using MvvmCross;
 using MvvmCross.Host;
@@ -35,7 +34,6 @@ namespace TalsaRo.Tests
             foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
                 File.Delete(Path.Combine(ExampleApp.DataFolder, name));
             ExampleApp.Start();
-            ((HostUserDialogs)UserDialogs.Instance).Answer = q => "Yes";
         }
 
         static T Shown<T>()
