@@ -24,8 +24,8 @@ using TalsaRo.Droid.Helpers;
 namespace TalsaRo.Droid
 {
     /// <summary>
-    /// The MvvmCross setup: registers the platform services and the SQLite connection factory, copies
-    /// each database missing from the data folder out of the app (first run) and initializes App.
+    /// The MvvmCross setup: registers the platform services (the navigation with its Android presenter) and the SQLite
+    /// connection factory, copies each database missing from the data folder out of the app (first run) and initializes App.
     /// </summary>
     public class Setup
     {

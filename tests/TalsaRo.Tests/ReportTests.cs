@@ -1,15 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Google.Android.Material.Tabs;
 using MvvmCross;
 using MvvmCross.Host;
-using PdfSharpCore.Pdf.Content;
-using PdfSharpCore.Pdf.Content.Objects;
 using PdfSharpCore.Pdf.IO;
 using TalsaRo.Core;
 using TalsaRo.Core.Entities;
@@ -24,7 +19,7 @@ namespace TalsaRo.Tests
 {
     /// <summary>
     /// The PDF reports as the screens export them (the options menu's PDF item of the Droid activity the app shows),
-    /// read back: the pages, and the text of each page through its fonts' ToUnicode maps.
+    /// read back: the pages (PdfSharpCore) and the words (RegisterJobTests.PdfText).
     /// </summary>
     [Collection("App")]
     public class ReportTests
@@ -52,29 +47,7 @@ namespace TalsaRo.Tests
 
         static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
 
-        /// <summary>The pages, and the words the pages show (glyph ids read back through the fonts' ToUnicode maps).</summary>
-        static (int Pages, string Text) Read(string path)
-        {
-            var document = PdfReader.Open(path, PdfDocumentOpenMode.ReadOnly);
-            var text = new StringBuilder();
-            foreach (var page in document.Pages)
-            {
-                Dictionary<int, char> map = null;
-                foreach (var op in ContentReader.ReadContent(page).OfType<COperator>())
-                    if (op.OpCode.Name == "Tf")
-                    {
-                        var unicode = page.Resources.Elements.GetDictionary("/Font").Elements.GetDictionary(((CName)op.Operands[0]).Name).Elements.GetDictionary("/ToUnicode");
-                        map = unicode == null ? null : Regex.Matches(Encoding.Latin1.GetString(unicode.Stream.UnfilteredValue), "<(\\w{4})>\\s*<\\w{4}>\\s*<(\\w{4})>")
-                            .ToDictionary(m => Convert.ToInt32(m.Groups[1].Value, 16), m => (char)Convert.ToInt32(m.Groups[2].Value, 16));
-                    }
-                    else if (op.OpCode.Name == "Tj")
-                    {
-                        var value = ((CString)op.Operands[0]).Value;
-                        text.Append(map == null ? value : new string(value.Chunk(2).Select(g => map[g[0] << 8 | g[1]]).ToArray())).Append(' ');
-                    }
-            }
-            return (document.PageCount, text.ToString());
-        }
+        static (int Pages, string Text) Read(string path) => (PdfReader.Open(path, PdfDocumentOpenMode.ReadOnly).PageCount, RegisterJobTests.PdfText(path) + " ");
 
         [Fact]
         public void PresentationPdfHoldsItsPagesAndTheReportsFigures()
