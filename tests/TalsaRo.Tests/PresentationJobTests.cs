@@ -8,6 +8,7 @@ using Android.Widget;
 using MvvmCross;
 using MvvmCross.Host;
 using TalsaRo.Core;
+using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
@@ -237,6 +238,10 @@ namespace TalsaRo.Tests
             var file = Path.Combine(report.DestinationDirectory, "Presentation1.pdf");
             Assert.Equal("%PDF", File.ReadAllText(file).Substring(0, 4));
             Assert.True(new FileInfo(file).Length > 20000);
+            var text = RegisterJobTests.PdfText(file) + " ";
+            Assert.Contains("Specially Designed For Ravi Kumar", text);
+            Assert.Contains("Total Premium Paid " + Helper.CurrencyFormat(report.TotalPremium), text);
+            Assert.Contains("Total Maturity " + Helper.CurrencyFormat(report.TotalMaturityAmount), text);
             Assert.Equal(Intent.ActionView, AndroidHost.Intents.Last().Action);
 
             File.Delete(file);
