@@ -43,7 +43,7 @@ namespace TalsaRo.Example
                     Console.WriteLine("! " + ex.Message);
                 }
                 // Like a screen, wait while the view model says it is busy with work it started.
-                for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { "IsBusy", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
+                for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { "IsBusy", "Loading", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
                     Thread.Sleep(50);
                 Print();
             }
@@ -61,11 +61,20 @@ namespace TalsaRo.Example
                         ?? throw new ArgumentException("No menu " + id));
                     break;
                 case "set":
-                    var property = Property(vm, w[1]);
-                    property.SetValue(vm, To(property.PropertyType, w.Length > 2 ? w[2] : null));
+                    var (owner, property) = Path(vm, w[1]);
+                    property.SetValue(owner, To(property.PropertyType, w.Length > 2 ? w[2] : null));
                     break;
                 case "run":
-                    var command = (ICommand)Property(vm, w[1]).GetValue(vm);
+                    var (target, name) = (Path(vm, w[1], false).Owner, w[1].Split('.').Last());
+                    var method = Property(target, name, false) == null ? target.GetType().GetMethods().FirstOrDefault(m =>
+                        m.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == (w.Length > 2 ? 1 : 0)) : null;
+                    if (method != null)
+                    {
+                        // A screen's button that calls the view model's method (AddToList, Validate true).
+                        method.Invoke(target, w.Length > 2 ? new[] { To(method.GetParameters()[0].ParameterType, w[2]) } : null);
+                        break;
+                    }
+                    var command = (ICommand)Property(target, name).GetValue(target);
                     var type = command.GetType().IsGenericType ? command.GetType().GetGenericArguments()[0] : typeof(object);
                     object argument = null;
                     if (w.Length > 2)
@@ -107,6 +116,15 @@ namespace TalsaRo.Example
 
         static object Item(object vm, string list, string index)
             => ((IEnumerable)Property(vm, list).GetValue(vm)).Cast<object>().ElementAt(int.Parse(index));
+
+        /// <summary>A property of the screen, or of an object it holds when the name has dots (PolicyDetailViewModel.PlanNo).</summary>
+        static (object Owner, PropertyInfo Property) Path(object vm, string name, bool required = true)
+        {
+            var parts = name.Split('.');
+            foreach (var part in parts.Take(parts.Length - 1))
+                vm = Property(vm, part).GetValue(vm);
+            return (vm, Property(vm, parts.Last(), required));
+        }
 
         static PropertyInfo Property(object vm, string name, bool required = true)
             => vm?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
