@@ -1,32 +1,11 @@
 using Android.App;
-using Android.Runtime;
-using Android.Widget;
-using MvvmCross.Platforms.Android.Binding.Views;
 using TalsaRo.Core.ViewModels;
 
 namespace TalsaRo.Droid.Views
 {
     [Activity(Label = "Agencies")]
-    public class AgencyRegisterActivity : BaseActivity, AbsListView.IOnScrollListener
+    public class AgencyRegisterActivity : PagedRegisterActivity<AgencyRegisterViewModel>
     {
-        private AgencyRegisterViewModel _viewModel;
-        public new AgencyRegisterViewModel ViewModel => _viewModel ?? (_viewModel = (AgencyRegisterViewModel)base.ViewModel);
-
-        protected override void OnViewModelSet()
-        {
-            SetContentView(Resource.Layout.agency_register);
-            FindViewById<MvxListView>(Resource.Id.register_list)?.SetOnScrollListener(this);
-        }
-
-        /// <summary>
-        /// As in the register fragments: the next page is asked for once the last rows show.
-        /// </summary>
-        public void OnScroll(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
-        {
-            if (firstVisibleItem + visibleItemCount >= totalItemCount - 4 && ViewModel.CanLoadMore && !ViewModel.IsBusy)
-                ViewModel.LoadMoreCommand.Execute(visibleItemCount);
-        }
-
-        public void OnScrollStateChanged(AbsListView view, [GeneratedEnum] ScrollState scrollState) { }
+        public AgencyRegisterActivity() : base(Resource.Layout.agency_register) { }
     }
 }

@@ -1,23 +1,9 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using TalsaRo.Core.ViewModels;
 
 namespace TalsaRo.Droid.Views.Calculators
 {
-    public class BackDatingCalculatorResultFragment : MvxFragment
+    public class BackDatingCalculatorResultFragment : BindingFragment<BackDatingCalculatorResultViewModel>
     {
-        public new BackDatingCalculatorResultViewModel ViewModel
-        {
-            get { return (BackDatingCalculatorResultViewModel)base.ViewModel; }
-            set { base.ViewModel = value; }
-        }
-
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.back_dating_calculator_result, null);
-        }
+        public BackDatingCalculatorResultFragment() : base(Resource.Layout.back_dating_calculator_result) { }
     }
 }
