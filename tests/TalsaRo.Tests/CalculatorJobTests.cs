@@ -1,15 +1,5 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
-using MvvmCross;
-using MvvmCross.Host;
 using MvvmCross.Plugin.Messenger;
 using TalsaRo.Core.Messages;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -31,24 +21,6 @@ namespace TalsaRo.Tests
         }
 
         string Told => _heard.OfType<ApplicationExceptionMessage>().LastOrDefault()?.Message;
-
-        static T Menu<T>(int id)
-        {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
-            return Shown<T>();
-        }
-
-        /// <summary>The screen shown once the work its command started on a worker thread is done.</summary>
-        static T Shown<T>() => Until(() => ExampleApp.Current is T t && !Busy(t) ? t : default);
-
-        static T Until<T>(Func<T> get)
-        {
-            for (var i = 0; i < 200 && get() == null; i++)
-                Thread.Sleep(50);
-            return Assert.IsType<T>(get());
-        }
-
-        static bool Busy(object vm) => vm.GetType().GetProperty("IsBusy")?.GetValue(vm) is true;
 
         static T Child<T>(Func<CalculatorResultViewModel, T> child) where T : class
             => Until(() => child(Shown<CalculatorResultViewModel>()) is T c && !Busy(c) ? c : null);

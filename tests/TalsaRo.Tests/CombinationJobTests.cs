@@ -1,15 +1,4 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Threading;
 using System.Windows.Input;
-using Acr.UserDialogs;
-using MvvmCross;
-using TalsaRo.Core;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -22,17 +11,8 @@ namespace TalsaRo.Tests
     {
         public CombinationJobTests()
         {
-            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
-                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
-            ExampleApp.Start();
-            ((HostUserDialogs)UserDialogs.Instance).Answer = q => "Yes";
-        }
-
-        static T Shown<T>()
-        {
-            for (var i = 0; i < 400 && ExampleApp.Current.GetType().GetProperty("IsBusy")?.GetValue(ExampleApp.Current) is true; i++)
-                Thread.Sleep(50);
-            return Assert.IsType<T>(ExampleApp.Current);
+            FreshStart();
+            Answer("Yes");
         }
 
         static T Ready<T>() where T : CombinationViewModel

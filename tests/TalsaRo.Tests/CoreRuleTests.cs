@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using TalsaRo.Core;
-using TalsaRo.Core.Entities;
-using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Services;
-using Xunit;
 using static TalsaRo.Core.Helpers.Xirr;
 
 namespace TalsaRo.Tests

@@ -1,16 +1,5 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using MvvmCross;
 using MvvmCross.Navigation;
-using TalsaRo.Core;
-using TalsaRo.Core.Entities;
 using TalsaRo.Core.Entities.Plans;
-using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {

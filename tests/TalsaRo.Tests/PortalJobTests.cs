@@ -1,21 +1,7 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Text;
-using System.Threading;
-using Acr.UserDialogs;
-using MvvmCross;
-using MvvmCross.Host;
 using MvvmCross.Plugin.Messenger;
-using TalsaRo.Core;
-using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -30,24 +16,13 @@ namespace TalsaRo.Tests
     {
         const string Code = "0765432C", User = "AG0765432C", Otp = "135790", Policy = "861234570";
         readonly List<string> _messages = new List<string>();
-        int _asked;
 
         public PortalJobTests()
         {
             TestEnvironment.StartPortal();
-            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
-                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
-            ExampleApp.Start();
+            FreshStart();
             Answer(Otp);
             Mvx.Resolve<IMvxMessenger>().Subscribe<TextMessage>(m => { lock (_messages) _messages.Add(m.Message); }, MvxReference.Strong);
-        }
-
-        void Answer(string answer) => ((HostUserDialogs)UserDialogs.Instance).Answer = q => { _asked++; return answer; };
-
-        static T Menu<T>(int id)
-        {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
-            return Assert.IsType<T>(ExampleApp.Current);
         }
 
         /// <summary>Waits (typing the OTP into LoginActivity's dialog when it asks) until done.</summary>
@@ -86,8 +61,6 @@ namespace TalsaRo.Tests
             agency.SaveCommand.Execute(null);
         }
 
-        static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
-
         static DataImportNewViewModel Import(int menu)
         {
             var import = Menu<DataImportNewViewModel>(menu);
@@ -105,12 +78,12 @@ namespace TalsaRo.Tests
             var p = Mvx.Resolve<IMiniPolicyService>().FindByPolicyNo(Policy);
             Assert.Equal(("Farida Shaikh", "936", 16, 10, Mode.Mly, 3300m, new DateTime(2025, 2, 1), Code), (p.Name, p.PlanNo, p.Term, p.Ppt, p.Mode, p.Premium, p.Fup, p.Agency));
             Assert.False(string.IsNullOrEmpty(Agency().PortalToken));
-            Assert.Equal(1, _asked);
+            Assert.Equal(1, Asked);
 
             ExampleApp.Navigation.Close(ExampleApp.Current);
             Import(541);
             Assert.Equal("No New Policies Found...", Message());
-            Assert.Equal(1, _asked);
+            Assert.Equal(1, Asked);
         }
 
         [Fact]
@@ -155,7 +128,7 @@ namespace TalsaRo.Tests
             (agency.MobileNo, agency.MPin) = ("9000000002", "4321");
             agency.SetMPinCommand.Execute(null);
             Assert.Equal("MPIN Generated & Agency Saved Successfully", Message());
-            Assert.Equal(2, _asked);
+            Assert.Equal(2, Asked);
             Assert.True(Agency().UseMPin && !string.IsNullOrEmpty(Agency().MPinKey));
             ExampleApp.Navigation.Close(agency);
 
@@ -164,7 +137,7 @@ namespace TalsaRo.Tests
             Mvx.Resolve<IAgencyService>().Save(saved);
             Import(541);
             Assert.Equal("Successfully Saved 1 Policies", Message());
-            Assert.Equal(2, _asked);
+            Assert.Equal(2, Asked);
         }
 
         [Fact]
@@ -187,7 +160,7 @@ namespace TalsaRo.Tests
             Option(Resource.Id.menu_share);
             Assert.Contains("Net Premium Due: ", Logged(mark, "[share] "));
             Option(Resource.Id.menu_print);
-            var pdf = RegisterJobTests.PdfText(Path.Combine(status.DestinationDirectory, "PolicyStatus" + Policy + ".pdf"));
+            var pdf = PdfText(Path.Combine(status.DestinationDirectory, "PolicyStatus" + Policy + ".pdf"));
             Assert.Contains("Holder Name Farida Shaikh", pdf);
         }
 

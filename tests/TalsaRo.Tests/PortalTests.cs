@@ -1,13 +1,8 @@
-using System;
-using System.Threading;
 using System.Threading.Tasks;
 using AngleSharp;
-using TalsaRo.Core;
 using TalsaRo.Core.Exceptions;
-using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Helpers.PortalDownload;
 using TalsaRo.Core.NavigationEntities;
-using Xunit;
 
 namespace TalsaRo.Tests
 {

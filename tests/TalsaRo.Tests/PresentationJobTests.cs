@@ -1,20 +1,7 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Threading;
-using Acr.UserDialogs;
 using Android.Content;
 using Android.Widget;
-using MvvmCross;
-using MvvmCross.Host;
-using TalsaRo.Core;
-using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
 using TalsaRo.Droid.Views;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -29,27 +16,14 @@ namespace TalsaRo.Tests
 
         public PresentationJobTests()
         {
-            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
-                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
-            ExampleApp.Start();
+            FreshStart();
             Answer("Yes");
-        }
-
-        static void Answer(string answer) => ((HostUserDialogs)UserDialogs.Instance).Answer = q => answer;
-
-        static T Shown<T>()
-        {
-            for (var i = 0; i < 600 && new[] { "IsBusy", "IsBusyInMaturity", "IsBusyInHealth", "IsBusyInEarlyDeath", "IsBusyInPermanentDisability", "IsBusyInUnitLink" }
-                .Any(n => ExampleApp.Current.GetType().GetProperty(n)?.GetValue(ExampleApp.Current) is true); i++)
-                Thread.Sleep(50);
-            return Assert.IsType<T>(ExampleApp.Current);
         }
 
         /// <summary>Menu 1; the list shows ten rows, so its scroll listener asks for the first page.</summary>
         static QuotationRegisterViewModel Register()
         {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(1));
-            var register = Shown<QuotationRegisterViewModel>();
+            var register = Menu<QuotationRegisterViewModel>(1);
             ExampleApp.View.FindViewById<AbsListView>(Resource.Id.register_list).Scroll(0, 10, 0);
             Assert.False(register.CanLoadMore);
             return register;
@@ -238,7 +212,7 @@ namespace TalsaRo.Tests
             var file = Path.Combine(report.DestinationDirectory, "Presentation1.pdf");
             Assert.Equal("%PDF", File.ReadAllText(file).Substring(0, 4));
             Assert.True(new FileInfo(file).Length > 20000);
-            var text = RegisterJobTests.PdfText(file) + " ";
+            var text = PdfText(file) + " ";
             Assert.Contains("Specially Designed For Ravi Kumar", text);
             Assert.Contains("Total Premium Paid " + Helper.CurrencyFormat(report.TotalPremium), text);
             Assert.Contains("Total Maturity " + Helper.CurrencyFormat(report.TotalMaturityAmount), text);

@@ -1,21 +1,5 @@
-using System;
-using System.IO;
-using System.IO.Compression;
-using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
-using Acr.UserDialogs;
-using Android.App;
 using Android.Content;
-using MvvmCross;
-using MvvmCross.Host;
-using TalsaRo.Core;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -30,41 +14,8 @@ namespace TalsaRo.Tests
 
         public RegisterJobTests()
         {
-            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
-                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
-            ExampleApp.Start();
+            FreshStart();
             Answer("Yes");
-        }
-
-        static void Answer(string answer) => ((HostUserDialogs)UserDialogs.Instance).Answer = q => answer;
-
-        static T Menu<T>(int id)
-        {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
-            return Shown<T>();
-        }
-
-        static T Shown<T>()
-        {
-            // Like a screen, wait while the view model says it is busy (or loading) with work it started.
-            for (var i = 0; i < 200 && new[] { "IsBusy", "Loading" }.Any(p => ExampleApp.Current.GetType().GetProperty(p)?.GetValue(ExampleApp.Current) is true); i++)
-                Thread.Sleep(50);
-            return Assert.IsType<T>(ExampleApp.Current);
-        }
-
-        /// <summary>The user picks an item of the current screen's options menu.</summary>
-        static void Option(int id) => ((Activity)ExampleApp.View).OnOptionsItemSelected(new HostMenuItem(id));
-
-        /// <summary>The words a PDF shows, read back through its ToUnicode maps (text drawn as glyph ids).</summary>
-        internal static string PdfText(string path)
-        {
-            var streams = Regex.Matches(Encoding.Latin1.GetString(File.ReadAllBytes(path)), "stream\r?\n(.*?)\r?\nendstream", RegexOptions.Singleline).Select(m =>
-            {
-                try { return new StreamReader(new ZLibStream(new MemoryStream(Encoding.Latin1.GetBytes(m.Groups[1].Value)), CompressionMode.Decompress), Encoding.Latin1).ReadToEnd(); }
-                catch (InvalidDataException) { return ""; }
-            }).ToList();
-            var map = streams.SelectMany(s => Regex.Matches(s, "<(\\w{4})><\\w{4}><(\\w{4})>")).GroupBy(m => m.Groups[1].Value).ToDictionary(g => g.Key, g => (char)Convert.ToInt32(g.First().Groups[2].Value, 16));
-            return string.Join(" ", streams.SelectMany(s => Regex.Matches(s, "<(\\w+)> Tj")).Select(m => string.Concat(m.Groups[1].Value.Chunk(4).Select(c => map[new string(c)]))));
         }
 
         /// <summary>The open dialog's save button of the policy register (the policy editor's or the filter's).</summary>

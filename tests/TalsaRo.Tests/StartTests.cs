@@ -1,16 +1,5 @@
-using System;
 using System.Globalization;
-using System.IO;
-using System.Linq;
-using MvvmCross;
-using TalsaRo.Core;
-using TalsaRo.Core.Entities;
-using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Repositories;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
-using TalsaRo.Example;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -18,13 +7,6 @@ namespace TalsaRo.Tests
     [Collection("App")]
     public class StartTests
     {
-        static void FreshStart()
-        {
-            foreach (var name in new[] { Constants.DBNAME, Constants.DBDATANAME })
-                File.Delete(Path.Combine(ExampleApp.DataFolder, name));
-            ExampleApp.Start();
-        }
-
         [Fact]
         public void StartReachesTheHomeMenuWithTheDemosEntries()
         {

@@ -2,12 +2,9 @@
 // where Setting.json and the databases go) is a fresh temp folder and TALSARO_SERVER points every server
 // address at a free port on 127.0.0.1, where StartPortal() starts the portal stand-in (stubs/Portal) in
 // this process the first time a test needs it; it stops when the test run ends.
-using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Threading;
 
 namespace TalsaRo.Tests
 {

@@ -1,24 +1,11 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Widget;
-using MvvmCross;
-using MvvmCross.Host;
-using TalsaRo.Core;
-using TalsaRo.Core.Entities;
-using TalsaRo.Core.Helpers;
-using TalsaRo.Core.Services;
-using TalsaRo.Core.ViewModels;
 using TalsaRo.Droid;
 using TalsaRo.Droid.Views;
 using TalsaRo.Droid.Views.Tools;
-using TalsaRo.Example;
 using Xamarin.Essentials;
-using Xunit;
 
 namespace TalsaRo.Tests
 {
@@ -27,12 +14,6 @@ namespace TalsaRo.Tests
     public class ToolJobTests
     {
         public ToolJobTests() => ExampleApp.Start();
-
-        static T Menu<T>(int id)
-        {
-            ExampleApp.Home.DoMenuCommand.Execute(Mvx.Resolve<IMenuService>().GetById(id));
-            return Assert.IsType<T>(ExampleApp.Current);
-        }
 
         /// <summary>Waits for work a screen started without awaiting it to write its host entry.</summary>
         static string Logged(int from, params string[] starts)
