@@ -34,9 +34,22 @@ namespace TalsaRo.Core.Entities
         public abstract int MinTerm();
         public abstract int MaxTerm(Combination combination);
         public abstract int MaturityAge();
-        public abstract decimal MinPremium(Combination combination);
         public abstract IList<PolicyDetail> Compute(Combination combination);
         public abstract int BenefitStartAge(Combination combination);
+
+        /// <summary>
+        /// Premium with tax of the computed policies at the plan's minimum Sa.
+        /// </summary>
+        public virtual decimal MinPremium(Combination combination)
+        {
+            decimal premium = 0;
+            foreach (var policyDetail in Compute(combination))
+            {
+                policyDetail.Sa = policyDetail.Plan.MinSa(policyDetail);
+                premium += policyDetail.Plan.PremiumWithServiceTax(policyDetail, policyDetail.Doc, policyDetail.Doc, 0);
+            }
+            return premium;
+        }
 
         public virtual int Age(Combination combination, DateTime calculationOn)
         {

@@ -113,20 +113,6 @@ namespace TalsaRo.Core.Entities
         private decimal PremiumWithTax(PolicyDetail policyDetail) => policyDetail.Plan.PremiumWithServiceTax(policyDetail, policyDetail.Doc, policyDetail.Doc, policyDetail.Premium);
 
         /// <summary>
-        /// Premium with tax of the computed policies at the plan's minimum Sa.
-        /// </summary>
-        public override decimal MinPremium(Combination combination)
-        {
-            decimal premium = 0;
-            foreach (var policyDetail in Compute(combination))
-            {
-                policyDetail.Sa = policyDetail.Plan.MinSa(policyDetail);
-                premium += policyDetail.Plan.PremiumWithServiceTax(policyDetail, policyDetail.Doc, policyDetail.Doc, 0);
-            }
-            return premium;
-        }
-
-        /// <summary>
         /// "814" before 1 Feb 2020, otherwise "914".
         /// </summary>
         private IPlan GetPlan(Combination combination)
