@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Input;
 using MvvmCross;
+using MvvmCross.Host;
 using TalsaRo.Core;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
@@ -42,9 +43,13 @@ namespace TalsaRo.Example
                         ex = ex.InnerException;
                     Console.WriteLine("! " + ex.Message);
                 }
-                // Like a screen, wait while the view model says it is busy with work it started.
+                // Like a screen, wait while the view model says it is busy with work it started; between looks, Android's main
+                // thread runs the work posted to it (a list's layout).
                 for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { "IsBusy", "Loading", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
+                {
+                    AndroidHost.RunPosted();
                     Thread.Sleep(50);
+                }
                 Print();
             }
         }

@@ -374,7 +374,11 @@ namespace Android.App
             dialog?.Show();
         }
 
-        public void SetContentView(int layoutResID) => _content = LayoutInflater.Inflate(layoutResID, null);
+        public virtual void SetContentView(int layoutResID) => _content = LayoutInflater.Inflate(layoutResID, null);
+
+        public void SetContentView(View view) => _content = view;
+
+        internal View ContentView => _content;
 
         public T FindViewById<T>(int id) where T : View => Content.FindViewById<T>(id);
 

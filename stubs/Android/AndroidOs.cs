@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 
 namespace Android.OS
 {
@@ -170,6 +171,7 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         private static readonly Dictionary<string, Type> ResourceTypes = new Dictionary<string, Type>();
+        private static readonly Dictionary<(string, int), XDocument> ResourceXml = new Dictionary<(string, int), XDocument>();
 
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
@@ -178,6 +180,23 @@ namespace Android.Content.Res
         {
             var field = ResourceType(char.ToUpperInvariant(defType[0]) + defType.Substring(1))?.GetField(name ?? "");
             return field == null ? 0 : (int)field.GetValue(null);
+        }
+
+        /// <summary>Stand-in: the XML of a layout or menu resource (its field in the app's Resource class, lower-cased as
+        /// aapt names its file), embedded in the app's assembly as Resources/&lt;kind&gt;/&lt;name&gt;.xml; null when absent.</summary>
+        internal XDocument Xml(string kind, int id)
+        {
+            lock (ResourceXml)
+            {
+                if (!ResourceXml.TryGetValue((kind, id), out var xml))
+                {
+                    var type = ResourceType(char.ToUpperInvariant(kind[0]) + kind.Substring(1));
+                    var name = type?.GetFields().FirstOrDefault(f => f.IsLiteral && (int)f.GetValue(null) == id)?.Name.ToLowerInvariant();
+                    using (var stream = name == null ? null : type.Assembly.GetManifestResourceStream($"Resources/{kind}/{name}.xml"))
+                        ResourceXml[(kind, id)] = xml = stream == null ? null : XDocument.Load(stream);
+                }
+                return xml;
+            }
         }
 
         private static Type ResourceType(string kind)

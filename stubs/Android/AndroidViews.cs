@@ -1,11 +1,14 @@
 // Stands in for Android.Views (View, ViewGroup, LayoutInflater, menus, Window) and Android.Views.InputMethods.
-// A view tree is plain objects: FindViewById(id) returns the view of that id below this one, making it (of the asked
-// type) on first ask and keeping it, so later asks get the same object. Click is raised with PerformClick().
+// A view tree is plain objects, made from the layout's XML: FindViewById(id) returns the view of that id below this one,
+// making it (of the asked type) on first ask when the layout has none, and keeping it. Click is raised with PerformClick().
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
+using MvvmCross.Binding.BindingContext;
 using MvvmCross.Host;
 
 namespace Android.Views
@@ -35,10 +38,29 @@ namespace Android.Views
 
         public event EventHandler Click;
 
-        public bool PerformClick()
+        /// <summary>Stand-in: raised when the user changes a value the view shows (a check box ticked), for a two-way binding.</summary>
+        internal event Action<string> ValueChanged;
+
+        public virtual bool PerformClick()
         {
             Click?.Invoke(this, EventArgs.Empty);
             return Click != null;
+        }
+
+        internal void OnValueChanged(string property) => ValueChanged?.Invoke(property);
+
+        /// <summary>Stand-in: the view's own attributes of its layout element, read after its children are made.</summary>
+        internal virtual void Inflated(XElement element)
+        {
+        }
+
+        /// <summary>Stand-in: this view and all below it.</summary>
+        internal IEnumerable<View> ViewTree()
+        {
+            List<View> children;
+            lock (Tree)
+                children = _children.ToList();
+            return new[] { this }.Concat(children.SelectMany(c => c.ViewTree()));
         }
 
         public bool RequestFocus() => IsFocused = true;
@@ -114,18 +136,42 @@ namespace Android.Views
         public void RemoveAllViews() => ClearChildren();
     }
 
+    /// <summary>Makes a layout's views from its XML: each element a view of the stand-in type of that name (else a
+    /// ViewGroup), its android:id the view's Id. With a binding context, the MvxBind attributes bind the views to it.</summary>
     public class LayoutInflater : Java.Lang.Object
     {
+        internal static readonly XNamespace AndroidNamespace = "http://schemas.android.com/apk/res/android";
+        internal static readonly XNamespace AppNamespace = "http://schemas.android.com/apk/res-auto";
+        private static readonly Dictionary<string, Type> ViewTypes = typeof(View).Assembly.GetTypes()
+            .Where(t => typeof(View).IsAssignableFrom(t) && t.GetConstructor(new[] { typeof(Context) }) != null)
+            .GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
         private readonly Context _context;
 
         public LayoutInflater(Context context) => _context = context;
 
-        /// <summary>Makes the layout's root view; its views come on first FindViewById.</summary>
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Inflate(resource, root, attachToRoot, null);
+
+        internal View Inflate(int resource, ViewGroup root, bool attachToRoot, MvxBindingContext binding)
         {
-            var view = new ViewGroup(_context) { LayoutResourceId = resource };
+            var xml = _context.Resources.Xml("layout", resource)?.Root;
+            var view = xml == null ? new ViewGroup(_context) : Make(xml, binding);
+            view.LayoutResourceId = resource;
             if (root != null && attachToRoot)
                 root.AddView(view);
+            return view;
+        }
+
+        private View Make(XElement element, MvxBindingContext binding)
+        {
+            var name = element.Name.LocalName;
+            var view = (View)Activator.CreateInstance(ViewTypes.GetValueOrDefault(name.Substring(name.LastIndexOf('.') + 1), typeof(ViewGroup)), _context);
+            var id = (string)element.Attribute(AndroidNamespace + "id");
+            if (id != null)
+                view.Id = _context.Resources.GetIdentifier(id.Substring(id.IndexOf('/') + 1), "id", null);
+            foreach (var child in element.Elements())
+                view.AddChild(Make(child, binding));
+            view.Inflated(element);
+            binding?.Bind(view, (string)element.Attribute(AppNamespace + "MvxBind"));
             return view;
         }
 
@@ -141,10 +187,21 @@ namespace Android.Views
         int ItemId { get; }
     }
 
-    /// <summary>Notes which menu resources were inflated into a HostMenu; items are picked by id (HostMenuItem).</summary>
+    /// <summary>Notes which menu resources were inflated into a HostMenu, and their items; items are picked by id (HostMenuItem).</summary>
     public class MenuInflater : Java.Lang.Object
     {
-        public void Inflate(int menuRes, IMenu menu) => (menu as HostMenu)?.Inflated.Add(menuRes);
+        public void Inflate(int menuRes, IMenu menu)
+        {
+            if (!(menu is HostMenu host))
+                return;
+            host.Inflated.Add(menuRes);
+            var resources = Android.App.Application.Context.Resources;
+            foreach (var item in resources.Xml("menu", menuRes)?.Root.Descendants("item") ?? Enumerable.Empty<XElement>())
+            {
+                var name = ((string)item.Attribute(LayoutInflater.AndroidNamespace + "id"))?.Split('/').Last();
+                host.Items.Add(new HostMenuItem(resources.GetIdentifier(name, "id", null)) { Name = name, Title = (string)item.Attribute(LayoutInflater.AndroidNamespace + "title") });
+            }
+        }
     }
 
     public enum WindowFeatures

@@ -39,6 +39,35 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>A tap (PerformClick) ticks or unticks it, as on Android.</summary>
+    public class CheckBox : Button
+    {
+        private bool _checked;
+
+        public CheckBox(Context context) : base(context)
+        {
+        }
+
+        public bool Checked
+        {
+            get => _checked;
+            set
+            {
+                if (_checked == value)
+                    return;
+                _checked = value;
+                OnValueChanged(nameof(Checked));
+            }
+        }
+
+        public override bool PerformClick()
+        {
+            Checked = !Checked;
+            base.PerformClick();
+            return true;
+        }
+    }
+
     public class ImageView : View
     {
         public ImageView(Context context) : base(context)
@@ -90,11 +119,39 @@ namespace Android.Widget
         {
         }
 
-        public void SetOnScrollListener(IOnScrollListener l) => _listener = l;
+        /// <summary>Stand-in: the rows a screen shows at once.</summary>
+        public const int VisibleRows = 10;
+        private bool _scrollPosted;
+
+        /// <summary>As on Android, the listener hears at once where the list stands.</summary>
+        public void SetOnScrollListener(IOnScrollListener l)
+        {
+            _listener = l;
+            Scroll(0, Math.Min(ItemCount, VisibleRows), ItemCount);
+        }
 
         /// <summary>Stand-in for the user scrolling the list to show rows first..first+visible of total.</summary>
         public void Scroll(int firstVisibleItem, int visibleItemCount, int totalItemCount)
             => _listener?.OnScroll(this, firstVisibleItem, visibleItemCount, totalItemCount);
+
+        internal virtual int ItemCount => 0;
+
+        /// <summary>After the items change, the next layout tells the listener of the first screenful, once.</summary>
+        internal void ScrollLater()
+        {
+            lock (this)
+            {
+                if (_scrollPosted)
+                    return;
+                _scrollPosted = true;
+            }
+            AndroidHost.Post(() =>
+            {
+                lock (this)
+                    _scrollPosted = false;
+                Scroll(0, Math.Min(ItemCount, VisibleRows), ItemCount);
+            });
+        }
 
         public interface IOnScrollListener
         {
@@ -110,6 +167,8 @@ namespace Android.Widget
         }
 
         public IListAdapter Adapter { get; set; }
+
+        internal override int ItemCount => Adapter?.Count ?? 0;
 
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 

@@ -1,12 +1,15 @@
 // Stands in for MvvmCross binding: MvvmCross.Binding.BindingContext (binding contexts, CreateBindingSet/Bind/For/To/Apply,
-// CreateBinding) and MvvmCross.Platforms.Android.Binding.BindingContext (BindingInflate). Fluent bindings work one way:
-// the target property takes the source property's value now and whenever the data context raises PropertyChanged.
-// Bindings written in layout files are not read.
+// CreateBinding) and MvvmCross.Platforms.Android.Binding.BindingContext (BindingInflate). A binding sets the target's
+// property from the source path now and whenever it changes; a layout's MvxBind ("Target Source; ...") binds its views when
+// BindingInflate (or an Mvx activity's SetContentView) inflates it. Only a check box's Checked writes back to the source.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Globalization;
+using System.Reflection;
+using System.Windows.Input;
 using Android.Content;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
@@ -43,48 +46,99 @@ namespace MvvmCross.Binding.BindingContext
             _bindings.Add(binding);
             binding.Attach(_dataContext);
         }
+
+        /// <summary>Binds the view as its layout's MvxBind says: "Target Source.Path; ...".</summary>
+        internal void Bind(View view, string mvxBind)
+        {
+            foreach (var words in (mvxBind ?? "").Split(';').Select(b => b.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length == 2))
+                Add(new MvxBinding(view, words[0], words[1].Split('.')));
+        }
     }
 
+    /// <summary>The target's property takes the value at the source path of the data context, now and whenever an object
+    /// on the path raises PropertyChanged (text shows it as a string). A view that reports its value changed by the user
+    /// (a check box ticked) writes it back. Click runs the source's command. A name that the target or the source lacks
+    /// leaves the binding idle, as MvvmCross does.</summary>
     internal class MvxBinding
     {
         private readonly object _target;
         private readonly string _targetProperty;
         private readonly string[] _sourcePath;
-        private object _dataContext;
+        private readonly List<INotifyPropertyChanged> _watched = new List<INotifyPropertyChanged>();
+        private object _dataContext, _sourceOwner, _value;
+        private PropertyInfo _sourceProperty;
+        private bool _updating;
 
         public MvxBinding(object target, string targetProperty, string[] sourcePath)
         {
             _target = target;
             _targetProperty = targetProperty;
             _sourcePath = sourcePath;
+            if (target is View view)
+            {
+                if (targetProperty == "Click")
+                    view.Click += (s, e) =>
+                    {
+                        if (_value is ICommand command && command.CanExecute(null))
+                            command.Execute(null);
+                    };
+                view.ValueChanged += WriteBack;
+            }
         }
 
         public void Attach(object dataContext)
         {
-            if (_dataContext is INotifyPropertyChanged old)
-                old.PropertyChanged -= Changed;
             _dataContext = dataContext;
-            if (_dataContext is INotifyPropertyChanged source)
-                source.PropertyChanged += Changed;
             Update();
         }
 
         private void Changed(object sender, PropertyChangedEventArgs e)
         {
-            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == _sourcePath[0])
+            if (string.IsNullOrEmpty(e.PropertyName) || _sourcePath.Contains(e.PropertyName))
                 Update();
         }
 
         private void Update()
         {
-            var value = _dataContext;
-            foreach (var name in _sourcePath)
+            lock (_watched)
             {
-                if (value == null)
-                    return;
-                value = value.GetType().GetProperty(name).GetValue(value);
+                _watched.ForEach(w => w.PropertyChanged -= Changed);
+                _watched.Clear();
+                object value = _dataContext, owner = null;
+                PropertyInfo property = null;
+                foreach (var name in _sourcePath)
+                {
+                    if (value is INotifyPropertyChanged source)
+                    {
+                        source.PropertyChanged += Changed;
+                        _watched.Add(source);
+                    }
+                    owner = value;
+                    property = value?.GetType().GetProperty(name);
+                    if (property == null)
+                        return;
+                    value = property.GetValue(owner);
+                }
+                (_sourceOwner, _sourceProperty, _value) = (owner, property, value);
             }
-            _target.GetType().GetProperty(_targetProperty).SetValue(_target, value);
+            var target = _target.GetType().GetProperty(_targetProperty);
+            if (target == null || !target.CanWrite)
+                return;
+            _updating = true;
+            try
+            {
+                target.SetValue(_target, target.PropertyType == typeof(string) && !(_value is string) ? Convert.ToString(_value, CultureInfo.CurrentCulture) : _value);
+            }
+            finally
+            {
+                _updating = false;
+            }
+        }
+
+        private void WriteBack(string property)
+        {
+            if (property == _targetProperty && !_updating && _sourceProperty?.CanWrite == true)
+                _sourceProperty.SetValue(_sourceOwner, _target.GetType().GetProperty(property).GetValue(_target));
         }
 
         /// <summary>The member names of x => x.A.B: ["A", "B"].</summary>
@@ -191,10 +245,10 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
 {
     public static class MvxBindingContextOwnerExtensions
     {
-        /// <summary>The layout's root view (see LayoutInflater.Inflate), made for the owner's context.</summary>
+        /// <summary>The layout's views (see LayoutInflater.Inflate), made for the owner's context and bound to its binding context.</summary>
         public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot)
             => new LayoutInflater(owner as Context ?? (owner as AndroidX.Fragment.App.Fragment)?.Activity ?? global::Android.App.Application.Context)
-                .Inflate(resourceId, viewGroup, attachToRoot);
+                .Inflate(resourceId, viewGroup, attachToRoot, (MvxBindingContext)(owner.BindingContext ?? (owner.BindingContext = new MvxBindingContext())));
 
         public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup)
             => BindingInflate(owner, resourceId, viewGroup, viewGroup != null);

@@ -2,14 +2,19 @@
 // pager adapter, MvxListView, MvxRecyclerView), Plugin.CurrentActivity and Firebase.Iid, plus AndroidHost: the plain
 // "Android" that starts activities, records intents and lets a host (the example, a test) drive the screens.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
+using System.Windows.Input;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
 using AndroidX.Fragment.App;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
 
@@ -40,6 +45,8 @@ namespace MvvmCross.Host
 
         public static Dialog LastDialog { get; internal set; }
 
+        private static readonly Queue<Action> Posted = new Queue<Action>();
+
         /// <summary>Raised when an activity has finished (the presenter closes its view model).</summary>
         internal static event Action<Activity> ActivityFinished;
 
@@ -52,6 +59,40 @@ namespace MvvmCross.Host
                 Intents.Clear();
             LastDialog = null;
             ActivityFinished = null;
+            lock (Posted)
+                Posted.Clear();
+        }
+
+        /// <summary>Work that Android's main thread does once the current event is handled (a list's layout after its items change).</summary>
+        internal static void Post(Action action)
+        {
+            lock (Posted)
+                Posted.Enqueue(action);
+        }
+
+        /// <summary>The host runs the posted work, as the main thread's loop does between events.</summary>
+        public static void RunPosted()
+        {
+            while (true)
+            {
+                Action action;
+                lock (Posted)
+                {
+                    if (Posted.Count == 0)
+                        return;
+                    action = Posted.Dequeue();
+                }
+                action();
+            }
+        }
+
+        /// <summary>The views the activity shows, a shown dialog's first: its dialog fragments' views, its content, its other fragments' views.</summary>
+        public static IEnumerable<View> Views(Activity activity)
+        {
+            var fragments = (activity as FragmentActivity)?.SupportFragmentManager.Fragments ?? new List<Fragment>();
+            return fragments.OfType<DialogFragment>().Where(f => f.Dialog?.IsShowing == true).Reverse().Select(f => f.View)
+                .Append(activity?.ContentView).Concat(fragments.Select(f => f.View))
+                .Where(v => v != null).SelectMany(v => v.ViewTree()).Distinct();
         }
 
         public static Activity Launch(Intent intent, IMvxViewModel viewModel = null) => Launch(intent, viewModel, null, -1);
@@ -95,13 +136,16 @@ namespace MvvmCross.Host
         public static void DeliverResult(Activity activity, int requestCode, Result resultCode, Intent data)
             => activity.DeliverResult(requestCode, resultCode, data);
 
-        /// <summary>The menu resources the activity inflated in OnCreateOptionsMenu.</summary>
-        public static IList<int> MenusOf(Activity activity) => (activity.OptionsMenu as HostMenu)?.Inflated;
+        /// <summary>The options menu the activity made in OnCreateOptionsMenu.</summary>
+        public static HostMenu MenuOf(Activity activity) => activity.OptionsMenu as HostMenu;
     }
 
     public class HostMenu : IMenu
     {
         public List<int> Inflated { get; } = new List<int>();
+
+        /// <summary>The items of the inflated menus.</summary>
+        public List<HostMenuItem> Items { get; } = new List<HostMenuItem>();
     }
 
     /// <summary>A menu item the user picks: activity.OnOptionsItemSelected(new HostMenuItem(Resource.Id.menu_add)).</summary>
@@ -110,6 +154,11 @@ namespace MvvmCross.Host
         public HostMenuItem(int itemId) => ItemId = itemId;
 
         public int ItemId { get; }
+
+        /// <summary>The item's id name and title in its menu resource.</summary>
+        public string Name { get; set; }
+
+        public string Title { get; set; }
     }
 }
 
@@ -153,6 +202,8 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
             if (ViewModel != null)
                 OnViewModelSet();
         }
+
+        public override void SetContentView(int layoutResID) => SetContentView(this.BindingInflate(layoutResID, null));
     }
 
     public class MvxAppCompatActivity<TViewModel> : MvxAppCompatActivity where TViewModel : class, IMvxViewModel
@@ -233,10 +284,67 @@ namespace MvvmCross.Droid.Support.V4
 
 namespace MvvmCross.Platforms.Android.Binding.Views
 {
+    /// <summary>Shows ItemsSource as rows made from its item template (local:MvxItemTemplate), each bound to its item; a tap
+    /// on a row (PerformItemClick) runs ItemClick with its item. When the items change, the scroll listener hears of it
+    /// once the host's current work is done, as after Android's next layout.</summary>
     public class MvxListView : global::Android.Widget.ListView
     {
+        private readonly List<(View Row, MvxBindingContext Binding)> _rows = new List<(View, MvxBindingContext)>();
+        private IEnumerable _itemsSource;
+
         public MvxListView(Context context) : base(context)
+            => base.ItemClick += (s, e) => ItemClick?.Execute(_itemsSource.Cast<object>().ElementAt(e.Position));
+
+        public int ItemTemplateId { get; set; }
+
+        public new ICommand ItemClick { get; set; }
+
+        public IEnumerable ItemsSource
         {
+            get => _itemsSource;
+            set
+            {
+                if (_itemsSource is INotifyCollectionChanged old)
+                    old.CollectionChanged -= ItemsChanged;
+                _itemsSource = value;
+                if (value is INotifyCollectionChanged items)
+                    items.CollectionChanged += ItemsChanged;
+                ItemsChanged(null, null);
+            }
+        }
+
+        /// <summary>The rows shown, one an item.</summary>
+        public IReadOnlyList<View> Rows
+        {
+            get
+            {
+                lock (_rows)
+                    return _rows.Select(r => r.Row).ToList();
+            }
+        }
+
+        internal override int ItemCount => _itemsSource?.Cast<object>().Count() ?? 0;
+
+        internal override void Inflated(XElement element)
+        {
+            var template = ((string)element.Attribute(LayoutInflater.AppNamespace + "MvxItemTemplate"))?.Split('/').Last();
+            if (template != null)
+                ItemTemplateId = Context.Resources.GetIdentifier(template, "layout", null);
+        }
+
+        private void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            lock (_rows)
+            {
+                _rows.ForEach(r => r.Binding.DataContext = null);
+                _rows.Clear();
+                foreach (var item in _itemsSource?.Cast<object>().ToList() ?? new List<object>())
+                {
+                    var binding = new MvxBindingContext { DataContext = item };
+                    _rows.Add((new LayoutInflater(Context).Inflate(ItemTemplateId, null, false, binding), binding));
+                }
+            }
+            ScrollLater();
         }
     }
 }

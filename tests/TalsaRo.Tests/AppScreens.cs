@@ -52,9 +52,16 @@ namespace TalsaRo.Tests
 
         public static T Until<T>(Func<T> get)
         {
-            for (var i = 0; i < 600 && get() == null; i++)
+            // Like Android's main thread, run the work posted since (a list's layout) between looks.
+            for (var i = 0; i < 600 && Posted(get) == null; i++)
                 Thread.Sleep(50);
             return Assert.IsType<T>(get());
+        }
+
+        static T Posted<T>(Func<T> get)
+        {
+            AndroidHost.RunPosted();
+            return get();
         }
 
         public static bool Busy(object vm) => BusyFlags.Any(n => vm.GetType().GetProperty(n)?.GetValue(vm) is true);

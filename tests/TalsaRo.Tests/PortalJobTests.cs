@@ -122,7 +122,6 @@ namespace TalsaRo.Tests
         {
             AddAgency();
             var register = Menu<AgencyRegisterViewModel>(MenuService.AGENCY);
-            register.LoadMoreCommand.Execute(20);
             register.DoItemSelectCommand.Execute(Assert.Single(register.Items));
             var agency = Assert.IsType<AgencyViewModel>(ExampleApp.Current);
             (agency.MobileNo, agency.MPin) = ("9000000002", "4321");
@@ -191,7 +190,6 @@ namespace TalsaRo.Tests
             Mvx.Resolve<IAgencyService>().Save(new Agency { Name = "Ramesh Kulkarni", AgencyCode = "0123456K", UserName = "0123456K", Password = "Old@Pass1", InUse = true });
             Mvx.Resolve<IMiniPolicyService>().Save(new MiniPolicy { PolicyNo = "851234568", Name = "K Joshi", Agency = "0123456K", InUse = true });
             var register = Menu<MiniPolicyRegisterViewModel>(4);
-            register.LoadMoreCommand.Execute(20);
             register.Items.Single(i => i.MiniPolicy.PolicyNo == "851234568").Selected = true;
             var mark = HostLog.Entries.Count;
             register.DownloadPolicyCommand.Execute(null);

@@ -20,11 +20,10 @@ namespace TalsaRo.Tests
             Answer("Yes");
         }
 
-        /// <summary>Menu 1; the list shows ten rows, so its scroll listener asks for the first page.</summary>
+        /// <summary>Menu 1; its list's scroll listener asks for the first page as it shows.</summary>
         static QuotationRegisterViewModel Register()
         {
             var register = Menu<QuotationRegisterViewModel>(1);
-            ExampleApp.View.FindViewById<AbsListView>(Resource.Id.register_list).Scroll(0, 10, 0);
             Assert.False(register.CanLoadMore);
             return register;
         }

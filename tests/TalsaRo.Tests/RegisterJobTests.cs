@@ -143,7 +143,6 @@ namespace TalsaRo.Tests
             var entry = Shown<QuotationViewModel>();
             entry.HolderNameSearchCommand.Execute(null);
             var pick = Shown<ProspectiveClientRegisterViewModel>();
-            pick.LoadMoreCommand.Execute(20);
             pick.DoItemSelectCommand.Execute(pick.Items.Single());
             Assert.Same(entry, ExampleApp.Current);
             Assert.Equal(("Ramesh Kumar", "12/05/1980"), (entry.HolderName, entry.HolderDob));
@@ -437,7 +436,6 @@ namespace TalsaRo.Tests
         {
             Signature("Agent Ravi");
             var sms = Menu<PromotionalSmsRegisterViewModel>(MenuService.PROMOTIONAL_SMS);
-            sms.LoadMoreCommand.Execute(10);
             Assert.Equal(8, sms.Items.Count);
             sms.SearchValue = "4 times";
             var pick = Assert.Single(sms.Items);

@@ -172,7 +172,6 @@ namespace TalsaRo.Tests
                 "760000002\tVijay Rao\t03/11/1982\tRao\t15/07/2019\t914\t21\t21\tH\t300000\t7420.50\tAG01\t951\t15/01/2025\tL\t\t"));
             Assert.IsType<HomeViewModel>(ExampleApp.Current);
             var register = Menu<MiniPolicyRegisterViewModel>(4);
-            register.LoadMoreCommand.Execute(100); // as the list view loads when it shows
             var p = register.Items.Select(i => i.MiniPolicy).Single(m => m.PolicyNo == "760000002");
             Assert.Equal(("Vijay Rao", "914", Mode.Hly, 7420.50m, new DateTime(2025, 1, 15), PolicyStatus.Lapsed),
                 (p.Name, p.PlanNo, p.Mode, p.Premium, p.Fup, p.PolicyStatus));
