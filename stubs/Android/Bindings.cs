@@ -57,8 +57,8 @@ namespace MvvmCross.Binding.BindingContext
 
     /// <summary>The target's property takes the value at the source path of the data context, now and whenever an object
     /// on the path raises PropertyChanged (text shows it as a string). A view that reports its value changed by the user
-    /// (a check box ticked) writes it back. Click runs the source's command. A name that the target or the source lacks
-    /// leaves the binding idle, as MvvmCross does.</summary>
+    /// (a check box ticked) writes it back. Click runs the source's command. A name that the target or the source lacks, or
+    /// a source that throws, leaves the binding idle, as MvvmCross does.</summary>
     internal class MvxBinding
     {
         private readonly object _target;
@@ -117,7 +117,14 @@ namespace MvvmCross.Binding.BindingContext
                     property = value?.GetType().GetProperty(name);
                     if (property == null)
                         return;
-                    value = property.GetValue(owner);
+                    try
+                    {
+                        value = property.GetValue(owner);
+                    }
+                    catch (TargetInvocationException)
+                    {
+                        return;
+                    }
                 }
                 (_sourceOwner, _sourceProperty, _value) = (owner, property, value);
             }
