@@ -65,7 +65,7 @@ namespace MvvmCross.Plugin.File
     {
         private readonly string _root;
 
-        public MvxFileStore(string root = null) => _root = root ?? Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public MvxFileStore(string root = null) => _root = root ?? Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 
         public string NativePath(string path) => Path.Combine(_root, path);
 
