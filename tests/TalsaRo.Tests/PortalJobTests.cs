@@ -126,8 +126,10 @@ namespace TalsaRo.Tests
             register.DoItemSelectCommand.Execute(Assert.Single(register.Items));
             var agency = Assert.IsType<AgencyViewModel>(ExampleApp.Current);
             (agency.MobileNo, agency.MPin) = ("9000000002", "4321");
+            var mark = HostLog.Entries.Count;
             agency.SetMPinCommand.Execute(null);
             Assert.Equal("MPIN Generated & Agency Saved Successfully", Message());
+            WaitFor(() => Logged(mark, "[snackbar]") == "[snackbar] MPIN Generated & Agency Saved Successfully [Ok]");
             Assert.Equal(2, Asked);
             Assert.True(Agency().UseMPin && !string.IsNullOrEmpty(Agency().MPinKey));
             ExampleApp.Navigation.Close(agency);

@@ -427,8 +427,8 @@ namespace TalsaRo.Tests
             Assert.Equal("Dinesh Shah", Assert.Single(birthdays.Items).Name);
 
             birthdays.DoItemSelectCommand.Execute(birthdays.Items[0]);
-            birthdays.ShowSummarizedMessage = true;
-            birthdays.ShareMessage();
+            var wish = ((Droid.Views.BirthdayReportActivity)ExampleApp.View).SupportFragmentManager.Fragments.OfType<Droid.Views.BirthdayWishFragment>().Single();
+            wish.View.FindViewById<Android.Widget.Button>(Resource.Id.share_button).PerformClick();
             Assert.Equal("Wishing you a day that is as special in every way as you are. Happy Birthday!!! - Agent Ravi", Shared());
         }
 

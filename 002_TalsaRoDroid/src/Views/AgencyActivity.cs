@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using Google.Android.Material.Snackbar;
 using MvvmCross.Plugin.Messenger;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Messages;
@@ -13,6 +14,7 @@ namespace TalsaRo.Droid.Views
     {
         private AgencyViewModel _viewModel;
         private MvxSubscriptionToken _loginToken;
+        private MvxSubscriptionToken _showSnackBar;
         public new AgencyViewModel ViewModel => _viewModel ?? (_viewModel = (AgencyViewModel)base.ViewModel);
 
         protected override void OnViewModelSet()
@@ -27,6 +29,12 @@ namespace TalsaRo.Droid.Views
                 intent.PutExtra("LoginId", msg.LoginId);
                 intent.PutExtra("Password", msg.Password);
                 StartActivityForResult(intent, 1);
+            });
+            // The view model's messages (the MPIN set-up's result) show in a snackbar.
+            _showSnackBar = Messenger.Subscribe<TextMessage>(msg =>
+            {
+                if (msg.Sender == ViewModel)
+                    Snackbar.Make(FindViewById(Android.Resource.Id.Content), msg.Message, Snackbar.LengthIndefinite).SetAction("Ok", view => { }).Show();
             });
         }
 
