@@ -100,7 +100,7 @@ namespace TalsaRo.Core.Repositories
 			builder.AppendLine("  Join Member On Person.Id = Member.Id ");
 			// The base query already has a Where clause, so FindAll joins any extra filter with
 			// And.
-			builder.AppendLine(" Where Combination.CombinationPlanId = 1");
+			builder.AppendLine(" Where Combination.CombinationId = 1");
 
 			return builder.ToString();
 		}
