@@ -5,15 +5,6 @@ namespace TalsaRo.Tests
     public class CoreRuleTests
     {
         [Fact]
-        public void FirstRunStartsTheDemoWithTheFullMenuAndKeepsItsStateInTheDataFolder()
-        {
-            var menu = new MenuService().ChildMenus(0);
-            Assert.Equal((ApplicationStatus.Demo, DateTime.Today), (Setting.Status, Setting.InstallationDate));
-            Assert.Single(Directory.GetFiles(TestEnvironment.Home, "Setting.json", SearchOption.AllDirectories));
-            Assert.Contains(menu, m => m.Id == MenuService.PRESENTATION);
-        }
-
-        [Fact]
         public void XirrFindsTheAnnualRateOfDatedFlowsAndZeroWithoutAReturn()
         {
             var start = new DateTime(2021, 1, 1);

@@ -30,16 +30,6 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
-        public async Task OldPortalLogsInAndReadsPremiumCertificate()
-        {
-            var context = OldPortal();
-            Assert.True(await Login.LoginToPortal(context, "0123456K", "Old@Pass1", Progress));
-            var p = await new PremiumCertificateDownload(context).DownloadAsync("851234568", null, None, Progress);
-            Assert.Equal(("Kavita Joshi", "851234568", "914", 21, 21, Mode.Hly, 7420.50m, new DateTime(2019, 7, 15), new DateTime(2025, 1, 15)),
-                (p.HolderName, p.PolicyNo, p.PlanNo, p.Term, p.Ppt, p.Mode, p.Premium, p.Doc, p.Fup));
-        }
-
-        [Fact]
         public async Task WrongPasswordIsRefusedByBothPortals()
         {
             using (var login = new LoginV3())

@@ -10,21 +10,20 @@ namespace TalsaRo.Tests
 {
     static class TestEnvironment
     {
-        public static string Home { get; private set; }
         public static int Port { get; private set; }
         static readonly Lazy<bool> Portal = new Lazy<bool>(Start);
 
         [ModuleInitializer]
         internal static void Init()
         {
-            Home = Directory.CreateTempSubdirectory("talsaro-tests-").FullName;
-            Environment.SetEnvironmentVariable("HOME", Home);
+            var home = Directory.CreateTempSubdirectory("talsaro-tests-").FullName;
+            Environment.SetEnvironmentVariable("HOME", home);
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             Port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             Environment.SetEnvironmentVariable("TALSARO_SERVER", "127.0.0.1:" + Port);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Home, true); } catch (IOException) { } };
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(home, true); } catch (IOException) { } };
         }
 
         public static void StartPortal() => _ = Portal.Value;
