@@ -1,16 +1,7 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
-
 namespace TalsaRo.Droid.Views
 {
-    public class PremiumDueOverdueFragment : MvxFragment
+    public class PremiumDueOverdueFragment : BindingFragment
     {
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.premium_due_overdue, null);
-        }
+        public PremiumDueOverdueFragment() : base(Resource.Layout.premium_due_overdue) { }
     }
 }

@@ -1,16 +1,7 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
-
 namespace TalsaRo.Droid.Views
 {
-    public class PremiumDuePreviousMonthFragment : MvxFragment
+    public class PremiumDuePreviousMonthFragment : BindingFragment
     {
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.premium_due_previous_month, null);
-        }
+        public PremiumDuePreviousMonthFragment() : base(Resource.Layout.premium_due_previous_month) { }
     }
 }

@@ -1,16 +1,7 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
-
 namespace TalsaRo.Droid.Views
 {
-    public class QuotationReportCashFlowWithoutSurrenderFragment : MvxFragment
+    public class QuotationReportCashFlowWithoutSurrenderFragment : BindingFragment
     {
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.quotation_report_cash_flow, null);
-        }
+        public QuotationReportCashFlowWithoutSurrenderFragment() : base(Resource.Layout.quotation_report_cash_flow) { }
     }
 }

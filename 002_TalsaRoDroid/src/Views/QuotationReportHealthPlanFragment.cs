@@ -1,16 +1,7 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
-
 namespace TalsaRo.Droid.Views
 {
-    public class QuotationReportHealthPlanFragment : MvxFragment
+    public class QuotationReportHealthPlanFragment : BindingFragment
     {
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.quotation_report_health_plan, null);
-        }
+        public QuotationReportHealthPlanFragment() : base(Resource.Layout.quotation_report_health_plan) { }
     }
 }

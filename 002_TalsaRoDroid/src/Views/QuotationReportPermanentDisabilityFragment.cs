@@ -1,16 +1,7 @@
-using Android.OS;
-using Android.Views;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
-
 namespace TalsaRo.Droid.Views
 {
-    public class QuotationReportPermanentDisabilityFragment : MvxFragment
+    public class QuotationReportPermanentDisabilityFragment : BindingFragment
     {
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            base.OnCreateView(inflater, container, savedInstanceState);
-            return this.BindingInflate(Resource.Layout.quotation_report_permanent_disability, null);
-        }
+        public QuotationReportPermanentDisabilityFragment() : base(Resource.Layout.quotation_report_permanent_disability) { }
     }
 }
