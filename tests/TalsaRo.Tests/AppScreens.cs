@@ -17,6 +17,9 @@ using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
+using Android.Widget;
+using MvvmCross.Platforms.Android.Binding.Views;
+using TalsaRo.Droid;
 
 namespace TalsaRo.Tests
 {
@@ -68,6 +71,15 @@ namespace TalsaRo.Tests
 
         /// <summary>The user picks an item of the current screen's options menu.</summary>
         public static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
+
+        /// <summary>The user taps the check box on each row of the current screen's list of items that shows a matching item.</summary>
+        public static void Tick<T>(IList<T> items, Func<T, bool> which)
+        {
+            var list = AndroidHost.Views(ExampleApp.View).OfType<MvxListView>().Single(l => l.ItemsSource == items);
+            for (var i = 0; i < items.Count; i++)
+                if (which(items[i]))
+                    list.Rows[i].FindViewById<CheckBox>(Resource.Id.chkSelected).PerformClick();
+        }
 
         /// <summary>The words a PDF shows, read back through its ToUnicode maps (text drawn as glyph ids).</summary>
         public static string PdfText(string path)

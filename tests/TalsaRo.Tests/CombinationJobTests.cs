@@ -98,7 +98,7 @@ namespace TalsaRo.Tests
 
             register.MultiPlanReportCommand.Execute(null);
             Assert.Same(register, ExampleApp.Current);
-            item.Selected = true;
+            Tick(register.Items, i => true);
             register.MultiPlanReportCommand.Execute(null);
             ExampleApp.Navigation.Close(Shown<QuotationReportSettingViewModel>()).Wait();
             register.DeleteCommand.Execute(null);
@@ -117,7 +117,7 @@ namespace TalsaRo.Tests
             var plan = DesignAndSave(menu).Combination.CombinationPlan;
             ExampleApp.Navigation.Close(Shown<CombinationReportViewModel>()).Wait();
             var register = Shown<CombinationRegisterViewModel>();
-            register.Items.Single().Selected = true;
+            Tick(register.Items, i => true);
             register.ReportCommand.Execute(null);
             var report = Shown<CombinationReportViewModel>();
 
@@ -160,7 +160,7 @@ namespace TalsaRo.Tests
             Assert.Equal(new[] { 917, 914 }, vm.Combination.Plans.Select(x => x.Plan.Id));
             Assert.Equal(600000, vm.Combination.Plans[1].Sa);
             Assert.True(vm.Combination.Plans[1].Premium > 0);
-            vm.PlanDetails[0].Selected = true;
+            Tick(vm.PlanDetails, x => x.PolicyDetail.Plan.Id == 917);
             vm.DeletePolicyCommand.Execute(null);
             Assert.Equal(914, Assert.Single(vm.Combination.Plans).Plan.Id);
 

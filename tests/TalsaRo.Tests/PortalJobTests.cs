@@ -190,7 +190,7 @@ namespace TalsaRo.Tests
             Mvx.Resolve<IAgencyService>().Save(new Agency { Name = "Ramesh Kulkarni", AgencyCode = "0123456K", UserName = "0123456K", Password = "Old@Pass1", InUse = true });
             Mvx.Resolve<IMiniPolicyService>().Save(new MiniPolicy { PolicyNo = "851234568", Name = "K Joshi", Agency = "0123456K", InUse = true });
             var register = Menu<MiniPolicyRegisterViewModel>(4);
-            register.Items.Single(i => i.MiniPolicy.PolicyNo == "851234568").Selected = true;
+            Tick(register.Items, i => i.MiniPolicy.PolicyNo == "851234568");
             var mark = HostLog.Entries.Count;
             register.DownloadPolicyCommand.Execute(null);
             WaitFor(() => Logged(mark, "[alert]") != null);

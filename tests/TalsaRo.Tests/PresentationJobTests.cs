@@ -77,19 +77,18 @@ namespace TalsaRo.Tests
             Assert.Equal("Asha Rao", Assert.Single(register.Items).Quotation.PolicyMember.Name);
             register.SearchValue = "";
 
-            foreach (var item in register.Items)
-                item.Selected = true;
+            Tick(register.Items, i => true);
             register.ReportCommand.Execute(null);
             Assert.Equal("[alert] : Please select only one Presentation", HostLog.Entries.Last());
             Answer("No");
             register.DeleteCommand.Execute(null);
             Assert.Equal(2, register.Items.Count);
-            register.Items[1].Selected = false;
+            Tick(register.Items, i => i.Quotation.No == 1);
             Answer("Yes");
             register.DeleteCommand.Execute(null);
             Assert.Equal(1, Assert.Single(register.Items).Quotation.No);
 
-            register.Items[0].Selected = true;
+            Tick(register.Items, i => true);
             register.ReportCommand.Execute(null);
             var report = Shown<QuotationReportViewModel>();
             Assert.Equal((1, "Ravi Kumar", 500000L), (report.No, report.Holder.Name, report.CoverPageTotalSa));
@@ -124,7 +123,7 @@ namespace TalsaRo.Tests
             Assert.Equal((2, 800000L), (quotation.PolicyDetailRecords.Count, quotation.TotalSa));
 
             // Two copies of the 814 row with term (and PPT) one and two years longer.
-            quotation.PolicyDetailRecords[0].Selected = true;
+            Tick(quotation.PolicyDetailRecords, r => r.PlanNo == "814");
             quotation.NoOfRows = "2";
             quotation.IncrementBy = "1";
             quotation.SelectedCopyTypeRecord = quotation.Options.Single(o => o.Id == CopyType.IncreaseTerm);
@@ -133,7 +132,7 @@ namespace TalsaRo.Tests
             Assert.Equal(new[] { "814 21/21", "833 20/17", "814 22/22", "814 23/23" }, quotation.PolicyDetailRecords.Select(r => $"{r.PlanNo} {r.Term}/{r.Ppt}"));
             Assert.Equal(2000000, quotation.TotalSa);
 
-            quotation.PolicyDetailRecords[3].Selected = true;
+            Tick(quotation.PolicyDetailRecords, r => r.Term == 23);
             quotation.DeletePolicyCommand.Execute(null);
             Assert.Equal((3, 1400000L), (quotation.PolicyDetailRecords.Count, quotation.TotalSa));
             Assert.Equal(quotation.PolicyDetailRecords.Sum(r => r.PremiumWithTax), quotation.TotalAnnualPremium);
@@ -189,10 +188,9 @@ namespace TalsaRo.Tests
             // Settings: commission and early death on, maturity breakup off; the next report follows them.
             register.DisplaySettingCommand.Execute(null);
             var settings = Shown<QuotationReportSettingViewModel>();
-            foreach (var section in settings.Reports)
-                section.Selected = section.Id == 5 || section.Id == 8 || (section.Id != 1 && section.Selected);
+            Tick(settings.Reports, s => (s.Id == 1 && s.Selected) || ((s.Id == 5 || s.Id == 8) && !s.Selected));
             settings.SaveCommand.Execute(null);
-            register.Items[0].Selected = true;
+            Tick(register.Items, i => true);
             register.ReportCommand.Execute(null);
             report = Shown<QuotationReportViewModel>();
             Assert.Null(report.MaturityBreakups);

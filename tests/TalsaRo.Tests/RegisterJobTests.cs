@@ -125,11 +125,11 @@ namespace TalsaRo.Tests
             Assert.Equal(("9000000001", ContactType.Mobile, true), (saved.Contacts.Single().No, saved.Contacts.Single().ContactType, saved.Contacts.Single().DefaultForContactType));
             Assert.Equal((new DateTime(2005, 2, 1), DateTime.Today.AddYears(-40)), (saved.WeddingDate, saved.Dob));
 
-            AddClient("Suresh Patil", "01/01/1990");
+            register = AddClient("Suresh Patil", "01/01/1990");
             register.SearchValue = "sures";
             Assert.Equal("Suresh Patil", Assert.Single(register.Items).ProspectiveClient.Name);
             register.SearchValue = "";
-            register.Items.First(i => i.ProspectiveClient.Name == "Suresh Patil").Selected = true;
+            Tick(register.Items, i => i.ProspectiveClient.Name == "Suresh Patil");
             register.DeleteCommand.Execute(null);
             Assert.Equal("Ramesh Kumar", Assert.Single(register.Items).ProspectiveClient.Name);
         }
@@ -201,7 +201,7 @@ namespace TalsaRo.Tests
             agency.SaveCommand.Execute(null);
             Assert.Equal(new[] { "0123456A", "7777777B" }, register.Items.Select(i => i.Agency.AgencyCode).OrderBy(c => c));
 
-            register.Items.Single(i => i.Agency.Name == "Pune Agency").Selected = true;
+            Tick(register.Items, i => i.Agency.Name == "Pune Agency");
             register.DeleteCommand.Execute(null);
             Assert.Equal("Other Agency", Assert.Single(register.Items).Agency.Name);
         }
@@ -253,7 +253,7 @@ namespace TalsaRo.Tests
             register.Inforce = register.Surrendered = true;
             Customize();
 
-            register.Items.Single(i => i.MiniPolicy.PolicyNo == "111111111").Selected = true;
+            Tick(register.Items, i => i.MiniPolicy.PolicyNo == "111111111");
             Answer("No");
             register.DeleteCommand.Execute(null);
             Assert.Equal(3, register.Items.Count);
@@ -274,8 +274,7 @@ namespace TalsaRo.Tests
             Assert.Same(register, ExampleApp.Current);
             Assert.Contains("[alert] : Please select atleast one policy", HostLog.Entries);
 
-            foreach (var item in register.Items)
-                item.Selected = true;
+            Tick(register.Items, i => true);
             register.FamilySearchCommand.Execute(null);
             var family = Shown<FamilyRegisterViewModel>();
             family.SearchValue = "Joshi Family";
