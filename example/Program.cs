@@ -6,9 +6,15 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Input;
+using Android.App;
+using Android.Views;
+using Android.Widget;
 using MvvmCross;
 using MvvmCross.Host;
+using MvvmCross.Platforms.Android.Binding.Views;
+using MvvmCross.Platforms.Android.Views;
 using TalsaRo.Core;
+using TalsaRo.Core.Entities;
 using TalsaRo.Core.Services;
 using TalsaRo.Core.ViewModels;
 
@@ -16,7 +22,8 @@ namespace TalsaRo.Example
 {
     /// <summary>
     /// Shows the current screen as text and takes lines: menu &lt;id&gt;, set &lt;property&gt; &lt;value&gt;,
-    /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, back, quit.
+    /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, option &lt;item id&gt;, click &lt;view id&gt;,
+    /// check &lt;list&gt; &lt;index&gt;, back, quit.
     /// </summary>
     public static class Program
     {
@@ -32,6 +39,7 @@ namespace TalsaRo.Example
                     continue;
                 if (words[0] == "quit")
                     break;
+                var started = ExampleApp.Current;
                 try
                 {
                     if (!Do(words))
@@ -43,9 +51,11 @@ namespace TalsaRo.Example
                         ex = ex.InnerException;
                     Console.WriteLine("! " + ex.Message);
                 }
-                // Like a screen, wait while the view model says it is busy with work it started; between looks, Android's main
-                // thread runs the work posted to it (a list's layout).
-                for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { "IsBusy", "Loading", "ProgressVisible" }.Any(n => Property(ExampleApp.Current, n, false)?.GetValue(ExampleApp.Current) is true)); i++)
+                // Like a screen, wait while the view model says it is busy with work it started, and while the one the line
+                // started on is (its job may close it and open the next screen); between looks, Android's main thread runs the
+                // work posted to it (a list's layout).
+                for (var i = 0; i < 1200 && (i == 0 || ExampleLogin.LoggingIn() || new[] { started, ExampleApp.Current }.Any(m => m != null && Properties(m)
+                    .Any(p => (p.Name.StartsWith("IsBusy") || p.Name == "Loading" || p.Name == "ProgressVisible") && p.GetValue(m) is true))); i++)
                 {
                     AndroidHost.RunPosted();
                     Thread.Sleep(50);
@@ -60,14 +70,21 @@ namespace TalsaRo.Example
             switch (w[0])
             {
                 case "menu":
+                    // An item the menu shows: at its current level, else tapped through the parents shown from the top.
                     var id = int.Parse(w[1]);
                     var home = ExampleApp.Home;
-                    home.DoMenuCommand.Execute(home.Items.FirstOrDefault(m => m.Id == id) ?? Mvx.Resolve<IMenuService>().GetById(id)
-                        ?? throw new ArgumentException("No menu " + id));
+                    foreach (var m in MenuPath(home.Items, id) ?? MenuPath(Mvx.Resolve<IMenuService>().ChildMenus(0), id) ?? throw new ArgumentException("No menu " + id))
+                        home.DoMenuCommand.Execute(m);
                     break;
                 case "set":
                     var (owner, property) = Path(vm, w[1]);
-                    property.SetValue(owner, To(property.PropertyType, w.Length > 2 ? w[2] : null));
+                    var text = w.Length > 2 ? w[2] : null;
+                    // A spinner's choice is an item of the part's list of that type, by its caption or its index.
+                    property.SetValue(owner, Simple(property.PropertyType) || text == null ? To(property.PropertyType, text) : Properties(owner)
+                        .Where(p => typeof(IEnumerable<>).MakeGenericType(property.PropertyType).IsAssignableFrom(p.PropertyType))
+                        .SelectMany(p => ((IEnumerable)p.GetValue(owner)).Cast<object>().ToList()).Select((x, i) => (x, i))
+                        .FirstOrDefault(c => c.i.ToString() == text || Properties(c.x).Any(p => p.PropertyType == typeof(string) && (string)p.GetValue(c.x) == text)).x
+                        ?? throw new ArgumentException("No " + text + " in a list of " + property.PropertyType.Name));
                     break;
                 case "run":
                     var (target, name) = (Path(vm, w[1], false).Owner, w[1].Split('.').Last());
@@ -87,7 +104,27 @@ namespace TalsaRo.Example
                     command.Execute(argument);
                     break;
                 case "select":
-                    Select(vm, Item(vm, w[1], w[2]));
+                    // A plain activity's list (the file selector) is tapped on its row.
+                    if (Plain != null)
+                        ((ListView)ViewById(Plain, w[1])).PerformItemClick(int.Parse(w[2]));
+                    else
+                        Select(Path(vm, w[1]).Owner, Item(vm, w[1], w[2]));
+                    break;
+                case "option":
+                    var activity = AndroidHost.Current;
+                    activity.OnOptionsItemSelected(AndroidHost.MenuOf(activity)?.Items.FirstOrDefault(m => m.Name == w[1]) ?? throw new ArgumentException("No option " + w[1]));
+                    break;
+                case "click":
+                    ViewById(AndroidHost.Current, w[1]).PerformClick();
+                    break;
+                case "check":
+                    // The row's check box, in the list view that shows the screen's list.
+                    var (holder, list) = Path(vm, w[1]);
+                    var row = AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == list.GetValue(holder))?.Rows[int.Parse(w[2])]
+                        ?? throw new ArgumentException("No list view shows " + w[1]);
+                    // The stand-in keeps a view's tree to itself (View.ViewTree is internal).
+                    ((IEnumerable<View>)typeof(View).GetMethod("ViewTree", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row, null))
+                        .OfType<CheckBox>().First().PerformClick();
                     break;
                 case "back":
                     // The screen's own back (HomeView's goes up the menu tree, and out of the app at the top).
@@ -97,7 +134,7 @@ namespace TalsaRo.Example
                         ExampleApp.Navigation.Close(vm).Wait();
                     return ExampleApp.Current != null;
                 default:
-                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | back | quit");
+                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id> | check <list> <index> | back | quit");
                     break;
             }
             return true;
@@ -120,7 +157,27 @@ namespace TalsaRo.Example
         }
 
         static object Item(object vm, string list, string index)
-            => ((IEnumerable)Property(vm, list).GetValue(vm)).Cast<object>().ElementAt(int.Parse(index));
+        {
+            var (owner, property) = Path(vm, list);
+            return ((IEnumerable)property.GetValue(owner)).Cast<object>().ElementAt(int.Parse(index));
+        }
+
+        /// <summary>The menu items tapped to reach id from the items shown, or null.</summary>
+        static List<Menu> MenuPath(IEnumerable<Menu> shown, int id)
+            => shown.Select(m => m.Id == id ? new List<Menu> { m } : MenuPath(Mvx.Resolve<IMenuService>().ChildMenus(m.Id), id)?.Prepend(m).ToList())
+                .FirstOrDefault(p => p != null);
+
+        /// <summary>The view of that id (a name in the app's Resource.Id) that the activity, or the dialog it shows, shows.</summary>
+        static View ViewById(Activity activity, string name)
+        {
+            var id = Application.Context.Resources.GetIdentifier(name, "id", null);
+            return AndroidHost.Views(activity).FirstOrDefault(v => id != 0 && v.Id == id) ?? throw new ArgumentException("No view " + name);
+        }
+
+        /// <summary>The current activity when it has no view model (the file selector).</summary>
+        static Activity Plain => AndroidHost.Current is IMvxAndroidView ? null : AndroidHost.Current;
+
+        static string IdName(int id) => typeof(TalsaRo.Droid.Resource.Id).GetFields().FirstOrDefault(f => f.GetValue(null) is int i && i == id)?.Name ?? id.ToString();
 
         /// <summary>A property of the screen, or of an object it holds when the name has dots (PolicyDetailViewModel.PlanNo).</summary>
         static (object Owner, PropertyInfo Property) Path(object vm, string name, bool required = true)
@@ -161,6 +218,13 @@ namespace TalsaRo.Example
         static void Print()
         {
             var vm = ExampleApp.Current;
+            if (Plain != null)
+            {
+                Console.WriteLine("== " + Plain.GetType().Name);
+                foreach (var list in AndroidHost.Views(Plain).OfType<ListView>().Where(l => l.Adapter is ArrayAdapter<string>))
+                    Console.WriteLine($"  {IdName(list.Id)} = {Value(() => ((ArrayAdapter<string>)list.Adapter).Items, true)}");
+                return;
+            }
             if (vm == null)
                 return;
             Console.WriteLine("== " + vm.GetType().Name + (ExampleApp.View != null ? " (" + ExampleApp.View.GetType().Name + ")" : ""));
@@ -171,6 +235,8 @@ namespace TalsaRo.Example
                 && !(vm is BaseHomeViewModel && p.Name == "Items")))
                 Console.WriteLine($"  {p.Name} = {Value(() => p.GetValue(vm), true)}");
             Console.WriteLine("  commands: " + string.Join(", ", Commands(vm).Select(p => p.Name)));
+            if (ExampleApp.View != null && AndroidHost.MenuOf(ExampleApp.View)?.Items.Count > 0)
+                Console.WriteLine("  options: " + string.Join(", ", AndroidHost.MenuOf(ExampleApp.View).Items.Select(m => m.Name)));
         }
 
         static string Value(Func<object> get, bool list)
@@ -196,7 +262,9 @@ namespace TalsaRo.Example
                 var items = e.Cast<object>().ToList();
                 return list ? items.Count + " items" + string.Concat(items.Take(5).Select((x, i) => $"\n      [{i}] {Value(() => x, false)}")) : items.Count + " items";
             }
-            return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Select(p => p.Name + "=" + Value(() => p.GetValue(v), false))) + "}";
+            // A part's first simple properties, and its messages.
+            return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Concat(Properties(v).Where(p => p.Name == "ErrorMessage" || p.Name == "Errors"))
+                .Distinct().Select(p => p.Name + "=" + Value(() => p.GetValue(v), p.Name == "Errors"))) + "}";
         }
     }
 }
