@@ -122,9 +122,7 @@ namespace TalsaRo.Example
                     var (holder, list) = Path(vm, w[1]);
                     var row = AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == list.GetValue(holder))?.Rows[int.Parse(w[2])]
                         ?? throw new ArgumentException("No list view shows " + w[1]);
-                    // The stand-in keeps a view's tree to itself (View.ViewTree is internal).
-                    ((IEnumerable<View>)typeof(View).GetMethod("ViewTree", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row, null))
-                        .OfType<CheckBox>().First().PerformClick();
+                    AndroidHost.Views(row).OfType<CheckBox>().First().PerformClick();
                     break;
                 case "back":
                     // The screen's own back (HomeView's goes up the menu tree, and out of the app at the top).

@@ -92,8 +92,11 @@ namespace MvvmCross.Host
             var fragments = (activity as FragmentActivity)?.SupportFragmentManager.Fragments ?? new List<Fragment>();
             return fragments.OfType<DialogFragment>().Where(f => f.Dialog?.IsShowing == true).Reverse().Select(f => f.View)
                 .Append(activity?.ContentView).Concat(fragments.Select(f => f.View))
-                .Where(v => v != null).SelectMany(v => v.ViewTree()).Distinct();
+                .Where(v => v != null).SelectMany(Views).Distinct();
         }
+
+        /// <summary>The view and all below it (a list's row and its check box).</summary>
+        public static IEnumerable<View> Views(View view) => view.ViewTree();
 
         public static Activity Launch(Intent intent, IMvxViewModel viewModel = null) => Launch(intent, viewModel, null, -1);
 
