@@ -102,7 +102,7 @@ namespace TalsaRo.Tests
             client.DefaultAddress = true;
             client.AddressSaveCommand.Execute(null);
             Assert.Equal(new[] { false, true }, client.AddressItems.Select(a => a.DefaultAddress));
-            client.AddressItems[0].Selection = true;
+            Tick(client.AddressItems, a => a.Address != "5 Station Road");
             client.AddressDeleteCommand.Execute(null);
             client.AddContactCommand.Execute(null);
             client.ContactNo = "9876543210";
@@ -115,7 +115,7 @@ namespace TalsaRo.Tests
             client.ContactItemSelectCommand.Execute(client.ContactItems[0]);
             client.ContactNo = "9000000001";
             client.ContactSaveCommand.Execute(null);
-            client.ContactItems[1].Selection = true;
+            Tick(client.ContactItems, c => c.ContactType == ContactType.Email);
             client.DeleteContactCommand.Execute(null);
             client.SaveCommand.Execute(null);
 
