@@ -237,6 +237,9 @@ namespace TalsaRo.Example
                 Console.WriteLine("  options: " + string.Join(", ", AndroidHost.MenuOf(ExampleApp.View).Items.Select(m => m.Name)));
         }
 
+        static string Row(View row) => string.Join(" ", AndroidHost.Views(row).Select(v => v is CheckBox c ? (c.Checked ? "[x]" : "[ ]") : (v as TextView)?.Text)
+            .Where(t => !string.IsNullOrEmpty(t)));
+
         static string Value(Func<object> get, bool list)
         {
             object v;
@@ -258,7 +261,9 @@ namespace TalsaRo.Example
             if (v is IEnumerable e)
             {
                 var items = e.Cast<object>().ToList();
-                return list ? items.Count + " items" + string.Concat(items.Take(5).Select((x, i) => $"\n      [{i}] {Value(() => x, false)}")) : items.Count + " items";
+                // A list that a list view shows prints as its rows do: their texts and check box.
+                var rows = AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == v && l.ItemTemplateId != 0)?.Rows;
+                return list ? items.Count + " items" + string.Concat(items.Take(5).Select((x, i) => $"\n      [{i}] {(i < rows?.Count ? Row(rows[i]) : Value(() => x, false))}")) : items.Count + " items";
             }
             // A part's first simple properties, and its messages.
             return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Concat(Properties(v).Where(p => p.Name == "ErrorMessage" || p.Name == "Errors"))
