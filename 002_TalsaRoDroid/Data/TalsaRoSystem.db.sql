@@ -43,17 +43,42 @@ CREATE TEMP TABLE n (i integer PRIMARY KEY);
 WITH RECURSIVE c(i) AS (SELECT 0 UNION ALL SELECT i + 1 FROM c WHERE i < 100) INSERT INTO n SELECT i FROM c;
 
 -- Premium per 1000 Sa (yearly, tabular). PremiumRateType 814 serves 814/914, 815 serves 815/915,
--- 817 serves 817/917 (single premium, Ppt 1), 833 serves 833/933 (Ppt = Term - 3).
+-- 817 serves 817/917 (single premium, Ppt 1), 833 serves 833/933 (Ppt = Term - 3), 807 has both Ppt = Term and Ppt 1.
 -- Regular: f * (960 / (Ppt + 1) + 0.0035 * x^2), x = max(0, Age + Term / 2 - 20); e.g. 814 age 30 term 21 = 45.11.
 -- Single: 1000 / (1 + 0.065 Term) + 0.03 * max(0, Age - 25)^2.
 CREATE TEMP TABLE p (PlanId, MinAge, MaxAge, MinTerm, MaxTerm, MaxMaturity, PptLess, f);
-INSERT INTO p VALUES (814, 8, 55, 12, 35, 75, 0, 1.0), (815, 18, 50, 15, 35, 75, 0, 1.04), (833, 18, 50, 13, 25, 65, 3, 1.0), (817, 0, 65, 10, 25, 75, NULL, 1.0);
+INSERT INTO p VALUES (814, 8, 55, 12, 35, 75, 0, 1.0), (815, 18, 50, 15, 35, 75, 0, 1.04), (833, 18, 50, 13, 25, 65, 3, 1.0), (817, 0, 65, 10, 25, 75, NULL, 1.0),
+  (807, 18, 50, 8, 25, 75, 0, 1.0), (807, 18, 50, 8, 25, 75, NULL, 1.0);
 INSERT INTO BasicPremium (PlanId, Term, Ppt, Age, Rate)
 SELECT PlanId, t.i, ifnull(t.i - PptLess, 1), a.i,
   round(CASE WHEN PptLess IS NULL THEN 1000.0 / (1 + 0.065 * t.i) + 0.03 * max(0, a.i - 25) * max(0, a.i - 25)
     ELSE f * (960.0 / (t.i - PptLess + 1) + 0.0035 * max(0, a.i + t.i / 2.0 - 20) * max(0, a.i + t.i / 2.0 - 20)) END, 2)
 FROM p, n a, n t WHERE a.i BETWEEN MinAge AND MaxAge AND t.i BETWEEN MinTerm AND MaxTerm AND a.i + t.i <= MaxMaturity
 ORDER BY PlanId, a.i, t.i;
+
+-- 855 (term assurance) by PlanOption (the survival benefit option: 1 level, 2 increasing cover, 3 and 4 the same for
+-- smokers) and Gender (0 male, 1 female), Ppt = Term: (0.8 + 0.0015 * x^2), x = Age + Term / 2 - 15, times 1.5 for smokers,
+-- 1.25 for increasing cover and 0.85 for women; e.g. option 1, male, age 30, term 20 = 1.74.
+INSERT INTO BasicPremium (PlanId, Term, Ppt, Age, PlanOption, Gender, Rate)
+SELECT 855, t.i, t.i, a.i, o.i, g.i, round((0.8 + 0.0015 * (a.i + t.i / 2.0 - 15) * (a.i + t.i / 2.0 - 15))
+  * (CASE WHEN o.i >= 3 THEN 1.5 ELSE 1 END) * (CASE WHEN o.i % 2 = 0 THEN 1.25 ELSE 1 END) * (1 - 0.15 * g.i), 2)
+FROM n a, n t, n o, n g WHERE a.i BETWEEN 18 AND 65 AND t.i BETWEEN 10 AND 40 AND a.i + t.i <= 80 AND o.i BETWEEN 1 AND 4 AND g.i <= 1
+ORDER BY a.i, t.i, o.i, g.i;
+
+-- 857 (immediate annuity): yearly annuity per 1000 of purchase price by AnnuityOption and age; Hly, Qly and Mly are 1.5,
+-- 2.25 and 3% less. For life (1): 60 + 0.9 * (Age - 30); guaranteed 5, 10, 15, 20 years (2-5): 1, 3, 6, 10 less;
+-- return of purchase price (6): 55 + 0.1 * (Age - 30), to age 100; increasing 3% (7): 20 less. The spouse options
+-- (8 50%, 9 100%: 4 and 8 less than for life; 10 with return of purchase price: 52 + 0.1 * (Age - 30)) take the
+-- younger of the two ages, for both ages 40 to 75.
+INSERT INTO BasicAnnuity857
+SELECT Opt, Age, JointAge, round(y, 2), round(y * 0.985, 2), round(y * 0.9775, 2), round(y * 0.97, 2) FROM (
+  SELECT o.i AS Opt, a.i AS Age, 0 AS JointAge, CASE o.i WHEN 6 THEN 55 + 0.1 * (a.i - 30)
+    ELSE 60 + 0.9 * (a.i - 30) - CASE o.i WHEN 2 THEN 1 WHEN 3 THEN 3 WHEN 4 THEN 6 WHEN 5 THEN 10 WHEN 7 THEN 20 ELSE 0 END END AS y
+  FROM n o, n a WHERE o.i BETWEEN 1 AND 7 AND a.i BETWEEN 30 AND CASE o.i WHEN 6 THEN 100 ELSE 85 END
+  UNION ALL
+  SELECT o.i, a.i, j.i, CASE o.i WHEN 10 THEN 52 + 0.1 * (min(a.i, j.i) - 30) ELSE 60 + 0.9 * (min(a.i, j.i) - 30) - 4 * (o.i - 7) END
+  FROM n o, n a, n j WHERE o.i BETWEEN 8 AND 10 AND a.i BETWEEN 40 AND 75 AND j.i BETWEEN 40 AND 75)
+ORDER BY Opt, Age, JointAge;
 
 -- Bonus per 1000 Sa for each bonus year (FromDoc..ToDoc = 1 Apr .. 31 Mar, declared at ValuationYear = 31 Mar),
 -- valuation years 2014..2022 (Constants.BONUS_LAST_VALUATION_DATE); the 2022 rate runs on for later dates.

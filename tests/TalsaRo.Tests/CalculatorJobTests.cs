@@ -61,6 +61,37 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void PremiumMaturityWantsTheOptionOfAnOptionPlanAndPricesTheOneChosen()
+        {
+            var vm = Menu<PremiumCalculatorViewModel>(100);
+            var pd = vm.PolicyDetailViewModel;
+            Policy(pd, "01/06/2025", "855", "30", "20", "2500000");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Option Must be selected", Told);
+            pd.Option = pd.Options.Single(o => o.Name == "Smoking (Level SA)");
+            vm.SummaryCommand.Execute(null);
+            var r = Shown<PremiumCalculatorResultViewModel>();
+            Assert.Equal(("855 - 20/20", 7525m), (r.PlanDetail, r.Premium));
+        }
+
+        [Fact]
+        public void PremiumMaturityWantsTheAnnuityOptionAndModeOfAnAnnuityPlanAndGivesTheAnnuity()
+        {
+            var vm = Menu<PremiumCalculatorViewModel>(100);
+            var pd = vm.PolicyDetailViewModel;
+            Policy(pd, "01/06/2025", "857", "60", null, "1000000");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("AnnuityOption must be enetered", Told);
+            pd.AnnuityOption = pd.AnnuityOptions.Single(a => a.Name == "Annuity For Life");
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("AnnuityMode must be enetered", Told);
+            pd.AnnuityMode = pd.AnnuityModes.Single(m => m.ModeString == "Mly");
+            vm.SummaryCommand.Execute(null);
+            var r = Shown<PremiumCalculatorResultViewModel>();
+            Assert.Equal((1000000m, 18000m, 7170m), (r.Premium, r.ServiceTax, r.Annuity));
+        }
+
+        [Fact]
         public void SurrenderLoanWantsTheFupThenGivesSurrenderSsvGsvLoanBonusAndPaidUpValue()
         {
             var vm = Menu<SurrenderLoanCalculatorViewModel>(200);

@@ -17,16 +17,17 @@ using MvvmCross.Plugin.Messenger;
 namespace TalsaRo.Core.ViewModels
 {
     /// <summary>
-    /// Editor for one policy (plan, DOC, holders, term, PPT, mode, SA, riders) used inside the
-    /// quotation, combination and calculator screens. Each field is kept as entered text and written
-    /// into PolicyDetail as soon as it parses; Validate then runs the plan's own validator.
+    /// Editor for one policy (plan, DOC, holders, term, PPT, mode, SA, the plan's options, premium,
+    /// child age, riders) used inside the quotation, combination and calculator screens. Each field
+    /// is kept as entered text and written into PolicyDetail as soon as it parses; Validate then
+    /// runs the plan's own validator.
     /// </summary>
     public class PolicyDetailViewModel : BaseEntryFormViewModel
     {
         /// <summary>
         /// Field names double as error properties, so FocussedName can point at the control.
         /// </summary>
-        public enum Fields { PlanNo, Doc, HolderName, HolderDob, HolderAge, JointHolderName, JointHolderDob, JointHolderAge, Term, Ppt, Sa, Fup, CalculationOn, BonusRate, BonusStepRate, BonusRateAfterPpt, LoyaltyRate }
+        public enum Fields { PlanNo, Doc, HolderName, HolderDob, HolderAge, JointHolderName, JointHolderDob, JointHolderAge, Term, Ppt, Sa, Fup, CalculationOn, BonusRate, BonusStepRate, BonusRateAfterPpt, LoyaltyRate, Premium, ChildAge }
 
         readonly IPlanFactory _planFactory;
         readonly DataEntryType _dataEntryType;
@@ -105,6 +106,8 @@ namespace TalsaRo.Core.ViewModels
         public string BonusStepRate { get { return Get(Fields.BonusStepRate); } set { Set(Fields.BonusStepRate, value); } }
         public string BonusRateAfterPpt { get { return Get(Fields.BonusRateAfterPpt); } set { Set(Fields.BonusRateAfterPpt, value); } }
         public string LoyaltyRate { get { return Get(Fields.LoyaltyRate); } set { Set(Fields.LoyaltyRate, value); } }
+        public string Premium { get { return Get(Fields.Premium); } set { Set(Fields.Premium, value); } }
+        public string ChildAge { get { return Get(Fields.ChildAge); } set { Set(Fields.ChildAge, value); } }
 
         public string PlanName => _policyDetail.Plan?.Name ?? string.Empty;
         public bool IsHealthPlan => _policyDetail.Plan is IHealth;
@@ -130,6 +133,42 @@ namespace TalsaRo.Core.ViewModels
                 }
             }
         }
+
+        /// <summary>
+        /// The plan's own choices (none where the plan has none); a choice is written into
+        /// PolicyDetail as soon as it is made.
+        /// </summary>
+        public IList<SurvivalBenefitOptionRecord> Options
+            => (_policyDetail.Plan as ISurvivalBenefitOption)?.SurvivalBenefitOptions(_policyDetail) ?? new List<SurvivalBenefitOptionRecord>();
+
+        public SurvivalBenefitOptionRecord Option
+        {
+            get { return Options.FirstOrDefault(o => o.Id == _policyDetail.SurvivalBenefitOption); }
+            set { if (value != null) { _policyDetail.SurvivalBenefitOption = value.Id; RaisePropertyChanged(() => Option); } }
+        }
+
+        public IList<AnnuityOptionRecord> AnnuityOptions => (_policyDetail.Plan?.AnnuityOptions ?? new List<AnnuityOption>())
+            .Select(a => new AnnuityOptionRecord { Id = a, Name = Helper.AnnuityOptionDescripton(a) }).ToList();
+
+        public AnnuityOptionRecord AnnuityOption
+        {
+            get { return AnnuityOptions.FirstOrDefault(a => a.Id == _policyDetail.AnnuityOption); }
+            set { if (value != null) { _policyDetail.AnnuityOption = value.Id; RaisePropertyChanged(() => AnnuityOption); RaisePropertyChanged(() => Annuity); } }
+        }
+
+        public IList<ModeRecord> AnnuityModes => (_policyDetail.Plan?.AnnuityModes ?? new List<Mode>())
+            .Select(m => new ModeRecord { Id = m, ModeString = m.ToString() }).ToList();
+
+        public ModeRecord AnnuityMode
+        {
+            get { return AnnuityModes.FirstOrDefault(m => m.Id == _policyDetail.AnnuityMode); }
+            set { if (value != null) { _policyDetail.AnnuityMode = value.Id; RaisePropertyChanged(() => AnnuityMode); RaisePropertyChanged(() => Annuity); } }
+        }
+
+        /// <summary>
+        /// The annuity the entered purchase price buys (annuity plans only).
+        /// </summary>
+        public decimal Annuity => _policyDetail.Plan is IAnnuity ? Try(() => _policyDetail.Annuity) : 0;
 
         public IList<GenderRecord> Genders { get; } = new List<GenderRecord>
         {
@@ -443,6 +482,7 @@ namespace TalsaRo.Core.ViewModels
                 case Fields.JointHolderAge:
                 case Fields.Term:
                 case Fields.Ppt:
+                case Fields.ChildAge:
                     int number = 0;
                     if (text.Length > 0 && !int.TryParse(text, out number)) error = $"Enter {f} in numbers only";
                     else if (apply) ApplyNumber(f, number);
@@ -460,6 +500,7 @@ namespace TalsaRo.Core.ViewModels
                         if (f == Fields.BonusRate) pd.BonusRate = rate;
                         else if (f == Fields.BonusStepRate) pd.BonusStepRate = rate;
                         else if (f == Fields.BonusRateAfterPpt) pd.BonusRateAfterPpt = rate;
+                        else if (f == Fields.Premium) pd.Premium = rate;
                         else pd.LaRate = rate;
                     }
                     break;
@@ -488,6 +529,7 @@ namespace TalsaRo.Core.ViewModels
             var pd = _policyDetail;
             if (f == Fields.Term) pd.Term = number;
             else if (f == Fields.Ppt) pd.Ppt = number;
+            else if (f == Fields.ChildAge) pd.ChildAge = number;
             else
             {
                 // An age gives a birth date that many years before the DOC (today when no DOC).
@@ -551,10 +593,20 @@ namespace TalsaRo.Core.ViewModels
             _riderIds.Clear();
             foreach (var r in plan.Riders.Where(x => x.AutoAdd && x.Rider != null))
                 _riderIds.Add(r.Rider.Id);
+            // A unit-linked plan grows at its default fund's assumed NAV and growth.
+            var fund = (plan as IUnitLink)?.FundsApplicable().FirstOrDefault(x => x.Default);
+            if (fund != null)
+            {
+                _policyDetail.FundType = fund.FundType;
+                _policyDetail.Nav = fund.Nav;
+                _policyDetail.AnnualReturn = fund.Growth;
+            }
             RaisePropertyChanged(() => PlanName);
             RaisePropertyChanged(() => IsHealthPlan);
             RaisePropertyChanged(() => JointHolderRequired);
             RaisePropertyChanged(() => BonusApplicable);
+            foreach (var name in new[] { nameof(Options), nameof(Option), nameof(AnnuityOptions), nameof(AnnuityOption), nameof(AnnuityModes), nameof(AnnuityMode) })
+                RaisePropertyChanged(name);
         }
 
         /// <summary>
@@ -590,6 +642,7 @@ namespace TalsaRo.Core.ViewModels
             }
             ApplyRiders();
             if (!FupRequired) pd.Fup = pd.MaxFupPossible;
+            RaisePropertyChanged(() => Annuity);
         }
 
         void UpdateModes()
@@ -666,6 +719,8 @@ namespace TalsaRo.Core.ViewModels
             _text[Fields.BonusStepRate] = N(pd.BonusStepRate);
             _text[Fields.BonusRateAfterPpt] = N(pd.BonusRateAfterPpt);
             _text[Fields.LoyaltyRate] = N(pd.LaRate);
+            _text[Fields.Premium] = N(pd.Premium);
+            _text[Fields.ChildAge] = N(pd.ChildAge);
             _holderGender = Genders.FirstOrDefault(g => g.Id == pd.Holder?.Gender) ?? Genders[0];
             _jointHolderGender = Genders.FirstOrDefault(g => g.Id == pd.JointHolder?.Gender) ?? Genders[1];
             ShowAge(MemberType.Holder);
@@ -681,7 +736,8 @@ namespace TalsaRo.Core.ViewModels
             foreach (Fields f in Enum.GetValues(typeof(Fields)))
                 RaisePropertyChanged(PropertyName(f));
             foreach (var name in new[] { nameof(PlanName), nameof(IsHealthPlan), nameof(JointHolderRequired), nameof(BonusApplicable), nameof(Modes),
-                nameof(PlanMode), nameof(HolderGender), nameof(JointHolderGender), nameof(Riders), nameof(AvailableRiders), nameof(PolicyDetail) })
+                nameof(PlanMode), nameof(HolderGender), nameof(JointHolderGender), nameof(Riders), nameof(AvailableRiders), nameof(PolicyDetail),
+                nameof(Options), nameof(Option), nameof(AnnuityOptions), nameof(AnnuityOption), nameof(AnnuityModes), nameof(AnnuityMode), nameof(Annuity) })
                 RaisePropertyChanged(name);
         }
         #endregion

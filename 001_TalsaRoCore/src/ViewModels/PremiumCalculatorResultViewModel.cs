@@ -71,6 +71,7 @@ namespace TalsaRo.Core.ViewModels
         public long Bonus { get { return _bonus; } set { _bonus = value; RaisePropertyChanged(() => Bonus); } }
         public long Fab { get { return _fab; } set { _fab = value; RaisePropertyChanged(() => Fab); } }
         public long MaturityAmount { get { return _maturityAmount; } set { _maturityAmount = value; RaisePropertyChanged(() => MaturityAmount); } }
+        public decimal Annuity => _policyDetail.Plan is IAnnuity ? Try(() => _policyDetail.Annuity) : 0;
         public IList<MaturityBreakupRecord> MaturityBreakups { get { return _maturityBreakups; } set { _maturityBreakups = value; RaisePropertyChanged(() => MaturityBreakups); } }
         public decimal Yield { get { return _yield; } set { _yield = value; RaisePropertyChanged(() => Yield); } }
         public decimal FirstYearCommission { get { return _firstYearCommission; } set { _firstYearCommission = value; RaisePropertyChanged(() => FirstYearCommission); } }
@@ -129,7 +130,7 @@ namespace TalsaRo.Core.ViewModels
                 BonusCommission = Try(() => plan.BonusCommissionAmount(pd, Helper.AnnualPremium(pd.Premium, pd.Mode), pd.Doc));
             }
             foreach (var name in new[] { nameof(PlanName), nameof(PlanDetail), nameof(Doc), nameof(PlanMode), nameof(Sa), nameof(AccidentSa), nameof(Age),
-                nameof(MaturityDate), nameof(PremiumWithTax), nameof(TotalCommission) })
+                nameof(MaturityDate), nameof(PremiumWithTax), nameof(TotalCommission), nameof(Annuity) })
                 RaisePropertyChanged(name);
         }
 

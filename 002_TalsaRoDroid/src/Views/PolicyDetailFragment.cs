@@ -241,6 +241,18 @@ namespace TalsaRo.Droid.Views
                 return "edtBonusRateAfterPpt";
             if (value == "LoyaltyRate")
                 return "edtLoyaltyRate";
+            if (value == "Option")
+                return "spnOption";
+            if (value == "AnnuityOption")
+                return "spnAnnuityOption";
+            if (value == "AnnuityMode")
+                return "spnAnnuityMode";
+            if (value == "Premium")
+                return "edtPremium";
+            if (value == "Annuity")
+                return "txtAnnuity";
+            if (value == "ChildAge")
+                return "edtChildAge";
 
             // Unknown names return an empty string.
             return "";
