@@ -80,11 +80,12 @@ namespace TalsaRo.Example
                     var (owner, property) = Path(vm, w[1]);
                     var text = w.Length > 2 ? w[2] : null;
                     // A spinner's choice is an item of the part's list of that type, by its caption or its index.
-                    property.SetValue(owner, Simple(property.PropertyType) || text == null ? To(property.PropertyType, text) : Properties(owner)
+                    var choices = Simple(property.PropertyType) || text == null ? null : Properties(owner)
                         .Where(p => typeof(IEnumerable<>).MakeGenericType(property.PropertyType).IsAssignableFrom(p.PropertyType))
-                        .SelectMany(p => ((IEnumerable)p.GetValue(owner)).Cast<object>().ToList()).Select((x, i) => (x, i))
+                        .SelectMany(p => ((IEnumerable)p.GetValue(owner)).Cast<object>().ToList()).ToList();
+                    property.SetValue(owner, choices == null ? To(property.PropertyType, text) : choices.Select((x, i) => (x, i))
                         .FirstOrDefault(c => c.i.ToString() == text || Properties(c.x).Any(p => p.PropertyType == typeof(string) && (string)p.GetValue(c.x) == text)).x
-                        ?? throw new ArgumentException("No " + text + " in a list of " + property.PropertyType.Name));
+                        ?? throw new ArgumentException("No " + text + " in " + Value(() => choices, true)));
                     break;
                 case "run":
                     var (target, name) = (Path(vm, w[1], false).Owner, w[1].Split('.').Last());
