@@ -23,7 +23,7 @@ namespace TalsaRo.Example
     /// <summary>
     /// Shows the current screen as text and takes lines: menu &lt;id&gt;, set &lt;property&gt; &lt;value&gt;,
     /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, option &lt;item id&gt;, click &lt;view id&gt;,
-    /// check &lt;list&gt; &lt;index&gt;, back, quit.
+    /// check &lt;list&gt; &lt;index&gt;, wait &lt;seconds&gt;, back, quit.
     /// </summary>
     public static class Program
     {
@@ -125,6 +125,10 @@ namespace TalsaRo.Example
                         ?? throw new ArgumentException("No list view shows " + w[1]);
                     AndroidHost.Views(row).OfType<CheckBox>().First().PerformClick();
                     break;
+                case "wait":
+                    // Work the app does after a delay (Backup copies a second after Save) goes on while the user waits.
+                    Thread.Sleep(TimeSpan.FromSeconds(double.Parse(w[1], CultureInfo.InvariantCulture)));
+                    break;
                 case "back":
                     // The screen's own back (HomeView's goes up the menu tree, and out of the app at the top).
                     if (ExampleApp.View != null)
@@ -133,7 +137,7 @@ namespace TalsaRo.Example
                         ExampleApp.Navigation.Close(vm).Wait();
                     return ExampleApp.Current != null;
                 default:
-                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id> | check <list> <index> | back | quit");
+                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id> | check <list> <index> | wait <seconds> | back | quit");
                     break;
             }
             return true;
