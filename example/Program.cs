@@ -121,7 +121,7 @@ namespace TalsaRo.Example
                 case "check":
                     // The row's check box, in the list view that shows the screen's list.
                     var (holder, list) = Path(vm, w[1]);
-                    var row = AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == list.GetValue(holder))?.Rows[int.Parse(w[2])]
+                    var row = ListView(list.GetValue(holder))?.Rows[int.Parse(w[2])]
                         ?? throw new ArgumentException("No list view shows " + w[1]);
                     AndroidHost.Views(row).OfType<CheckBox>().First().PerformClick();
                     break;
@@ -242,6 +242,9 @@ namespace TalsaRo.Example
                 Console.WriteLine("  options: " + string.Join(", ", AndroidHost.MenuOf(ExampleApp.View).Items.Select(m => m.Name)));
         }
 
+        /// <summary>The list view of the current screen that shows the list, if one does.</summary>
+        static MvxListView ListView(object items) => AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == items);
+
         static string Row(View row) => string.Join(" ", AndroidHost.Views(row).Select(v => v is CheckBox c ? (c.Checked ? "[x]" : "[ ]") : (v as TextView)?.Text)
             .Where(t => !string.IsNullOrEmpty(t)));
 
@@ -267,12 +270,13 @@ namespace TalsaRo.Example
             {
                 var items = e.Cast<object>().ToList();
                 // A list that a list view shows prints as its rows do: their texts and check box.
-                var rows = AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == v && l.ItemTemplateId != 0)?.Rows;
+                var rows = ListView(v)?.ItemTemplateId > 0 ? ListView(v).Rows : null;
                 return list ? items.Count + " items" + string.Concat(items.Take(5).Select((x, i) => $"\n      [{i}] {(i < rows?.Count ? Row(rows[i]) : Value(() => x, false))}")) : items.Count + " items";
             }
-            // A part's first simple properties, and its messages.
-            return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Concat(Properties(v).Where(p => p.Name == "ErrorMessage" || p.Name == "Errors"))
-                .Distinct().Select(p => p.Name + "=" + Value(() => p.GetValue(v), p.Name == "Errors"))) + "}";
+            // A part's first simple properties, its message and its lists (choices, rows, messages).
+            var lists = Properties(v).Where(p => p.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(p.PropertyType)).ToList();
+            return "{" + string.Join(", ", Properties(v).Where(p => Simple(p.PropertyType)).Take(8).Concat(Properties(v).Where(p => p.Name == "ErrorMessage")).Concat(lists)
+                .Distinct().Select(p => p.Name + "=" + Value(() => p.GetValue(v), lists.Contains(p)))) + "}";
         }
     }
 }
