@@ -242,8 +242,9 @@ namespace TalsaRo.Example
                 Console.WriteLine("  options: " + string.Join(", ", AndroidHost.MenuOf(ExampleApp.View).Items.Select(m => m.Name)));
         }
 
-        /// <summary>The list view of the current screen that shows the list, if one does.</summary>
-        static MvxListView ListView(object items) => AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().FirstOrDefault(l => l.ItemsSource == items);
+        /// <summary>The list view of the current screen that shows the list (or its items, where a part makes the list anew), if one does.</summary>
+        static MvxListView ListView(object items) => AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>()
+            .FirstOrDefault(l => l.ItemsSource == items || l.ItemsSource != null && items is IEnumerable e && l.ItemsSource.Cast<object>().SequenceEqual(e.Cast<object>()));
 
         static string Row(View row) => string.Join(" ", AndroidHost.Views(row).Select(v => v is CheckBox c ? (c.Checked ? "[x]" : "[ ]") : (v as TextView)?.Text)
             .Where(t => !string.IsNullOrEmpty(t)));
