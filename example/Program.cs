@@ -22,8 +22,8 @@ namespace TalsaRo.Example
 {
     /// <summary>
     /// Shows the current screen as text and takes lines: menu &lt;id&gt;, set &lt;property&gt; &lt;value&gt;,
-    /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, option &lt;item id&gt;, click &lt;view id&gt;,
-    /// check &lt;list&gt; &lt;index&gt;, wait &lt;seconds&gt;, back, quit.
+    /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, option &lt;item id&gt;, click &lt;view id | command&gt;,
+    /// check &lt;list&gt; &lt;index&gt;, hold &lt;list&gt; &lt;index&gt;, wait &lt;seconds&gt;, back, quit.
     /// </summary>
     public static class Program
     {
@@ -67,6 +67,9 @@ namespace TalsaRo.Example
         static bool Do(string[] w)
         {
             var vm = ExampleApp.Current;
+            // A user reaches only what a control of the screen binds; the line still runs.
+            if ((w[0] == "set" || w[0] == "run") && w.Length > 1 && !Controls(vm, w[1]).Any())
+                Console.WriteLine($"  (no control binds {w[1]})");
             switch (w[0])
             {
                 case "menu":
@@ -105,9 +108,11 @@ namespace TalsaRo.Example
                     command.Execute(argument);
                     break;
                 case "select":
-                    // A plain activity's list (the file selector) is tapped on its row.
+                    // A plain activity's list (the file selector) is tapped on its row; a spinner's choice is picked on it.
                     if (Plain != null)
                         ((ListView)ViewById(Plain, w[1])).PerformItemClick(int.Parse(w[2]));
+                    else if (Shown<MvxSpinner>(Value(vm, w[1]), s => s.ItemsSource) is MvxSpinner spinner)
+                        spinner.Select(int.Parse(w[2]));
                     else
                         Select(Path(vm, w[1]).Owner, Item(vm, w[1], w[2]));
                     break;
@@ -116,12 +121,16 @@ namespace TalsaRo.Example
                     activity.OnOptionsItemSelected(AndroidHost.MenuOf(activity)?.Items.FirstOrDefault(m => m.Name == w[1]) ?? throw new ArgumentException("No option " + w[1]));
                     break;
                 case "click":
-                    ViewById(AndroidHost.Current, w[1]).PerformClick();
+                    // A view by its id, else (a button with no id) by the command its Click binds.
+                    (Controls(vm, w[1], "Click").FirstOrDefault() ?? ViewById(AndroidHost.Current, w[1])).PerformClick();
+                    break;
+                case "hold":
+                    // A long press on the row, in the list view that shows the screen's list.
+                    (ListView(Value(vm, w[1])) ?? throw new ArgumentException("No list view shows " + w[1])).PerformItemLongClick(int.Parse(w[2]));
                     break;
                 case "check":
                     // The row's check box, in the list view that shows the screen's list.
-                    var (holder, list) = Path(vm, w[1]);
-                    var row = ListView(list.GetValue(holder))?.Rows[int.Parse(w[2])]
+                    var row = ListView(Value(vm, w[1]))?.Rows[int.Parse(w[2])]
                         ?? throw new ArgumentException("No list view shows " + w[1]);
                     AndroidHost.Views(row).OfType<CheckBox>().First().PerformClick();
                     break;
@@ -137,7 +146,7 @@ namespace TalsaRo.Example
                         ExampleApp.Navigation.Close(vm).Wait();
                     return ExampleApp.Current != null;
                 default:
-                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id> | check <list> <index> | wait <seconds> | back | quit");
+                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id | command> | check <list> <index> | hold <list> <index> | wait <seconds> | back | quit");
                     break;
             }
             return true;
@@ -159,10 +168,12 @@ namespace TalsaRo.Example
                 item.GetType().GetProperty("Selected")?.SetValue(item, true);
         }
 
-        static object Item(object vm, string list, string index)
+        static object Item(object vm, string list, string index) => ((IEnumerable)Value(vm, list)).Cast<object>().ElementAt(int.Parse(index));
+
+        static object Value(object vm, string name)
         {
-            var (owner, property) = Path(vm, list);
-            return ((IEnumerable)property.GetValue(owner)).Cast<object>().ElementAt(int.Parse(index));
+            var (owner, property) = Path(vm, name);
+            return property.GetValue(owner);
         }
 
         /// <summary>The menu items tapped to reach id from the items shown, or null.</summary>
@@ -175,6 +186,23 @@ namespace TalsaRo.Example
         {
             var id = Application.Context.Resources.GetIdentifier(name, "id", null);
             return AndroidHost.Views(activity).FirstOrDefault(v => id != 0 && v.Id == id) ?? throw new ArgumentException("No view " + name);
+        }
+
+        /// <summary>The views of the current activity and its open dialog whose binding (of that target, if given) reaches the
+        /// named property of the screen, or of its part when the name has dots.</summary>
+        static IEnumerable<View> Controls(object vm, string name, string target = null)
+        {
+            var parts = name.Split('.');
+            try
+            {
+                vm = parts.SkipLast(1).Aggregate(vm, (owner, part) => Property(owner, part).GetValue(owner));
+            }
+            catch (ArgumentException)
+            {
+                return Enumerable.Empty<View>();
+            }
+            return AndroidHost.Views(AndroidHost.Current).Where(v => v.Bindings.Any(b => (target == null || b.Target == target)
+                && b.Source == vm && vm != null && string.Equals(b.Property, parts.Last(), StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>The current activity when it has no view model (the file selector).</summary>
@@ -243,8 +271,11 @@ namespace TalsaRo.Example
         }
 
         /// <summary>The list view of the current screen that shows the list (or its items, where a part makes the list anew), if one does.</summary>
-        static MvxListView ListView(object items) => AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>()
-            .FirstOrDefault(l => l.ItemsSource == items || l.ItemsSource != null && items is IEnumerable e && l.ItemsSource.Cast<object>().SequenceEqual(e.Cast<object>()));
+        static MvxListView ListView(object items) => Shown<MvxListView>(items, l => l.ItemsSource);
+
+        /// <summary>The view of that type on the current screen that shows the list (or its items, where a part makes the list anew), if one does.</summary>
+        static T Shown<T>(object items, Func<T, IEnumerable> source) where T : View => AndroidHost.Views(AndroidHost.Current).OfType<T>()
+            .FirstOrDefault(l => source(l) == items || source(l) != null && items is IEnumerable e && source(l).Cast<object>().SequenceEqual(e.Cast<object>()));
 
         static string Row(View row) => string.Join(" ", AndroidHost.Views(row).Select(v => v is CheckBox c ? (c.Checked ? "[x]" : "[ ]") : (v as TextView)?.Text)
             .Where(t => !string.IsNullOrEmpty(t)));

@@ -38,6 +38,12 @@ namespace Android.Views
 
         public event EventHandler Click;
 
+        internal readonly List<MvxBinding> BindingList = new List<MvxBinding>();
+
+        /// <summary>Stand-in: what the view's bindings reach, for a host to find the control that binds a name: the target
+        /// property, the object on the source path that holds the bound property, and that property's name.</summary>
+        public IEnumerable<(string Target, object Source, string Property)> Bindings => BindingList.Select(b => b.Bound).ToList();
+
         /// <summary>Stand-in: raised when the user changes a value the view shows (a check box ticked), for a two-way binding.</summary>
         internal event Action<string> ValueChanged;
 

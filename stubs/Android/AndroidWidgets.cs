@@ -172,8 +172,13 @@ namespace Android.Widget
 
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
+        public event EventHandler<AdapterView.ItemLongClickEventArgs> ItemLongClick;
+
         /// <summary>Stand-in for the user tapping the row at position.</summary>
         public void PerformItemClick(int position) => ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(position));
+
+        /// <summary>Stand-in for the user pressing the row at position and holding it.</summary>
+        public void PerformItemLongClick(int position) => ItemLongClick?.Invoke(this, new AdapterView.ItemLongClickEventArgs(position));
     }
 
     public static class AdapterView
@@ -183,6 +188,15 @@ namespace Android.Widget
             public ItemClickEventArgs(int position) => Position = position;
 
             public int Position { get; }
+        }
+
+        public class ItemLongClickEventArgs : ItemClickEventArgs
+        {
+            public ItemLongClickEventArgs(int position) : base(position)
+            {
+            }
+
+            public bool Handled { get; set; } = true;
         }
     }
 

@@ -1,5 +1,5 @@
 // Stands in for MvvmCross's Android platform (MvvmCross.Droid.Support.V7.AppCompat activity, Droid.Support.V4 fragments and
-// pager adapter, MvxListView, MvxRecyclerView), Plugin.CurrentActivity and Firebase.Iid, plus AndroidHost: the plain
+// pager adapter, MvxListView, MvxSpinner, MvxRecyclerView), Plugin.CurrentActivity and Firebase.Iid, plus AndroidHost: the plain
 // "Android" that starts activities, records intents and lets a host (the example, a test) drive the screens.
 using System;
 using System.Collections;
@@ -288,7 +288,7 @@ namespace MvvmCross.Droid.Support.V4
 namespace MvvmCross.Platforms.Android.Binding.Views
 {
     /// <summary>Shows ItemsSource as rows made from its item template (local:MvxItemTemplate), each bound to its item; a tap
-    /// on a row (PerformItemClick) runs ItemClick with its item. When the items change, the scroll listener hears of it
+    /// on a row (PerformItemClick) runs ItemClick with its item, a long press (PerformItemLongClick) ItemLongClick. When the items change, the scroll listener hears of it
     /// once the host's current work is done, as after Android's next layout.</summary>
     public class MvxListView : global::Android.Widget.ListView
     {
@@ -296,11 +296,16 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         private IEnumerable _itemsSource;
 
         public MvxListView(Context context) : base(context)
-            => base.ItemClick += (s, e) => ItemClick?.Execute(_itemsSource.Cast<object>().ElementAt(e.Position));
+        {
+            base.ItemClick += (s, e) => ItemClick?.Execute(_itemsSource.Cast<object>().ElementAt(e.Position));
+            base.ItemLongClick += (s, e) => ItemLongClick?.Execute(_itemsSource.Cast<object>().ElementAt(e.Position));
+        }
 
         public int ItemTemplateId { get; set; }
 
         public new ICommand ItemClick { get; set; }
+
+        public new ICommand ItemLongClick { get; set; }
 
         public IEnumerable ItemsSource
         {
@@ -348,6 +353,26 @@ namespace MvvmCross.Platforms.Android.Binding.Views
                 }
             }
             ScrollLater();
+        }
+    }
+
+    /// <summary>Shows ItemsSource as its choices; SelectedItem is the one chosen, by the source or by the user (Select),
+    /// which writes it back.</summary>
+    public class MvxSpinner : ViewGroup
+    {
+        public MvxSpinner(Context context) : base(context)
+        {
+        }
+
+        public IEnumerable ItemsSource { get; set; }
+
+        public object SelectedItem { get; set; }
+
+        /// <summary>Stand-in for the user picking the choice at position.</summary>
+        public void Select(int position)
+        {
+            SelectedItem = ItemsSource.Cast<object>().ElementAt(position);
+            OnValueChanged(nameof(SelectedItem));
         }
     }
 }
