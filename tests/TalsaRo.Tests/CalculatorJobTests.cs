@@ -104,6 +104,8 @@ namespace TalsaRo.Tests
             var r = Shown<SurrenderLoanCalculatorResultViewModel>();
             Assert.Equal("Premium Paid (Yly) - 10", r.PremiumPaidCount);
             Assert.Equal(new[] { 294322m, 294322m, 235978m, 212214m, 191000m, 238095m }, new[] { r.SurrenderValue, r.Ssv, r.Gsv, r.Loan, r.VestedBonus, r.PaidupValue });
+            Option(Droid.Resource.Id.action_share);
+            Assert.StartsWith("[share] Surrender / Loan Quotation", HostLog.Entries.Last());
         }
 
         [Fact]
@@ -125,6 +127,8 @@ namespace TalsaRo.Tests
             var r = Shown<CalculatorResultViewModel>().LateFeeCalculatorResultViewModel;
             Assert.Equal(new[] { 21787m, 490m, 1035m, 186m, 23498m }, new[] { r.TotalPremiumDue, r.ServiceTaxAmount, r.LateFeeAmount, r.LateFeeGST, r.TotalDue });
             Assert.Equal("14/12/2025", r.ValidUpto);
+            Option(Droid.Resource.Id.action_share);
+            Assert.StartsWith("[share] Late Fee / Revival Quotation", HostLog.Entries.Last());
         }
 
         [Fact]
@@ -139,6 +143,8 @@ namespace TalsaRo.Tests
             var r = Child(c => c.BackDatingCalculatorResultViewModel);
             Assert.Equal(("15/12/2025", "15/08/2025", "Suggested"), (r.OldDoc, r.NewDoc, r.Verdict));
             Assert.Equal(new[] { 21859m, 21787m, 166m, 1326m }, new[] { r.OldPremium, r.NewPremium, r.InterestAmount, r.Saving });
+            Option(Droid.Resource.Id.action_share);
+            Assert.StartsWith("[share] Back Dating Suggestion", HostLog.Entries.Last());
         }
 
         [Fact]
@@ -162,6 +168,8 @@ namespace TalsaRo.Tests
             Assert.Equal((0m, 195000000m, 0m), (r.HealthSuc, r.NonHealthSuc, r.CdaSuc));
             Assert.Equal(new[] { "General", "Special / Professional" }, r.MedicalReports.Select(x => x.Heading));
             Assert.StartsWith("MER,ECG,SBT-13,", r.MedicalReports[0].Report);
+            Option(Droid.Resource.Id.action_share);
+            Assert.StartsWith("[share] The plans you have opted for your insurance needs have", HostLog.Entries.Last());
         }
 
         [Fact]
@@ -191,11 +199,10 @@ namespace TalsaRo.Tests
             foreach (var (row, cashIn, cashOut) in new[] { (0, "10000", "0"), (5, "0", "65000") })
             {
                 vm.ItemSelectCommand.Execute(vm.Items[row]);
+                var dialog = ((Droid.Views.Calculators.YieldCalculatorActivity)ExampleApp.View).SupportFragmentManager.Fragments.OfType<Droid.Views.Calculators.YieldCalculatorDetailFragment>().Single();
                 vm.CashIn = cashIn;
                 vm.CashOut = cashOut;
-                // The row dialog's Save.
-                vm.Validate(true);
-                vm.AddToList();
+                dialog.View.FindViewById<Android.Widget.Button>(Droid.Resource.Id.save_button).PerformClick();
             }
             Assert.Equal(new[] { 10000m, 10000m, 10000m, 10000m, 10000m, 0m }, vm.Items.Select(i => i.CashIn));
             vm.SummaryCommand.Execute(null);
@@ -214,6 +221,8 @@ namespace TalsaRo.Tests
             vm.SummaryCommand.Execute(null);
             var r = Child(c => c.VestedBonusCalculatorResultViewModel);
             Assert.Equal(("814 - 20/20", 52600m), (r.PlanDetail, r.VestedBonus));
+            Option(Droid.Resource.Id.action_share);
+            Assert.StartsWith("[share] Dear Holder, As On 01/06/2026 Bonus Vested", HostLog.Entries.Last());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Views;
 using MvvmCross.Droid.Support.V4;
 using TalsaRo.Core;
 using TalsaRo.Core.ViewModels;
@@ -13,6 +14,7 @@ namespace TalsaRo.Droid.Views.Calculators
     public class CalculatorResultActivity : BaseActivity
     {
         private CalculatorResultViewModel _viewModel;
+        private System.Action _share;
         public new CalculatorResultViewModel ViewModel => _viewModel ?? (_viewModel = (CalculatorResultViewModel)base.ViewModel);
 
         protected override void OnViewModelSet()
@@ -23,19 +25,34 @@ namespace TalsaRo.Droid.Views.Calculators
             {
                 case CalculatorResultType.LateFee:
                     frag = new LateFeeCalculatorResultFragment { ViewModel = ViewModel.LateFeeCalculatorResultViewModel };
+                    _share = () => ViewModel.LateFeeCalculatorResultViewModel.DoShare();
                     break;
                 case CalculatorResultType.BackDating:
                     frag = new BackDatingCalculatorResultFragment { ViewModel = ViewModel.BackDatingCalculatorResultViewModel };
+                    _share = () => ViewModel.BackDatingCalculatorResultViewModel.DoShare();
                     break;
                 case CalculatorResultType.VestedBonus:
                     frag = new VestedBonusCalculatorResultFragment { ViewModel = ViewModel.VestedBonusCalculatorResultViewModel };
+                    _share = () => ViewModel.VestedBonusCalculatorResultViewModel.DoShare();
                     break;
                 case CalculatorResultType.MedicalCalculator:
                     frag = new MedicalCalculatorResultFragment { ViewModel = ViewModel.MedicalCalculatorResultViewModel };
+                    _share = () => ViewModel.MedicalCalculatorResultViewModel.DoShare();
                     break;
             }
             if (frag?.ViewModel != null)
+            {
                 SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, frag).Commit();
+                MenuId = Resource.Menu.calculator_result_menu;
+            }
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId != Resource.Id.action_share)
+                return base.OnOptionsItemSelected(item);
+            _share();
+            return true;
         }
     }
 }

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Views;
 using TalsaRo.Core.ViewModels;
 
 namespace TalsaRo.Droid.Views.Calculators
@@ -12,6 +13,15 @@ namespace TalsaRo.Droid.Views.Calculators
         protected override void OnViewModelSet()
         {
             SetContentView(Resource.Layout.surrender_loan_calculator_result);
+            MenuId = Resource.Menu.calculator_result_menu;
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId != Resource.Id.action_share)
+                return base.OnOptionsItemSelected(item);
+            ViewModel.DoShare();
+            return true;
         }
     }
 }
