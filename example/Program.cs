@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Android.App;
 using Android.Views;
 using Android.Widget;
+using AndroidX.Fragment.App;
 using MvvmCross;
 using MvvmCross.Host;
 using MvvmCross.Platforms.Android.Binding.Views;
@@ -139,8 +140,12 @@ namespace TalsaRo.Example
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(w[1], CultureInfo.InvariantCulture)));
                     break;
                 case "back":
-                    // The screen's own back (HomeView's goes up the menu tree, and out of the app at the top).
-                    if (ExampleApp.View != null)
+                    // Back closes an open dialog, else it is the screen's own back (HomeView's goes up the menu tree, and
+                    // out of the app at the top).
+                    var dialog = (AndroidHost.Current as FragmentActivity)?.SupportFragmentManager.Fragments.OfType<DialogFragment>().LastOrDefault(f => f.Dialog?.IsShowing == true);
+                    if (dialog != null)
+                        dialog.Dialog.Cancel();
+                    else if (ExampleApp.View != null)
                         ExampleApp.View.OnBackPressed();
                     else
                         ExampleApp.Navigation.Close(vm).Wait();
