@@ -21,6 +21,7 @@ namespace TalsaRo.Droid.Views
         protected override void OnViewModelSet()
         {
             SetContentView(Resource.Layout.birthday_report);
+            FindViewById<Button>(Resource.Id.btnRefresh).Click += (s, e) => ViewModel.Refresh();
             // A tapped birthday shows its wish, as the premium-due list shows its summary.
             _showDetail = Messenger.Subscribe<ShowDetailMessage>(message =>
             {
