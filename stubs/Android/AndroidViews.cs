@@ -30,6 +30,9 @@ namespace Android.Views
 
         public bool IsFocused { get; private set; }
 
+        /// <summary>Stand-in: MvvmCross's "Visible" binding target of every view (false: the view is gone).</summary>
+        public bool Visible { get; set; } = true;
+
         public int Width => Context?.Resources.DisplayMetrics.WidthPixels ?? 1080;
 
         public int Height => 1920;
