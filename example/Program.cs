@@ -24,7 +24,7 @@ namespace TalsaRo.Example
     /// <summary>
     /// Shows the current screen as text and takes lines: menu &lt;id&gt;, set &lt;property&gt; &lt;value&gt;,
     /// run &lt;command&gt; [argument | list index], select &lt;list&gt; &lt;index&gt;, option &lt;item id&gt;, click &lt;view id | command&gt;,
-    /// check &lt;list&gt; &lt;index&gt;, hold &lt;list&gt; &lt;index&gt;, wait &lt;seconds&gt;, back, quit.
+    /// check &lt;list&gt; &lt;index&gt;, hold &lt;list&gt; &lt;index&gt;, scroll &lt;list&gt; &lt;first row&gt;, wait &lt;seconds&gt;, back, quit.
     /// </summary>
     public static class Program
     {
@@ -135,6 +135,12 @@ namespace TalsaRo.Example
                         ?? throw new ArgumentException("No list view shows " + w[1]);
                     AndroidHost.Views(row).OfType<CheckBox>().First().PerformClick();
                     break;
+                case "scroll":
+                    // The list view that shows the screen's list tells its scroll listener that the screenful from that row is shown.
+                    var shown = ListView(Value(vm, w[1])) ?? throw new ArgumentException("No list view shows " + w[1]);
+                    var (first, total) = (int.Parse(w[2]), shown.ItemsSource.Cast<object>().Count());
+                    shown.Scroll(first, Math.Clamp(total - first, 0, AbsListView.VisibleRows), total);
+                    break;
                 case "wait":
                     // Work the app does after a delay (Backup copies a second after Save) goes on while the user waits.
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(w[1], CultureInfo.InvariantCulture)));
@@ -151,7 +157,7 @@ namespace TalsaRo.Example
                         ExampleApp.Navigation.Close(vm).Wait();
                     return ExampleApp.Current != null;
                 default:
-                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id | command> | check <list> <index> | hold <list> <index> | wait <seconds> | back | quit");
+                    Console.WriteLine("? menu <id> | set <property> <value> | run <command> [argument] | select <list> <index> | option <item id> | click <view id | command> | check <list> <index> | hold <list> <index> | scroll <list> <first row> | wait <seconds> | back | quit");
                     break;
             }
             return true;

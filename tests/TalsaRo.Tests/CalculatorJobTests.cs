@@ -1,3 +1,4 @@
+using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Plugin.Messenger;
 using TalsaRo.Core.Messages;
 
@@ -260,7 +261,7 @@ namespace TalsaRo.Tests
             vm.DoGenerateReportCommand.Execute(null);
             Assert.Equal(Enumerable.Range(12, 16), Shown<ReadyReckonerViewModel>().Items.Select(i => i.Term));
             Assert.True(vm.CanLoadMore);
-            vm.LoadMoreCommand.Execute(null);
+            AndroidHost.Views(AndroidHost.Current).OfType<MvxListView>().Single().Scroll(10, 6, 16);
             Assert.Equal((24, false), (vm.Items.Count, vm.CanLoadMore));
             var row = vm.Items.Single(i => i.Term == 21);
             vm.DoItemSelectCommand.Execute(row);
