@@ -68,8 +68,10 @@ namespace TalsaRo.Example
         static bool Do(string[] w)
         {
             var vm = ExampleApp.Current;
-            // A user reaches only what a control of the screen binds; the line still runs.
-            if ((w[0] == "set" || w[0] == "run") && w.Length > 1 && !Controls(vm, w[1]).Any())
+            // A user reaches only what a control of the screen binds, and sets only what one takes (a field's text, a check
+            // box, a spinner's choice); the line still runs.
+            if ((w[0] == "set" || w[0] == "run") && w.Length > 1 && !(w[0] == "run" ? Controls(vm, w[1]) : Controls(vm, w[1], "Text").OfType<EditText>()
+                .Concat<View>(Controls(vm, w[1], "Checked").OfType<CheckBox>()).Concat(Controls(vm, w[1], "SelectedItem").OfType<MvxSpinner>())).Any())
                 Console.WriteLine($"  (no control binds {w[1]})");
             switch (w[0])
             {
