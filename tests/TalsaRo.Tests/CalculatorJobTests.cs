@@ -75,6 +75,16 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void PremiumMaturityTakesThePlanFromPlanSearch()
+        {
+            var pd = Menu<PremiumCalculatorViewModel>(100).PolicyDetailViewModel;
+            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
+            var search = Shown<PlanSearchViewModel>();
+            search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
+            Assert.Equal(("914", "New Endowment Plan"), (pd.PlanNo, pd.PlanName));
+        }
+
+        [Fact]
         public void PremiumMaturityWantsTheAnnuityOptionAndModeOfAnAnnuityPlanAndGivesTheAnnuity()
         {
             var vm = Menu<PremiumCalculatorViewModel>(100);
@@ -114,7 +124,7 @@ namespace TalsaRo.Tests
             var vm = Menu<LateFeeCalculatorViewModel>(300);
             vm.SummaryCommand.Execute(null);
             Assert.Equal("Doc should not be empty", Told);
-            vm.PlanSearchCommand.Execute(null);
+            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
             var search = Shown<PlanSearchViewModel>();
             search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
             Assert.Same(vm, ExampleApp.Current);
@@ -251,7 +261,7 @@ namespace TalsaRo.Tests
             var vm = Menu<ReadyReckonerViewModel>(10);
             vm.DoGenerateReportCommand.Execute(null);
             Assert.Equal("Invalid Plan No", vm.ErrorMessage);
-            vm.PlanSearchCommand.Execute(null);
+            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
             var search = Shown<PlanSearchViewModel>();
             search.Name = "Endowment";
             search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
