@@ -20,15 +20,26 @@ namespace Android.Widget
         {
         }
 
-        public string Text { get; set; }
+        public virtual string Text { get; set; }
 
         public InputTypes InputType { get; set; }
     }
 
+    /// <summary>Text the user types (Text set) is reported, for a two-way binding.</summary>
     public class EditText : TextView
     {
         public EditText(Context context) : base(context)
         {
+        }
+
+        public override string Text
+        {
+            get => base.Text;
+            set
+            {
+                base.Text = value;
+                OnValueChanged(nameof(Text));
+            }
         }
     }
 

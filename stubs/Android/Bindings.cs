@@ -1,8 +1,8 @@
 // Stands in for MvvmCross binding: MvvmCross.Binding.BindingContext (binding contexts, CreateBindingSet/Bind/For/To/Apply,
 // CreateBinding) and MvvmCross.Platforms.Android.Binding.BindingContext (BindingInflate). A binding sets the target's
 // property from the source path now and whenever it changes; a layout's MvxBind ("Target Source; ...") binds its views when
-// BindingInflate (or an Mvx activity's SetContentView) inflates it. Only a check box's Checked and a spinner's SelectedItem
-// write back to the source.
+// BindingInflate (or an Mvx activity's SetContentView) inflates it. Only a check box's Checked, a spinner's SelectedItem and
+// an edit text's Text write back to the source.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -58,7 +58,7 @@ namespace MvvmCross.Binding.BindingContext
 
     /// <summary>The target's property takes the value at the source path of the data context, now and whenever an object
     /// on the path raises PropertyChanged (text shows it as a string). A view that reports its value changed by the user
-    /// (a check box ticked, a spinner's choice picked) writes it back. Click runs the source's command. A name that the target or the source lacks, or
+    /// (a check box ticked, a spinner's choice picked, text typed) writes it back. Click runs the source's command. A name that the target or the source lacks, or
     /// a source that throws, leaves the binding idle, as MvvmCross does.</summary>
     internal class MvxBinding
     {

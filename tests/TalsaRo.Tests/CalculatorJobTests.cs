@@ -145,6 +145,12 @@ namespace TalsaRo.Tests
             Assert.Equal(new[] { 21859m, 21787m, 166m, 1326m }, new[] { r.OldPremium, r.NewPremium, r.InterestAmount, r.Saving });
             Option(Droid.Resource.Id.action_share);
             Assert.StartsWith("[share] Back Dating Suggestion", HostLog.Entries.Last());
+            // The user types another date into the result's field; one earlier than the plan allows is refused.
+            var newDoc = AndroidHost.Views(AndroidHost.Current).OfType<Android.Widget.EditText>().Single();
+            newDoc.Text = "15/11/2025";
+            Assert.Equal((21859m, 0m, "Not Suggested"), (r.NewPremium, r.Saving, r.Verdict));
+            newDoc.Text = "15/12/2024";
+            Assert.Equal(("15/11/2025", "[snackbar] Backdating allowed upto 01/04/2025 [Ok]"), (r.NewDoc, HostLog.Entries.Last()));
         }
 
         [Fact]

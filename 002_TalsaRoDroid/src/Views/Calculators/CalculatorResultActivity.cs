@@ -1,21 +1,34 @@
 using Android.App;
+using Android.OS;
 using Android.Views;
+using Google.Android.Material.Snackbar;
 using MvvmCross.Droid.Support.V4;
+using MvvmCross.Plugin.Messenger;
 using TalsaRo.Core;
+using TalsaRo.Core.Messages;
 using TalsaRo.Core.ViewModels;
 
 namespace TalsaRo.Droid.Views.Calculators
 {
     /// <summary>
     /// Shows the result of the calculator named by ResultType in that result's fragment; a result that
-    /// could not be made (a null child view model) leaves the page empty.
+    /// could not be made (a null child view model) leaves the page empty. That result's messages (a refused date) show in a
+    /// snackbar.
     /// </summary>
     [Activity(Label = "Result")]
     public class CalculatorResultActivity : BaseActivity
     {
         private CalculatorResultViewModel _viewModel;
         private System.Action _share;
+        private object _shown;
+        private MvxSubscriptionToken _showSnackBar;
         public new CalculatorResultViewModel ViewModel => _viewModel ?? (_viewModel = (CalculatorResultViewModel)base.ViewModel);
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            _showSnackBar = Messenger.Subscribe<TextMessage>(message => OnShowSnackBar(message));
+        }
 
         protected override void OnViewModelSet()
         {
@@ -42,6 +55,7 @@ namespace TalsaRo.Droid.Views.Calculators
             }
             if (frag?.ViewModel != null)
             {
+                _shown = frag.ViewModel;
                 SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, frag).Commit();
                 MenuId = Resource.Menu.calculator_result_menu;
             }
@@ -53,6 +67,12 @@ namespace TalsaRo.Droid.Views.Calculators
                 return base.OnOptionsItemSelected(item);
             _share();
             return true;
+        }
+
+        private void OnShowSnackBar(TextMessage message)
+        {
+            if (message.Sender == _shown)
+                Snackbar.Make(FindViewById(Android.Resource.Id.Content), message.Message, Snackbar.LengthIndefinite).SetAction("Ok", view => { }).Show();
         }
     }
 }
