@@ -72,6 +72,9 @@ namespace TalsaRo.Tests
         /// <summary>The user picks an item of the current screen's options menu.</summary>
         public static void Option(int id) => ExampleApp.View.OnOptionsItemSelected(new HostMenuItem(id));
 
+        /// <summary>The user taps the view of that id on the current screen.</summary>
+        public static void Click(int id) => AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == id).PerformClick();
+
         /// <summary>The user taps the check box on each row of the current screen's list of items that shows a matching item.</summary>
         public static void Tick<T>(IList<T> items, Func<T, bool> which)
         {

@@ -79,7 +79,7 @@ namespace TalsaRo.Tests
         public void PremiumMaturityTakesThePlanFromPlanSearch()
         {
             var pd = Menu<PremiumCalculatorViewModel>(100).PolicyDetailViewModel;
-            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
+            Click(Droid.Resource.Id.btnPlanSearch);
             var search = Shown<PlanSearchViewModel>();
             search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
             Assert.Equal(("914", "New Endowment Plan"), (pd.PlanNo, pd.PlanName));
@@ -125,7 +125,7 @@ namespace TalsaRo.Tests
             var vm = Menu<LateFeeCalculatorViewModel>(300);
             vm.SummaryCommand.Execute(null);
             Assert.Equal("Doc should not be empty", Told);
-            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
+            Click(Droid.Resource.Id.btnPlanSearch);
             var search = Shown<PlanSearchViewModel>();
             search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
             Assert.Same(vm, ExampleApp.Current);
@@ -268,7 +268,7 @@ namespace TalsaRo.Tests
             var vm = Menu<ReadyReckonerViewModel>(10);
             vm.DoGenerateReportCommand.Execute(null);
             Assert.Equal("Invalid Plan No", vm.ErrorMessage);
-            AndroidHost.Views(AndroidHost.Current).Single(v => v.Id == Droid.Resource.Id.btnPlanSearch).PerformClick();
+            Click(Droid.Resource.Id.btnPlanSearch);
             var search = Shown<PlanSearchViewModel>();
             search.Name = "Endowment";
             search.DoPlanSelectCommand.Execute(search.Plans.Single(p => p.No == "914"));
