@@ -78,6 +78,9 @@ namespace TalsaRo.Core.Entities
             _loyaltyService = loyaltyService;
             _surrenderGsvService = surrenderGsvService;
             _surrenderGsvBonusService = surrenderGsvBonusService;
+            this.LoadGeneralSetting();
+            _messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
+            _mvxMessageTokenGeneralSettingSaved = _messenger.Subscribe<GeneralSettingSavedMessage>(GeneralSettingSavedMessageReceived);
         }
         #endregion
 
