@@ -15,8 +15,8 @@ namespace TalsaRo.Core.Entities
             AddValidation("NameNotNullAndEmpty", new ValidationRule<Member>(new Specification<Member>(x => !string.IsNullOrWhiteSpace(x.Name)), "Empty Name", "Name"));
             // The failure for an empty Id is reported against the Name field, not Id.
             AddValidation("IdNotNullAndEmpty", new ValidationRule<Member>(new Specification<Member>(x => !Guid.Empty.Equals(x.Id)), "Empty Id", "Name"));
-            // A null Dob passes, so birth date stays optional here.
-            AddValidation("DobMoreThanJan1900", new ValidationRule<Member>(new Specification<Member>(x => x.Dob == null || (x.Dob != null && x.Dob >= new DateTime(1900, 1, 1) && x.Dob <= DateTime.Today)), "Invalid Date of Birth", "Dob"));
+            // A null or unset (minimum value) Dob passes, so birth date stays optional here.
+            AddValidation("DobMoreThanJan1900", new ValidationRule<Member>(new Specification<Member>(x => x.Dob == null || x.Dob == DateTime.MinValue || (x.Dob != null && x.Dob >= new DateTime(1900, 1, 1) && x.Dob <= DateTime.Today)), "Invalid Date of Birth", "Dob"));
         }       
     }
 }
