@@ -254,11 +254,11 @@ namespace TalsaRo.Core.Entities.Plans
                     viewAt = viewAt.AddMonths((int)Helper.MonthsInMode(policyDetail.AnnuityMode));
                 }
                 amount = SurvivalAmount(policyDetail, expiry);
-                // Once the loop ends, viewAt is on or after expiry, so this dated entry takes the
-                // amount paid at expiry.
+                // Once the loop ends, this entry is dated on expiry and takes the amount paid at
+                // expiry.
                 returnSchedule.Add(new PaymentRecord()
                 {
-                    Date = viewAt,
+                    Date = expiry,
                     Amount = amount
                 });
             }
