@@ -144,15 +144,19 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// The only PPT offered equals the term, and only when the term is at least MinTerm and age
-        /// + term stays within MaturityAge. Otherwise the list is empty, so the PPT rule fails.
+        /// PPTs from 5 to 57 are offered while age + PPT stays within 75, and only when the term is
+        /// at least MinTerm and age + term stays within MaturityAge. Otherwise the list is empty,
+        /// so the PPT rule fails.
         /// </summary>
         protected override IList<int> Ppt(int age, int term, int accumulationTerm, SurvivalBenefitOption survivalBenefitOption)
         {
             List<int> list = new List<int>();
             if (MinTerm() <= term && age + term <= MaturityAge())
             {
-                list.Add(term);
+                for (int ppt = 5; ppt <= 57 && age + ppt <= 75; ppt++)
+                {
+                    list.Add(ppt);
+                }
             }
             return list;
         }
