@@ -197,33 +197,29 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// Each instalment is added and the running total then compounded at 5% per 180 days since
-        /// that instalment's date.
+        /// Each instalment is compounded at 5% per 180 days since that instalment's date and then
+        /// added to the total.
         /// </summary>
         private decimal SurvivalBenefitWithInterest(PolicyDetail policyDetail, DateTime calculationOn)
         {
             double ssv = 0;
             if (calculationOn >= Helper.AddYears(policyDetail.Doc, 18 - policyDetail.Age))
             {
-                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 18 - policyDetail.Age));
                 // Days returns an int, so dividing by 180 truncates to whole half-years; 359 days
                 // gives exponent 1, factor 1.05.
-                ssv *= Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 18 - policyDetail.Age)) / 180);
+                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 18 - policyDetail.Age)) * Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 18 - policyDetail.Age)) / 180);
             }
             if (calculationOn >= Helper.AddYears(policyDetail.Doc, 20 - policyDetail.Age))
             {
-                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 20 - policyDetail.Age));
-                ssv *= Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 20 - policyDetail.Age)) / 180);
+                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 20 - policyDetail.Age)) * Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 20 - policyDetail.Age)) / 180);
             }
             if (calculationOn >= Helper.AddYears(policyDetail.Doc, 22 - policyDetail.Age))
             {
-                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 22 - policyDetail.Age));
-                ssv *= Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 22 - policyDetail.Age)) / 180);
+                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 22 - policyDetail.Age)) * Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 22 - policyDetail.Age)) / 180);
             }
             if (calculationOn >= Helper.AddYears(policyDetail.Doc, 24 - policyDetail.Age))
             {
-                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 24 - policyDetail.Age));
-                ssv *= Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 24 - policyDetail.Age)) / 180);
+                ssv += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 24 - policyDetail.Age)) * Math.Pow(1.05, Days(calculationOn, Helper.AddYears(policyDetail.Doc, 24 - policyDetail.Age)) / 180);
             }
             return (decimal)(Math.Round(ssv));
         }
