@@ -471,8 +471,7 @@ namespace TalsaRo.Core.Entities.Plans
             switch (months)
             {
                 case 0:
-                    // The first four quarters return 70, not a fraction like the other rows.
-                    // Callers get this value exactly as it stands.
+                    // Factors are percentages, as the callers divide by 100.
                     return 70;
 
                 case 3:
@@ -484,117 +483,117 @@ namespace TalsaRo.Core.Entities.Plans
                 case 12:
                     // From month 12 the factors fall back at each three-year survival point (36,
                     // 72, 108, 144) and then climb by quarter.
-                    return 0.9025M;
+                    return 90.25M;
                 case 15:
-                    return 0.9150M;
+                    return 91.50M;
                 case 18:
-                    return 0.9275M;
+                    return 92.75M;
                 case 21:
-                    return 0.9400M;
+                    return 94.00M;
                 case 24:
-                    return 0.9525M;
+                    return 95.25M;
                 case 27:
-                    return 0.9650M;
+                    return 96.50M;
                 case 30:
-                    return 0.9775M;
+                    return 97.75M;
                 case 33:
-                    return 0.9900M;
+                    return 99.00M;
                 case 36:
-                    return 0.8400M;
+                    return 84.00M;
                 case 39:
-                    return 0.8525M;
+                    return 85.25M;
                 case 42:
-                    return 0.8650M;
+                    return 86.50M;
                 case 45:
-                    return 0.8775M;
+                    return 87.75M;
                 case 48:
-                    return 0.8900M;
+                    return 89.00M;
                 case 51:
-                    return 0.9025M;
+                    return 90.25M;
                 case 54:
-                    return 0.9150M;
+                    return 91.50M;
                 case 57:
-                    return 0.9275M;
+                    return 92.75M;
                 case 60:
-                    return 0.9400M;
+                    return 94.00M;
                 case 63:
-                    return 0.9525M;
+                    return 95.25M;
                 case 66:
-                    return 0.9650M;
+                    return 96.50M;
                 case 69:
-                    return 0.9775M;
+                    return 97.75M;
                 case 72:
-                    return 0.8300M;
+                    return 83.00M;
                 case 75:
-                    return 0.8425M;
+                    return 84.25M;
                 case 78:
-                    return 0.8550M;
+                    return 85.50M;
                 case 81:
-                    return 0.8675M;
+                    return 86.75M;
                 case 84:
-                    return 0.8800M;
+                    return 88.00M;
                 case 87:
-                    return 0.8925M;
+                    return 89.25M;
                 case 90:
-                    return 0.9050M;
+                    return 90.50M;
                 case 93:
-                    return 0.9175M;
+                    return 91.75M;
                 case 96:
-                    return 0.9300M;
+                    return 93.00M;
                 case 99:
-                    return 0.9425M;
+                    return 94.25M;
                 case 102:
-                    return 0.9550M;
+                    return 95.50M;
                 case 105:
-                    return 0.9675M;
+                    return 96.75M;
                 case 108:
-                    return 0.8200M;
+                    return 82.00M;
                 case 111:
-                    return 0.8300M;
+                    return 83.00M;
                 case 114:
-                    return 0.8400M;
+                    return 84.00M;
                 case 117:
-                    return 0.8500M;
+                    return 85.00M;
                 case 120:
-                    return 0.8600M;
+                    return 86.00M;
                 case 123:
-                    return 0.8700M;
+                    return 87.00M;
                 case 126:
-                    return 0.8800M;
+                    return 88.00M;
                 case 129:
-                    return 0.8900M;
+                    return 89.00M;
                 case 132:
-                    return 0.9025M;
+                    return 90.25M;
                 case 135:
-                    return 0.9150M;
+                    return 91.50M;
                 case 138:
-                    return 0.9275M;
+                    return 92.75M;
                 case 141:
-                    return 0.9400M;
+                    return 94.00M;
                 case 144:
-                    return 0.8100M;
+                    return 81.00M;
                 case 147:
-                    return 0.8250M;
+                    return 82.50M;
                 case 150:
-                    return 0.8400M;
+                    return 84.00M;
                 case 153:
-                    return 0.8550M;
+                    return 85.50M;
                 case 156:
-                    return 0.8700M;
+                    return 87.00M;
                 case 159:
-                    return 0.8850M;
+                    return 88.50M;
                 case 162:
-                    return 0.9000M;
+                    return 90.00M;
                 case 165:
-                    return 0.9150M;
+                    return 91.50M;
                 case 168:
-                    return 0.9300M;
+                    return 93.00M;
                 case 171:
-                    return 0.9450M;
+                    return 94.50M;
                 case 174:
-                    return 0.9600M;
+                    return 96.00M;
                 case 177:
-                    return 0.9750M;
+                    return 97.50M;
                 default:
                     return 0.00M;
             }
