@@ -105,6 +105,7 @@ namespace TalsaRo.Core.Entities.Plans
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn)
         {
             decimal minMsa = Msa(policyDetail);
+            if (minMsa == 0) return decimal.Zero;
             decimal rebate = Rebate(minMsa);
             // Expresses Sa in thousands of MSA-equivalent units, so the per-MSA rebate becomes a
             // rate per 1000 of Sa. Example: Sa 500,000 and MSA 100,000 give 5000.
