@@ -403,7 +403,7 @@ namespace TalsaRo.Core.Entities.Plans
                 // validator rule that MSA is either exactly 75000 or a multiple of 10000.
                 if (Math.Abs(msa - 75000m) > 1000 && msa > 75000) // near 75000
                 {
-                    msa = Math.Round(msa / 10000, 0) * 10000;
+                    msa = Math.Round(msa / 10000, 0, MidpointRounding.AwayFromZero) * 10000;
                 }
             }
             return (long)msa;
