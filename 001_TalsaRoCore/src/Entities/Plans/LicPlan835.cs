@@ -336,7 +336,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // real FUP, so unpaid dues after the real FUP are never credited.
                     if (dueDate < policyDetail.Fup)
                     {
-                        policyDetailCopy.Fup = policyDetailCopy.Fup.AddMonths((int)monthsInMode);
+                        policyDetailCopy.Fup = policyDetailCopy.Doc.AddMonths(i + (int)monthsInMode);
                     }
                 }
 
