@@ -188,11 +188,11 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 survivalBenefitPaid += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 12));
             }
-            if (calculationOn >= Helper.AddYears(policyDetail.Doc, 16))
+            if (calculationOn >= Helper.AddYears(policyDetail.Doc, 16) && Helper.AddYears(policyDetail.Doc, 16) < policyDetail.MaturityDate)
             {
                 survivalBenefitPaid += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 16));
             }
-            if (calculationOn >= Helper.AddYears(policyDetail.Doc, 20))
+            if (calculationOn >= Helper.AddYears(policyDetail.Doc, 20) && Helper.AddYears(policyDetail.Doc, 20) < policyDetail.MaturityDate)
             {
                 survivalBenefitPaid += SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 20));
             }
