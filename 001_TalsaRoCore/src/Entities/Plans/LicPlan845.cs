@@ -271,9 +271,15 @@ namespace TalsaRo.Core.Entities.Plans
                         break;
 
                     default:
-                        // Unlike the paid-up branch, this path does not check for an anniversary,
-                        // so any date in the income period returns the full 8% of Sa.
-                        amount = (Convert.ToInt64(Math.Round(policyDetail.Sa * 0.08)));
+                        // As in the paid-up branch, the 8% of Sa is due only on policy
+                        // anniversaries from Ppt to Term-1.
+                        for (int i = policyDetail.Ppt; i < policyDetail.Term; i++)
+                        {
+                            if (calculationOn == Helper.AddYears(policyDetail.Doc, i))
+                            {
+                                amount = (Convert.ToInt64(Math.Round(policyDetail.Sa * 0.08)));
+                            }
+                        }
                         break;
                 }
             }
@@ -381,10 +387,10 @@ namespace TalsaRo.Core.Entities.Plans
             long amount = 0;
             if (calculationOn >= Helper.AddYears(policyDetail.Doc, policyDetail.Ppt))
             {
-                int completed = policyDetail.YearsCompleted(calculationOn);
+                int completed = policyDetail.YearsCompleted(calculationOn) - policyDetail.Ppt;
 
                 // The loop sums anniversary payments from Doc+Ppt for completed+1 years. Completed
-                // years are counted from Doc, so years past maturity add 0.
+                // years are counted from Doc+Ppt, so only anniversaries already reached are summed.
                 for (int i = 0; i <= completed; i++)
                 {
                     amount = amount + SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, policyDetail.Ppt + i));
@@ -611,13 +617,13 @@ namespace TalsaRo.Core.Entities.Plans
                 months = months - 12;
             }
 
-            // Leftover months earn rate/12 each. Here the cutoff is the current clock, not the
-            // valuation date, so results depend on when this runs.
+            // Leftover months earn rate/12 each. The cutoff is the valuation date, with the same
+            // fallback to the given rate as for full years.
             if (months > 0 & includeForRemainderMonths)
             {
                 var to = Helper.AddYears(fromDate, i);
                 decimal rate = 0;
-                if (to > DateTime.Now)
+                if (to > valuationUpto)
                 {
                     rate = bonusRate;
                 }
@@ -625,6 +631,9 @@ namespace TalsaRo.Core.Entities.Plans
                 {
                     rate = this.BonusRate(policyDetail, to);
                 }
+
+                if (rate == 0)
+                    rate = bonusRate;
 
                 bonus = bonus + ((rate / 12) * months);
             }
