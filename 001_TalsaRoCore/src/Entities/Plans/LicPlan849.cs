@@ -1246,7 +1246,7 @@ namespace TalsaRo.Core.Entities.Plans
                         // withdrawal-date NAV. For example, 50,000 out at NAV 12.5 removes 4,000
                         // units plus the charge in units.
                         fundValue = fundValue - withd.CashOut / wnav - wcht / wnav;
-                        ch.ClosingFundValue = fundValue;
+                        ch.ClosingFundValue = fundValue * wnav;
                         lastFundValueUpdationDate = withd.Date;
                         charges.Add(ch);
                         // This break only leaves the inner withdrawal loop; the month itself is
@@ -1257,9 +1257,8 @@ namespace TalsaRo.Core.Entities.Plans
                         }
                     }
                 }
-                // Withdrawals dated exactly on a month date are recorded on that month's row. Only
-                // the charge is taken from units here; the cash-out amount itself is not deducted
-                // in this branch.
+                // Withdrawals dated exactly on a month date are recorded on that month's row. The
+                // cash-out and the charge are both taken from units here at the month's NAV.
                 foreach (TopupWithdrawal withd in pdc.TopupWithdrawals)
                 {
                     if (withd.Date == date)
@@ -1274,7 +1273,8 @@ namespace TalsaRo.Core.Entities.Plans
                             row.WithdrawalCharge = WithdrawalCharge(policyDetail, date, false);
                             decimal ch = WithdrawalCharge(policyDetail, date, true);
                             row.Gst = ch - WithdrawalCharge(policyDetail, date, false);
-                            fundValue = fundValue - ch / nav;
+                            fundValue = fundValue - withd.CashOut / nav - ch / nav;
+                            lastFundValueUpdationDate = date;
                         }
                     }
                 }
