@@ -1131,8 +1131,8 @@ namespace TalsaRo.Core.Entities.Plans
                     }
                 }
 
-                // For a withdrawal falling on the monthly date, only the charge is taken from
-                // units here. The withdrawn amount itself is not deducted in this step.
+                // For a withdrawal falling on the monthly date, the withdrawn amount and the
+                // charge are taken from units here.
                 foreach (var tw in pd.TopupWithdrawals)
                 {
                     if (tw.Date == calDate)
@@ -1147,7 +1147,8 @@ namespace TalsaRo.Core.Entities.Plans
                             var withdrawalChargeWithServiceTax = WithdrawalCharge(policyDetail, calDate, true);
                             ulc.Gst = (withdrawalChargeWithServiceTax - WithdrawalCharge(policyDetail, calDate, false));
 
-                            openingUnits -= withdrawalChargeWithServiceTax / tNav;
+                            openingUnits -= (tw.CashOut / tNav) + (withdrawalChargeWithServiceTax / tNav);
+                            previousDate = calDate;
                         }
                     }
                 }
