@@ -456,7 +456,7 @@ namespace TalsaRo.Core.Entities.Plans
                 Holder = new Member
                 {
                     Name = "Holder",
-                    Dob = new DateTime(DateTime.Today.Year - age, DateTime.Today.Month, DateTime.Today.Day),
+                    Dob = DateTime.Today.AddYears(-age),
                     Gender = gender
                 },
                 SurvivalBenefitOption = option
