@@ -190,7 +190,7 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// These names differ from those in SurvivalBenefitOptions. The option also drives the
+        /// These names match those in SurvivalBenefitOptions. The option also drives the
         /// smoking and level/increasing choice elsewhere in this class.
         /// </summary>
         public string SurvivalBenefitOptionName(SurvivalBenefitOption id)
@@ -198,13 +198,13 @@ namespace TalsaRo.Core.Entities.Plans
             switch (id)
             {
                 case SurvivalBenefitOption.Option1:
-                    return "Non Smoking (Male)";
+                    return "Non Smoking (Level SA)";
                 case SurvivalBenefitOption.Option2:
-                    return "Non Smoking (Female)";
+                    return "Non Smoking (Increasing SA)";
                 case SurvivalBenefitOption.Option3:
-                    return "Smoking (Male)";
+                    return "Smoking (Level SA)";
                 case SurvivalBenefitOption.Option4:
-                    return "Smoking (Female)";
+                    return "Smoking (Increasing SA)";
                 default:
                     return "Not Applicable";
             }
@@ -222,7 +222,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 Plan = this,
                 Doc = DateTime.Today,
-                Holder = new Member { Name = "Holder", Dob = new DateTime(DateTime.Today.Year - age, DateTime.Today.Month, DateTime.Today.Day), Gender = gender },
+                Holder = new Member { Name = "Holder", Dob = DateTime.Today.AddYears(-age), Gender = gender },
                 SurvivalBenefitOption = option
             };
 
