@@ -166,8 +166,8 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override bool LoanAllowed(PolicyDetail policyDetail, DateTime calculationOn)
         {
-            // A loan needs at least one completed policy year.
-            return policyDetail.YearsCompleted(calculationOn) >= 1;
+            // A loan needs at least three completed months from commencement.
+            return calculationOn >= policyDetail.Doc.AddMonths(3);
         }
 
         protected override IList<RiderApplicable> GetRiders()
