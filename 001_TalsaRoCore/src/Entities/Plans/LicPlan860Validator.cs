@@ -36,7 +36,7 @@ namespace TalsaRo.Core.Entities.Plans
             #region TERM
 
             this.AddValidation("TermWithinValidRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Term >= x.Plan.MinTerm() && x.Term <= x.Plan.MaxTerm(x)), "Term must be between 15 and 20", "Term"));
-            this.AddValidation("MinMaturityAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Term + x.Age >= 18), "Min Maturity Age must be 18 Yrs Completed", "Term"));
+            this.AddValidation("MinMaturityAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Term + x.AgeLastBirthday >= 18), "Min Maturity Age must be 18 Yrs Completed", "Term"));
 
             #endregion
 
