@@ -554,14 +554,14 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes pass through Helper.AddMonths. Monthly and all
+        /// Yearly, half-yearly and quarterly modes get 30 days. Monthly and all
         /// other modes get 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             return dueDate.AddDays(15);
         }
