@@ -427,13 +427,13 @@ namespace TalsaRo.Core.Entities.Plans
         protected override int SsvApplicableFromYear(PolicyDetail policyDetail) => 2;
 
         /// <summary>
-        /// Yearly, half-yearly and quarterly dues get the helper's 30 extension. All other modes,
+        /// Yearly, half-yearly and quarterly dues get 30 days. All other modes,
         /// monthly and SSS included, get 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             return mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly
-                ? Helpers.Helper.AddMonths(dueDate, 30)
+                ? dueDate.AddDays(30)
                 : dueDate.AddDays(15);
         }
 
