@@ -1211,9 +1211,9 @@ namespace TalsaRo.Core.Entities.Plans
             var ageAtPolicyStart = TalsaRo.Core.Helpers.Helper.Age(NearBirthday, policyMember.Member.Dob, policyDetail.Doc);
             if (policyMember.MemberType == MemberType.Holder || policyMember.MemberType == MemberType.JointHolder)
             {
-                // Entry at 65 is rejected here, even though MaxEntryAge and the rate tables allow
+                // Entry at 65 is accepted here, as MaxEntryAge and the rate tables allow
                 // 65.
-                if (ageAtPolicyStart < 18 || ageAtPolicyStart >= 65)
+                if (ageAtPolicyStart < 18 || ageAtPolicyStart > 65)
                 {
                     throw new Exception("Age at entry for PI/Spouse must be between 18-65");
                 }
