@@ -334,14 +334,14 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes get a 30 grace passed to Helper.AddMonths. All
+        /// Yearly, half-yearly and quarterly modes get 30 days of grace. All
         /// other modes, including monthly ECS and SSS, get 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
 
             return dueDate.AddDays(15);
