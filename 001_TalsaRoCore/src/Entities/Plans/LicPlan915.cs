@@ -222,11 +222,11 @@ namespace TalsaRo.Core.Entities.Plans
         public override IList<CashInOutRecord> PermanentDisabilityCashFlow(PolicyDetail policyDetail, DateTime calculationOn) => PermanentDisability.General(policyDetail, calculationOn);
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
-            // Yearly, half-yearly and quarterly modes get a grace period through Helper.AddMonths;
+            // Yearly, half-yearly and quarterly modes get a grace period of 30 days;
             // every other mode gets 15 days.
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             else
             {
