@@ -475,14 +475,14 @@ namespace TalsaRo.Core.Entities.Plans
         }
 
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes get a grace period of 30 units through
-        /// Helper.AddMonths. Other modes get 15 days.
+        /// Yearly, half-yearly and quarterly modes get a grace period of 30 days. Other modes get
+        /// 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             return dueDate.AddDays(15);
         }
