@@ -740,11 +740,11 @@ namespace TalsaRo.Core.Entities.Plans
         }
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
-            // Yearly, half-yearly and quarterly modes pass 30 to Helper.AddMonths. All other
+            // Yearly, half-yearly and quarterly modes get 30 days. All other
             // modes, such as monthly and SSS, get 15 days.
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             return dueDate.AddDays(15);
         }
