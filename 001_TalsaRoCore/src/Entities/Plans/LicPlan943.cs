@@ -319,12 +319,12 @@ namespace TalsaRo.Core.Entities.Plans
 
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
-            // Yearly, half-yearly and quarterly modes get a grace period through Helper.AddMonths.
+            // Yearly, half-yearly and quarterly modes get a grace period of 30 days.
             // All other modes get 15 days.
             if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
             {
 
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             else
             {
