@@ -207,13 +207,13 @@ namespace TalsaRo.Core.Entities.Plans
         protected override decimal SucAmount(PolicyDetail policyDetail) => decimal.Zero;
 
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes extend through Helper.AddMonths by 30. Every
+        /// Yearly, half-yearly and quarterly modes extend by 30 days. Every
         /// other allowed mode, such as monthly ECS and SSS, gets 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, TalsaRo.Core.Mode mode)
         {
             if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
-                return Core.Helpers.Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             else
                 return dueDate.AddDays(15);
         }
