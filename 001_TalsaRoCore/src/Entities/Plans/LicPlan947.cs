@@ -733,10 +733,10 @@ namespace TalsaRo.Core.Entities.Plans
 
 		public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
 		{
-			// Yearly, half-yearly and quarterly modes get a 30-day grace period (added through
-			// Helper.AddMonths as written); monthly and SSS get 15 days.
+			// Yearly, half-yearly and quarterly modes get a 30-day grace period; monthly and SSS
+			// get 15 days.
 			if(mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
-				return Helper.AddMonths(dueDate, 30);
+				return dueDate.AddDays(30);
 
 			return dueDate.AddDays(15);
 		}
