@@ -768,7 +768,7 @@ namespace TalsaRo.Core.Entities.Plans
         {
             if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             else
                 return dueDate.AddDays(15);
