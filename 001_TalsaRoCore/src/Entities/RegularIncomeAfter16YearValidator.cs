@@ -16,7 +16,7 @@ namespace TalsaRo.Core.Entities
             AddValidation("DocNullAndEmpty", new ValidationRule<Combination>(new Specification<Combination>(x => x.Doc != null && x.Doc >= DateTime.MinValue),
                                    "Empty Doc", "CalculationDate"));
 
-            AddValidation("DocMoreThanApplicableDate", new ValidationRule<Combination>(new Specification<Combination>(x => x.Doc != null && x.Doc >= x.CombinationPlan.ApplicableFrom),
+            AddValidation("DocMoreThanApplicableDate", new ValidationRule<Combination>(new Specification<Combination>(x => x.Doc != null && (x.CombinationPlan == null || x.Doc >= x.CombinationPlan.ApplicableFrom)),
                                    "Doc less than applicable Date", "CalculationDate"));
 
             AddValidation("HolderNullAndEmpty", new ValidationRule<Combination>(new Specification<Combination>(x => x.Holder != null),
