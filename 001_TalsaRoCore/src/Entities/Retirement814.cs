@@ -38,8 +38,10 @@ namespace TalsaRo.Core.Entities
         public override IList<int> Term(Combination combination)
         {
             var termWithoutInstallment = TermWithoutInstallment(combination);
-            // Max() throws on an empty list, which happens when age is outside the entry range or
-            // MinTerm already overshoots maturity.
+            // An empty list, which happens when age is outside the entry range or MinTerm already
+            // overshoots maturity, is returned as is.
+            if (termWithoutInstallment.Count == 0)
+                return termWithoutInstallment;
             var maxTerm = termWithoutInstallment.Max();
             if (combination.ProposeMinPolicy)
             {
