@@ -49,10 +49,10 @@ namespace TalsaRo.Core.Entities
 
 
 			// Term(x) can include the extra installment years when ProposeMinPolicy is set. With
-			// no terms, Min() on the empty list throws instead of failing the rule.
+			// no terms, the rule fails.
 			AddValidation("PensionStartAgeLessThanAgeAtEntryPlusMinTerm",
 			              new ValidationRule<Combination>(
-				              new Specification<Combination>(x => PensionStartAge(x) >=
+				              new Specification<Combination>(x => x.CombinationPlan.Term(x).Any() && PensionStartAge(x) >=
 				                                                  x.Age + x.CombinationPlan.Term(x).Min()),
 				              "Pension Start Age must be more than Age At Entry + 12",
 				              nameof(Combination.StartAge)));
@@ -62,7 +62,7 @@ namespace TalsaRo.Core.Entities
 			AddValidation("PensionStartAgeMoreThanAgeAtEntryPlusMaxTerm",
 			              new ValidationRule<Combination>(
 				              new Specification<Combination>(
-					              x => PensionStartAge(x) <= x.Age + x.CombinationPlan.Term(x).Max()),
+					              x => x.CombinationPlan.Term(x).Any() && PensionStartAge(x) <= x.Age + x.CombinationPlan.Term(x).Max()),
 				              "Pension Start Age must be less than Age At Entry + 35",
 				              nameof(Combination.StartAge)));
 
@@ -122,12 +122,12 @@ namespace TalsaRo.Core.Entities
         }
 
         /// <summary>
-        /// Returns 0 when CombinationPlan is null, so any positive end age then fails the cap.
+        /// Returns 0 when CombinationPlan is null or has no terms, so any positive end age then fails the cap.
         /// </summary>
         private int MaxPensionAgeAllowed(Combination combination)
         {
             var age = 0;
-            if (combination != null && combination.CombinationPlan != null)
+            if (combination != null && combination.CombinationPlan != null && combination.CombinationPlan.Term(combination).Any())
             {
                 int maxTerm = combination.CombinationPlan.Term(combination).Max();
                 age = combination.Age + maxTerm;
