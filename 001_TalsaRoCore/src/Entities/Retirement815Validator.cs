@@ -22,7 +22,7 @@ namespace TalsaRo.Core.Entities
 				              nameof(Combination.CalculationDate)));
 			AddValidation("DocMoreThanApplicableDate", 
 			              new ValidationRule<Combination>(
-				              new Specification<Combination>(x => x.Doc != null && x.Doc >= x.CombinationPlan.ApplicableFrom),
+				              new Specification<Combination>(x => x.Doc != null && (x.CombinationPlan == null || x.Doc >= x.CombinationPlan.ApplicableFrom)),
 				              "Doc less than applicable Date", nameof(Combination.CalculationDate)));
 			AddValidation("HolderNullAndEmpty", 
 			              new ValidationRule<Combination>(
@@ -43,16 +43,16 @@ namespace TalsaRo.Core.Entities
 
 			AddValidation("AgeBetweenMinAgeAndMaxAge",
 			              new ValidationRule<Combination>(
-				              new Specification<Combination>(x => x.Age >= x.CombinationPlan.MinEntryAge && x.Age <= x.CombinationPlan.MaxEntryAge),
+				              new Specification<Combination>(x => x.CombinationPlan == null || (x.Age >= x.CombinationPlan.MinEntryAge && x.Age <= x.CombinationPlan.MaxEntryAge)),
 				              "Age must be between 18 years completed and 50 near birthday",
 				              nameof(Combination.HolederDob)));
 
 
 			// These bounds use TermWithoutInstallment, so they give 15..35 years after entry
-			// whatever the value of ProposeMinPolicy. An empty term list makes Min() throw.
+			// whatever the value of ProposeMinPolicy. With no terms, the rule fails.
 			AddValidation("PensionStartAgeLessThanAgeAtEntryPlusMinTerm",
 			              new ValidationRule<Combination>(
-				              new Specification<Combination>(x => PensionStartAge(x) >=
+				              new Specification<Combination>(x => x.CombinationPlan == null || x.CombinationPlan.TermWithoutInstallment(x).Any() && PensionStartAge(x) >=
 				                                                  x.Age + x.CombinationPlan.TermWithoutInstallment(x).Min()),
 				              "Pension Start Age must be more than Age At Entry + 15",
 				              nameof(Combination.StartAge)));
@@ -62,7 +62,7 @@ namespace TalsaRo.Core.Entities
 			AddValidation("PensionStartAgeMoreThanAgeAtEntryPlusMaxTerm",
 			              new ValidationRule<Combination>(
 				              new Specification<Combination>(
-					              x => PensionStartAge(x) <= x.Age + x.CombinationPlan.TermWithoutInstallment(x).Max()),
+					              x => x.CombinationPlan == null || x.CombinationPlan.TermWithoutInstallment(x).Any() && PensionStartAge(x) <= x.Age + x.CombinationPlan.TermWithoutInstallment(x).Max()),
 				              "Pension Start Age must be less than Age At Entry + 35",
 				              nameof(Combination.StartAge)));
 
@@ -118,12 +118,12 @@ namespace TalsaRo.Core.Entities
         }
 
         /// <summary>
-        /// Returns 0 when CombinationPlan is null, so any positive end age fails the cap.
+        /// Returns 0 when CombinationPlan is null or has no terms, so any positive end age fails the cap.
         /// </summary>
         private int MaxPensionAgeAllowed(Combination combination)
         {
             var age = 0;
-            if (combination != null && combination.CombinationPlan != null)
+            if (combination != null && combination.CombinationPlan != null && combination.CombinationPlan.Term(combination).Any())
             {
                 int maxTerm = combination.CombinationPlan.Term(combination).Max();
                 age = combination.Age + maxTerm;
