@@ -67,12 +67,12 @@ namespace TalsaRo.Core.Entities.Riders
         }
 
         /// <summary>
-        /// The first match is kept for the life of this validator, and later calls return it
-        /// without reading the passed policy. A miss is not kept, so the list is searched again on
-        /// every call.
+        /// The riders of the passed policy are searched again on every call, and the first match
+        /// is returned.
         /// </summary>
         private RiderDetail AccidentOnlyRiderDetail(PolicyDetail policyDetail)
         {
+            _accidentOnlyRiderDetail = null;
             if (_accidentOnlyRiderDetail == null)
             {
                 foreach (var riderDetail in policyDetail.Riders)
@@ -90,6 +90,7 @@ namespace TalsaRo.Core.Entities.Riders
 
         private RiderDetail DabOnlyRiderDetail(PolicyDetail policyDetail)
         {
+            _dabRiderDetail = null;
             if (_dabRiderDetail == null)
             {
                 foreach (var riderDetail in policyDetail.Riders)
