@@ -1,3 +1,4 @@
+using System;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
 using TalsaRo.Core.Helpers;
@@ -23,21 +24,21 @@ namespace TalsaRo.Core.Entities.Riders
                         x => Helper.Age(x.Plan.NearBirthday, RiderDetail(x).Member.Dob, x.Doc) <= RiderDetail(x).Rider.MaxEntryAge(x)),
                     "Age at entry for CDB Rider must be <= 35 Near Birthday", "Cdb"));
 
-            // Either the policy term or 40 - x.Age + 1 passes, without checking which is smaller.
-            // Example: x.Age 30 accepts the policy term or 11. x.Age is the policy's stored age,
+            // Only the lesser of the policy term and 40 - x.Age + 1 passes.
+            // Example: x.Age 30 with policy term 20 accepts only 11. x.Age is the policy's stored age,
             // not recomputed from the member's date of birth.
             AddValidation("CdbPlanTermAndRiderTermMustMatch",
                 new ValidationRule<PolicyDetail>(
                     new Specification<PolicyDetail>(
                         x =>
-                            RiderDetail(x).Term == x.Term || RiderDetail(x).Term == 40 - x.Age + 1),
+                            RiderDetail(x).Term == Math.Min(x.Term, 40 - x.Age + 1)),
                     "Cdb Rider Term must be equal to Policy Term or 40 - Age at entry whichever is less", "Cdb"));
 
             AddValidation("CdbRiderValidPpt",
                 new ValidationRule<PolicyDetail>(
                     new Specification<PolicyDetail>(
                         x =>
-                            RiderDetail(x).Ppt == x.Ppt || RiderDetail(x).Ppt == 40 - x.Age + 1),
+                            RiderDetail(x).Ppt == Math.Min(x.Ppt, 40 - x.Age + 1)),
                     "Cdb Rider Ppt must be equal to Policy Ppt or 40 - Age at entry whichever is less", "Ci"));
 
             AddValidation("CdbRiderSaLessThanMainSa",
