@@ -194,8 +194,8 @@ namespace TalsaRo.Core.Entities.Riders
                 "Age at entry for Critical Illness Rider must be <= 50 Near Birthday", "CiPwb"));
 
             // Either policy term or accumulation term is allowed, to match the term choice for
-            // plan 178.
-            AddValidation("CiPlanTermAndRiderTermMustMatch", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => RiderDetail(x).Term == x.Term || RiderDetail(x).Term == x.AccumulationTerm),
+            // plan 178, and for plan 149 the ppt is allowed as well.
+            AddValidation("CiPlanTermAndRiderTermMustMatch", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => RiderDetail(x).Term == x.Term || RiderDetail(x).Term == x.AccumulationTerm || (x.Plan.Id == 149 && RiderDetail(x).Term == x.Ppt)),
                 "Critical Illness Rider Term must be equal to Policy Term", "CiPwb"));
 
             AddValidation("CiRiderTermWithValidTerm",
