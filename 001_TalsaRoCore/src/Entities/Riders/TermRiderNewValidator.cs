@@ -99,19 +99,18 @@ namespace TalsaRo.Core.Entities.Riders
         }
 
         /// <summary>
-        /// Finds the rider on the first call and caches it in a field, so a later policy passed to
-        /// the same validator still gets the first policy's rider. Returns null when no rider has
+        /// Finds the rider of the given policy on each call. Returns null when no rider has
         /// Constants.TermRiderNewId, and then every rule that reads the result throws.
         /// </summary>
         RiderDetail TermRiderDetail(PolicyDetail policyDetail)
         {
-            if (_termRiderDetail == null)
-                foreach (RiderDetail riderDetail in policyDetail.Riders)
-                    if (riderDetail.Rider.Id == Constants.TermRiderNewId)
-                    {
-                        _termRiderDetail = riderDetail;
-                        break;
-                    }
+            _termRiderDetail = null;
+            foreach (RiderDetail riderDetail in policyDetail.Riders)
+                if (riderDetail.Rider.Id == Constants.TermRiderNewId)
+                {
+                    _termRiderDetail = riderDetail;
+                    break;
+                }
             return _termRiderDetail;
         }
 
