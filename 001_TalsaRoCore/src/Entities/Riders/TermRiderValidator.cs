@@ -9,6 +9,7 @@ namespace TalsaRo.Core.Entities.Riders
     public class TermRiderValidator : EntityValidatorBase<PolicyDetail>
     {
         private RiderDetail _termRiderDetail;
+        private PolicyDetail _termRiderPolicy;
         public TermRiderValidator()
         {
             // Minimum entry age is always measured by last birthday (false), whatever the plan's
@@ -46,12 +47,17 @@ namespace TalsaRo.Core.Entities.Riders
         }
         /// <summary>
         /// Finds the first rider whose Id matches Constants.TermRiderId. The result is cached for
-        /// the lifetime of this validator instance, so later calls return it without looking at the
-        /// policy passed in. Returns null if no such rider exists, and every rule that dereferences
+        /// the policy last passed in, and is looked up again when a different policy is passed.
+        /// Returns null if no such rider exists, and every rule that dereferences
         /// it will then throw.
         /// </summary>
         private RiderDetail TermRiderDetail(PolicyDetail policyDetail)
         {
+            if (!ReferenceEquals(_termRiderPolicy, policyDetail))
+            {
+                _termRiderPolicy = policyDetail;
+                _termRiderDetail = null;
+            }
             if (_termRiderDetail == null)
             {
                 foreach (RiderDetail rd in policyDetail.Riders)
