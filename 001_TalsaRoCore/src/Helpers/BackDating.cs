@@ -188,7 +188,7 @@ namespace TalsaRo.Core.Helpers
             DateTime backDate = SuggestedDate(policyDetail);
             if (backDate != policyDetail.Doc)
             {
-                int backDatedMonthsForNormal = Helper.AgeInMonths(true, backDate, policyDetail.Doc);
+                int backDatedMonthsForNormal = BackDateMonthLeanPeriod(backDate, policyDetail.Doc);
                 DateTime bdForLeanMonths = backDate;
                 int month = backDate.Month;
                 if (!(month == 4 || month == 5 || month == 7 || month == 8))
