@@ -39,7 +39,7 @@ namespace TalsaRo.Core.Helpers
             var months = Helper.AgeInMonths(false, fromDate, toDate);
             var i = 0;
             decimal result = 0;
-            for (; i < years-1; i++)
+            for (; i < years; i++)
             {
                 var fromDateNow = Helper.AddYears(fromDate,(int)(i));
                 decimal currentBonus = 0;
@@ -69,7 +69,7 @@ namespace TalsaRo.Core.Helpers
             {
                 var fromDateNow = Helper.AddYears(fromDate, (int)(i));
                 decimal currentBonus = 0;
-                if (fromDateNow > DateTime.Now)
+                if (fromDateNow > valuationUpto)
                 {
                     currentBonus = bonusRate;
                 }
@@ -123,7 +123,7 @@ namespace TalsaRo.Core.Helpers
             }
             if (months > 0 & includeForRemainderMonths)
             {
-                var fromDateNow = Helper.AddYears(fromDate, years + 1);
+                var fromDateNow = Helper.AddYears(fromDate, years);
                 decimal currentBonus = 0;
                 if (fromDateNow > DateTime.Now)
                 {
