@@ -57,12 +57,15 @@ namespace TalsaRo.Core.Helpers
 
             foreach (CashFlowRecord record in _items)
             {
-                // Only one bucket is moved per row, so a gap of more than a year in dates puts the
-                // later row into the next bucket, not the matching one.
+                // The bucket is moved forward as many years as needed, so a row after a gap of more
+                // than a year lands in the matching bucket.
                 if (record.Date >= yearOnYearEnd)
                 {
-                    start = yearOnYearEnd;
-                    yearOnYearEnd = start.AddYears(1);
+                    while (record.Date >= yearOnYearEnd)
+                    {
+                        start = yearOnYearEnd;
+                        yearOnYearEnd = start.AddYears(1);
+                    }
                     refinedItems.Add(item);
                     item = new CashFlowRecord()
                         {
