@@ -44,13 +44,15 @@ namespace TalsaRo.Core.Helpers
             var tmp = new HealthPlanBenefitRecord { Date = docDate, Age = age };
             foreach (var hpr in finalList)
             {
-                // A record on or past the next anniversary closes the current year's totals; only
-                // one year is stepped per record, so a gap longer than a year lands in the next
-                // year along.
+                // A record on or past the next anniversary closes the current year's totals; years
+                // are stepped until the record's own policy year is reached.
                 if (hpr.Date >= annDate)
                 {
-                    docDate = annDate;
-                    annDate = docDate.AddYears(1);
+                    while (hpr.Date >= annDate)
+                    {
+                        docDate = annDate;
+                        annDate = docDate.AddYears(1);
+                    }
                     retval.Add(tmp);
                     tmp = new HealthPlanBenefitRecord() { Date = docDate, Age = age + Helper.Age(false, dob, docDate), Name = hpr.Name };
                 }
