@@ -677,9 +677,10 @@ namespace TalsaRo.Core.Helpers
                         if (policyDetail.LaRate > 0)
                         {
                             // If the term is not longer than the years before loyalty applies,
-                            // bigTerm is 0 and the decimal division throws.
+                            // bigTerm is 0 and the rate stays 0.
                             var bigTerm = Math.Max(0, policyDetail.Term - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
-                            rate = (policyDetail.LaRate / bigTerm) * (duration - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
+                            if (bigTerm > 0)
+                                rate = (policyDetail.LaRate / bigTerm) * (duration - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
                         }
                         else
                             rate = policyDetail.LaRate;
@@ -690,7 +691,8 @@ namespace TalsaRo.Core.Helpers
                     if (policyDetail.LaRate > 0)
                     {
                         var bigTerm = Math.Max(0, policyDetail.Term - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
-                        rate = (policyDetail.LaRate / bigTerm) * (duration - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
+                        if (bigTerm > 0)
+                            rate = (policyDetail.LaRate / bigTerm) * (duration - policyDetail.Plan.LaApplicableAfterYears(policyDetail));
                     }
                 }
             }
