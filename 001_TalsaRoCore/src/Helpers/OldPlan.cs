@@ -856,7 +856,6 @@ namespace TalsaRo.Core.Helpers
         private static IList<int> Plan149Ppt(int age, int term, int accumulationTerm)
         {
             List<int> ppt = new List<int>();
-            age = 100 - term;
             if (2 <= term && age + term <= 75)
                 ppt.Add(term);
             return ppt;
