@@ -187,7 +187,7 @@ namespace TalsaRo.Core.Helpers
 
                             // Chart rows from the last instalment date onward are repriced with
                             // the same absorption rule.
-                            cashChart = cashChart.Where(x => x.Date >= cal).OrderBy(x => x.Date).ToList();
+                            cashChart = cashChart.Where(x => x.Date >= cal && x.Date >= fup).OrderBy(x => x.Date).ToList();
                             foreach (var cc in cashChart)
                             {
                                 decimal premium = 0;
