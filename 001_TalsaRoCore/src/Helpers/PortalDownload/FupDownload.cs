@@ -192,7 +192,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
                             formDictionary.Add("Agent_policy_tracker_portlet{actionForm.pageSelect}", "N");
                             // "N" requests the next page, with goToPage carrying the page number
                             // after the current one.
-                            formDictionary.Add("Agent_policy_tracker_portlet{actionForm.goToPage}", (icount + 1).ToString());
+                            formDictionary.Add("Agent_policy_tracker_portlet{actionForm.goToPage}", (icount - (noOfPages - pages) + 1).ToString());
                             await Task.Delay(1000);
                             await form.SubmitAsync(formDictionary);
                             lastExecutionDateTime = System.DateTime.Now;
@@ -311,7 +311,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
                         {
                             formDictionary.Clear();
                             formDictionary.Add("cliaAgtPolTrackPortlet_1{actionForm.pageSelect}", "N");
-                            formDictionary.Add("cliaAgtPolTrackPortlet_1{actionForm.goToPage}", (icount + 1).ToString());
+                            formDictionary.Add("cliaAgtPolTrackPortlet_1{actionForm.goToPage}", (icount - (noOfPages - pages) + 1).ToString());
                             // This pause paces page requests to the portal.
                             await Task.Delay(1500);
                             await form.SubmitAsync(formDictionary);
