@@ -30,7 +30,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
 
         /// <summary>
         /// Picks the download path from the agent type in the current portal URL. Only General and
-        /// Clia have a path, so for any other type temp stays null and the foreach below throws.
+        /// Clia have a path, so any other type throws an exception naming the unsupported type.
         /// Records are returned with the first one per policy number kept.
         /// </summary>
         public async Task<IList<PortalDataImportPolicyRecord>> DownloadAsync(CancellationToken token, IProgress<ProgressRecord> progress)
@@ -48,6 +48,10 @@ namespace TalsaRo.Core.Helpers.PortalDownload
             else if (biAgencyCode == AgencyType.Clia)
             {
                 temp = await DownloadForCliaAsync(_context, token, progress);
+            }
+            else
+            {
+                throw new Exception(string.Format("Revival download is not supported for agent type {0}", biAgencyCode));
             }
 
             // Duplicates are already removed inside each path, so this pass only matters if both
