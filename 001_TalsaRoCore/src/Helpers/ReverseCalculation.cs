@@ -215,7 +215,7 @@ namespace TalsaRo.Core.Helpers
             if (maturity == 0)
             {
                 copyDetail.Sa = policyDetail.Plan.MinSa(policyDetail);
-                maturity = plan.SaOnMaturity(policyDetail);
+                maturity = plan.SaOnMaturity(copyDetail);
             }
             else
             {
