@@ -251,10 +251,10 @@ namespace TalsaRo.Core.Helpers
                         }
                         else if (policyDetail.Sa >= 1000000)
                         {
-                            // This value equals the first-year top rate, not the smaller figures
-                            // used elsewhere in the Ppt 4 table, so any change here should be
+                            // This value is one third of the first-year top rate, in line with the
+                            // other figures in the Ppt 4 table, so any change here should be
                             // checked against the plan table.
-                            saRebate = -15.0m;
+                            saRebate = -5.0m;
                         }
                     }
                     else if (policyDetail.Ppt == 5)
