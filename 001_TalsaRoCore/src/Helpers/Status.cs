@@ -747,9 +747,8 @@ namespace TalsaRo.Core.Helpers
         maturityDate = policyDetail.Doc;
       }
 
-      // Both this branch and the next return Lapsed whenever ageInMonths is 6 or more. The earlier
-      // guard already returns for under 6, so the paid-years rule after this point is never
-      // reached.
+      // Before the age-derived date this branch returns Lapsed whenever ageInMonths is 6 or more.
+      // The earlier guard already returns for under 6, so later dates go to the paid-years rule.
       if (maturityDate > calculationOn)
       {
         if (ageInMonths >= 6)
@@ -759,9 +758,9 @@ namespace TalsaRo.Core.Helpers
         return PolicyStatus.Inforce;
       }
 
-      if (ageInMonths >= 6)
+      if (ageInMonths < 6)
       {
-        return PolicyStatus.Lapsed;
+        return PolicyStatus.Inforce;
       }
 
       int yearsRequired = 3;
