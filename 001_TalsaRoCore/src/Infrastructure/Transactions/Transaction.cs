@@ -48,9 +48,8 @@ namespace TalsaRo.Core.Infrastructure.Transactions
             if (((object)base1) == null || ((object)base2) == null)
                 return false;
 
-            // This compares object references, so two boxed Guids with the same value count as
-            // different; only the same id instance matches.
-            if (base1.Id != base2.Id)
+            // Ids are compared by value, so two boxed Guids with the same value match.
+            if (!object.Equals(base1.Id, base2.Id))
                 return false;
 
             return true;
