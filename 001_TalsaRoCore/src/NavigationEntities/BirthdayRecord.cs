@@ -38,8 +38,8 @@ namespace TalsaRo.Core.NavigationEntities
                 return false;
             }
 
-            // A null Name on x throws here, while GetHashCode tolerates it.
-            if (x.Name.Equals(y.Name) == false || x.Dob.Equals(y.Dob) == false)
+            // A null Name is compared like any other value, as GetHashCode tolerates it.
+            if (string.Equals(x.Name, y.Name) == false || x.Dob.Equals(y.Dob) == false)
                 return false;
 
             return true;
