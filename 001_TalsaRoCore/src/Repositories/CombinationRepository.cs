@@ -133,8 +133,8 @@ namespace TalsaRo.Core.Repositories
 			sql.AppendLine(" " + string.Format("Limit {0} Offset {1} ", pageSize, pageIndex * pageSize));
 
 			var result = new List<Combination>();
-			// BasicSql selects no gender column, so dto.Gender is presumably unset in list rows
-			// and every list member reads as female.
+			// BasicSql selects no gender column, so each list member's gender is read from the
+			// member record.
 			var data = Db.Query<CombinationListDto>(sql.ToString()).ToList();
 			foreach (var dto in data)
 			{
@@ -149,7 +149,7 @@ namespace TalsaRo.Core.Repositories
 						Title = dto.Title,
 						PrintName = dto.PrintName,
 						Dob = dto.Dob,
-						Gender = dto.Gender == "M" ? Gender.MALE : Gender.FEMALE
+						Gender = _memberService.FindById(dto.MemberId).Gender
 					}
 				});
 			}
