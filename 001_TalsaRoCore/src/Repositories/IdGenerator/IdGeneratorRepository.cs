@@ -47,9 +47,9 @@ namespace TalsaRo.Core.Repositories.IdGenerator
             var dto = _db.Table<NoGeneratorDto>().Where(x => x.BookType == _bookType).FirstOrDefault();
             if (dto != null)
             {
-                // Only the in-memory copy is incremented; nothing here writes it back, so the
-                // stored LastNo is unchanged.
+                // The incremented LastNo is written back to the stored row.
                 dto.LastNo = dto.LastNo + 1;
+                _db.Update(dto);
             }
             else
             {
