@@ -123,7 +123,7 @@ namespace TalsaRo.Core.Repositories
                         Title = dto.Title,
                         PrintName = dto.PrintName,
                         Dob = dto.Dob,
-                        Gender = (dto.Gender == "M") ? Gender.Male : Gender.Female
+                        Gender = _memberService.FindById(dto.MemberId).Gender
                     }
                 });
             }
