@@ -82,7 +82,7 @@ namespace TalsaRo.Core.Repositories
 						Title = dto.Title,
 						PrintName = dto.PrintName,
 						Dob = dto.Dob,
-						Gender = dto.Gender == "M" ? Gender.MALE : Gender.FEMALE
+						Gender = _memberService.FindById(dto.MemberId).Gender
 					}
 				});
 			}
