@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Helpers;
 using TalsaRo.Core.Infrastructure.Database;
@@ -45,7 +46,7 @@ namespace TalsaRo.Core.Repositories.Upgrade
             {
                 // An unparsable stored version falls back to 1.00, which replays every step from
                 // the start.
-                if (!decimal.TryParse(_version, out verno))
+                if (!decimal.TryParse(_version, NumberStyles.Number, CultureInfo.InvariantCulture, out verno))
                 { verno = 1.00m; }
             }
             var counter = 0;
