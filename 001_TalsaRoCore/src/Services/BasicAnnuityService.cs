@@ -102,6 +102,10 @@ namespace TalsaRo.Core.Services
                         // were added in.
                         _basicAnnuties = basicAnnuities.OrderBy(x => x.Term).ToList();
                     }
+                    else
+                    {
+                        _basicAnnuties = new List<BasicAnnuityDto>();
+                    }
                 }
                 else if (planId == 857)
                 {
