@@ -48,9 +48,9 @@ namespace TalsaRo.Core.Services
             {
                 basicPremiums = basicPremiums.Where(x => sa >= x.FromSa && sa <= x.ToSa);
             }
-            // Among rows whose sum-assured band matches, the one with the latest FromYear is
-            // chosen. Returns null when nothing matches.
-            return basicPremiums.OrderByDescending(x => x.FromYear).FirstOrDefault();
+            // Among rows whose sum-assured band matches and whose FromYear is not after the given
+            // year, the one with the latest FromYear is chosen. Returns null when nothing matches.
+            return basicPremiums.Where(x => x.FromYear <= year).OrderByDescending(x => x.FromYear).FirstOrDefault();
         }
 
         public IList<BasicPremium> BasicPremium(int planId)
