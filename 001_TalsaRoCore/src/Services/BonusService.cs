@@ -21,6 +21,7 @@ namespace TalsaRo.Core.Services
         private DateTime _asOnDate;
         private bool _revision;
         private Bonus _bonusRate;
+        private bool _byPpt;
 
         private readonly IBonusRepository _bonusRepository;
         public BonusService(IBonusRepository bonusRepository)
@@ -32,7 +33,7 @@ namespace TalsaRo.Core.Services
         {
             // A hit returns the cached result even when it was null, so a missing rate is not
             // searched for again until a key value changes.
-            if (type == _type && term == _term && sa == _sa && asOnDate == _asOnDate && revision == _revision)
+            if (!_byPpt && type == _type && term == _term && sa == _sa && asOnDate == _asOnDate && revision == _revision)
                 return _bonusRate;
 
             // LoadBonus must run before the key fields are set, because switching type resets them
@@ -40,6 +41,7 @@ namespace TalsaRo.Core.Services
             LoadBonus(type);
             _term = term;
             _sa = sa;
+            _byPpt = false;
             _asOnDate = asOnDate;
             _revision = revision;
 
@@ -56,15 +58,16 @@ namespace TalsaRo.Core.Services
 
         public Bonus BonusRate(string type, int term, int ppt, long sa, DateTime asOnDate, bool revision)
         {
-            // Both overloads share the cached key and result; after a call to the other overload,
-            // _ppt or _term may still match here, so only the fields compared here decide a hit.
-            if (type == _type && term == _term && ppt == _ppt && sa == _sa && asOnDate == _asOnDate && revision == _revision)
+            // Both overloads share the cached key and result; _byPpt records which overload filled
+            // it, so a hit needs the same overload and the fields compared here.
+            if (_byPpt && type == _type && term == _term && ppt == _ppt && sa == _sa && asOnDate == _asOnDate && revision == _revision)
                 return _bonusRate;
 
             LoadBonus(type);
             _term = term;
             _sa = sa;
             _ppt = ppt;
+            _byPpt = true;
             _asOnDate = asOnDate;
             _revision = revision;
 
