@@ -111,9 +111,19 @@ namespace TalsaRo.Core.ViewModels
         {
             // The page size only grows. A larger size asked for by the view is kept for later
             // pages and reloads, and a smaller one is ignored.
+            if (!_canLoadMore)
+            {
+                return;
+            }
+
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
+                if (_pageIndex > 0)
+                {
+                    Items.Clear();
+                    _pageIndex = 0;
+                }
             }
 
             IList<Entities.Agency> entities = _agencyService.FindAllStartingWith(WhereSql(),
@@ -121,11 +131,11 @@ namespace TalsaRo.Core.ViewModels
 
             // A short page means the query ran out of rows, so paging stops. A full page moves the
             // index on. With a size of 20, a page of 20 rows leads to page 1 next, and a page of 7
-            // ends paging. This sets the field directly, so no CanLoadMore change notification is
+            // ends paging. This sets the property, so a CanLoadMore change notification is
             // raised.
             if (entities.Count < _pageSize)
             {
-                _canLoadMore = false;
+                CanLoadMore = false;
             }
             else
             {
@@ -177,7 +187,7 @@ namespace TalsaRo.Core.ViewModels
         {
             Items.Clear();
             _pageIndex = 0;
-            _canLoadMore = true;
+            CanLoadMore = true;
             ExecuteLoadMoreCommand(_pageSize);
         }
 
