@@ -576,6 +576,10 @@ namespace TalsaRo.Core.ViewModels
             // an error.
             FocussedName = nameof(Name);
             RemoveErrors(Fields.All);
+            if (!string.IsNullOrEmpty(_agencyCode))
+            {
+                ValidateEnteredAgencyCode();
+            }
             foreach (var error in _agency.Validator.Validate(_agency).Errors)
             {
                 Errors.Add(error);
