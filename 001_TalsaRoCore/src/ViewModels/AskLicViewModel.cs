@@ -46,7 +46,7 @@ namespace TalsaRo.Core.ViewModels
                 if (_policyNo != value)
                 {
                     _policyNo = value;
-                    
+                    RaisePropertyChanged(() => PolicyNo);
                 }
             }
         }
