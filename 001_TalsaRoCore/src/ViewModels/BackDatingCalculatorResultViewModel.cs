@@ -312,8 +312,8 @@ namespace TalsaRo.Core.ViewModels
                     if(!validterms.Contains(_policyDetail.Term))
                     {
                         // When the current term is not valid at the new date and the plan allows
-                        // only one term, that term is used. The term is not restored afterwards,
-                        // unlike Doc.
+                        // only one term, that term is used. The term is restored afterwards,
+                        // like Doc.
                         if(validterms.Count == 1)
                         {
                             _policyDetail.Term = validterms[0];
@@ -338,8 +338,9 @@ namespace TalsaRo.Core.ViewModels
             }
             finally
             {
-                // Restores the original commencement date even if a plan calculation throws.
+                // Restores the original commencement date and term even if a plan calculation throws.
                 _policyDetail.Doc = doc;
+                _policyDetail.Term = term;
             }
         }
     }
