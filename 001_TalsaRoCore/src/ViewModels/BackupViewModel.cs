@@ -134,9 +134,17 @@ namespace TalsaRo.Core.ViewModels
         {
             Validate();
             // Any existing file with the backup name is deleted only after validation passes.
-            if (this.Errors.Count == 0 && _fileStore.Exists(_destinationFileName))
+            if (this.IsBackup && this.Errors.Count == 0)
             {
-                _fileStore.DeleteFile(_destinationFileName);
+                if (_fileStore.Exists(_destinationFileName))
+                {
+                    _fileStore.DeleteFile(_destinationFileName);
+                }
+                byte[] data;
+                if (_fileStore.TryReadBinaryFile(_sourceFileName, out data))
+                {
+                    _fileStore.WriteFile(_destinationFileName, data);
+                }
             }
         }
 
