@@ -273,10 +273,10 @@ namespace TalsaRo.Core.ViewModels
                 Progress = i * 100 / totalCount;
                 try
                 {
-                    // Builds this year's birthday from the birth month and day; a 29 February
+                    // Builds the birthday in the range start's year from the birth month and day; a 29 February
                     // birth date throws in a non-leap year, and the empty catch below then leaves
                     // that record out of the list.
-                    DateTime newDate = new DateTime(DateTime.Today.Year, record.Dob.Month, record.Dob.Day);
+                    DateTime newDate = new DateTime(_fromDate.Year, record.Dob.Month, record.Dob.Day);
                     // A birthday already before the range start is moved to next year, so a range
                     // that crosses the new year still finds it; for example, with a range from 25
                     // December to 10 January, a 3 January birthday becomes next year's 3 January.
@@ -317,7 +317,7 @@ namespace TalsaRo.Core.ViewModels
                 {
                     // Same date rules as for policy holders above, so the two loops must be kept
                     // in step.
-                    DateTime newDate = new DateTime(DateTime.Today.Year, record.Dob.Month, record.Dob.Day);
+                    DateTime newDate = new DateTime(_fromDate.Year, record.Dob.Month, record.Dob.Day);
                     if (newDate < _fromDate)
                     {
                         newDate = newDate.AddYears(1);
@@ -343,8 +343,10 @@ namespace TalsaRo.Core.ViewModels
                 {
                 }
             }
-            // Sorted by upcoming birthday, then by name, before the search filter copies from it.
-            _allRecords = _allRecords.OrderBy(x => x.Date).ThenBy(x => x.Name).ToList();
+            // Sorted by the chosen sort column before the search filter copies from it.
+            _allRecords = SortColumn.FullName == "Name"
+                ? _allRecords.OrderBy(x => x.Name).ThenBy(x => x.Date).ToList()
+                : _allRecords.OrderBy(x => x.Date).ThenBy(x => x.Name).ToList();
             // Clears the search and, through the setter, refreshes Items from the fresh list; this
             // runs on the background thread started by GenerateReportAsync.
             SearchValue = string.Empty;
