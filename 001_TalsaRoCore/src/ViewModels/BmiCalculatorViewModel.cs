@@ -390,9 +390,10 @@ namespace TalsaRo.Core.ViewModels
             Inches = string.Empty;
             Weight = string.Empty;
             // The setters above skip empty strings when parsing, so the old numbers would survive.
-            // A fresh Bmi is needed to zero them. Unit is reset to the default enum value, while
-            // _unit keeps the selected record.
+            // A fresh Bmi is needed to zero them. Its Unit is copied again from the selected
+            // record in _unit.
             _bmi = new Bmi();
+            _bmi.Unit = _unit.Id;
             // Focus returns to the first entry field.
             FocussedName = Fields.Age.ToString();
         }
