@@ -249,7 +249,7 @@ namespace TalsaRo.Core.ViewModels
                     _branches.Add(br);
 
                     // With the code at field 3, the second record starts at field 4.
-                    start = end + 1;
+                    start = end;
 
                     end = parts.Count();
                 }
@@ -347,7 +347,7 @@ namespace TalsaRo.Core.ViewModels
                         _doctors.Add(dc);
                     }
 
-                    start = end + 1;
+                    start = end;
 
                     end = parts.Count();
                 }
@@ -489,14 +489,13 @@ namespace TalsaRo.Core.ViewModels
         }
 
         /// <summary>
-        /// Runs on a worker task; the Clear calls here change the bound collections off the UI
-        /// thread.
+        /// Runs on a worker task; it changes no bound collection, since SelectAllAsync has already
+        /// emptied both on the calling thread.
         /// </summary>
         void DoSelectAll()
         {
             if (BranchListVisible)
             {
-                BranchItems.Clear();
                 foreach (var item in _branches)
                 {
                     item.Selected = _selectAll; 
@@ -504,7 +503,6 @@ namespace TalsaRo.Core.ViewModels
             }
             else
             {
-                DoctorItems.Clear();
                 foreach (var item in _doctors)
                 {
                     item.Selected = _selectAll; 
