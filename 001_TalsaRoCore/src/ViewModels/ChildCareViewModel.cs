@@ -474,8 +474,8 @@ namespace TalsaRo.Core.ViewModels
         {
             if (!string.IsNullOrWhiteSpace(_graduationAmount))
             {
-                decimal diff = 0;
-                if(!decimal.TryParse(_graduationAmount, out diff))
+                long diff = 0;
+                if(!long.TryParse(_graduationAmount, out diff))
                 {
                     Errors.Add(new ValidationError("Enter correct Graduation Amount", ChildCareFields.GraduationAmount.ToString()));
                     return false;
@@ -524,8 +524,8 @@ namespace TalsaRo.Core.ViewModels
         {
             if (!string.IsNullOrWhiteSpace(_postGraduationAmount))
             {
-                decimal diff = 0;
-                if (!decimal.TryParse(_postGraduationAmount, out diff))
+                long diff = 0;
+                if (!long.TryParse(_postGraduationAmount, out diff))
                 {
                     Errors.Add(new ValidationError("Enter correct Post Graduation Amount", ChildCareFields.PostGraduationAmount.ToString()));
                     return false;
@@ -574,8 +574,8 @@ namespace TalsaRo.Core.ViewModels
         {
             if (!string.IsNullOrWhiteSpace(_marriageAmount))
             {
-                decimal diff = 0;
-                if (!decimal.TryParse(_marriageAmount, out diff))
+                long diff = 0;
+                if (!long.TryParse(_marriageAmount, out diff))
                 {
                     Errors.Add(new ValidationError("Enter correct Marriage Amount", ChildCareFields.MarriageAmount.ToString()));
                     return false;
@@ -808,7 +808,7 @@ namespace TalsaRo.Core.ViewModels
 
             _betweenMilestoneAmount = Combination.Sa.ToString();
             _includeDab = Combination.IncludeDab;
-            _minRiskCover = Combination.Holder.MinRiskCover.ToString();
+            _minRiskCover = parent != null ? parent.MinRiskCover.ToString() : string.Empty;
 
             if (CombinationType == CombinationType.ChildCare833)
             {
@@ -937,6 +937,7 @@ namespace TalsaRo.Core.ViewModels
             get
             {
                 return new MvxCommand(() => { 
+                    _showOnSaveOfChild = false;
                     _showOnSaveOfParent = true;
                     _navigationSerivce.Navigate<ProspectiveClientViewModel, string>(string.Empty);
                 });
@@ -969,6 +970,7 @@ namespace TalsaRo.Core.ViewModels
             {
                 return new MvxCommand(() =>
                 {
+                    _showOnSaveOfChild = false;
                     _showOnSaveOfParent = true;
                     DoHolderNameSearch();
                 });
@@ -1005,6 +1007,7 @@ namespace TalsaRo.Core.ViewModels
                     member.MemberType = MemberType.Child;
 
                     Combination.AddMember(member);
+                    UpdateCombinationDetail();
                     // The name is set through the property, so UpdateValues runs child validation
                     // against the member just added.
                     ChildName = member.Member.Name;
