@@ -150,12 +150,18 @@ namespace TalsaRo.Core.ViewModels
         }
         void ExecuteLoadMoreCommand(int pageSize)
         {
+            if (!_canLoadMore)
+            {
+                return;
+            }
             // The page size only ever grows. A smaller value from the view is ignored so later
             // pages keep the same size as those already loaded.
             if (_pageSize < pageSize)
             {
                 //if pageSize parameter increased, we should update our value;
                 _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
             }
             // The query runs synchronously, and each call appends to Items rather than replacing
             // them, so callers reset Items and _pageIndex first when starting over.
