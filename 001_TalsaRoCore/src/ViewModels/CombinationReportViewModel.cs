@@ -452,9 +452,9 @@ namespace TalsaRo.Core.ViewModels
 
             CombinationName = _combination.CombinationPlan.Name;
             Highlights = _combination.CombinationPlan.Highlights;
-            // The policy list is replaced outright rather than filled, with no change notice, so
-            // PolicyDetails bindings made earlier still see the old collection.
-            _policyDetails = new ObservableCollection<PolicyDetail>(_combination.Plans);
+            // The policy list is replaced outright rather than filled; the setter raises the
+            // change notice so PolicyDetails bindings follow the new collection.
+            PolicyDetails = new ObservableCollection<PolicyDetail>(_combination.Plans);
             No = _combination.No;
             Date = _combination.Doc;
             TaxRebate = _combination.Holder.IncomeTaxRate;
