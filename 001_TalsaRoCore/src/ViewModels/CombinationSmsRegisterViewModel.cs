@@ -108,9 +108,16 @@ namespace TalsaRo.Core.ViewModels
         private void ExecuteLoadMoreCommand(int pageSize)
         {
 
+            if (!_canLoadMore)
+            {
+                return;
+            }
+
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
             }
 
             var plans = _service.FindAllStartingWith(WhereSql(), OrderBySql(), _pageIndex, _pageSize);
