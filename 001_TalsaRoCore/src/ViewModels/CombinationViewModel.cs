@@ -608,10 +608,10 @@ namespace TalsaRo.Core.ViewModels
                     {
                         PlanDetails.Add(new PolicyDetailSelectedRecord() { PolicyDetail = policyDetail, Selected = false });
                     }
-                    ButtonCaption = TransactionStatus;
                     // The flag is cleared through the field, so Recalculate raises no change here;
-                    // ButtonCaption above notifies the caption instead.
+                    // ButtonCaption below notifies the caption instead.
                     _recalculate = false;
+                    ButtonCaption = TransactionStatus;
                     // Switches the view to page 1, the list of suggested plans.
                     Messenger.Publish(new ChangePageMessage(this, 1));
                 }
@@ -687,6 +687,12 @@ namespace TalsaRo.Core.ViewModels
             _holderDob = _combination.PolicyMember.Dob.ToString(Constants.DATEFORMAT);
             _holderAge = Helper.Age(true, _combination.PolicyMember.Dob, _combination.Doc).ToString();
             _incomeTaxRate = _combination.Holder.IncomeTaxRate.ToString();
+            RaisePropertyChanged(() => No);
+            RaisePropertyChanged(() => CalculationDate);
+            RaisePropertyChanged(() => HolderName);
+            RaisePropertyChanged(() => HolderDob);
+            RaisePropertyChanged(() => HolderAge);
+            RaisePropertyChanged(() => IncomeTaxRate);
             UpdateList();
             // Loaded plans count as already computed, so the button shows "Save" instead of
             // "Calculate".
