@@ -440,6 +440,10 @@ namespace TalsaRo.Core.ViewModels
 			{
 				return new MvxCommand(() =>
 				{
+					if (_selectedAgency == null)
+					{
+						return;
+					}
 					var agency = _agencyService.FindByAgencyCode(_selectedAgency.AgencyCode);
 					if (agency != null)
 					{
