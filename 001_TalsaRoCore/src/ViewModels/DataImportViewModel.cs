@@ -355,7 +355,7 @@ namespace TalsaRo.Core.ViewModels
                 catch (Exception ex)
                 {
                     Errors.Add(new ValidationError(ex.Message, "FromDate"));
-                    if (!_cts.Token.IsCancellationRequested)
+                    if (!_cts.Token.IsCancellationRequested && context.Active != null)
                         ShowErrorInBrowser(context.Active.DocumentElement.OuterHtml);
                     else
                         DoCancel.Execute(null);
@@ -507,14 +507,14 @@ namespace TalsaRo.Core.ViewModels
             ViewType = ShowView.ProgressView;
             int savedPoliciesCount = 0;
             Login portalLogin = new Login();
-            Agency a = lstAgency[0];
+            Agency a = lstAgency.Count > 0 ? lstAgency[0] : _selectedAgency;
             await portalLogin.LoginToPortalAsync(context, a.UserName, token, progress);
             SaveAgencyCodeToSetting(a.AgencyCode);
             DateTime fromDate = StartDate;
             if (_policies.Count > 0)
             {
                 var maxDate = _policies.Max(p => p.Fup);
-                if (maxDate >= DateTime.MinValue)
+                if (maxDate > DateTime.MinValue)
                 {
                     fromDate = maxDate;
                 }
@@ -860,7 +860,7 @@ namespace TalsaRo.Core.ViewModels
                 Agencies = new ObservableCollection<Agency>();
             }
             PolicyStatusSetting statusSetting = _settingService.FindById();
-            if (!string.IsNullOrEmpty(statusSetting.LastAgencyUsed))
+            if (statusSetting != null && !string.IsNullOrEmpty(statusSetting.LastAgencyUsed))
             {
                 Agency a = allAgencies.Where(x => x.AgencyCode == statusSetting.LastAgencyUsed).FirstOrDefault();
                 if (a != null)
@@ -1016,7 +1016,7 @@ namespace TalsaRo.Core.ViewModels
         {
             if (IsBusy || ProgressVisible)
             {
-                _cts.Cancel(true);
+                _cts?.Cancel(true);
                 IsBusy = false;
                 ViewType = ShowView.AgencyView;
                 return;
