@@ -110,6 +110,10 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         private void ExecuteLoadMoreCommand(int pageSize)
         {
+            if (!_canLoadMore)
+            {
+                return;
+            }
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
