@@ -57,7 +57,7 @@ namespace TalsaRo.Core.ViewModels
 
         /// <summary>
         /// The working PolicyDetail is a blank placeholder until InitializeAsync replaces it from
-        /// the factory on a background task. Any exception here, including an unknown DataEntryType
+        /// the factory. Any exception here, including an unknown DataEntryType
         /// name, is swallowed, and the screen stays on the blank detail.
         /// </summary>
         public override void Prepare(HealthPlanMemberViewModelParam parameter)
@@ -71,8 +71,8 @@ namespace TalsaRo.Core.ViewModels
                 // DataEntryType.Quotation.
                 _dataEntryType = (DataEntryType)Enum.Parse(typeof(DataEntryType), parameter.DataEntryType, true);
 
-                // This call is not awaited. Prepare returns before the plan, relationships and
-                // member list are loaded.
+                // This call is not awaited, but the plan, relationships and member list are
+                // loaded on the calling thread before it returns.
                 InitializeAsync(policyDetailRecord);
             }
             catch
@@ -456,13 +456,16 @@ namespace TalsaRo.Core.ViewModels
 
         async Task InitializeAsync(PolicyDetailRecord policyDetailRecord)
         {
-            // Initialize runs on a thread-pool thread, so the collection changes and property
-            // notifications it makes happen off the UI thread.
-            await Task.Factory.StartNew(() => Initialize(policyDetailRecord));
+            // Initialize runs on the calling thread, so the collection changes and property
+            // notifications it makes happen on that thread.
+            Initialize(policyDetailRecord);
+            await Task.CompletedTask;
         }
         public override void Refresh()
         {
             Errors.Clear();
+            MemberId = null;
+            _member = null;
             RidersRequired = false;
             // The RidersRequired setter already raises this notification, so this second raise
             // repeats it.
@@ -508,6 +511,13 @@ namespace TalsaRo.Core.ViewModels
                 // the member is rebuilt from both.
                 DobChange();
             }
+            else if (Fields.Name == valueChanged)
+            {
+                if (_member != null)
+                {
+                    _member.Name = _name;
+                }
+            }
         }
 
         private void DobChange()
@@ -536,7 +546,7 @@ namespace TalsaRo.Core.ViewModels
                     //We are only considering birth year from the age being entered.
                     //We cannot consider a specific monthdate. Since we are passing it to
                     //UpdateHolder, take only birth year for age. 
-                    if (_policyDetail.HolderAge != age)
+                    if (!DobMatchesAge(age))
                     {
                         // Only the birth year is derived from the age. For example, an age of 30
                         // entered today gives today's month and day, 30 years earlier.
@@ -550,6 +560,14 @@ namespace TalsaRo.Core.ViewModels
 
                 base.RaisePropertyChanged(() => Dob);
             }
+        }
+
+        private bool DobMatchesAge(int age)
+        {
+            DateTime dob;
+            return !string.IsNullOrEmpty(_dob) && Helper.DateParse(_dob, out dob)
+                && (Helper.Age(_policyDetail.Plan.NearBirthday, dob, _policyDetail.Doc) == age
+                    || Helper.Age(true, dob, _policyDetail.Doc) == age);
         }
 
         private void IdbChange()
@@ -684,11 +702,10 @@ namespace TalsaRo.Core.ViewModels
                 if (_policyDetail.Plan.Riders.Count > 0 && _member != null)
                 {
                     int j = 0;
-                    // Riders are only evaluated once MSB has text. The check uses Relationship,
-                    // which must already be chosen, or the access throws.
+                    // Riders are only evaluated once MSB has text and a Relationship is chosen.
                     foreach (RiderApplicable riderApplicable in _policyDetail.Plan.Riders)
                     {
-                        if (!string.IsNullOrEmpty(_msb))
+                        if (!string.IsNullOrEmpty(_msb) && this.Relationship != null)
                         {
                             PolicyMember policyMember = new PolicyMember()
                             {
@@ -791,6 +808,11 @@ namespace TalsaRo.Core.ViewModels
             if (_member == null)
             {
                 Errors.Add(new ValidationError("Member Not Defined", "Holder"));
+                return;
+            }
+            if (this.Relationship == null)
+            {
+                Errors.Add(new ValidationError("Relationship Not Defined", Fields.Relationship.ToString()));
                 return;
             }
 
