@@ -137,13 +137,13 @@ namespace TalsaRo.Core.ViewModels
                 decimal amount;
                 if (!decimal.TryParse(_amount, out amount))
                 {
+                    _maturityAmount = decimal.Zero;
                     Errors.Add(new ValidationError("Enter Amount in numbers only", Fields.Amount.ToString()));
                     return false;
                 }
                 else
                 {
-                    // Only parsed input updates _maturityAmount. Invalid text keeps the last good
-                    // amount, but Validate reads only that field.
+                    // Only parsed input sets _maturityAmount; invalid text clears it.
                     _maturityAmount = amount;
                 }
             }
@@ -162,6 +162,7 @@ namespace TalsaRo.Core.ViewModels
                 int premium;
                 if (!int.TryParse(_year, out premium))
                 {
+                    _installment = 0;
                     Errors.Add(new ValidationError("Enter Year in numbers only", Fields.Year.ToString()));
                     return false;
                 }
@@ -170,16 +171,20 @@ namespace TalsaRo.Core.ViewModels
                     // Accepts 2 to 10 inclusive, so 1 and 11 are both rejected.
                     if (premium <= 1 || premium >= 11)
                     {
+                        _installment = 0;
                         Errors.Add(new ValidationError("Year must be between 2-10", Fields.Year.ToString()));
                         return false;
                     }
                     else
                     {
-                        // A rejected year leaves the previous valid _installment in place. An
-                        // empty year does not reset it either.
+                        // A year in range replaces _installment; other and empty years clear it.
                         _installment = premium;
                     }
                 }
+            }
+            else
+            {
+                _installment = 0;
             }
             return true;
         }
@@ -226,8 +231,7 @@ namespace TalsaRo.Core.ViewModels
             HlyInstallment = decimal.Zero;
             YlyInstallment = decimal.Zero;
             _maturityAmount = decimal.Zero;
-            // Zeroing here makes Validate fail until a new amount and year are entered, because
-            // the Amount and Year setters do not reset these values for empty text.
+            // Zeroing here makes Validate fail until a new amount and year are entered.
             _installment = 0;
             FocussedName = Fields.Amount.ToString();
         }
