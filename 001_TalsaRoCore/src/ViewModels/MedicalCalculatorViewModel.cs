@@ -378,10 +378,9 @@ namespace TalsaRo.Core.ViewModels
         {
             _policyDetail = new PolicyDetail();
             _policyDetail.Doc = DateTime.Today;
-            // The backing field is set first, so the setter's change check fails and UpdateValues
-            // does not run for today's date. The policy detail's calculation date therefore keeps
-            // its default until the user edits the field.
-            _calculationDate=DateTime.Today.ToString(Constants.DATEFORMAT);
+            // The backing field is cleared first, so the setter's change check passes and
+            // UpdateValues runs for today's date and the screen is notified.
+            _calculationDate=null;
             CalculationDate = DateTime.Today.ToString(Constants.DATEFORMAT); ;
             _policyDetailRecords.Clear();
 		}
@@ -445,6 +444,8 @@ namespace TalsaRo.Core.ViewModels
         {
             RemoveErrors(Fields.All);
             ValidateForNewPolicyDetail();          
+            ValidateEnteredHolderDob();
+            ValidateEnteredCalculationDate();
             
             // This uses the backing field, which the constructor has already created by reading
             // the property.
