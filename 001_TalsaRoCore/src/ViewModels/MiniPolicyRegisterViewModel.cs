@@ -303,7 +303,7 @@ namespace TalsaRo.Core.ViewModels
 
         public IMvxCommand LoadMoreCommand
         {
-            get => _loadMoreCommand ??= new MvxCommand<int>((param) => ExecuteLoadMoreCommand(param));
+            get => _loadMoreCommand ??= new MvxCommand<int>((param) => { if (_canLoadMore) ExecuteLoadMoreCommand(param); });
         }
 
         /// <summary>
@@ -1037,6 +1037,10 @@ namespace TalsaRo.Core.ViewModels
         private async Task PolicyDownloadNormalAsync(IList<string> policies, string username, string password)
         {
             IsBusy = true;
+            if (_cts.IsCancellationRequested)
+            {
+                _cts = new CancellationTokenSource();
+            }
             var policyDownloadCookies = new ImprovedMemoryCookieProvider();
             var portalDownloadConfig = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
 
