@@ -5,6 +5,7 @@ using System.Windows.Input;
 using TalsaRo.Core.Entities;
 using TalsaRo.Core.Messages;
 using TalsaRo.Core.Services;
+using MvvmCross;
 using MvvmCross.Commands;
 using SelectedMessage = TalsaRo.Core.Messages.SelectedMessage;
 
@@ -128,6 +129,10 @@ namespace TalsaRo.Core.ViewModels
 
         public void SaveSetting()
         {
+            if (_settingService == null)
+            {
+                _settingService = Mvx.IoCProvider.Resolve<IQuotationSettingService>();
+            }
             var quotationSetting = _settingService.FindById();
             // A null result means no setting is stored yet, so a new one is created and Save
             // always gets an instance.
