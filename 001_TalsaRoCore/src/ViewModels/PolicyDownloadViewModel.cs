@@ -183,7 +183,10 @@ namespace TalsaRo.Core.ViewModels
                         // a freshly filled Doc is used; for example Doc 2015-06-01 with Age 30
                         // gives 1985-06-01. Age is only filled while still 0, so Dob is not
                         // recomputed on later downloads.
-                        miniPolicy.Dob = miniPolicy.Doc.AddYears(-miniPolicy.Age);
+                        if (miniPolicy.Doc.Year > miniPolicy.Age)
+                        {
+                            miniPolicy.Dob = miniPolicy.Doc.AddYears(-miniPolicy.Age);
+                        }
                     }
                     if (!string.IsNullOrEmpty(ocrPolicy.PlanNo) &&
                         string.IsNullOrEmpty(miniPolicy.PlanNo))
