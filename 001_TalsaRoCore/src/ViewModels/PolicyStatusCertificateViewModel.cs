@@ -867,7 +867,7 @@ namespace TalsaRo.Core.ViewModels
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
 
                     LateFeeServiceTax = 0.0M;
