@@ -586,6 +586,7 @@ namespace TalsaRo.Core.ViewModels
             this.TotalPremiumDue = 0;
             this.LateFee = 0;
             this.ServiceTax = 0;
+            this.LateFeeServiceTax = 0;
             this.TotalRevivalAmount = 0;
             this.Progress = 0;
 
