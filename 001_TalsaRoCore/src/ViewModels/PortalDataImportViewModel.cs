@@ -156,6 +156,7 @@ namespace TalsaRo.Core.ViewModels
 
         private IMvxFileStore _fileStore;
         private bool _cancelOperation;
+        private CancellationTokenSource _downloadCts;
         private PortalUserPasswordViewModel _portalUserPasswordViewModel;
 
         private Boolean _isBusy;
@@ -485,8 +486,7 @@ namespace TalsaRo.Core.ViewModels
         #region Concrete Command Properties
 
         /// <summary>
-        /// Cancel only sets a flag. Nothing in this class reads the flag, so running operations do
-        /// not stop.
+        /// Cancel sets a flag and cancels the token of the running portal download, if any.
         /// </summary>
         public ICommand CancelCommand
         {
@@ -495,6 +495,7 @@ namespace TalsaRo.Core.ViewModels
                 return new MvxCommand(() =>
                 {
                     _cancelOperation = true;
+                    _downloadCts?.Cancel();
                 });
             }
         }
@@ -962,6 +963,7 @@ namespace TalsaRo.Core.ViewModels
             // keeps the property updates there.
             IProgress<ProgressRecord> progress = new Progress<ProgressRecord>(ReportProgress);
             var _cts = new CancellationTokenSource();
+            _downloadCts = _cts;
 
             var cookieContainer = new ImprovedMemoryCookieProvider();
             var config = Configuration.Default.WithDefaultLoader().WithDefaultCookies();
@@ -1014,13 +1016,11 @@ namespace TalsaRo.Core.ViewModels
 
 
                         // This dictionary is rebuilt from the whole accumulated list for each
-                        // agency. Dictionary.Add throws on a duplicate key, so a policy number
-                        // seen twice across agencies ends up in the general error handler and
-                        // stops the download.
+                        // agency. A policy number seen twice keeps the record that came last.
                         Dictionary<String, PortalDataImportPolicyRecord> newPolicies = new Dictionary<string, PortalDataImportPolicyRecord>();
                         foreach (var pol in policies)
                         {
-                            newPolicies.Add(pol.PolicyNo, pol);
+                            newPolicies[pol.PolicyNo] = pol;
                         }
 
                         await UpdatePolicyWithReverseCalculationAsync(newPolicies, _cts.Token);
@@ -1031,6 +1031,7 @@ namespace TalsaRo.Core.ViewModels
                         foreach (var p in policies)
                         {
                             count++;
+                            _cts.Token.ThrowIfCancellationRequested();
                             // Policies with an FUP before the start of the previous financial year
                             // are saved without the certificate lookup.
                             var oneYearBeforeStartDate = Helper.FinancialYearStartDate(DateTime.Today).AddYears(-1);
