@@ -336,6 +336,7 @@ namespace TalsaRo.Core.ViewModels
         private async Task DownloadCommandExecute()
         {
             ProgressVisible = true;
+            CancellationTokenSource cts = null;
             try
             {
                 Refresh();
@@ -345,9 +346,10 @@ namespace TalsaRo.Core.ViewModels
                     return;
                 }
                 // The using block disposes this source on exit; DoCancel in the finally below
-                // still calls Cancel on it before disposal, and _cts is nulled afterwards so later
-                // cancels cannot reach a disposed source.
-                using (_cts = new CancellationTokenSource())
+                // still calls Cancel on it before disposal while it is the current source, and
+                // _cts is nulled afterwards so later cancels cannot reach a disposed source.
+                cts = new CancellationTokenSource();
+                using (_cts = cts)
                 {
                     try
                     {
@@ -396,17 +398,26 @@ namespace TalsaRo.Core.ViewModels
                         // The finally runs DoCancel on success too, which cancels the source,
                         // clears the OTP and returns the view to the agency screen whenever busy
                         // or progress is showing.
-                        DoCancel.Execute(null);
+                        if (_cts == cts)
+                        {
+                            DoCancel.Execute(null);
+                        }
                     }
                 }
-                _cts = null;
+                if (_cts == cts)
+                {
+                    _cts = null;
+                }
             }
             finally
             {
                 // The outer finally clears progress even when validation returns early, since
                 // ProgressVisible was set before validation ran.
                 ProgressVisible = false;
-                _cts = null;
+                if (_cts == cts)
+                {
+                    _cts = null;
+                }
             }
         }
 
