@@ -92,7 +92,7 @@ namespace TalsaRo.Core.ViewModels
             var quotationList = _service.FindAllStartingWith(WhereSql(), OrderBySql(), _pageIndex, _pageSize);
             if (quotationList.Count < _pageSize)
             {
-                _canLoadMore = false;
+                CanLoadMore = false;
             }
             else _pageIndex++;
 
