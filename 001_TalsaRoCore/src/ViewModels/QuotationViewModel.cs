@@ -567,9 +567,19 @@ namespace TalsaRo.Core.ViewModels
         private async Task CopyRowsAsync()
         {
             IsBusy = true;
-            await Task.Factory.StartNew(() => CopyRows());
-            UpdateList();
-            IsBusy = false;
+            try
+            {
+                await Task.Factory.StartNew(() => CopyRows());
+            }
+            catch (Exception e)
+            {
+                Messenger.Publish<ApplicationExceptionMessage>(new ApplicationExceptionMessage(this, Fields.NoOfRows.ToString(), e.Message));
+            }
+            finally
+            {
+                UpdateList();
+                IsBusy = false;
+            }
         }
 
         /// <summary>
