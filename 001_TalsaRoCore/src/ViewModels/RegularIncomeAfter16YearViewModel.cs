@@ -206,9 +206,13 @@ namespace TalsaRo.Core.ViewModels
 
         protected override void DoShowPlan()
         {
-            // decimal.Parse throws on empty or non-numeric input, so this relies on validation
-            // having already accepted the amount.
-            var inputValue = decimal.Parse(_investmentAmount);
+            // Empty or non-numeric input is reported as an error instead of showing the plan.
+            var inputValue = default(decimal);
+            if (!decimal.TryParse(_investmentAmount, out inputValue))
+            {
+                this.Errors.Add(new ValidationError("Enter correct Investment Amount", RegularIncomeAfter16YearsFields.InvestmentAmount.ToString()));
+                return;
+            }
 
             var minPremium = default(decimal);
             try
