@@ -185,7 +185,7 @@ namespace TalsaRo.Core.ViewModels
                 // at age 35 gives a term of 25, which must appear in the plan's list of terms.
                 var term = age - Combination.Age;
                 var proposedTerms = Combination.CombinationPlan.Term(Combination);
-                if (proposedTerms.IndexOf(term) == -1)
+                if (proposedTerms == null || proposedTerms.IndexOf(term) == -1)
                 {
                     // Earlier start-age errors are removed only when a new range error is added; a
                     // valid age does not clear them here.
@@ -193,18 +193,18 @@ namespace TalsaRo.Core.ViewModels
                     Errors.Add(new ValidationError(string.Format($"Invalid Pension Age. Pension Start Age must be {Combination.Age + Combination.CombinationPlan.MinTerm()}"), RetirementFields.StartAge.ToString()));
                 }
                 
-                // In minimum-policy mode the end age is kept if it already matches start age plus
-                // an allowed term, and otherwise is reset to start age plus the longest term.
-                if (_proposeMinPolicy)
+                // In minimum-policy mode the end age is kept if it already matches current age plus
+                // an allowed term, and otherwise is reset to current age plus the longest term.
+                if (_proposeMinPolicy && proposedTerms != null && proposedTerms.Count > 0)
                 {
                     var updateEndAge = false;
                     var currentEndAge = 0;
-                    // Max() throws on an empty term list, and this path does not check for that.
+                    // An empty term list skips this path.
                     if (int.TryParse(_endAge, out currentEndAge))
                     {
                         foreach (var proposedTerm in proposedTerms)
                         {
-                            if (currentEndAge == age + proposedTerm)
+                            if (currentEndAge == Combination.Age + proposedTerm)
                             {
                                 updateEndAge = true;
                                 break;
@@ -215,7 +215,7 @@ namespace TalsaRo.Core.ViewModels
                     if (!updateEndAge)
                     {
                         // Assigning the property triggers ValidateEndAge through its setter.
-                        EndAge = (age + proposedTerms.Max()).ToString();
+                        EndAge = (Combination.Age + proposedTerms.Max()).ToString();
                     }
                 }
             }
