@@ -220,6 +220,9 @@ namespace TalsaRo.Core.ViewModels
         private void Initialize(PolicyDetailRecord policyDetailRecord)
         {
             _policyDetail = _policyDetailFactory.CreateInstance(policyDetailRecord);
+            RaisePropertyChanged(() => PlanDetail);
+            RaisePropertyChanged(() => PlanName);
+            RaisePropertyChanged(() => PolicyMode);
             _calculationOn = policyDetailRecord.CalculationOn;
             PremiumPaidCount = $"Premium Paid ({_policyDetail.Mode.ToString()}) - {_policyDetail.NoOfPremiumPaid}";
             // Plan methods return a non-decimal type, so each result is cast to decimal for
