@@ -66,16 +66,17 @@ namespace TalsaRo.Droid.Helpers
                 }
                 
             }
-            string content;
+            byte[] content;
             try
             {
                 using (FileStream res = System.IO.File.Open(source, FileMode.Open))
                 {
-                    using (StreamReader read = new StreamReader(res, System.Text.Encoding.UTF8))
+                    using (MemoryStream read = new MemoryStream())
                     {
-                        // The whole source is read into memory as UTF-8 text before the target is
+                        // The whole source is read into memory as raw bytes before the target is
                         // opened.
-                        content = read.ReadToEnd();
+                        res.CopyTo(read);
+                        content = read.ToArray();
                     }
                 }
             }
@@ -85,9 +86,9 @@ namespace TalsaRo.Droid.Helpers
             }
             try
             {
-                using (var writer = new StreamWriter(sdCardPath))
+                using (var writer = new FileStream(sdCardPath, FileMode.Create))
                 {
-                    writer.Write(content);
+                    writer.Write(content, 0, content.Length);
                     writer.Close();
                     writer.DisposeAsync();
                 }
