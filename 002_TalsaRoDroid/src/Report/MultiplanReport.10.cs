@@ -10,6 +10,8 @@ namespace TalsaRo.Droid.Report
 {
     public partial class MultiplanReport
     {
+        // Rows of the summary table being drawn, used for its totals row when set.
+        private IEnumerable<UnitLinkSummaryRecord> _unitLinkFooterItems;
         /// <summary>
         /// Draws the total row of the disability-benefit table. Only the Premium and Returns cells
         /// get values; the other cells are drawn as blank shaded boxes. It returns the y just below
@@ -403,7 +405,9 @@ namespace TalsaRo.Droid.Report
             }
             
             //Summation(Footer of table)
+            _unitLinkFooterItems = items;
             UnitLinkSummaryFooter(viewModel, x);
+            _unitLinkFooterItems = null;
             x = x + GAP_BETWEEN_TWO_TABLES;
 
             _page.Graphics.DrawString("* The Value has been calculated using NAV at the end of year.", textFont, blackBrush, marginLeft, x);
@@ -426,9 +430,9 @@ namespace TalsaRo.Droid.Report
             decimal totalBalanceUnits = 0;
             decimal totalBalanceAmount = 0;
 
-            // The totals come from every item in viewModel.UnitLinkSummaryItems, across all plans,
-            // not only from the rows of the table just drawn.
-            foreach (var item in viewModel.UnitLinkSummaryItems)
+            // The totals come from the rows of the table just drawn when they are known,
+            // otherwise from every item in viewModel.UnitLinkSummaryItems.
+            foreach (var item in _unitLinkFooterItems ?? viewModel.UnitLinkSummaryItems)
             {
                 //Summation
                 totalPremium = totalPremium + item.Premium;
