@@ -14,6 +14,8 @@ namespace TalsaRo.Droid.Report
 {
     public partial class MultiplanReport
     {
+        IEnumerable<UnitLinkExpenseRecord> _unitLinkExpenseFooterItems;
+
         /// <summary>
         /// Draws one fund's yearly charges table starting at y and returns the y below it. The
         /// header is drawn above the first row, and again after every page break. Rows come from
@@ -338,7 +340,9 @@ namespace TalsaRo.Droid.Report
 
             // The totals row is drawn directly under the last data row, on whatever page that row
             // ended.
+            _unitLinkExpenseFooterItems = items;
             UnitLinkExpenseFooter(viewModel, currentY);
+            _unitLinkExpenseFooterItems = null;
 
             // Leaves 10 points below the totals row for the caller's next content.
             currentY += 10;
@@ -366,7 +370,8 @@ namespace TalsaRo.Droid.Report
             decimal ServiceTax = 0;
             decimal TotalCharge = 0;
 
-            foreach (UnitLinkExpenseRecord item in viewModel.UnitLinkExpenseItems)
+            IEnumerable<UnitLinkExpenseRecord> records = _unitLinkExpenseFooterItems ?? viewModel.UnitLinkExpenseItems;
+            foreach (UnitLinkExpenseRecord item in records)
             {
                 Premium += item.Premium;
                 AllocationCharge += item.AllocationCharge;
