@@ -203,9 +203,9 @@ namespace TalsaRo.Droid.Report
 
                     if (PrintLoan(viewModel))
                     {
-                        // Loan steps 50 from the previous column. When Surrender is off, this 50
-                        // is added to the Returns or Cash In Hand x, which itself has a 58 step.
-                        xpos = xpos + 50;
+                        // Loan steps 50 from Surrender. When Surrender is off, it steps 58 from
+                        // the Returns or Cash In Hand x, matching the data rows.
+                        xpos = xpos + (viewModel.QuotationSetting.Surrender ? 50 : 58);
                         DrawRectangle(_page, blueLightBrush, WHITE_PEN, xpos, _y, 48, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                         centerLayoutOptions.X = xpos;
                         centerLayoutOptions.Width = 48 - (cellMargin * 2 * 2);
