@@ -229,12 +229,12 @@ namespace TalsaRo.Droid.Report
                 healthParagraph.Blocks.Add(new PdfFormattedTextBlock(viewModel.MedicalReportHealth, this.textFont));
                 var medicalReportHealth = new PdfFormattedContent();
                 medicalReportHealth.Paragraphs.Add(healthParagraph);
-                // The health text spans one wide box, the page width less 226, instead of the
+                // The health text spans one wide box, up to the table's right edge, instead of the
                 // three separate 100-wide cells used in the non-health row.
-                _page.Graphics.DrawFormattedContent(medicalReportHealth, xAxis, lastTableYaxis + 3, _page.Width - 226, paraDrawHeight);
+                _page.Graphics.DrawFormattedContent(medicalReportHealth, xAxis, lastTableYaxis + 3, medicalRepotDescrptionBoundaryPoint - xAxis, paraDrawHeight);
 
                 _page.Graphics.DrawLine(lightGrayPen, marginLeft, lastTableYaxis + paraDrawHeight, medicalRepotDescrptionBoundaryPoint, lastTableYaxis + paraDrawHeight);
-                lastTableYaxis += 12;
+                lastTableYaxis += (paraDrawHeight + 2);
             }
 
             // A 70-point reserve is kept at the bottom for the 40-point warning footer and the
