@@ -150,13 +150,13 @@ namespace TalsaRo.Droid.Report
                     currentX += 52;
 
                     //DCPB
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, currentX, currentY, 80, 50, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, currentX, currentY, 80, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     p.X = currentX;
                     p.Y = p.Y - 17;
                     p.Width = 80 - cellMargin * 2;
                     _page.Graphics.DrawString("DCPB", txt, p);
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, currentX, currentY + 17, 28, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, currentX, currentY + 17, 28, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     p.X = currentX;
                     p.Y = p.Y + 17;
                     p.Width = 28 - cellMargin * 2;
