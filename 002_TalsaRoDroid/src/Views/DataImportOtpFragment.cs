@@ -122,7 +122,7 @@ namespace TalsaRo.Droid.Views
             if (_countSeconds == 0)
             {
                 _timer.Enabled = false;
-                Dismiss();
+                Activity?.RunOnUiThread(() => Dismiss());
             }
         }
 
