@@ -165,7 +165,8 @@ namespace TalsaRo.Droid.Views
                 detailFrag = new PolicyDetailFragment();
 
             detailFrag.ViewModel = _viewModel.PolicyDetailViewModel;
-            detailFrag.Show(FragmentManager, POLICY_DETAIL_DIALOG);
+            if (!detailFrag.IsAdded)
+                detailFrag.Show(FragmentManager, POLICY_DETAIL_DIALOG);
         }
 
         private void OnShowPolicyDetailMessage(ShowPolicyDetailMessage policyDetailMessage)
