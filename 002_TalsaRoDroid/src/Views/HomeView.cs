@@ -303,8 +303,8 @@ namespace TalsaRo.Droid.Views
 
                 var tempFileName = Path.Combine(this.CacheDir.Path.ToString(), "newbackup.db");
 
-                // If this copy fails, its toast shows, but DoRestore still runs on whatever temp
-                // file exists.
+                // If this copy fails, its toast shows and the temp file is removed, so DoRestore
+                // finds no file to restore.
                 newRestoreDb(uri, tempFileName);
                 DoRestore(tempFileName);
             }
@@ -335,6 +335,11 @@ namespace TalsaRo.Droid.Views
             catch (Exception ex)
             {
                 Android.Widget.Toast.MakeText(this, $"Backup could not be completed" + ex.Message, Android.Widget.ToastLength.Short).Show();
+                if (writer != null)
+                {
+                    writer.Close();
+                }
+                File.Delete(tempFileName);
             }
             finally
             {
@@ -361,6 +366,24 @@ namespace TalsaRo.Droid.Views
 
             if (File.Exists(sourcePath))
             {
+                var stagedPath = destinationPath + ".restore";
+                try
+                {
+                    if (File.Exists(stagedPath))
+                    {
+                        File.Delete(stagedPath);
+                    }
+                    CopyFile(sourcePath, stagedPath);
+                }
+                catch (Exception ex)
+                {
+                    if (File.Exists(stagedPath))
+                    {
+                        File.Delete(stagedPath);
+                    }
+                    Toast.MakeText(this, "Restore Failed " + ex.Message, ToastLength.Short).Show();
+                    return;
+                }
 
                 if (File.Exists(destinationPath))
                 {
@@ -383,7 +406,7 @@ namespace TalsaRo.Droid.Views
 
                 try
                 {
-                    CopyFile(sourcePath, destinationPath);
+                    File.Move(stagedPath, destinationPath);
                     // Open connections still point at the closed database, so the app has to be
                     // restarted to load the restored data.
                     var snackBar = Snackbar.Make(FindViewById(Android.Resource.Id.Content), "Restore Successful. Please restart Application", Snackbar.LengthIndefinite);
