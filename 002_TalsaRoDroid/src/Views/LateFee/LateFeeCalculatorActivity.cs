@@ -18,7 +18,7 @@ namespace TalsaRo.Droid.Views.LateFee
     /// rotation, so _date, _dateDialogType and any open picker survive.
     /// </summary>
     [Activity(Label = "Late Fee / Revival",
-              ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+              ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
     public class LateFeeCalculatorActivity : BaseActivity, IBaseDataEntry
     {
         private BindableProgress _bindableProgress;
