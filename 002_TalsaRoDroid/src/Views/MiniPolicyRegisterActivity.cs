@@ -49,6 +49,7 @@ namespace TalsaRo.Droid.Views
         private const string POLICY_DETAIL_DIALOG = "PolicyDetail";
         private const string PORTAL_USER_PASSWORD_SETTING = "UserPasswordSetting";
         private const string CUSTOMIZE_DIALOG = "CustomizeDialog";
+        private MiniPolicy _pendingDataSheetPolicy;
         private MiniPolicyRegisterViewModel _viewModel;
         public new MiniPolicyRegisterViewModel ViewModel
         {
@@ -327,14 +328,17 @@ namespace TalsaRo.Droid.Views
             string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
-            // All callers share code 11, yet a grant always resumes the text export, not the PDF
-            // view or share that asked.
-            if (requestCode == 11)
+            // Each caller has its own code, so a grant resumes the action that asked.
+            if (requestCode == 11 || requestCode == 12 || requestCode == 13 || requestCode == 14)
             {
                 if (grantResults.Length == 1
                     && grantResults[0] == Permission.Granted)
                 {
-                    ExportPolicyRegister();
+                    if (requestCode == 11) ExportPolicyRegister();
+                    else if (requestCode == 12) ExportPdf();
+                    else if (requestCode == 13) Share();
+                    else if (_pendingDataSheetPolicy != null)
+                        ViewPdf(GeneratePolicyDataSheetPdf(_pendingDataSheetPolicy));
                 }
             }
             else
@@ -349,7 +353,8 @@ namespace TalsaRo.Droid.Views
                 Toast.MakeText(this, $"Processing still in progress...", ToastLength.Long).Show();
                 return;
             }
-            if (RequestExternalStoragePermissionIfNecessary(11))
+            _pendingDataSheetPolicy = message.MiniPolicy;
+            if (RequestExternalStoragePermissionIfNecessary(14))
             {
                 string pdfFile = GeneratePolicyDataSheetPdf(message.MiniPolicy);
                 ViewPdf(pdfFile);
@@ -387,7 +392,7 @@ namespace TalsaRo.Droid.Views
                 Toast.MakeText(this, $"Processing still in progress...", ToastLength.Long).Show();
                 return;
             }
-            if (RequestExternalStoragePermissionIfNecessary(11))
+            if (RequestExternalStoragePermissionIfNecessary(12))
             {
                 string pdfFile = GeneratePdf();
                 ViewPdf(pdfFile);
@@ -464,7 +469,7 @@ namespace TalsaRo.Droid.Views
                 Toast.MakeText(this, $"Processing still in progress...", ToastLength.Long).Show();
                 return;
             }
-            if (RequestExternalStoragePermissionIfNecessary(11))
+            if (RequestExternalStoragePermissionIfNecessary(13))
             {
                 string pdfFile = GeneratePdf();
                 SharePdf(pdfFile);
