@@ -108,7 +108,7 @@ namespace TalsaRo.Droid.Views
                     int ctlId = Activity.Resources.GetIdentifier(ctlName, "id", Activity.PackageName);
                     // An unknown name maps to "", whose id is 0, so FindViewById returns null and
                     // RequestFocus throws.
-                    Activity.FindViewById(ctlId).RequestFocus();
+                    View?.FindViewById(ctlId).RequestFocus();
                 }
             }
         }
