@@ -158,10 +158,17 @@ namespace TalsaRo.Droid.Views.PlanSummary
                 }
 
                 // Needs a matching embedded resource; if the plan number has none the stream is
-                // null and the copy throws before the viewer opens.
+                // null and no viewer opens.
                 using (Stream source = Assembly.GetExecutingAssembly().GetManifestResourceStream($"TalsaRo.Droid.Images.{_planNo}.pdf"))
-                using (Stream destination = File.Create(dest))
-                    source.CopyTo(destination);
+                {
+                    if (source == null)
+                    {
+                        Toast.MakeText(this, "No PDF available for this plan", ToastLength.Short).Show();
+                        return;
+                    }
+                    using (Stream destination = File.Create(dest))
+                        source.CopyTo(destination);
+                }
 
                 Java.IO.File file = new Java.IO.File(dest);
                 // Readable by all, not only the owner, alongside the URI grant below.
