@@ -57,9 +57,8 @@ namespace TalsaRo.Droid.Views
                     var controlName = MapFocussedNameToControlName(_focussedName);
                     var viewId = Activity.Resources.GetIdentifier(controlName, "id", Activity.PackageName);
 
-                    // The lookup searches the activity's view tree, not this dialog's View, so the
-                    // control must be reachable from the activity.
-                    Activity.FindViewById(viewId).RequestFocus();
+                    // The lookup searches this dialog's View, where the controls live.
+                    View.FindViewById(viewId).RequestFocus();
                 }
             }
         }
