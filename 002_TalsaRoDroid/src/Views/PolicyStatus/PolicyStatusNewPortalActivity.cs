@@ -243,7 +243,7 @@ namespace TalsaRo.Droid.Views.PolicyStatus {
 
                             break;
                         case Result.Canceled: {
-                            var resultMsg = data.GetStringExtra("Message");
+                            var resultMsg = data?.GetStringExtra("Message");
                             if (string.IsNullOrEmpty(resultMsg)) {
                                 resultMsg = "Unknown Error";
                             }
