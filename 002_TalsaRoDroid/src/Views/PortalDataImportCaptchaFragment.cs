@@ -23,9 +23,16 @@ namespace TalsaRo.Droid.Views
         Button _btnSave;
         string _captchaImage;
 
+        public PortalDataImportCaptchaFragment()
+        {
+        }
+
         public PortalDataImportCaptchaFragment(string captchaImage)
         {
             _captchaImage = captchaImage;
+            var args = new Bundle();
+            args.PutString("captchaImage", captchaImage);
+            Arguments = args;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -43,6 +50,7 @@ namespace TalsaRo.Droid.Views
             _imageView = view.FindViewById<ImageView>(Resource.Id.iv_captcha);
             if (_imageView != null)
             {
+                _captchaImage = _captchaImage ?? Arguments?.GetString("captchaImage");
                 // Strips the data-URI prefix before decoding; a string that is not valid base64
                 // throws FormatException.
                 var ImageBytes = Convert.FromBase64String(_captchaImage.Replace("data:image/png;base64,", string.Empty));
