@@ -236,6 +236,10 @@ namespace TalsaRo.Droid.Views.PremiumCertificate {
         /// </summary>
         private bool RequestExternalStoragePermissionIfNecessary(int requestCode) {
 
+            // The image is written to the app's own cache directory, which needs no storage
+            // permission unless that directory lies on external storage.
+            if (!CacheDir.Path.StartsWith(Android.OS.Environment.ExternalStorageDirectory.Path)) return true;
+
             // Below API 23, permissions are granted at install time, so no runtime check is
             // needed.
             if ((int) Build.VERSION.SdkInt < 23) return true;
