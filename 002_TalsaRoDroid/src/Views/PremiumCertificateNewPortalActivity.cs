@@ -35,6 +35,8 @@ namespace TalsaRo.Droid.Views
 
         EditText _policyNoView;
 
+        string _pendingPdfFile;
+
         /// <summary>
         /// Tokens kept so OnDestroy can unsubscribe; each subscription lives as long as this
         /// activity.
@@ -196,7 +198,7 @@ namespace TalsaRo.Droid.Views
             {
                 if (grantResults.Length == 1 && grantResults[0] == Permission.Granted)
                 {
-                    DoShare();
+                    ShowPdf(_pendingPdfFile);
                 }
             }
             else
@@ -218,6 +220,7 @@ namespace TalsaRo.Droid.Views
         {
             // Ignores downloads from other view models that share the messenger.
             if (message.Sender != ViewModel) return;
+            _pendingPdfFile = message.Content;
             if (!RequestExternalStoragePermissionIfNecessary(11)) return;
 
             ShowPdf(message.Content);
