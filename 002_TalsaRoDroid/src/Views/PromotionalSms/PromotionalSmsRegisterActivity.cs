@@ -76,7 +76,9 @@ namespace TalsaRo.Droid.Views.PromotionalSms
                 frag = new PromotionalSmsEditFragment();
             }
             frag.ViewModel = _viewModel;
-            frag.Show(SupportFragmentManager, PROMOTIONAL_SMS_EDIT_DIALOG);
+            if (!frag.IsAdded) {
+                frag.Show(SupportFragmentManager, PROMOTIONAL_SMS_EDIT_DIALOG);
+            }
         }
 
         /// <summary>
