@@ -278,6 +278,10 @@ public class QuotationReportActivity : BaseActivity, IBaseDataEntry
             {
                 Toast.MakeText(this, "No PDF viewer available", ToastLength.Short).Show();
             }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+                Toast.MakeText(this, "File cannot be opened from this folder", ToastLength.Short).Show();
+            }
         }
         else
         {
@@ -305,6 +309,10 @@ public class QuotationReportActivity : BaseActivity, IBaseDataEntry
             catch (ActivityNotFoundException)
             {
                 Toast.MakeText(this, "No Mailing app available", ToastLength.Short).Show();
+            }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+                Toast.MakeText(this, "File cannot be attached from this folder", ToastLength.Short).Show();
             }
 
 
