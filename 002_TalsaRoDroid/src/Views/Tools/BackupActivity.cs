@@ -89,8 +89,19 @@ namespace TalsaRo.Droid.Views.Tools {
 
             
             if (File.Exists(sourcefilepath)) {
-                // The old database is deleted before the copy starts. If CopyFile then fails, the
-                // app is left with no database file and only a validation error.
+                // The chosen file is first copied next to the database, and the old database is
+                // deleted only after that copy succeeds. If CopyFile fails, the old database stays.
+                var tempFilepath = destinationFilepath2 + ".tmp";
+                try {
+                    if (File.Exists(tempFilepath)) {
+                        File.Delete(tempFilepath);
+                    }
+                    CopyFile(sourcefilepath, tempFilepath);
+                }
+                catch (Exception ex) {
+                    ViewModel.Errors.Add(new ValidationError(ex.Message, "Directory"));
+                    return;
+                }
                 File.Delete(destinationFilepath2);
                 var shmDestinationFilepath = destinationFilepath2 + "-shm";
                 if (File.Exists(shmDestinationFilepath)) {
@@ -101,7 +112,7 @@ namespace TalsaRo.Droid.Views.Tools {
                     File.Delete(walDestinationFilepath);
                 }
                 try {
-                    CopyFile(sourcefilepath, destinationFilepath2);
+                    File.Move(tempFilepath, destinationFilepath2);
                     Toast.MakeText(this, "Restore Successful", ToastLength.Short).Show();
                 }
                 catch (Exception ex) {
