@@ -29,6 +29,8 @@ namespace AndroidX.Fragment.App
 
         public string Tag { get; private set; }
 
+        public bool IsAdded => FragmentManager != null;
+
         internal int ContainerId { get; private set; }
 
         public virtual void OnCreate(Bundle savedInstanceState)

@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Android's Java.Lang.Object and Java.IO.File/FileWriter: plain .NET objects over the real file system.
+// Stands in for Xamarin.Android's Java.Lang.Object, IllegalArgumentException and Java.IO.File/FileWriter: plain .NET objects over the real file system.
 using System;
 using System.IO;
 
@@ -9,6 +9,10 @@ namespace Java.Lang
         public void Dispose()
         {
         }
+    }
+
+    public class IllegalArgumentException : Exception
+    {
     }
 }
 
