@@ -1160,7 +1160,7 @@ namespace TalsaRo.Core.Entities.Plans
                 {
                     if (calDate < policyDetail.Fup)
                     {
-                        pd.Fup = pd.Fup.AddMonths(monthCount);
+                        pd.Fup = pd.Doc.AddMonths(month + monthCount);
                     }
                     ulc.Premium = pd.Premium;
                 }
