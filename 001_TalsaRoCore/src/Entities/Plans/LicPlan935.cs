@@ -253,7 +253,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // premiums) buy no units.
                     if (t < policyDetail.Fup)
                     {
-                        policy.Fup = policy.Fup.AddMonths(monthsInMode);
+                        policy.Fup = policy.Doc.AddMonths(i + monthsInMode);
                     }
                 }
 
