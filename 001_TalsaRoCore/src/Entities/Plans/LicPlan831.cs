@@ -75,6 +75,7 @@ namespace TalsaRo.Core.Entities.Plans
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn)
         {
             decimal msa = Msa(policyDetail);
+            if (msa == 0) return decimal.Zero;
             decimal msaRebate = Rebate(msa);
 
             // This converts the MSA-level rebate into a rebate per thousand of Sa. With Sa =
