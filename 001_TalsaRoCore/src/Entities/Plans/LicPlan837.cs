@@ -126,6 +126,7 @@ namespace TalsaRo.Core.Entities.Plans
         protected override decimal SARebate(PolicyDetail policyDetail, DateTime calculationOn)
         {
             decimal msa = Msa(policyDetail);
+            if (msa == 0) return decimal.Zero;
             decimal percent = Rebate(msa);
             decimal premium = policyDetail.Sa / msa * 1000;
             return percent / premium * 1000;
