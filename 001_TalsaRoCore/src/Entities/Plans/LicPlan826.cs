@@ -539,8 +539,8 @@ namespace TalsaRo.Core.Entities.Plans
                 ageMsa = 1000M / basicPremium;
                 ageMsa = ageMsa * premium;
                 // Rounds to the nearest 5000 so the result meets the validator's multiple-of-5000
-                // rule; midpoints go to the even multiple under banker's rounding.
-                ageMsa = (Math.Round((ageMsa / 5000), 0)) * 5000;
+                // rule; midpoints go up.
+                ageMsa = (Math.Round((ageMsa / 5000), 0, MidpointRounding.AwayFromZero)) * 5000;
             }
 
             return (int)ageMsa;
