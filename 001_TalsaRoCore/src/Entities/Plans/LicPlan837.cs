@@ -500,7 +500,7 @@ namespace TalsaRo.Core.Entities.Plans
                 // becomes 200,000.
                 if (Math.Abs(msa - 100000) > 1000 && msa > 100000)
                 {
-                    msa = Math.Round(msa / 20000, 0) * 20000;
+                    msa = Math.Round(msa / 20000, 0, MidpointRounding.AwayFromZero) * 20000;
                 }
             }
             return (long)msa;
