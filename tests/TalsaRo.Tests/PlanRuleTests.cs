@@ -56,6 +56,20 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void JeevanAnandTakesAPremiumTermShorterThanItsWholeLifeTerm()
+        {
+            var vm = PolicyEntry();
+            vm.Doc = Doc.ToString(Constants.DATEFORMAT);
+            vm.PlanNo = "149";
+            vm.HolderAge = "30";
+            vm.Term = "70";
+            vm.Ppt = "20";
+            vm.Sa = "200000";
+            vm.Validate();
+            Assert.Empty(vm.Errors.Select(e => (e.Property, e.Message)));
+        }
+
+        [Fact]
         public void GstOnAGeneralPlanIsFourAndAHalfPercentInTheFirstPolicyYearAndHalfThatAfter()
         {
             var pd = Plan814(30, 20, 500000).PolicyDetail;
