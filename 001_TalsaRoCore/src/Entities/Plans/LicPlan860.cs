@@ -294,13 +294,13 @@ namespace TalsaRo.Core.Entities.Plans
             return 2;
         }
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes get 30 added through Helper.AddMonths; every
+        /// Yearly, half-yearly and quarterly modes get 30 days; every
         /// other mode gets 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             return dueDate.AddDays(15);
         }
         public override PolicyStatus Status(PolicyDetail policyDetail, DateTime calculationOn)
