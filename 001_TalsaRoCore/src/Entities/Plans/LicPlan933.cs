@@ -343,10 +343,10 @@ namespace TalsaRo.Core.Entities.Plans
 
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
-            // Yearly, half-yearly and quarterly modes get this grace, and every other mode gets 15
+            // Yearly, half-yearly and quarterly modes get 30 days, and every other mode gets 15
             // days.
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             else
                 return dueDate.AddDays(15);
         }
