@@ -231,13 +231,13 @@ namespace TalsaRo.Core.Entities.Plans
 
         #region LATEST GUIDELINES
         /// <summary>
-        /// Yearly, half-yearly and quarterly modes get the grace period through Helper.AddMonths;
+        /// Yearly, half-yearly and quarterly modes get a grace period of 30 days;
         /// monthly and the other modes get 15 days.
         /// </summary>
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
             if (mode == Core.Mode.Yly || mode == Core.Mode.Hly || mode == Core.Mode.Qly)
-                return Helpers.Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             else
                 return dueDate.AddDays(15);
         }
