@@ -869,11 +869,11 @@ namespace TalsaRo.Core.Entities.Plans
 
 		public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
 		{
-			// Yearly, half-yearly and quarterly modes are passed 30 to Helper.AddMonths. Other
+			// Yearly, half-yearly and quarterly modes get 30 days. Other
 			// modes get 15 days.
 			if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
 			{
-				return Helper.AddMonths(dueDate, 30);
+				return dueDate.AddDays(30);
 			}
 			return dueDate.AddDays(15);
 		}
