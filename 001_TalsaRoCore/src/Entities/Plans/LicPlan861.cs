@@ -249,11 +249,11 @@ namespace TalsaRo.Core.Entities.Plans
         }
         public override DateTime DueDateAfterGrace(DateTime dueDate, Mode mode)
         {
-            // Yearly, half-yearly and quarterly modes use Helper.AddMonths for the grace date.
+            // Yearly, half-yearly and quarterly modes get 30 days of grace.
             // Monthly ECS and SSS get 15 days. Single, or any other mode, gets no grace.
             if (mode == TalsaRo.Core.Mode.Yly || mode == TalsaRo.Core.Mode.Hly || mode == TalsaRo.Core.Mode.Qly)
             {
-                return Helper.AddMonths(dueDate, 30);
+                return dueDate.AddDays(30);
             }
             else if (mode == TalsaRo.Core.Mode.MlyECS || mode == TalsaRo.Core.Mode.SSS)
             {
@@ -449,7 +449,7 @@ namespace TalsaRo.Core.Entities.Plans
             // A throwaway policy dated today is built only so that Term can work out the terms
             // allowed for this age and option.
             PolicyDetail policyDetail = new PolicyDetail { Plan = this, Doc = DateTime.Today };
-            policyDetail.Holder = new Member { Name = "Holder", Dob = new DateTime(DateTime.Today.Year - age, DateTime.Today.Month, DateTime.Today.Day), Gender = gender };
+            policyDetail.Holder = new Member { Name = "Holder", Dob = DateTime.Today.AddYears(-age), Gender = gender };
             policyDetail.SurvivalBenefitOption = option;
             foreach (int term in Term(policyDetail))
             {
