@@ -41,6 +41,11 @@ namespace TalsaRo.Tests
             var vm = Menu<PremiumCalculatorViewModel>(100);
             vm.SummaryCommand.Execute(null);
             Assert.Equal("Select Plan", Told);
+            // Two years and eight months old: three near birthday, but only 17 completed at maturity.
+            Policy(vm.PolicyDetailViewModel, "01/06/2025", "860", null, "15", "100000");
+            vm.PolicyDetailViewModel.HolderDob = "01/10/2022";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Min Maturity Age must be 18 Yrs Completed", Told);
             Policy(vm.PolicyDetailViewModel, "01/06/2025", "914", "60", "15", "1000000");
             vm.SummaryCommand.Execute(null);
             Assert.Equal("Age must be between 8 years completed and 55 near birthday", Told);
