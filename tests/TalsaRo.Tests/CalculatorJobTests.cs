@@ -81,6 +81,24 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void PremiumMaturityTakesAHealthPlanHolderAtTheOldestEntryAge()
+        {
+            var pd = Menu<PremiumCalculatorViewModel>(100).PolicyDetailViewModel;
+            pd.Doc = "01/06/2025";
+            pd.PlanNo = "904";
+            pd.HealthPlanMemberCommand.Execute(null);
+            var member = Shown<HealthPlanMemberViewModel>();
+            member.Name = "Holder";
+            member.GenderValue = member.GenderItems[0];
+            member.Dob = "01/06/1960";
+            member.Relationship = member.Relationships.Single(r => r.Id == MemberType.Holder);
+            member.Idb = "1000";
+            member.AddMemberCommand.Execute(null);
+            Assert.Empty(member.Errors);
+            Assert.Single(member.PolicyMembers);
+        }
+
+        [Fact]
         public void PremiumMaturityTakesThePlanFromPlanSearch()
         {
             var pd = Menu<PremiumCalculatorViewModel>(100).PolicyDetailViewModel;
