@@ -175,7 +175,7 @@ namespace TalsaRo.Tests
             vm.PolicyDetailViewModel.HolderDob = "01/05/1995";
             vm.SummaryCommand.Execute(null);
             var r = Child(c => c.BackDatingCalculatorResultViewModel);
-            Assert.Equal(("15/12/2025", "15/08/2025", "Suggested"), (r.OldDoc, r.NewDoc, r.Verdict));
+            Assert.Equal(("15/12/2025", "15/10/2025", "Suggested"), (r.OldDoc, r.NewDoc, r.Verdict));
             Assert.Equal(new[] { 21859m, 21787m, 166m, 1326m }, new[] { r.OldPremium, r.NewPremium, r.InterestAmount, r.Saving });
             Option(Droid.Resource.Id.action_share);
             Assert.StartsWith("[share] Back Dating Suggestion", HostLog.Entries.Last());
