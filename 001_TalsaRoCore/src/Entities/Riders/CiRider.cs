@@ -324,10 +324,10 @@ namespace TalsaRo.Core.Entities.Riders
                                        "Ci"));
 
             // Either the policy term or the accumulation term is accepted, because accumulation
-            // plans take the rider term from AccumulationTerm (see Term).
+            // plans take the rider term from AccumulationTerm (see Term), and for plan 149 the ppt.
             AddValidation("CiPlanTermAndRiderTermMustMatch", new ValidationRule<PolicyDetail>
                                                             (new Specification<PolicyDetail>(
-                                                                x => RiderDetail(x).Term == x.Term || RiderDetail(x).Term == x.AccumulationTerm
+                                                                x => RiderDetail(x).Term == x.Term || RiderDetail(x).Term == x.AccumulationTerm || (x.Plan.Id == 149 && RiderDetail(x).Term == x.Ppt)
                                                             ),
                                                             "Critical Illness Rider Term must be equal to Policy Term",
                                                             "Ci"));
