@@ -148,8 +148,22 @@ namespace TalsaRo.Core.Entities
             
             var plan = this.GetPlan(combination);
             decimal minPremium = 0;
-            // When the entered amount is 0, no policy is built and the minimum comes out as 0.
-            var policies = this.Compute(combination);
+            // When no amount or one of 0 or less is entered, Compute builds no policy, so the same shape is built here.
+            var policies = combination.CombinationDetails.Count > 0 ? this.Compute(combination) : new List<PolicyDetail>();
+            if (policies != null && policies.Count == 0)
+            {
+                var shape = new PolicyDetail
+                {
+                    Doc = combination.Doc,
+                    Plan = plan,
+                    Term = 12,
+                    Ppt = 1,
+                    Mode = Mode.Single,
+                    Holder = combination.Holder.Member,
+                };
+                shape.Fup = shape.MaxFupPossible;
+                policies.Add(shape);
+            }
             if (policies != null && policies.Count > 0)
             {
                 foreach (var policy in policies)
