@@ -46,9 +46,11 @@ namespace TalsaRo.Core.Helpers.PortalDownload
             {
                 lstPolicyHeader = await DownloadForCliaAsync(_context, token, progress);
             }
+            else
+            {
+                throw new Exception(string.Format("Birthdate download is not supported for agent type {0}", agentType));
+            }
 
-            // If the URL maps to neither General nor Clia, lstPolicyHeader is still null here and
-            // this loop throws.
             foreach (PortalDataImportPolicyRecord item in lstPolicyHeader)
             {
                 item.Agency = agency.UserName;
