@@ -46,6 +46,10 @@ namespace TalsaRo.Core.Helpers.PortalDownload
             {
                 lstPolicyHeader = await DownloadForCliaAsync(_context, startDate, endDate, token, progress);
             }
+            else
+            {
+                throw new Exception(string.Format("Commission download is not supported for agent type {0}", agentType));
+            }
 
             foreach (PortalDataImportPolicyRecord item in lstPolicyHeader)
             {
