@@ -106,6 +106,21 @@ namespace TalsaRo.Tests
         }
 
         [Theory]
+        [InlineData(1100, "Age must be between 8 years completed and 55 near birthday")]
+        [InlineData(1110, "Age must be between 18 years completed and 50 near birthday")]
+        public void RetirementTellsAHolderPastTheEntryAgeInsteadOfFailing(int menu, string told)
+        {
+            Register(menu).AddCommand.Execute(null);
+            var vm = Ready<RetirementViewModel>();
+            Client(vm.CreateProsectiveClientCommand, "Ravi Kumar", 60);
+            (vm.StartAge, vm.EndAge, vm.Amount) = ("65", "70", "100000");
+            vm.ShowPlanCommand.Execute(null);
+            Ready<RetirementViewModel>();
+            Assert.Contains(told, vm.Errors.Select(x => x.Message));
+            Assert.Empty(vm.PlanDetails);
+        }
+
+        [Theory]
         [InlineData(1100)]
         [InlineData(1110)]
         [InlineData(1120)]
