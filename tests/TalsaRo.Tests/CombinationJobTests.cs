@@ -106,6 +106,20 @@ namespace TalsaRo.Tests
         }
 
         [Theory]
+        [InlineData(1140)]
+        [InlineData(1150)]
+        public void TimesReturnTellsTheMinimumWhenNoAmountIsInvested(int menu)
+        {
+            Register(menu).AddCommand.Execute(null);
+            var vm = Ready<RegularIncomeAfter16YearViewModel>();
+            Client(vm.CreateProsectiveClientCommand, "Ravi Kumar", 40);
+            vm.InvestmentAmount = "0";
+            vm.ShowPlanCommand.Execute(null);
+            Ready<RegularIncomeAfter16YearViewModel>();
+            Assert.StartsWith("Min Investment (Single) : ", Assert.Single(vm.Errors).Message);
+        }
+
+        [Theory]
         [InlineData(1100, "Age must be between 8 years completed and 55 near birthday")]
         [InlineData(1110, "Age must be between 18 years completed and 50 near birthday")]
         public void RetirementTellsAHolderPastTheEntryAgeInsteadOfFailing(int menu, string told)
