@@ -286,9 +286,8 @@ namespace TalsaRo.Core.ViewModels
             var version = _settingRepository.FindById(DataEntryType.Version);
             decimal result;
             result = 0;
-            // TryParse follows the current culture, so a value written with a different decimal
-            // separator may fail to parse or parse differently.
-            if(decimal.TryParse(version,out result))
+            // The stored version is written with a dot, so it is read in the invariant culture.
+            if(decimal.TryParse(version, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result))
             {
                 isUptoDate = result == TalsaRoConst.DB_VER;
             }
