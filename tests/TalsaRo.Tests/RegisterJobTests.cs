@@ -200,6 +200,14 @@ namespace TalsaRo.Tests
             agency.AgencyCode = "7777777B";
             agency.SaveCommand.Execute(null);
             Assert.Equal(new[] { "0123456A", "7777777B" }, register.Items.Select(i => i.Agency.AgencyCode).OrderBy(c => c));
+            // A taken code still refuses the save of an agency that already has a code.
+            register.DoItemSelectCommand.Execute(register.Items.Single(i => i.Agency.Name == "Other Agency"));
+            agency = Shown<AgencyViewModel>();
+            agency.AgencyCode = "0123456A";
+            agency.SaveCommand.Execute(null);
+            Assert.Equal("Agency Code alread assigned to Pune Agency", agency.ErrorMessage);
+            Assert.Same(agency, ExampleApp.Current);
+            ExampleApp.Navigation.Close(agency).Wait();
 
             Tick(register.Items, i => i.Agency.Name == "Pune Agency");
             register.DeleteCommand.Execute(null);
@@ -421,6 +429,10 @@ namespace TalsaRo.Tests
             birthdays.Refresh();
             Shown<BirthdayReportViewModel>();
             Assert.Equal("Bharat Rao", birthdays.Items.Last().Name);
+            birthdays.SortColumn = birthdays.SortColumns.Single(c => c.FullName == "Name");
+            birthdays.Refresh();
+            Shown<BirthdayReportViewModel>();
+            Assert.Equal(new[] { "Anil Joshi", "Bharat Rao", "Chitra Nair", "Dinesh Shah" }, birthdays.Items.Select(b => b.Name));
             birthdays.SearchValue = "din";
             Assert.Equal("Dinesh Shah", Assert.Single(birthdays.Items).Name);
 
