@@ -23,7 +23,8 @@ namespace TalsaRo.Droid.Views
 	[Activity (Label = "Registration",
 		ConfigurationChanges=
 		ConfigChanges.KeyboardHidden |
-		ConfigChanges.Orientation,
+		ConfigChanges.Orientation |
+		ConfigChanges.ScreenSize,
 		LaunchMode=LaunchMode.SingleInstance)]			
 	public class RegistrationActivity : BaseActivity , IBaseDataEntry
 	{
