@@ -31,7 +31,7 @@ namespace TalsaRo.Droid.Views.PlanSummary
     /// Orientation and keyboard changes are handled in place, so the activity is not recreated on
     /// rotation and the message subscription and chosen plan number survive.
     /// </summary>
-    [Activity(Label = "Plan Summary", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation)]
+    [Activity(Label = "Plan Summary", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class PlanSummaryActivity : BaseActivity, IBaseDataEntry
     {
         //Permission Constants
