@@ -29,7 +29,7 @@ namespace TalsaRo.Droid.Views
     /// <summary>
     /// Premium Due Data Entry
     /// </summary>
-    [Activity(Label = "Premium Due", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Activity(Label = "Premium Due", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
     public class PremiumDueActivity : BaseActivity, IBaseDataEntry
     {
         /// <summary>
