@@ -30,7 +30,7 @@ using Android.Provider;
 
 namespace TalsaRo.Droid.Views
 {
-    [Activity(Label = "Home", LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Activity(Label = "Home", LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
     public class HomeView : BaseActivity
     {
         private HomeViewModel homeViewModel;
