@@ -309,7 +309,7 @@ namespace TalsaRo.Droid.Views
                 }
                 else if((int)resultCode == 0)
                 {
-                    string errorString = data.GetStringExtra("Message");
+                    string errorString = data?.GetStringExtra("Message");
 
                     if (string.IsNullOrEmpty(errorString))
                         errorString = "Unknown Error";
