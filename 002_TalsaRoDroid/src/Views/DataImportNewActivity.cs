@@ -252,7 +252,7 @@ namespace TalsaRo.Droid.Views
                             // On a cancelled login, the returned message, or "Unknown Error" if
                             // there is none, is added as a validation error under the "StartDate"
                             // key. The running work is then cancelled.
-                            var message = data.GetStringExtra("Message");
+                            var message = data?.GetStringExtra("Message");
                             if (string.IsNullOrEmpty(message))
                             {
                                 message = "Unknown Error";
