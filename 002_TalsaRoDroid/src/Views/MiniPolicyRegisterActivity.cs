@@ -407,7 +407,7 @@ namespace TalsaRo.Droid.Views
             try
             {
                 // The authority must match a FileProvider declared in the manifest, or
-                // GetUriForFile throws an exception that is not caught here.
+                // GetUriForFile throws.
                 Android.Net.Uri uri = FileProvider.GetUriForFile(this.ApplicationContext, "com.mitevel.ult.fileprovider", file);
                 Intent intent = new Intent(Intent.ActionView);
                 intent.SetDataAndType(uri, "application/pdf");
@@ -421,6 +421,10 @@ namespace TalsaRo.Droid.Views
             catch (ActivityNotFoundException)
             {
                 Toast.MakeText(this, "No PDF viewer available", ToastLength.Short).Show();
+            }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+                Toast.MakeText(this, "File cannot be opened from this folder", ToastLength.Short).Show();
             }
         }
 
@@ -496,6 +500,10 @@ namespace TalsaRo.Droid.Views
             catch (ActivityNotFoundException)
             {
                 Toast.MakeText(this, $"No App available to share", ToastLength.Long).Show();
+            }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+                Toast.MakeText(this, "File cannot be shared from this folder", ToastLength.Short).Show();
             }
         }
 
