@@ -409,6 +409,10 @@ namespace TalsaRo.Droid.Views
             {
                 Toast.MakeText(this, "No PDF viewer available", ToastLength.Short).Show();
             }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+                Toast.MakeText(this, "File cannot be opened from this folder", ToastLength.Short).Show();
+            }
 
         }
         #endregion
