@@ -52,6 +52,18 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void RestoreOfTheAppsOwnDatabaseFileKeepsItsRecords()
+        {
+            Save("700000005");
+            var restore = Menu<BackupViewModel>(1410);
+            restore.RestoreFilename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Constants.DBDATANAME);
+            ((BackupActivity)ExampleApp.View).Save();
+            Assert.Equal("[toast] Restore Successful", HostLog.Entries.Last());
+            ExampleApp.Start();
+            Assert.Equal("Holder 700000005", Policies.FindByPolicyNo("700000005")?.Name);
+        }
+
+        [Fact]
         public void AboveAndroid10BackupGoesToDownloadsAndRestoreTakesThePickedDocument()
         {
             DeviceInfo.Version = new Version(11, 0);
