@@ -453,8 +453,7 @@ namespace TalsaRo.Core.ViewModels
 
         /// <summary>
         /// Clears previous results before each download. ServiceTax must start at zero here because
-        /// UpdateFromPolicyRecord adds to it rather than assigning it. LateFeeServiceTax is not
-        /// reset here; it is assigned during the calculation instead.
+        /// UpdateFromPolicyRecord adds to it rather than assigning it.
         /// </summary>
         public override void Refresh()
         {
@@ -470,6 +469,7 @@ namespace TalsaRo.Core.ViewModels
             TotalPremiumDue = 0.0M;
             LateFee = 0.0M;
             ServiceTax = 0.0M;
+            LateFeeServiceTax = 0.0M;
             TotalRevivalAmount = 0.0M;
             Progress = 0;
         }
