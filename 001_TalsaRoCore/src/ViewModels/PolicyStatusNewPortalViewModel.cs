@@ -998,9 +998,8 @@ namespace TalsaRo.Core.ViewModels
                         this.LateFee = tmpLateFee > 0 ? tmpLateFee : 0;
                     }
 
-                    // Any failure while building the plan or computing GST is swallowed, so
-                    // ServiceTax keeps whatever it had summed so far and the rest of the amounts
-                    // are still shown.
+                    // A failure while building the plan or computing GST is passed on to the
+                    // caller, so an understated revival total is not shown.
                     try
                     {
                         PolicyDetail tmpPolicyDetail = new PolicyDetail
@@ -1038,6 +1037,7 @@ namespace TalsaRo.Core.ViewModels
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
 
                     // SeviceTax for LateFee
