@@ -169,6 +169,29 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void ShowingPlansWithoutAnInvestmentAmountAsksForIt()
+        {
+            Register(1140).AddCommand.Execute(null);
+            var vm = Ready<RegularIncomeAfter16YearViewModel>();
+            Client(vm.CreateProsectiveClientCommand, "Ravi Kumar", 40);
+            vm.ShowPlanCommand.Execute(null);
+            Ready<CombinationViewModel>();
+            Assert.Equal("Enter correct Investment Amount", Assert.Single(vm.Errors).Message);
+        }
+
+        [Fact]
+        public void ProposingTheMinimumPolicyKeepsAValidPensionUptoAge()
+        {
+            Register(1100).AddCommand.Execute(null);
+            var vm = Ready<RetirementViewModel>();
+            Client(vm.CreateProsectiveClientCommand, "Ravi Kumar", 40);
+            vm.ProposeMinPolicy = true;
+            (vm.EndAge, vm.StartAge) = ("70", "60");
+            Assert.Empty(vm.Errors);
+            Assert.Equal("70", vm.EndAge);
+        }
+
+        [Fact]
         public void PolicyRowsAreAddedEditedAndDeletedOnTheDesignScreen()
         {
             Register(1140).AddCommand.Execute(null);
