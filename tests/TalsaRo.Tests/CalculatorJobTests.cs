@@ -322,6 +322,10 @@ namespace TalsaRo.Tests
             vm.DoPlanSelectCommand.Execute(vm.ActivePlans.Single(p => p.No == "914"));
             var picked = _heard.OfType<SelectedMessage>().Single();
             Assert.Equal(("PlanSummary", 914), (picked.Tag, picked.IntValue));
+            // The folder picker's Save stores the setting, then opens the plan's PDF.
+            var from = AndroidHost.Intents.Count;
+            ((TalsaRo.Droid.Views.PlanSummary.PlanSummaryActivity)ExampleApp.View).Save();
+            Assert.Equal(Android.Content.Intent.ActionView, AndroidHost.Intents.Skip(from).Single().Action);
         }
     }
 }
