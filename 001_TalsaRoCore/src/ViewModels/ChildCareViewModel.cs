@@ -809,6 +809,8 @@ namespace TalsaRo.Core.ViewModels
             _betweenMilestoneAmount = Combination.Sa.ToString();
             _includeDab = Combination.IncludeDab;
             _minRiskCover = parent != null ? parent.MinRiskCover.ToString() : string.Empty;
+            // An empty name tells the bindings that every field set above has changed.
+            RaisePropertyChanged(string.Empty);
 
             if (CombinationType == CombinationType.ChildCare833)
             {
