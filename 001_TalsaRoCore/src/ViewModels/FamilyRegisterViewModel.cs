@@ -117,6 +117,8 @@ namespace TalsaRo.Core.ViewModels
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
             }
             var families = _service.FindAllFamiliesStartingWith("MiniPolicy.FamilyName", SearchValue, _pageIndex, _pageSize);
             if (families.Count < _pageSize)
