@@ -328,6 +328,8 @@ namespace TalsaRo.Core.ViewModels
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
             }
             bool isLoop = true;
             int itemCounter = 0;
