@@ -107,11 +107,17 @@ namespace TalsaRo.Core.ViewModels
 
         private void ExecuteLoadMoreCommand(int pageSize)
         {
+            if (!_canLoadMore)
+            {
+                return;
+            }
             // The page size can only grow. A request for 10 when the size is 20 still fetches 20,
-            // which keeps page offsets consistent with earlier loads.
+            // and a larger one reloads from page zero, which keeps page offsets consistent.
             if (_pageSize < pageSize)
             {
                 _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
             }
 
             var prospectiveClients = _prospectiveClientService.FindAllStartingWith(WhereSql(), OrderBySql(), _pageIndex, _pageSize);
