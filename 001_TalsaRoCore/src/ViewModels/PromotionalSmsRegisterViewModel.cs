@@ -134,7 +134,13 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         private void ExecuteLoadMoreCommand(int pageSize)
         {
-            if (_pageSize < pageSize) _pageSize = pageSize;
+            if (!_canLoadMore) return;
+            if (_pageSize < pageSize)
+            {
+                _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
+            }
             var promotionalSmsList = _promotionalSmsService.FindAll(SearchValue, _pageIndex, _pageSize);
             // A short page means the end of the data, so the index stays put; a full page moves
             // the index on, so exactly page-size records at the end cost one extra query that
