@@ -203,6 +203,12 @@ namespace TalsaRo.Tests
                 // The policy dialog's Save, as QuotationActivity.Save does for a quotation's policies.
                 vm.AddToList();
             }
+            var today = vm.CalculationDate;
+            vm.CalculationDate = "31/13/2025";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Invalid Calculation On", Told);
+            Assert.Same(vm, ExampleApp.Current);
+            vm.CalculationDate = today;
             vm.SummaryCommand.Execute(null);
             var r = Shown<CalculatorResultViewModel>().MedicalCalculatorResultViewModel;
             Assert.Equal((0m, 195000000m, 0m), (r.HealthSuc, r.NonHealthSuc, r.CdaSuc));
@@ -224,6 +230,10 @@ namespace TalsaRo.Tests
             vm.Year = "5";
             vm.SummaryCommand.Execute(null);
             Assert.Equal((218820m, 110670m), (Shown<MaturityInstallmentViewModel>().YlyInstallment, vm.HlyInstallment));
+            // A year refused later is not replaced by the last one that was accepted.
+            vm.Year = "11";
+            vm.SummaryCommand.Execute(null);
+            Assert.Equal("Invalid Years. Valid Range 2 - 10", vm.ErrorMessage);
         }
 
         [Fact]
