@@ -192,6 +192,17 @@ namespace TalsaRo.Tests
         }
 
         [Fact]
+        public void ChildCareParentMadeAfterAChildFormLeftUnsavedFillsTheParent()
+        {
+            Register(1120).AddCommand.Execute(null);
+            var vm = Ready<ChildCareViewModel>();
+            vm.CreateChildCommand.Execute(null);
+            ExampleApp.Navigation.Close(Shown<ProspectiveClientViewModel>()).Wait();
+            Client(vm.CreateParentCommand, "Ravi Kumar", 40);
+            Assert.Equal(("Ravi Kumar", ""), (vm.ParentName, vm.ChildName));
+        }
+
+        [Fact]
         public void PolicyRowsAreAddedEditedAndDeletedOnTheDesignScreen()
         {
             Register(1140).AddCommand.Execute(null);
