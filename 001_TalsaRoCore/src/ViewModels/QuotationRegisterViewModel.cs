@@ -86,7 +86,12 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         private void ExecuteLoadMoreCommand(int pageSize)
         {
-            if (_pageSize < pageSize) _pageSize = pageSize;
+            if (_pageSize < pageSize)
+            {
+                _pageSize = pageSize;
+                Items.Clear();
+                _pageIndex = 0;
+            }
             // The search filter is passed to the service as raw SQL text, with an empty order
             // clause.
             var quotationList = _service.FindAllStartingWith(WhereSql(), OrderBySql(), _pageIndex, _pageSize);
