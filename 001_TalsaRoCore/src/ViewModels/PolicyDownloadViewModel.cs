@@ -215,7 +215,7 @@ namespace TalsaRo.Core.ViewModels
                         }
                         else if (ocrPolicy.Mode.ToUpper() == "Quarterly".ToUpper())
                         {
-                            miniPolicy.Mode = Mode.Hly;
+                            miniPolicy.Mode = Mode.Qly;
                         }
                         else if (ocrPolicy.Mode.ToUpper() == "Monthly".ToUpper())
                         {
