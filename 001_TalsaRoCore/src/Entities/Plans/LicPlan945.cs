@@ -252,8 +252,7 @@ namespace TalsaRo.Core.Entities.Plans
 
 					amount = 0;
 					// For a lapsed or paid-up policy, income is due only on an exact anniversary.
-					// Any other date inside the window gives zero. In-force policies have no such
-					// check.
+					// Any other date inside the window gives zero, as for in-force policies.
 					for (var i = policyDetail.Ppt; i < policyDetail.Term; i++)
 					{
 						if (calculationOn == policyDetail.Doc.AddYears(i))
@@ -266,9 +265,15 @@ namespace TalsaRo.Core.Entities.Plans
 				}
 				else
 				{
-					// Income is 8% of the sum assured. For example, a sum assured of 500000 gives
-					// 40000.
-					amount = (long)System.Math.Round((decimal)policyDetail.Sa * 8 / 100);
+					// Income is 8% of the sum assured, due only on an exact anniversary. For
+					// example, a sum assured of 500000 gives 40000.
+					for (var i = policyDetail.Ppt; i < policyDetail.Term; i++)
+					{
+						if (calculationOn == Helpers.Helper.AddYears(policyDetail.Doc, i))
+						{
+							amount = (long)System.Math.Round((decimal)policyDetail.Sa * 8 / 100);
+						}
+					}
 				}
 			}
 			else if (calculationOn == policyDetail.MaturityDate)
@@ -392,10 +397,10 @@ namespace TalsaRo.Core.Entities.Plans
 
 			if (calculationOn >= Helpers.Helper.AddYears(policyDetail.Doc, policyDetail.Ppt))
 			{
-				var yearsCompleted = policyDetail.YearsCompleted(calculationOn);
+				var yearsCompleted = policyDetail.YearsCompleted(calculationOn) - policyDetail.Ppt;
 				// The loop runs from 0 to yearsCompleted inclusive, and each step adds one
-				// anniversary after the premium-paying period. Dates that are not yet due, or that
-				// pass maturity, give zero in SurvivalAmount.
+				// anniversary after the premium-paying period. Years are counted from Doc+Ppt, so
+				// only anniversaries already reached are summed.
 				for (var i = 0; i <= yearsCompleted; i++)
 				{
 					amount += SurvivalAmount(policyDetail, Helpers.Helper.AddYears(policyDetail.Doc, policyDetail.Ppt + i));
@@ -638,10 +643,9 @@ namespace TalsaRo.Core.Entities.Plans
 			var months = Helpers.Helper.AgeInMonths(false, fromDate, toDate);
 			var i = 0;
 			var bonusEffective = 0m;
-			// Whole years are counted up to age - 1. The last year, along with any leftover
-			// months, is handled only by the remainder block below when includeForRemainderMonths
-			// is true.
-			for (; i < age - 1; i++)
+			// Whole years are counted up to age. Any leftover months are handled by the
+			// remainder block below when includeForRemainderMonths is true.
+			for (; i < age; i++)
 			{
 				var futureDate = Helpers.Helper.AddYears(fromDate, i);
 				decimal rate;
@@ -669,19 +673,24 @@ namespace TalsaRo.Core.Entities.Plans
 				months -= 12;
 			}
 
-			// The remainder step compares against DateTime.Now rather than valuationUpto. Unlike
-			// the yearly loop, it has no fallback when the rate is zero.
+			// The remainder step uses the same valuationUpto cut-off and zero-rate fallback as
+			// the yearly loop.
 			if ((months > 0) & includeForRemainderMonths)
 			{
 				var futureDate = Helpers.Helper.AddYears(fromDate, i);
 				decimal rate;
-				if (futureDate > DateTime.Now)
+				if (futureDate > valuationUpto)
 				{
 					rate = bonusRate;
 				}
 				else
 				{
 					rate = BonusRate(policyDetail, futureDate);
+				}
+
+				if (rate == 0)
+				{
+					rate = bonusRate;
 				}
 
 				bonusEffective = bonusEffective + (rate / 12 * months);
