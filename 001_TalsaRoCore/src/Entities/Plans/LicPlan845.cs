@@ -597,7 +597,7 @@ namespace TalsaRo.Core.Entities.Plans
             // Rates are per 1000 Sa per year. Years after the last valuation use the given rate;
             // earlier years use the declared rate and fall back to the given rate when none is
             // found. The step grows by one step per year; a negative total for a year counts as 0.
-            for (i = 0; i < (age - 1); i++)
+            for (i = 0; i < age; i++)
             {
                 var to = Helper.AddYears(fromDate, i);
                 decimal rate = 0;
