@@ -711,8 +711,8 @@ namespace TalsaRo.Core.Entities
 
         public void AddRiderDetail(RiderDetail riderDetail)
         {
-            // Rider, member, term and ppt are required. Only rider id 7 may have a zero Sa.
-            if (riderDetail.Rider == null || riderDetail.Member == null || riderDetail.Term == 0 || riderDetail.Ppt == 0 || (riderDetail.Rider.Id != 7 && riderDetail.Sa == 0))
+            // Rider, member, term and ppt are required. Only the PWB rider may have a zero Sa.
+            if (riderDetail.Rider == null || riderDetail.Member == null || riderDetail.Term == 0 || riderDetail.Ppt == 0 || (riderDetail.Rider.Id != Constants.PwbRiderId && riderDetail.Sa == 0))
                 throw new ArgumentNullException();
 
             bool memberSpecified = false;

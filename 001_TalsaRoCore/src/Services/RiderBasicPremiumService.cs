@@ -61,7 +61,7 @@ namespace TalsaRo.Core.Services
                     return 0M;
                 }
 
-                if(Gender.Female == gender && riderId == 12)
+                if(Gender.Female == gender && riderId == Constants.CinRiderId)
                 {
                     return basicPremium.FemaleRate; 
                 }
@@ -84,7 +84,7 @@ namespace TalsaRo.Core.Services
             var filterBasicPremium = _basicPremiums.Where(x =>  x.PlanId == planId && x.Term == term && x.Ppt == ppt);
             if (filterBasicPremium != null)
             {
-                if (Gender.Female == gender && riderId == 12)
+                if (Gender.Female == gender && riderId == Constants.CinRiderId)
                 {
                     var riderBasicPremium = filterBasicPremium.FirstOrDefault();
                     return riderBasicPremium == null ? 0 : riderBasicPremium.FemaleRate;

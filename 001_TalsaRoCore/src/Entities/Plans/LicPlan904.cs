@@ -1243,9 +1243,7 @@ namespace TalsaRo.Core.Entities.Plans
                 var termRiderSa = 0L;
                 foreach (var rider in riderDetails)
                 {
-                    // Ids 11 and 6 are compared directly here; RiderService lookups use Constants,
-                    // so the two sets must stay in step.
-                    if (rider.Rider.Id == 11)
+                    if (rider.Rider.Id == Constants.TermRiderNewId)
                     {
                         termRiderSa = rider.Sa;
                         if (rider.Sa < 100000 || rider.Sa > policyMember.Sa)
@@ -1258,7 +1256,7 @@ namespace TalsaRo.Core.Entities.Plans
                 // DAB Rider Validations for PI/Spouse
                 foreach (var rider in riderDetails)
                 {
-                    if (rider.Rider.Id == 6)
+                    if (rider.Rider.Id == Constants.DabRiderId)
                     {
                         if (rider.Sa < 25000 || rider.Sa > termRiderSa)
                         {
