@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TalsaRo.Core.Entities.Rules;
 using TalsaRo.Core.Entities.Specifications;
-using Expr = System.Linq.Expressions.Expression<System.Func<TalsaRo.Core.Entities.PolicyDetail, bool>>;
 
 namespace TalsaRo.Core.Entities.Plans
 {
@@ -12,24 +11,24 @@ namespace TalsaRo.Core.Entities.Plans
         {
             // Rules run as registered and are looked up by these keys. Each message is attached to
             // the named field.
-            AddValidation("DocNullAndEmpty", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Doc != null && x.Doc > DateTime.MinValue)), "Empty Doc", "Doc"));
-            AddValidation("DocLessThanPlanStartDate", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Doc >= x.Plan.StartDate)), "Doc must be greater than Plan Applicable Date", "Doc"));
-            AddValidation("SurvivalBenefitOptionMust", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.SurvivalBenefitOption >= SurvivalBenefitOption.Option1 && x.SurvivalBenefitOption <= SurvivalBenefitOption.Option4)), "Option Must be selected", "Option"));
-            AddValidation("AgeMoreThan17LB", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.AgeLastBirthday >= 18)), "Age must be 18 years last birthday", "HolederDob"));
+            AddValidation("DocNullAndEmpty", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Doc != null && x.Doc > DateTime.MinValue), "Empty Doc", "Doc"));
+            AddValidation("DocLessThanPlanStartDate", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Doc >= x.Plan.StartDate), "Doc must be greater than Plan Applicable Date", "Doc"));
+            AddValidation("SurvivalBenefitOptionMust", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.SurvivalBenefitOption >= SurvivalBenefitOption.Option1 && x.SurvivalBenefitOption <= SurvivalBenefitOption.Option4), "Option Must be selected", "Option"));
+            AddValidation("AgeMoreThan17LB", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.AgeLastBirthday >= 18), "Age must be 18 years last birthday", "HolederDob"));
             // The lower bound uses Age but the upper bound uses AgeLastBirthday, matching the
             // entry ages 18 and 65 defined on the plan.
-            AddValidation("AgeBetweenMinAgeAndMaxAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Age >= x.Plan.MinEntryAge && x.AgeLastBirthday <= x.Plan.MaxEntryAge)), "Age must be between 18 last birthday and 65 last birthday", "HolederDob"));
-            AddValidation("TermWithinValidRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Term >= x.Plan.MinTerm() && x.Term <= x.Plan.MaxTerm(x))), "Term must be between 10 and 40", "Term"));
+            AddValidation("AgeBetweenMinAgeAndMaxAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Age >= x.Plan.MinEntryAge && x.AgeLastBirthday <= x.Plan.MaxEntryAge), "Age must be between 18 last birthday and 65 last birthday", "HolederDob"));
+            AddValidation("TermWithinValidRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Term >= x.Plan.MinTerm() && x.Term <= x.Plan.MaxTerm(x)), "Term must be between 10 and 40", "Term"));
             // This repeats the cap that MaxTerm already applies to Age + Term.
-            AddValidation("MaturityUptoAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Term + x.Age <= 80)), "Max Maturity Age must be 80 years (last birthday)", "Term"));
-            AddValidation("PptWithinValidRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => IsValidPPT(x))), "PPT and Term must be same or (Term-5) years when Term is between 10 to 40 years or (Term-10) years when term is between 15 to 40 years", "Ppt"));
+            AddValidation("MaturityUptoAge", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Term + x.Age <= 80), "Max Maturity Age must be 80 years (last birthday)", "Term"));
+            AddValidation("PptWithinValidRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => IsValidPPT(x)), "PPT and Term must be same or (Term-5) years when Term is between 10 to 40 years or (Term-10) years when term is between 15 to 40 years", "Ppt"));
             // Mode.All is always accepted. Otherwise the mode must appear in the list for this
             // Ppt: single premium only for Ppt 1, yearly or half-yearly for all others.
-            AddValidation("PptWithinValidModeRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Plan.Mode(x.Ppt).IndexOf(x.Mode) >= 0 || x.Mode == Mode.All)), "Selected Mode not allowed under this plan", "Mode"));
-            AddValidation("SAWithinRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Sa >= x.Plan.MinSa(x))), string.Format("Sum Assured should be >= {0}", (object)2500000), "Sa"));
+            AddValidation("PptWithinValidModeRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Plan.Mode(x.Ppt).IndexOf(x.Mode) >= 0 || x.Mode == Mode.All), "Selected Mode not allowed under this plan", "Mode"));
+            AddValidation("SAWithinRange", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Sa >= x.Plan.MinSa(x)), string.Format("Sum Assured should be >= {0}", 2500000), "Sa"));
             // The step size comes from SaMultipleOf: 1,00,000 for Sa from 25 to 40 lakh, and
             // 10,00,000 above that.
-            AddValidation("SAMultipleOf", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>((Expr)(x => x.Sa % (long)x.Plan.SaMultipleOf(x) == 0L)), string.Format("Sa must be multiple of {0} (SA 25,00,000 and 40,00,000) & 10,00,000 (above 40,00,000)", (object)"1,00,000"), "Sa"));
+            AddValidation("SAMultipleOf", new ValidationRule<PolicyDetail>(new Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0L), string.Format("Sa must be multiple of {0} (SA 25,00,000 and 40,00,000) & 10,00,000 (above 40,00,000)", "1,00,000"), "Sa"));
         }
 
         /// <summary>
