@@ -96,7 +96,7 @@ namespace TalsaRo.Core.Entities
 
         private static object Key(string id)
         {
-            return Guid.TryParse(id, out Guid key) ? key : (object)null;
+            return Guid.TryParse(id, out Guid key) ? key : null;
         }
     }
 }

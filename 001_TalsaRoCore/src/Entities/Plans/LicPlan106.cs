@@ -273,7 +273,7 @@ namespace TalsaRo.Core.Entities.Plans
             // annual premium is deducted from premiums paid.
             bool premiumPaymentTermGone = true;
             decimal premWithoutRider =  PremiumWithoutRider(policyDetail, policyDetail.Doc, decimal.Zero, true);
-            decimal firstPremium = (decimal)Helpers.Helper.AnnualPremium(premWithoutRider, policyDetail.Mode);
+            decimal firstPremium = Helpers.Helper.AnnualPremium(premWithoutRider, policyDetail.Mode);
             // Completed years are measured to Fup, so instalments already paid are judged by
             // premiums paid rather than the surrender date.
             int completedYear = policyDetail.YearsCompleted(policyDetail.Fup);

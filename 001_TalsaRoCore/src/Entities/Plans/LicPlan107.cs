@@ -274,7 +274,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // the list above, so the maturity amount is vested bonus plus FAB alone.
                     if (calculationOn == policyDetail.MaturityDate)
                     {
-                        survivalAmount = survivalAmount + (decimal)VestedBonus(policyDetail, calculationOn) + (decimal)FabAmount(policyDetail, calculationOn);
+                        survivalAmount = survivalAmount + VestedBonus(policyDetail, calculationOn) + FabAmount(policyDetail, calculationOn);
                     }
                     break;
             }
@@ -310,20 +310,20 @@ namespace TalsaRo.Core.Entities.Plans
                     returnSchedule.Add(new PaymentRecord()
                                        {
                                             Date = dueDate,
-                                            Amount = (decimal)SurvivalAmount(policyDetail, dueDate)
+                                            Amount = SurvivalAmount(policyDetail, dueDate)
                                        }
                                        );
                 }
                 returnSchedule.Add(new PaymentRecord()
                                    {
                                        Date = Helpers.Helper.AddYears(policyDetail.Doc, 15),
-                                       Amount = (decimal) SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 15))
+                                       Amount = SurvivalAmount(policyDetail, Helper.AddYears(policyDetail.Doc, 15))
                                    }
                                    );
                 returnSchedule.Add(new PaymentRecord()
                 {
                     Date = policyDetail.MaturityDate,
-                    Amount = (decimal)SurvivalAmount(policyDetail, policyDetail.MaturityDate)
+                    Amount = SurvivalAmount(policyDetail, policyDetail.MaturityDate)
                 }
                     );
             }
@@ -479,7 +479,7 @@ namespace TalsaRo.Core.Entities.Plans
             // The premium is priced at Doc with no rider, and the final flag is set to true, so
             // rider premiums never count toward GSV.
             decimal basicPremiumOnly = this.PremiumWithoutRider(policyDetail, policyDetail.Doc, decimal.Zero, true);
-            decimal totalPremInOneYear = (decimal) Helper.AnnualPremium(basicPremiumOnly, policyDetail.Mode);                         
+            decimal totalPremInOneYear = Helper.AnnualPremium(basicPremiumOnly, policyDetail.Mode);                         
             int completedPremiumYear = policyDetail.YearsCompleted(policyDetail.Fup);
             int noOfInstallments = policyDetail.NoOfPremiumPaid;
             // For paid of term gsv is calculated differently
@@ -621,11 +621,11 @@ namespace TalsaRo.Core.Entities.Plans
                     }
                     else if (completedYear >= 11 && completedYear <= 15)
                     {
-                        riskCover += (long)policyDetail.Sa;
+                        riskCover += policyDetail.Sa;
                     }
                     else if (completedYear >= 16 && completedYear <= 20)
                     {
-                        riskCover += (long)((decimal)policyDetail.Sa * 1.5M);
+                        riskCover += (long)(policyDetail.Sa * 1.5M);
                     }
                     break;
             }

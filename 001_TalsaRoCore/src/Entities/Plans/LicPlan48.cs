@@ -156,11 +156,11 @@ namespace TalsaRo.Core.Entities.Plans
             if (age < 3)
             {
                 if (policyDetail.Ppt == 1)//1 : single
-                    ssv = ((decimal)SssvCalculation.SinglePremiumBefore3years(policyDetail, calculationOn, includeFractionYear));
+                    ssv = SssvCalculation.SinglePremiumBefore3years(policyDetail, calculationOn, includeFractionYear);
             }
             else
             {
-                ssv = (long)base.SsvCalculation(policyDetail, calculationOn, includeFractionYear);
+                ssv = base.SsvCalculation(policyDetail, calculationOn, includeFractionYear);
             }
             return (int)Math.Round(ssv);
         }

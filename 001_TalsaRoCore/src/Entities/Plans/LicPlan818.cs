@@ -412,9 +412,9 @@ namespace TalsaRo.Core.Entities.Plans
             // For single premium, the single-premium amount (without riders) at Doc is taken off
             // the sum assured.
             if (policyDetail.Ppt == 1)
-                return ((decimal)policyDetail.Sa) - policyDetail.Plan.PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, true);
+                return policyDetail.Sa - policyDetail.Plan.PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, true);
             else
-                return ((decimal)policyDetail.Sa);
+                return policyDetail.Sa;
         }
 
         public override long RiskCover(PolicyDetail policyDetail, DateTime calculationOn)
@@ -522,7 +522,7 @@ namespace TalsaRo.Core.Entities.Plans
                     long loyaltyAddition = LaAmount(policyDetail, calculationOn, true);
                     // The multiplier is taken at the real calculation date, not the advanced one.
                     // Rounding is to whole units.
-                    result = (long)Math.Round((decimal)result + ((decimal)policyDetail.Sa * DeathMultiplier(policyDetail, previousCalculationOn)), 0);
+                    result = (long)Math.Round(result + (policyDetail.Sa * DeathMultiplier(policyDetail, previousCalculationOn)), 0);
                     result += vestedBonus + fabAmount + guaranteedAdditions + loyaltyAddition;
                 }
                 finally

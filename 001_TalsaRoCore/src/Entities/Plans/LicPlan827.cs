@@ -363,8 +363,8 @@ namespace TalsaRo.Core.Entities.Plans
             AddValidation("PptWithinValidRange", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Ppt == x.Term), "PPT and Term must be same", "Ppt"));
             // Mode.All is accepted here as a wildcard that skips the mode check.
             AddValidation("PptWithinValidModeRange", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Plan.Mode(x.Ppt).IndexOf(x.Mode) >= 0 || x.Mode == TalsaRo.Core.Mode.All), "Selected Mode not allowed under this plan", "Mode"));
-            AddValidation("SAWithinRange", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Sa >= x.Plan.MinSa(x) && x.Sa <= x.Plan.MaxSa(x)), string.Format("Sum Assured should be between {0} and {1}", (int)75000, (int)200000), "Sa"));
-            AddValidation("SAMultipleOf", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0), string.Format("Sa must be multiple of {0}", (int)5000), "Sa"));
+            AddValidation("SAWithinRange", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Sa >= x.Plan.MinSa(x) && x.Sa <= x.Plan.MaxSa(x)), string.Format("Sum Assured should be between {0} and {1}", 75000, 200000), "Sa"));
+            AddValidation("SAMultipleOf", new ValidationRule<PolicyDetail>(new TalsaRo.Core.Entities.Specifications.Specification<PolicyDetail>(x => x.Sa % x.Plan.SaMultipleOf(x) == 0), string.Format("Sa must be multiple of {0}", 5000), "Sa"));
         }
     }
 }

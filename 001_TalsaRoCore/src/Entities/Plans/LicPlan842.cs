@@ -387,7 +387,7 @@ namespace TalsaRo.Core.Entities.Plans
 
                     // 1000 divided by the unit price is cast to long before it is multiplied, so
                     // any fraction of that ratio is dropped.
-                    sa = (long)(1000 / currentAnnuityPurchacePrice) * correspondingAnnuity;
+                    sa = (1000 / currentAnnuityPurchacePrice) * correspondingAnnuity;
 
                     var saMultipleOf = SaMultipleOf(policyDetail);
 
@@ -440,7 +440,7 @@ namespace TalsaRo.Core.Entities.Plans
                     policyDetail.Sa = 1000;
                     currentAnnuityPurchacePrice = AnnuityPurchasePrice(policyDetail);
 
-                    sa = (long)(1000 / currentAnnuityPurchacePrice) * (long)correspondingAnnuity;
+                    sa = (1000 / currentAnnuityPurchacePrice) * (long)correspondingAnnuity;
 
                     policyDetail.Sa = sa;
 
@@ -530,7 +530,7 @@ namespace TalsaRo.Core.Entities.Plans
                 // Before maturity, an amount is due only when calculationOn falls exactly on a
                 // pension date. These dates step from AnnuityStartDate by the number of months in
                 // the mode, and any other date returns 0.
-                for (DateTime counter = policyDetail.AnnuityStartDate; counter <= calculationOn; counter = counter.AddMonths((int)policyDetail.AnnuityMode.MonthsInMode()))
+                for (DateTime counter = policyDetail.AnnuityStartDate; counter <= calculationOn; counter = counter.AddMonths(policyDetail.AnnuityMode.MonthsInMode()))
                 {
                     if (counter == calculationOn)
                     {
@@ -549,7 +549,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 // The first pension is due one mode period after Doc, for example 1 month after
                 // Doc for monthly and 12 months after Doc for yearly.
-                return policyDetail.Doc.AddMonths((int)policyDetail.AnnuityMode.MonthsInMode());
+                return policyDetail.Doc.AddMonths(policyDetail.AnnuityMode.MonthsInMode());
             }
             return DateTime.MinValue;
         }

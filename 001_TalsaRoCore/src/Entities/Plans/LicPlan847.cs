@@ -697,7 +697,7 @@ namespace TalsaRo.Core.Entities.Plans
             var sa = policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn);
             long annualPremium = PremiumWithoutRider(policyDetail, policyDetail.Doc, decimal.Zero, true).AnnualPremium(policyDetail.Mode) * 10;
 
-            return Math.Max((long)sa, (long)annualPremium);
+            return Math.Max((long)sa, annualPremium);
         }
         protected override DateTime LaUpto(PolicyDetail policyDetail, DateTime calculationOn, bool death)
         {

@@ -572,7 +572,7 @@ namespace TalsaRo.Core.Entities.Plans
                     long purchasePrice = AnnuityPurchasePrice(policyDetail);
                     sa = 1000 / purchasePrice * newpp;
                     var multipleOf = SaMultipleOf(policyDetail);
-                    sa = (long)(System.Math.Round((decimal)sa / (decimal)multipleOf) * multipleOf);
+                    sa = (long)(System.Math.Round((decimal)sa / multipleOf) * multipleOf);
                     // Any result below the plan minimum of 1,50,000 is lifted to that minimum.
                     sa = System.Math.Max(MinSa(policyDetail), sa);
 
@@ -817,7 +817,7 @@ namespace TalsaRo.Core.Entities.Plans
                     {
                         // Walks forward from annuity start in mode steps and pays only when a step
                         // lands exactly on calculationOn. Any other date returns 0.
-                        for (DateTime i = policyDetail.AnnuityStartDate; i <= calculationOn; i = i.AddMonths((int)Helper.MonthsInMode(policyDetail.AnnuityMode)))
+                        for (DateTime i = policyDetail.AnnuityStartDate; i <= calculationOn; i = i.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode)))
                         {
                             if (i == calculationOn)
                             {

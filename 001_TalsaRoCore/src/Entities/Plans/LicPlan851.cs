@@ -321,7 +321,7 @@ namespace TalsaRo.Core.Entities.Plans
                 la = (long)Math.Round(((decimal)la) / policyDetail.Ppt * Math.Min(policyDetail.YearsCompleted(calculationOn), policyDetail.PremiumPaidInYears));
             }
 
-            long ssv = (long)(Math.Round((((decimal)paidupValue) * factor) / 100)) + la;
+            long ssv = (long)(Math.Round((paidupValue * factor) / 100)) + la;
             return ssv;
         }
 

@@ -388,7 +388,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 // Pension dates step from the first payout by the mode's number of months. An
                 // amount is returned only when calculationOn falls exactly on one of them.
-                for (var date = policyDetail.AnnuityStartDate; date <= calculationOn; date = date.AddMonths((int)(Helper.MonthsInMode(policyDetail.AnnuityMode))))
+                for (var date = policyDetail.AnnuityStartDate; date <= calculationOn; date = date.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode)))
                 {
                     if (date == calculationOn)
                     {
@@ -405,7 +405,7 @@ namespace TalsaRo.Core.Entities.Plans
             // The first pension is paid one mode period after Doc, for example one month later for
             // monthly or one year later for yearly. A null policy gives MinValue.
             return policyDetail != null
-                ? policyDetail.Doc.AddMonths((int)(Helper.MonthsInMode(policyDetail.AnnuityMode)))
+                ? policyDetail.Doc.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode))
                     : DateTime.MinValue;
         }
         protected override DateTime AnnuityEndDate(PolicyDetail policyDetail)

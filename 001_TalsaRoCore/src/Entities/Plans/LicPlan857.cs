@@ -354,7 +354,7 @@ namespace TalsaRo.Core.Entities.Plans
                 decimal newAnnuityInstallmentAmount = Helper.AnnualPremium(maturity, policyDetail.AnnuityMode);
                 // Purchase price per 1000 of rate: with a rate of 80 and an annual installment of
                 // 8000, the price is 1000 / 80 * 8000 = 100000.
-                long annuityPurchasePrice = (long)Math.Round(1000 / annuityRate * (decimal)newAnnuityInstallmentAmount, 0);
+                long annuityPurchasePrice = (long)Math.Round(1000 / annuityRate * newAnnuityInstallmentAmount, 0);
 
                 // Sa is changed on the shared policy to price a unit of 1000 and then the result;
                 // the finally block restores it even when a step throws.
@@ -814,7 +814,7 @@ namespace TalsaRo.Core.Entities.Plans
         /// <summary>
         /// Interest on the purchase price is reckoned on Sa alone.
         /// </summary>
-        public override decimal AnnuityPurchasePriceForInterest(PolicyDetail policyDetail) => (decimal)policyDetail.Sa;
+        public override decimal AnnuityPurchasePriceForInterest(PolicyDetail policyDetail) => policyDetail.Sa;
 
         /// <summary>
         /// Return of purchase price is open up to age 100, every other option only up to age 85;

@@ -290,10 +290,10 @@ namespace TalsaRo.Core.Entities.Plans
             var sa = 0l; newMaturity = 0;
             // Needs the rate including the large-amount rebate. A rate of 0 means no lookup value,
             // and then both outputs stay 0.
-            var annuityRate = AnnuityRateIncludingLargeSaRebate(policyDetail, (decimal)maturity);
+            var annuityRate = AnnuityRateIncludingLargeSaRebate(policyDetail, maturity);
             if (annuityRate > decimal.Zero)
             {
-                var annualPremium = (decimal)Helper.AnnualPremium((decimal)maturity, policyDetail.AnnuityMode);
+                var annualPremium = (decimal)Helper.AnnualPremium(maturity, policyDetail.AnnuityMode);
                 var annualAnnuity = (long)Math.Round(new decimal(1000) / annuityRate * annualPremium, 0);
 
                 var oldSa = policyDetail.Sa;
@@ -437,7 +437,7 @@ namespace TalsaRo.Core.Entities.Plans
                 // The inner (long) cast drops the fraction before rounding. LoanInterestRate must
                 // be non-zero.
                 loanAmount = (long)Math.Round(((decimal)(long)(new decimal(100) / LoanInterestRate(policyDetail, calculationOn)
-                    * (decimal)(Helper.AnnualPremium(annuity, policyDetail.AnnuityMode) / 2))));
+                    * (Helper.AnnualPremium(annuity, policyDetail.AnnuityMode) / 2))));
             }
 
             return loanAmount;

@@ -256,10 +256,10 @@ namespace TalsaRo.Core.Entities.Plans
             switch (year)
             {
                 case 3:
-                    paidupValue = (decimal) policyDetail.Sa * 0.186m;
+                    paidupValue = policyDetail.Sa * 0.186m;
                     break;
                 case 4:
-                    paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                    paidupValue = policyDetail.Sa * 0.248m;
                     break;
                 case 5:
                     // The year in which a survival payout falls is split on calculationOn versus
@@ -267,7 +267,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // drops back because the payout has been made.
                     if (calculationOn < policyDetail.Fup)
                     {
-                        paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                        paidupValue = policyDetail.Sa * 0.248m;
                     }
                     else
                     {
@@ -279,21 +279,21 @@ namespace TalsaRo.Core.Entities.Plans
                     // After each payout the paid-up value restarts at 6.2 percent of Sa per year
                     // and climbs by 6.2 percent up to 24.8 percent. Example: Sa 100000 in year 7
                     // gives 12400.
-                    paidupValue = (decimal) policyDetail.Sa * 0.062m;
+                    paidupValue = policyDetail.Sa * 0.062m;
                     break;
                 case 7:
-                    paidupValue = (decimal) policyDetail.Sa * 0.124m;
+                    paidupValue = policyDetail.Sa * 0.124m;
                     break;
                 case 8:
-                    paidupValue = (decimal) policyDetail.Sa * 0.186m;
+                    paidupValue = policyDetail.Sa * 0.186m;
                     break;
                 case 9:
-                    paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                    paidupValue = policyDetail.Sa * 0.248m;
                     break;
                 case 10:
                     if (calculationOn < policyDetail.Fup)
                     {
-                        paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                        paidupValue = policyDetail.Sa * 0.248m;
                     }
                     else
                     {
@@ -302,21 +302,21 @@ namespace TalsaRo.Core.Entities.Plans
 
                     break;
                 case 11:
-                    paidupValue = (decimal) policyDetail.Sa * 0.062m;
+                    paidupValue = policyDetail.Sa * 0.062m;
                     break;
                 case 12:
-                    paidupValue = (decimal) policyDetail.Sa * 0.124m;
+                    paidupValue = policyDetail.Sa * 0.124m;
                     break;
                 case 13:
-                    paidupValue = (decimal) policyDetail.Sa * 0.186m;
+                    paidupValue = policyDetail.Sa * 0.186m;
                     break;
                 case 14:
-                    paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                    paidupValue = policyDetail.Sa * 0.248m;
                     break;
                 case 15:
                     if (calculationOn < policyDetail.Fup)
                     {
-                        paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                        paidupValue = policyDetail.Sa * 0.248m;
                     }
                     else
                     {
@@ -325,46 +325,46 @@ namespace TalsaRo.Core.Entities.Plans
 
                     break;
                 case 16:
-                    paidupValue = (decimal) policyDetail.Sa * 0.062m;
+                    paidupValue = policyDetail.Sa * 0.062m;
                     break;
                 case 17:
-                    paidupValue = (decimal) policyDetail.Sa * 0.124m;
+                    paidupValue = policyDetail.Sa * 0.124m;
                     break;
                 case 18:
-                    paidupValue = (decimal) policyDetail.Sa * 0.186m;
+                    paidupValue = policyDetail.Sa * 0.186m;
                     break;
                 case 19:
-                    paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                    paidupValue = policyDetail.Sa * 0.248m;
                     break;
                 case 20:
                     if (calculationOn < policyDetail.Fup)
                     {
-                        paidupValue = (decimal) policyDetail.Sa * 0.248m;
+                        paidupValue = policyDetail.Sa * 0.248m;
                     }
                     else
                     {
                         // At year 20 the value falls to 9 percent rather than 0, and it keeps
                         // rising by 6.2 percent a year to 33.8 percent in year 24.
-                        paidupValue = (decimal) policyDetail.Sa * 0.09m;
+                        paidupValue = policyDetail.Sa * 0.09m;
                     }
 
                     break;
                 case 21:
-                    paidupValue = (decimal) policyDetail.Sa * 0.152m;
+                    paidupValue = policyDetail.Sa * 0.152m;
                     break;
                 case 22:
-                    paidupValue = (decimal) policyDetail.Sa * 0.214m;
+                    paidupValue = policyDetail.Sa * 0.214m;
                     break;
                 case 23:
-                    paidupValue = (decimal) policyDetail.Sa * 0.276m;
+                    paidupValue = policyDetail.Sa * 0.276m;
                     break;
                 case 24:
-                    paidupValue = (decimal) policyDetail.Sa * 0.338m;
+                    paidupValue = policyDetail.Sa * 0.338m;
                     break;
                 case 25:
                     if (calculationOn < policyDetail.Fup)
                     {
-                        paidupValue = (decimal) policyDetail.Sa * 0.338m;
+                        paidupValue = policyDetail.Sa * 0.338m;
                     }
                     else
                     {
@@ -386,7 +386,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 var actualDate = policyDetail.Doc.AddYears(year);
                 int numOfDays = Helper.AgeInMonths(false, actualDate, policyDetail.Fup);
-                paidupValue += Math.Round(5.1666666666666666666666666667m*(decimal)numOfDays*(decimal)policyDetail.Sa/1000);
+                paidupValue += Math.Round(5.1666666666666666666666666667m*numOfDays*policyDetail.Sa/1000);
             }
 
             // The decimal is truncated to int here, and MinPaidupValue then applies its floor

@@ -485,7 +485,7 @@ namespace TalsaRo.Core.Entities.Plans
                 var mortalityRate = MortalityRate(policyDetail, calculationOn);
                 // The sum at risk is Sa less the fund value, never negative, e.g. Sa 200000 with
                 // fund 50000 gives 150000.
-                var netAmount = Math.Max(0, (decimal)policyDetail.Sa - fundValue);
+                var netAmount = Math.Max(0, policyDetail.Sa - fundValue);
                 foreach (var twd in policyDetail.TopupWithdrawals)
                 {
                     // A cash-out taken within the last two years also reduces the sum at risk.
@@ -530,7 +530,7 @@ namespace TalsaRo.Core.Entities.Plans
                 if (r.Rider.Id == Constants.AccidentRiderId)
                 {
                     riderCharge = r.Rider.Premium(policyDetail, r, calculationOn);
-                    riderCharge = (decimal)Helper.AnnualPremium(riderCharge, policyDetail.Mode);
+                    riderCharge = Helper.AnnualPremium(riderCharge, policyDetail.Mode);
                     riderCharge = riderCharge / 12;
                     if (includeServiceTax)
                     {

@@ -105,7 +105,7 @@ namespace TalsaRo.Core.Entities.Plans
 
             if (bonusScaleNew > 0)
             {
-                if (includeFractionYear) bonusScaleNew += (decimal)InterimBonusAmount(policyDetail, calculationOn);
+                if (includeFractionYear) bonusScaleNew += InterimBonusAmount(policyDetail, calculationOn);
                 var factor = GsvBonusFactor(policyDetail, calculationOn);
                 bonusScaleNew *= factor;
             }
@@ -119,7 +119,7 @@ namespace TalsaRo.Core.Entities.Plans
         /// </summary>
         public virtual decimal GaAmountCashValue(PolicyDetail policyDetail, DateTime calculationOn, bool includeFractionYear)
         {
-            decimal ga = (decimal)GaAmount(policyDetail, calculationOn, includeFractionYear);
+            decimal ga = GaAmount(policyDetail, calculationOn, includeFractionYear);
             
             if (ga > 0)
             {
@@ -218,7 +218,7 @@ namespace TalsaRo.Core.Entities.Plans
             if (actualPaidPremiums >= SsvApplicableFromYear(policyDetail))
             {
                 // Example: SA 500,000 over 20 premiums with 6 paid gives 150,000.
-                pup = (Int64)Math.Round(((decimal)policyDetail.Sa / (decimal)policyDetail.TotalNoOfPremiums) * (decimal)policyDetail.NoOfPremiumPaid);
+                pup = (Int64)Math.Round(((decimal)policyDetail.Sa / policyDetail.TotalNoOfPremiums) * policyDetail.NoOfPremiumPaid);
                 pup = MinPaidupValue(pup, policyDetail.Sa, policyDetail.Doc, policyDetail.YearsCompleted(calculationOn));
             }
             return pup;
@@ -328,7 +328,7 @@ namespace TalsaRo.Core.Entities.Plans
                             // Example: annual premium 20,000 with a multiplier of 7 gives a floor
                             // of 140,000 on the basic cover, before additions.
                             var minRiskCover = premiumWithoutRider * RiskCoverTimesOfAnnualPremium;
-                            rc = Math.Max(rc, (Int64)minRiskCover);
+                            rc = Math.Max(rc, minRiskCover);
                         }
                         rc += bonus + fab + ga + la;
                     }
