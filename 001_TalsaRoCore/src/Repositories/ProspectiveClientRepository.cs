@@ -173,7 +173,7 @@ namespace TalsaRo.Core.Repositories
             ProspectiveClientDto pcDto = new ProspectiveClientDto
             {
                 Id = personDto.Id,
-                WeddingDate = item.WeddingDate == default(DateTime) ? (DateTime?)null : item.WeddingDate
+                WeddingDate = item.WeddingDate == default(DateTime) ? null : item.WeddingDate
             };
             
             Db.Insert(pcDto);

@@ -1690,14 +1690,14 @@ namespace TalsaRo.Core.ViewModels
                     .FirstOrDefault();
                 if (cashInOutDetail != null)
                 {
-                    cashInOutDetail.Premium += (decimal)cf.NetPremium;
+                    cashInOutDetail.Premium += cf.NetPremium;
                 }
                 else
                 {
                     var cashFlow = new CashInOutRecord()
                     {
                         Date = cf.Date,
-                        Premium = (decimal)cf.NetPremium
+                        Premium = cf.NetPremium
                     };
                     cashFlows.Add(cashFlow);
                 }
@@ -1850,7 +1850,7 @@ namespace TalsaRo.Core.ViewModels
                         }
 
                         otherAnnuityOption.CommutationAmount =
-                            (decimal)copyPolicyDetail.Plan.CommutationAmount(copyPolicyDetail,
+                            copyPolicyDetail.Plan.CommutationAmount(copyPolicyDetail,
                                 copyPolicyDetail.MaturityDate);
                         if (otherAnnuityOption.CommutationAmount > decimal.Zero)
                         {
@@ -1938,7 +1938,7 @@ namespace TalsaRo.Core.ViewModels
                                 Id = year,
                                 YearsPremiumPaid = year,
                                 PaidupValue = pvvalue,
-                                SurvialAmount = (decimal)survivalAmount
+                                SurvialAmount = survivalAmount
                             };
                             jeevanUmangReportRecords.Add(record);
                         }

@@ -112,7 +112,7 @@ namespace TalsaRo.Core.ViewModels
             UpdatePolicyDetail(policyDetailRecord);
             Doc = "DOC - " + _policyDetail.Doc.ToString(Constants.DATEFORMAT);
             PlanDetail = $"{_policyDetail.Plan.No} - {_policyDetail.Term}/{_policyDetail.Ppt}";
-            VestedBonus =  (decimal) _policyDetail.Plan.VestedBonus(_policyDetail, _calculationOn);
+            VestedBonus =  _policyDetail.Plan.VestedBonus(_policyDetail, _calculationOn);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace TalsaRo.Core.ViewModels
             sms.AppendLine($"Commencement Dt: {_policyDetail.Doc.ToString(Constants.DATEFORMAT)}");
             sms.AppendLine($"Plan: {_policyDetail.Plan.No}");
             sms.AppendLine($"Term/PPT/Mode: {_policyDetail.Term}/{_policyDetail.Ppt}/{_policyDetail.Mode.ToString()}");
-            sms.AppendLine($"SA: {Helper.CurrencyFormat((decimal)_policyDetail.Sa, false, false)}");
+            sms.AppendLine($"SA: {Helper.CurrencyFormat(_policyDetail.Sa, false, false)}");
             // The vested bonus amount closes the FUP line, so the text reads as the bonus as on
             // that date.
             sms.AppendLine($"FUP: {_policyDetail.Fup.ToString(Constants.DATEFORMAT)} is {Helper.CurrencyFormat(VestedBonus, false, false)}");

@@ -173,7 +173,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         {
             if (p == null || string.IsNullOrEmpty(p.PolicyNo))
                 return null;
-            DateTime? Date(DateTime d) => d > DateTime.MinValue ? d : (DateTime?)null;
+            DateTime? Date(DateTime d) => d > DateTime.MinValue ? d : null;
             return new PortalPolicy(p.PolicyNo)
             {
                 PolicyNo = p.PolicyNo,

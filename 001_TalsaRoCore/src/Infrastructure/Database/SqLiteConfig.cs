@@ -18,7 +18,7 @@ namespace TalsaRo.Core.Infrastructure.Database
             StoreDateTimeAsTicks = storeDateTimeAsTicks;
             // When no flags are given, it opens read-write and creates the file if it does not
             // exist.
-            OpenFlags = (SQLiteOpenFlags)(openFlags ?? (SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create));
+            OpenFlags = openFlags ?? (SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
         }
 
         public string DatabaseName { get; set; }
