@@ -91,7 +91,7 @@ namespace TalsaRo.Droid.Report
                 System.IO.File.Delete(filename);
             }
             Stream stm = System.IO.File.Open(filename, FileMode.Create);
-            ((PdfDocument)pdfFixedDocument).Save(stm);
+            pdfFixedDocument.Save(stm);
             stm.Flush();
             stm.Close();
         }
@@ -473,7 +473,7 @@ namespace TalsaRo.Droid.Report
                 layout.X = currentX;
                 layout.Width = 60 - cellMargin * 2;
                 layout.HorizontalAlign = PdfStringHorizontalAlign.Right;
-                amount = Helper.CurrencyFormat((decimal)item.MiniPolicy.Sa, false, false);
+                amount = Helper.CurrencyFormat(item.MiniPolicy.Sa, false, false);
                 _page.Graphics.DrawString(amount, options, layout);
                 currentX += 62;
 

@@ -339,7 +339,7 @@ namespace TalsaRo.Droid.Report
             foreach (CashFlowRecord item in cashflowRecords)
             {
                 // Premium plus tax, truncated to whole units by the cast.
-                records.Add(new TimeLineRecord { Age = item.Age, Amount = (Int64)(item.NormalPremium + item.ServiceTax) });
+                records.Add(new TimeLineRecord { Age = item.Age, Amount = item.NormalPremium + item.ServiceTax });
             }
 
             return records;
@@ -396,7 +396,7 @@ namespace TalsaRo.Droid.Report
             foreach (PermanentDisabilityRecord item in cashFlowRecords)
             {
                 // The cast to Int64 drops any fractional part of the premium.
-                records.Add(new TimeLineRecord { Age = item.Age, Amount = (Int64)item.Premium });
+                records.Add(new TimeLineRecord { Age = item.Age, Amount = item.Premium });
             }
 
             return records;

@@ -28,7 +28,7 @@ namespace TalsaRo.Droid.Report
                 //Page break is required
                 WarningFooter(viewModel);
 
-                ((PdfGraphics)_page.Graphics).CompressAndClose();
+                _page.Graphics.CompressAndClose();
                 // The warning footer is drawn and the graphics closed before AddPage, because
                 // _page points at the new page afterwards.
                 AddPage(_page.Document);
@@ -221,7 +221,7 @@ namespace TalsaRo.Droid.Report
                 pdfStringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
                 // Sa is cast to decimal for Helper.CurrencyFormat. Amounts are right-aligned so
                 // the digits line up in each column.
-                amount = Helper.CurrencyFormat((decimal)record.Sa, false, false);
+                amount = Helper.CurrencyFormat(record.Sa, false, false);
                 _page.Graphics.DrawString(amount, pdfStringOptions, pdfStringLayoutOptions); //Sum Assured
 
                 xPos = xPos + 62;
@@ -301,7 +301,7 @@ namespace TalsaRo.Droid.Report
                     firstTime = true;
 
                     //Close this page and continue on another page
-                    ((PdfGraphics)_page.Graphics).CompressAndClose();
+                    _page.Graphics.CompressAndClose();
                     AddPage(_page.Document);
                     PrintLetterHead(_page, viewModel.QuotationSetting.DisplayLogo, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     PrintSubHeading(viewModel);

@@ -367,7 +367,7 @@ namespace TalsaRo.Droid.Report
                 stringLayoutOptions.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
                 // Sum assured is cast to decimal so that it uses the same currency formatting as
                 // the premium and tax columns.
-                premium = Helper.CurrencyFormat((decimal)row.Sa);
+                premium = Helper.CurrencyFormat(row.Sa);
                 _page.Graphics.DrawString(premium, stringStyle, stringLayoutOptions);
 
                 xPoint = xPoint + SA_COLUMN_WIDTH + CELL_MARGIN;
@@ -376,13 +376,13 @@ namespace TalsaRo.Droid.Report
                 stringLayoutOptions.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
                 // A row without the accidental death rider gets null here, and its column then
                 // shows a formatted zero instead of staying blank.
-                var dab = row.Rider((int)Constants.DabRiderId);
+                var dab = row.Rider(Constants.DabRiderId);
                 long dabSa = 0;
                 if (dab != null)
                 {
                     dabSa = dab.Sa;
                 }
-                premium = Helper.CurrencyFormat((decimal)dabSa);
+                premium = Helper.CurrencyFormat(dabSa);
                 _page.Graphics.DrawString(premium, stringStyle, stringLayoutOptions);
 
                 xPoint = xPoint + DAB_COLUMN_WIDTH + CELL_MARGIN;

@@ -158,7 +158,7 @@ namespace TalsaRo.Droid.Report
                     stringLayoutOptions.Width = 50 - (cellMargin) * 2;
                     stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
                     // The sum assured is cast to decimal before currency formatting.
-                    value = TalsaRo.Core.Helpers.Helper.CurrencyFormat((decimal)rider.Sa);
+                    value = TalsaRo.Core.Helpers.Helper.CurrencyFormat(rider.Sa);
                     _page.Graphics.DrawString(value, stringAppearanceOptions, stringLayoutOptions);
                     currentX += 52;
 
@@ -277,7 +277,7 @@ namespace TalsaRo.Droid.Report
             stringLayoutOptions.X = currentX;
             stringLayoutOptions.Width = 50 - gap * 2;
             stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
-            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat((decimal)viewModel.CoverPageTotalSa);
+            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat(viewModel.CoverPageTotalSa);
             _page.Graphics.DrawString(value, stringAppearanceOptions, stringLayoutOptions);
             currentX += 52;
 
@@ -285,7 +285,7 @@ namespace TalsaRo.Droid.Report
             stringLayoutOptions.X = currentX;
             stringLayoutOptions.Width = 50 - gap * 2;
             stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
-            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat((decimal)viewModel.CoverPageTotalAccidentSa);
+            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat(viewModel.CoverPageTotalAccidentSa);
             _page.Graphics.DrawString(value, stringAppearanceOptions, stringLayoutOptions);
             currentX += 52;
 
@@ -312,7 +312,7 @@ namespace TalsaRo.Droid.Report
             stringLayoutOptions.X = currentX;
             stringLayoutOptions.Width = 60 - gap * 2;
             stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
-            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat((decimal)viewModel.CoverPageTotalMaturityAmount);
+            value = TalsaRo.Core.Helpers.Helper.CurrencyFormat(viewModel.CoverPageTotalMaturityAmount);
             _page.Graphics.DrawString(value, stringAppearanceOptions, stringLayoutOptions);
 
 

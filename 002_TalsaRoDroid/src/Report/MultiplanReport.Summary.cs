@@ -408,7 +408,7 @@ namespace TalsaRo.Droid.Report
                 // Reset to the table's own x, not marginLeft, so every row starts under the first
                 // column.
                 currentLeft = x;
-                totalMaturity += (long)item.Amount;
+                totalMaturity += item.Amount;
             }
 
             return currentPoint;

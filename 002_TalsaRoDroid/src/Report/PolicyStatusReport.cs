@@ -29,8 +29,8 @@ namespace TalsaRo.Droid.Report
 
 
         private double marginLeft = 10;
-        private double marginTop = (float)18;
-        private double marginBottom = (float)18;
+        private double marginTop = 18;
+        private double marginBottom = 18;
         private double rowHeight = 12;
         private double cellMargin = 1;
         private double TimeLineMargin = 40;
@@ -68,10 +68,10 @@ namespace TalsaRo.Droid.Report
         private PdfPen BLUE_PEN = new PdfPen(new PdfRgbColor(139, 205, 243), 0.5);
         private PdfPen WHITE_PEN = new PdfPen(PdfRgbColor.White, 0.5);
         #endregion
-        private const double HIGHLIGHT_HEIGHT = (float)150;
+        private const double HIGHLIGHT_HEIGHT = 150;
         private PdfBrush AlternateBrush = new PdfBrush(PdfRgbColor.Red);
         private bool _combination;
-        private const double GAP_BETWEEN_TWO_TABLES = (float)15;
+        private const double GAP_BETWEEN_TWO_TABLES = 15;
         private int _pagecount;
         private bool _printerFriendlyPdf;
 
@@ -382,7 +382,7 @@ namespace TalsaRo.Droid.Report
                 layout.Width = 50 - cellMargin * 2;
                 // Sa is cast to decimal so it can go through the same currency formatter as the
                 // other amounts.
-                val = Helper.CurrencyFormat((decimal)viewModel.Sa, false, false);
+                val = Helper.CurrencyFormat(viewModel.Sa, false, false);
                 _page.Graphics.DrawString(val, appearance, layout);
 
                 //> // Premium // <//

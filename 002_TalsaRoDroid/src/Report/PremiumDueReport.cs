@@ -534,7 +534,7 @@ namespace TalsaRo.Droid.Report
                     layoutOptions.X = x;
                     layoutOptions.Width = 50 - (cellMargin * 2);
                     layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Right;
-                    stringValue = Helper.CurrencyFormat((decimal)record.MiniPolicy.Sa, false, false);
+                    stringValue = Helper.CurrencyFormat(record.MiniPolicy.Sa, false, false);
                     _page.Graphics.DrawString(stringValue, options, layoutOptions);
                     x = x + 52;
 
