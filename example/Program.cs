@@ -234,7 +234,7 @@ namespace TalsaRo.Example
 
         static PropertyInfo Property(object vm, string name, bool required = true)
             => vm?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
-               ?? (required ? throw new ArgumentException("No property " + name) : (PropertyInfo)null);
+               ?? (required ? throw new ArgumentException("No property " + name) : null);
 
         static IEnumerable<PropertyInfo> Properties(object o)
             => o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0);
