@@ -28,7 +28,7 @@ namespace TalsaRo.Droid.Report
             stringLayoutOptions.VerticalAlign = PdfStringVerticalAlign.Middle;
             // Starts true so the heading block is drawn only before the first rider. If no policy
             // has riders, only the footer band is drawn.
-            bool isHeaderPrinted = true;
+            bool printHeader = true;
             int index = 0;
             string value = string.Empty;
 
@@ -41,9 +41,9 @@ namespace TalsaRo.Droid.Report
                 stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Center;
                 foreach (var rider in policyDetail.Riders)
                 {
-                    if (isHeaderPrinted)
+                    if (printHeader)
                     {
-                        isHeaderPrinted = false;
+                        printHeader = false;
                         stringAppearanceOptions.Font = boldTextFont;
                         stringLayoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Center;
                         stringLayoutOptions.VerticalAlign = PdfStringVerticalAlign.Top;
@@ -182,7 +182,7 @@ namespace TalsaRo.Droid.Report
                     {
                         // Setting the flag again makes the next rider redraw the "Rider Details"
                         // band and the column headings at the top of the new page.
-                        isHeaderPrinted = true;
+                        printHeader = true;
                         // The current page's graphics are closed before a new page is added, so
                         // nothing more can be drawn on the finished page.
                         _page.Graphics.CompressAndClose();
