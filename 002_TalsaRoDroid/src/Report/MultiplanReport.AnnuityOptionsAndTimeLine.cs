@@ -23,7 +23,7 @@ namespace TalsaRo.Droid.Report
         /// </summary>
         private double AnnuityOptionsDetails(QuotationReportViewModel viewModel, double y)
         {
-            double x2 = y;
+            double currentY = y;
             double x = marginLeft;
             double rowHeight = 100;
             double PAGE_X = 0;
@@ -31,7 +31,7 @@ namespace TalsaRo.Droid.Report
             // A page break happens before anything is drawn if a 100-point block would not fit.
             // The footer must be written before CompressAndClose, because the page's graphics
             // cannot be drawn on after it is closed.
-            if (x2 + rowHeight > _page.Height)
+            if (currentY + rowHeight > _page.Height)
             {
                 WarningFooter(viewModel);
 
@@ -42,12 +42,12 @@ namespace TalsaRo.Droid.Report
 
                 PrintSubHeading(viewModel);
 
-                x2 = PAGE_PRINT_START;
+                currentY = PAGE_PRINT_START;
                 x = marginLeft;
 
             }
 
-            x2 += GAP_BETWEEN_TWO_TABLES;
+            currentY += GAP_BETWEEN_TWO_TABLES;
 
             PdfStringAppearanceOptions sao = new PdfStringAppearanceOptions();
             sao.Brush = blackBrush;
@@ -57,7 +57,7 @@ namespace TalsaRo.Droid.Report
 
             // Set to true so the header is drawn for the first row. It is set back to true after
             // each page break, so every page repeats the header.
-            bool isHighLighted = true;
+            bool printHeader = true;
 
             string amount = string.Empty;
 
@@ -68,23 +68,23 @@ namespace TalsaRo.Droid.Report
                 slo.HorizontalAlign = PdfStringHorizontalAlign.Center;
                 slo.VerticalAlign = PdfStringVerticalAlign.Top;
 
-                if (isHighLighted)
+                if (printHeader)
                 {
-                    isHighLighted = false;
+                    printHeader = false;
 
-                    _page.Graphics.DrawRectangle(blueDarkBrush, marginLeft, x2, _page.Width - 20, 1, 0);
+                    _page.Graphics.DrawRectangle(blueDarkBrush, marginLeft, currentY, _page.Width - 20, 1, 0);
 
-                    x2 += 1;
-                    DrawRectangle(_page, blueLightBrush, blackPen, x, x2, _page.Width - 20, 20, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    currentY += 1;
+                    DrawRectangle(_page, blueLightBrush, blackPen, x, currentY, _page.Width - 20, 20, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
-                    x2 += 3;
-                    _page.Graphics.DrawString("Benefits During Annuity Period", headerFont, blackBrush, 10, x2);
+                    currentY += 3;
+                    _page.Graphics.DrawString("Benefits During Annuity Period", headerFont, blackBrush, 10, currentY);
 
-                    x2 += 20;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 20, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    currentY += 20;
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 20, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
-                    slo.Y = x2 + 3;
+                    slo.Y = currentY + 3;
                     slo.Width = 20 - (cellMargin * 2);
                     slo.Height = 30;
 
@@ -92,7 +92,7 @@ namespace TalsaRo.Droid.Report
 
                     x += 22;
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 46, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 46, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 46 - (cellMargin * 2);
@@ -100,7 +100,7 @@ namespace TalsaRo.Droid.Report
 
                     x += 48;
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 140, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 140, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 140 - (cellMargin * 2);
@@ -108,15 +108,15 @@ namespace TalsaRo.Droid.Report
 
                     x += 142;
                     // The Pension Amount caption spans the four frequency columns: 4 × 50 + 3 × 2
-                    // = 206. The Yly/Hly/Qly/Mly sub-captions sit in a 13-high strip at x2 + 17,
+                    // = 206. The Yly/Hly/Qly/Mly sub-captions sit in a 13-high strip at currentY + 17,
                     // the bottom of the 30-high header.
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 206, GAP_BETWEEN_TWO_TABLES, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 206, GAP_BETWEEN_TWO_TABLES, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 206 - (cellMargin * 2);
                     _page.Graphics.DrawString("Pension Amount", sao, slo);
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Y += 17;
@@ -124,38 +124,38 @@ namespace TalsaRo.Droid.Report
                     _page.Graphics.DrawString("Yly", sao, slo);
 
                     x += 52;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 50 - (cellMargin * 2);
                     _page.Graphics.DrawString("Hly", sao, slo);
 
                     x += 52;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 50 - (cellMargin * 2);
                     _page.Graphics.DrawString("Qly", sao, slo);
 
                     x += 52;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 50, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 50 - (cellMargin * 2);
                     _page.Graphics.DrawString("Mly", sao, slo);
 
                     x += 52;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 106, GAP_BETWEEN_TWO_TABLES, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 106, GAP_BETWEEN_TWO_TABLES, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
-                    // slo.Y was x2 + 3, then + 17 = x2 + 20 for the sub-captions. Subtracting 19
-                    // puts the On Commutation caption at x2 + 1, in the top part of the cell. Its
+                    // slo.Y was currentY + 3, then + 17 = currentY + 20 for the sub-captions. Subtracting 19
+                    // puts the On Commutation caption at currentY + 1, in the top part of the cell. Its
                     // width of 106 = 56 + 2 + 48 spans Amount and Pension.
                     slo.Y = slo.Y - 19;
                     slo.Width = 106 - (cellMargin * 2);
                     _page.Graphics.DrawString("On Commutation", sao, slo);
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 56, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 56, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Y = slo.Y + 17;
@@ -163,7 +163,7 @@ namespace TalsaRo.Droid.Report
                     _page.Graphics.DrawString("Amount", sao, slo);
 
                     x += 58;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2 + 17, 48, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY + 17, 48, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     slo.X = x;
                     slo.Width = 48 - (cellMargin * 2);
@@ -172,7 +172,7 @@ namespace TalsaRo.Droid.Report
                     if (viewModel.QuotationSetting.Yield == true)
                     {
                         x += 50;
-                        DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, x2, 46, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                        DrawRectangle(_page, blueLightBrush, WHITE_PEN, x, currentY, 46, 30, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                         slo.X = x;
                         // This undoes the + 17 applied for the Amount/Pension sub-captions, so
@@ -182,7 +182,7 @@ namespace TalsaRo.Droid.Report
                         _page.Graphics.DrawString("Interest On Purchase Price", sao, slo);
                     }
 
-                    x2 += 30;
+                    currentY += 30;
                     // Right edge of the last drawn column. With the Interest column it is the left
                     // edge of Interest plus its width of 46; without it, 46 is added to the left
                     // edge of the 48-wide Pension column. It is only set when a header is drawn,
@@ -200,7 +200,7 @@ namespace TalsaRo.Droid.Report
 
                 slo.HorizontalAlign = PdfStringHorizontalAlign.Right;
                 slo.X = x;
-                slo.Y = x2 + 3;
+                slo.Y = currentY + 3;
                 slo.Width = 20 - (cellMargin * 2);
                 slo.Height = 10;
                 _page.Graphics.DrawString(item.Sno.ToString(), sao, slo);
@@ -292,34 +292,34 @@ namespace TalsaRo.Droid.Report
                     _page.Graphics.DrawString(amount, sao, slo);
                 }
 
-                // Row separator 10 points below the row top. The 2 points before the next row (x2
+                // Row separator 10 points below the row top. The 2 points before the next row (currentY
                 // += 12) keep the text off the line.
-                _page.Graphics.DrawLine(lightGrayPen, marginLeft, x2 + 10, PAGE_X, x2 + 10);
+                _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentY + 10, PAGE_X, currentY + 10);
 
-                x2 += 12;
+                currentY += 12;
 
                 // Rows are 12 high. A new page starts once fewer than 70 points remain, which
                 // leaves room for the warning footer drawn before the page is closed.
-                if (x2 + 70 >= _page.Height)
+                if (currentY + 70 >= _page.Height)
                 {
                     WarningFooter(viewModel);
 
-                    isHighLighted = true;
+                    printHeader = true;
 
                     _page.Graphics.CompressAndClose();
                     AddPage(_page.Document);
                     PrintLetterHead(_page, viewModel.QuotationSetting.DisplayLogo, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     PrintSubHeading(viewModel);
-                    x2 = PAGE_PRINT_START;
+                    currentY = PAGE_PRINT_START;
                     x = marginLeft;
 
                 }
             }
 
-            x2 += 12;
+            currentY += 12;
 
-            return x2;
+            return currentY;
         }
         private IList<TimeLineRecord> SurvivalBenefitTimeLine(IList<CashFlowRecord> cashflowRecords)
         {
