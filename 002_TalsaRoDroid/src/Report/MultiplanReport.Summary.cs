@@ -17,7 +17,7 @@ namespace TalsaRo.Droid.Report
             double currentPoint = y;
             double currentLeft = marginLeft;
             double panelHeight = 250;
-            double y_maxSummary = 0;
+            double x_maxSummary = 0;
             // Reserve a fixed 250 points for the whole summary panel. If it does not fit below y,
             // the panel moves to a new page as a unit instead of splitting across pages.
             if (currentPoint + panelHeight > _page.Height)
@@ -87,10 +87,10 @@ namespace TalsaRo.Droid.Report
                 _page.Graphics.DrawString("Amount", appearance, layoutTableheader);
                 currentPoint = currentPoint + 20;
 
-                // Despite its name, this holds an x coordinate: the right edge of the Amount
+                // The right edge of the Amount
                 // column (marginLeft + 177 + 73). Every row separator below runs from marginLeft
                 // to this x.
-                y_maxSummary = currentLeft + 73;
+                x_maxSummary = currentLeft + 73;
             }
 
             layoutTableheader.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -117,7 +117,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.MinNormalRiskCover);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -136,7 +136,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.MaxNormalRiskCover);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -155,7 +155,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.MinAccidentRiskCover);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -174,7 +174,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.MaxAccidentRiskCover);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -193,7 +193,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.TotalPremium);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -212,7 +212,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.TotalServiceTax);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -231,7 +231,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.TotalTaxSaved);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -250,7 +250,7 @@ namespace TalsaRo.Droid.Report
             text = Helper.CurrencyFormat(viewModel.TotalMaturityAmount);
             _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -275,7 +275,7 @@ namespace TalsaRo.Droid.Report
                 text = string.Format("{0:P2}", viewModel.YieldAsPerPremiumPaid);
                 _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-                _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+                _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
                 currentPoint += GAP_BETWEEN_TWO_TABLES;
 
                 currentLeft = marginLeft;
@@ -295,7 +295,7 @@ namespace TalsaRo.Droid.Report
                 _page.Graphics.DrawString(text, appearance, layoutTableheader);
             }
 
-            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, y_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
+            _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentPoint + GAP_BETWEEN_TWO_TABLES, x_maxSummary, currentPoint + GAP_BETWEEN_TWO_TABLES);
             currentPoint += GAP_BETWEEN_TWO_TABLES;
 
             currentLeft = marginLeft;
@@ -319,7 +319,7 @@ namespace TalsaRo.Droid.Report
             // Reserves a fixed 180 points, whatever the number of breakup rows. Each row adds 15
             // points, so only the header placement is guaranteed to fit.
             double panelHeight = 180;
-            double y_maxSummary = 0;
+            double x_maxSummary = 0;
 
             if (currentPoint + panelHeight > _page.Height)
             {
@@ -370,7 +370,7 @@ namespace TalsaRo.Droid.Report
                 currentPoint = currentPoint + 20;
                 // The right edge of the Amount column (x + 177 + 73) is where each row separator
                 // ends.
-                y_maxSummary = currentLeft + 73;
+                x_maxSummary = currentLeft + 73;
             }
 
             layoutTableheader.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -402,7 +402,7 @@ namespace TalsaRo.Droid.Report
                 text = Helper.CurrencyFormat(item.Amount);
                 _page.Graphics.DrawString(text, appearance, layoutTableheader);
 
-                _page.Graphics.DrawLine(lightGrayPen, x, currentPoint + 15, y_maxSummary, currentPoint + 15);
+                _page.Graphics.DrawLine(lightGrayPen, x, currentPoint + 15, x_maxSummary, currentPoint + 15);
                 currentPoint += 15;
 
                 // Reset to the table's own x, not marginLeft, so every row starts under the first
