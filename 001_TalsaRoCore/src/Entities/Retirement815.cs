@@ -342,7 +342,7 @@ namespace TalsaRo.Core.Entities
 			var gaps = new List<int>();
 			int maxPaymentModeFactor = Constants.MAX_MATURITY_INSTALLMENT;
 			int minTotalGap = 99;
-	        int minMaturityAge = 99;
+	        int minBlockCount = 99;
 
 			for (int installment = maxPaymentModeFactor; installment > 2; installment--)
 			{
@@ -374,22 +374,22 @@ namespace TalsaRo.Core.Entities
 					end = start;
 				}
 
-				int minGap = 0;
-				// Despite its name, minGap holds the largest difference between adjacent block
+				int maxGap = 0;
+				// maxGap holds the largest difference between adjacent block
 				// lengths.
 				for (int i = 0; i <= gaps.Count - 2; i++)
 				{
-					if (minGap < Math.Abs(gaps[i] - gaps[i + 1]))
+					if (maxGap < Math.Abs(gaps[i] - gaps[i + 1]))
 					{
-						minGap = Math.Abs(gaps[i] - gaps[i + 1]);
+						maxGap = Math.Abs(gaps[i] - gaps[i + 1]);
 					}
 				}
 
 				// minTotalGap stays at 99, so the split with the fewest blocks wins. On a tie the
 				// smaller installment size, tried later, replaces the earlier one.
-				if (minGap < minTotalGap && minMaturityAge >= gaps.Count)
+				if (maxGap < minTotalGap && minBlockCount >= gaps.Count)
 				{
-					minMaturityAge = gaps.Count;
+					minBlockCount = gaps.Count;
 					installments.Clear();
 					installments = new List<int>(gaps);
 				}
