@@ -485,7 +485,7 @@ namespace TalsaRo.Droid.Report
         /// labelled dot every skipBy records and a small tick for every record. It returns y + 35 +
         /// 30 + GAP_BETWEEN_TWO_TABLES. It expects the records in age order, one per year, with at
         /// least two distinct ages and pointsToBePrinted above zero. The integer divisions by
-        /// maxAge and by pointsToBePrinted depend on this.
+        /// ageSpan and by pointsToBePrinted depend on this.
         /// </summary>
         private double PrintTimeLine(double y, IList<TimeLineRecord> records, int pointsToBePrinted)
         {
@@ -507,20 +507,19 @@ namespace TalsaRo.Droid.Report
             string age = string.Empty;
 
             int minAge = records[0].Age;
-            // Despite its name, this is the age span, last age minus first age, not the largest
-            // age.
-            int maxAge = records[records.Count - 1].Age - minAge;
+            // The age span, last age minus first age, not the largest age.
+            int ageSpan = records[records.Count - 1].Age - minAge;
             // Rounds up so that at most pointsToBePrinted labels fit. For example, span 40 and 6
             // points gives 40 / 6 = 6, remainder 4, so skipBy is 7.
-            int skipBy = maxAge / pointsToBePrinted;
+            int skipBy = ageSpan / pointsToBePrinted;
 
-            if ((maxAge % pointsToBePrinted) != 0)
+            if ((ageSpan % pointsToBePrinted) != 0)
             {
                 skipBy++;
             }
 
             double PIX_PER_POINT = _page.Width - (TimeLineMargin * 2);
-            double gap = PIX_PER_POINT / maxAge;
+            double gap = PIX_PER_POINT / ageSpan;
 
             x = TimeLineMargin;
 
@@ -531,8 +530,8 @@ namespace TalsaRo.Droid.Report
             foreach (TimeLineRecord item in records)
             {
                 // Index equals the years since minAge only when there is one record per year. Then
-                // index == maxAge labels the final age even when it is not a multiple of skipBy.
-                if (index == 0 || index % skipBy == 0 || index == maxAge)
+                // index == ageSpan labels the final age even when it is not a multiple of skipBy.
+                if (index == 0 || index % skipBy == 0 || index == ageSpan)
                 {
                     slo.X = x - 5;
                     slo.Y = y2 - 5;
@@ -596,12 +595,12 @@ namespace TalsaRo.Droid.Report
             string amount = string.Empty;
 
             int minAge = records[0].Age;
-            int maxAge = records[records.Count - 1].Age - minAge;
+            int ageSpan = records[records.Count - 1].Age - minAge;
             int gapToBeSkipped = 1;
 
             // Points per record on the axis. This must match the gap in PrintTimeLine, or the
             // marks do not line up with the ages.
-            double PIX_PER_POINT = (_page.Width - (TimeLineMargin * 2)) / maxAge;
+            double PIX_PER_POINT = (_page.Width - (TimeLineMargin * 2)) / ageSpan;
 
             x = TimeLineMargin;
 
