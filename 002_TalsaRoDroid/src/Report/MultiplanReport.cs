@@ -169,37 +169,37 @@ namespace TalsaRo.Droid.Report
                     y = UnitLinkExpense(viewModel, y);
                 }
             }
-            // Three running bottoms track a two-column layout. fund8 is the summary's bottom,
-            // fund12 is the y it reports through its out parameter, and fund4 is the maturity
+            // Three running bottoms track a two-column layout. summaryBottom is the summary's bottom,
+            // summaryTop is the y it reports through its out parameter, and maturityBreakupBottom is the maturity
             // breakup's bottom. The next sections continue below whichever column ends lower.
-            double fund12;
-            double fund8;
-            double fund4;
+            double summaryTop;
+            double summaryBottom;
+            double maturityBreakupBottom;
             // The defaults apply when no summary is printed: the maturity breakup then starts 20
             // points below y.
-            fund12 = y + 20;
-            fund8 = y;
-            fund4 = y;
-            double columnY = 10;
+            summaryTop = y + 20;
+            summaryBottom = y;
+            maturityBreakupBottom = y;
+            double columnX = 10;
             if (viewModel.QuotationSetting.PdfSummary)
             {
-                fund8 = Summary(viewModel, y, out fund12);
-                if (fund8 < fund4)
+                summaryBottom = Summary(viewModel, y, out summaryTop);
+                if (summaryBottom < maturityBreakupBottom)
                 {
-                    fund4 = fund8;
+                    maturityBreakupBottom = summaryBottom;
                 }
                 // Once a summary has been drawn, the maturity breakup is placed in the column at x
                 // 300 instead of at the left margin.
-                columnY = 300;
+                columnX = 300;
             }
             if (viewModel.QuotationSetting.MaturityBreakup && viewModel.MaturityBreakups.Count > 0)
             {
-                fund4 = MaturityBreakup(viewModel, columnY, fund12);
-                columnY = 10;
+                maturityBreakupBottom = MaturityBreakup(viewModel, columnX, summaryTop);
+                columnX = 10;
             }
             // For example, a summary ending at 520 and a maturity breakup ending at 610 give y =
             // 610.
-            y = Math.Max(fund8, fund4);
+            y = Math.Max(summaryBottom, maturityBreakupBottom);
             if (viewModel.QuotationSetting.OtherPremium && viewModel.OtherPremiums.Count > 0)
             {
                 y = OtherPremiumDetails(viewModel, y);
