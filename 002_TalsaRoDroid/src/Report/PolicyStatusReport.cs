@@ -185,7 +185,7 @@ namespace TalsaRo.Droid.Report
             // the title starts just below the page edge.
             double y = PAGE_PRINT_START;
             double x = marginLeft;
-            double m = 0;
+            double lineEnd = 0;
 
             PdfStringAppearanceOptions appearance = new PdfStringAppearanceOptions();
 
@@ -314,10 +314,10 @@ namespace TalsaRo.Droid.Report
                 _page.Graphics.DrawString(viewModel.Add3 ?? string.Empty, appearance, layout);
                 y = y + 30;
 
-                // m is the full page width, so separator rules run from the left margin to the
+                // lineEnd is the full page width, so separator rules run from the left margin to the
                 // right edge of the page.
-                m = _page.Width;
-                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, m, y + 10);
+                lineEnd = _page.Width;
+                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, lineEnd, y + 10);
                 y = y + 30;
 
                 //> // Polciy Details // <//
@@ -449,8 +449,8 @@ namespace TalsaRo.Droid.Report
                 // space before the next heading.
                 y = y + 30;
 
-                m = _page.Width;
-                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, m, y + 10);
+                lineEnd = _page.Width;
+                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, lineEnd, y + 10);
 
                 y = y + 30;
 
@@ -523,8 +523,8 @@ namespace TalsaRo.Droid.Report
 
                 y = y + 30;
 
-                m = _page.Width;
-                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, m, y + 10);
+                lineEnd = _page.Width;
+                _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, lineEnd, y + 10);
 
                 /*Fund*/
                 if (viewModel.FundType != null)
@@ -560,8 +560,8 @@ namespace TalsaRo.Droid.Report
 
                     y = y + 30;
 
-                    m = _page.Width;
-                    _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, m, y + 10);
+                    lineEnd = _page.Width;
+                    _page.Graphics.DrawLine(blackPen, marginLeft, y + 10, lineEnd, y + 10);
                 }
 
                 // This step applies whether or not the fund section ran, so Nominee Details always
