@@ -352,8 +352,7 @@ namespace TalsaRo.Core.Entities.Plans
             else if (h < 6)
                 h = 6;
 
-            double factor = (double) _surrenderService.SurrenderFactor("2A", age, h);
-            return factor;
+            return (double) _surrenderService.SurrenderFactor("2A", age, h);
         }
 
         protected override IList<string> GetHighlights() {

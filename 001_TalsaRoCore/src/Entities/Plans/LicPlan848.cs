@@ -746,8 +746,7 @@ namespace TalsaRo.Core.Entities.Plans
             // cover.
             var am2 = (long)(policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn));
             var am1 = Helper.AnnualPremium(PremiumWithoutRider(policyDetail, policyDetail.Doc, 0, true), policyDetail.Mode) * 10;
-            var sa = Math.Max(am2, am1);
-            return sa;
+            return Math.Max(am2, am1);
         }
 
         protected override DateTime LaUpto(PolicyDetail policyDetail, DateTime calculationOn, bool death)

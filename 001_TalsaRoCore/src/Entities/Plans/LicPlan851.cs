@@ -321,8 +321,7 @@ namespace TalsaRo.Core.Entities.Plans
                 la = (long)Math.Round(((decimal)la) / policyDetail.Ppt * Math.Min(policyDetail.YearsCompleted(calculationOn), policyDetail.PremiumPaidInYears));
             }
 
-            long ssv = (long)(Math.Round((paidupValue * factor) / 100)) + la;
-            return ssv;
+            return (long)(Math.Round((paidupValue * factor) / 100)) + la;
         }
 
         public override int LaApplicableAfterYears(PolicyDetail policyDetail) => 5;

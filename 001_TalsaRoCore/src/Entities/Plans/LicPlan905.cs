@@ -303,8 +303,7 @@ namespace TalsaRo.Core.Entities.Plans
         public override decimal PremiumWithoutRider(PolicyDetail policyDetail, DateTime calculationOn, decimal rate,
             bool round = true)
         {
-            var x = base.PremiumWithoutRider(policyDetail, calculationOn, rate, round);
-            return x;
+            return base.PremiumWithoutRider(policyDetail, calculationOn, rate, round);
         }
 
         /// <summary>

@@ -192,8 +192,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         public override decimal Premium(PolicyDetail policyDetail, DateTime calculationOn, decimal rate)
         {
-            var basicPremium = PremiumWithoutRider(policyDetail, calculationOn, rate, true);
-            return basicPremium;
+            return PremiumWithoutRider(policyDetail, calculationOn, rate, true);
         }
 
         public override decimal PremiumWithServiceTax(PolicyDetail policyDetail, DateTime dueDate, DateTime calculationOn, decimal premium)
