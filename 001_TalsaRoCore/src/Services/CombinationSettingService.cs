@@ -26,8 +26,7 @@ namespace TalsaRo.Core.Services
             {
                 return new CombinationSetting() { MaturityBreakup = true, OtherPremium = true, Surrender = false, Yield = true, PdfCoverPage = true, PdfHighlights = true, PdfPlanDetails = true, PdfSummary = true };
             }
-            var t = _jsonConverter.DeserializeObject<CombinationSetting>(s);
-            return t;
+            return _jsonConverter.DeserializeObject<CombinationSetting>(s);
         }
 
         public void Save(CombinationSetting setting)

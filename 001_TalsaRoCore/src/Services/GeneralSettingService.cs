@@ -27,8 +27,7 @@ namespace TalsaRo.Core.Services
                 return new GeneralSetting();
             }
 
-            var t = _jsonConverter.DeserializeObject<GeneralSetting>(s);
-            return t;
+            return _jsonConverter.DeserializeObject<GeneralSetting>(s);
         }
 
         public void Save(GeneralSetting setting)

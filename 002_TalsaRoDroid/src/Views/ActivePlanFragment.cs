@@ -15,8 +15,7 @@ namespace TalsaRo.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            var view = this.BindingInflate(Resource.Layout.activity_active_plan, null);
-            return view;
+            return this.BindingInflate(Resource.Layout.activity_active_plan, null);
         }
     }
 }

@@ -476,8 +476,7 @@ namespace TalsaRo.Core.Helpers.PortalDownload
         public async Task<PortalDataImportPolicyRecord> DownloadAsync(string policyno, List<int> lstYears, CancellationToken token,
             IProgress<ProgressRecord> progress)
         {
-            var policy = new PortalDataImportPolicyRecord();
-             return policy;
+            return new PortalDataImportPolicyRecord();
         }
     }
 }
