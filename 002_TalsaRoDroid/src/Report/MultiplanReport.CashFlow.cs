@@ -461,8 +461,7 @@ namespace TalsaRo.Droid.Report
         {
             List<string> notInstallment = new List<string>();
             string text = string.Empty;
-            // Although named x, this holds a vertical position.
-            double x = y;
+            double currentY = y;
             foreach (PolicyDetail pol in viewModel.PolicyDetails)
             {
                 if (!pol.Plan.IsMaturityInstallmentsAvailable)
@@ -495,10 +494,10 @@ namespace TalsaRo.Droid.Report
 
                 // The note is laid out up to maxLineWidth wide and 10 high, 12 points below y.
                 // When no plan qualifies, nothing is drawn and y comes back unchanged.
-                _page.Graphics.DrawFormattedContent(formattedContent, 10, x + 12, maxLineWidth, 10);
-                x = x + 12;
+                _page.Graphics.DrawFormattedContent(formattedContent, 10, currentY + 12, maxLineWidth, 10);
+                currentY = currentY + 12;
             }
-            return x;
+            return currentY;
         }
         #endregion
 
