@@ -107,13 +107,13 @@ namespace TalsaRo.Droid.Report
         private double UnitLinkSummaryForOneFund(IList<UnitLinkSummaryRecord> items, QuotationReportViewModel viewModel, double y)
         {
             //Check for next page
-            var x = y;
+            var currentY = y;
             var xVar = marginLeft;
             // There must be room for the title band, the two description lines, the 30-tall header
             // and some rows. Otherwise the whole block starts on a new page, so a title is never
             // left alone at the bottom of a page.
             var heightNeeded = 115;
-            if (x + heightNeeded > _page.Height)
+            if (currentY + heightNeeded > _page.Height)
             {
                 // The warning footer has to be drawn before CompressAndClose, because closing the
                 // graphics ends drawing on this page.
@@ -125,13 +125,12 @@ namespace TalsaRo.Droid.Report
                 PrintLetterHead(_page, viewModel.QuotationSetting.DisplayLogo, viewModel.QuotationSetting.PrinterFriendlyPdf);
                 PrintSubHeading(viewModel);
 
-                // Despite its name, x holds the vertical position in this method, and xVar holds
-                // the horizontal one.
-                x = PAGE_PRINT_START;
+                // currentY holds the vertical position in this method, and xVar holds the horizontal one.
+                currentY = PAGE_PRINT_START;
                 xVar = marginLeft;
             }
 
-            x = x + GAP_BETWEEN_TWO_TABLES;
+            currentY = currentY + GAP_BETWEEN_TWO_TABLES;
 
             PdfStringAppearanceOptions opt = new PdfStringAppearanceOptions() { Brush = blackBrush };
             PdfStringLayoutOptions layout = new PdfStringLayoutOptions()
@@ -155,60 +154,60 @@ namespace TalsaRo.Droid.Report
                 if (isFirst)
                 {
                     isFirst = false;
-                    _page.Graphics.DrawRectangle(blueDarkBrush, xVar, x, _page.Width - 20, 1, 0);
-                    x = x + 1;
+                    _page.Graphics.DrawRectangle(blueDarkBrush, xVar, currentY, _page.Width - 20, 1, 0);
+                    currentY = currentY + 1;
                     // This 20-tall band sits behind the title, which is drawn 3 points into it.
-                    DrawRectangle(_page, blueLightBrush, blackPen, xVar, x, _page.Width - 20, 20, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, blackPen, xVar, currentY, _page.Width - 20, 20, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
 
                     //Draw Title
-                    x = x + 3;
-                    _page.Graphics.DrawString("Summary (" + PlanWithFund(item.PlanName, viewModel) + ")", headerFont, blackBrush, marginLeft, x);
-                    x = x + 20;
-                    _page.Graphics.DrawString("The below table shows Datewise Growth in NAV, Alloted Units, Deduction, Total Units in hand and Surrender Value.", textFont, blackBrush, marginLeft, x);
-                    x = x + 10;
-                    _page.Graphics.DrawString(string.Format("The N.A.V is assuemd {0:0.0000} and the expected growth is assuemed to be {1}%", Nav(item.PlanName, viewModel), AnnualReturn(item.PlanName, viewModel)), textFont, blackBrush, marginLeft, x);
-                    x = x + 20;
+                    currentY = currentY + 3;
+                    _page.Graphics.DrawString("Summary (" + PlanWithFund(item.PlanName, viewModel) + ")", headerFont, blackBrush, marginLeft, currentY);
+                    currentY = currentY + 20;
+                    _page.Graphics.DrawString("The below table shows Datewise Growth in NAV, Alloted Units, Deduction, Total Units in hand and Surrender Value.", textFont, blackBrush, marginLeft, currentY);
+                    currentY = currentY + 10;
+                    _page.Graphics.DrawString(string.Format("The N.A.V is assuemd {0:0.0000} and the expected growth is assuemed to be {1}%", Nav(item.PlanName, viewModel), AnnualReturn(item.PlanName, viewModel)), textFont, blackBrush, marginLeft, currentY);
+                    currentY = currentY + 20;
                     // The header row is 30 tall. Group captions use 15-tall cells at the top, and
                     // the sub-captions use 13-tall cells starting 17 lower, which leaves a 2-point
                     // gap between them.
                     rowHeight = 30;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
-                    layout.Y = x + 3;
+                    layout.Y = currentY + 3;
                     layout.Width = 46 - (cellMargin * 2);
                     layout.Height = 30 - (cellMargin * 2);
                     _page.Graphics.DrawString("Date", opt, layout);
 
                     //Nav
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Nav", opt, layout);
 
                     //Premium
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Premium", opt, layout);
 
                     //Topup
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Topup", opt, layout);
 
                     //Allocation
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 94 - (cellMargin * 2);
                     _page.Graphics.DrawString("Allocation", opt, layout);
 
                     //Allocation Units
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     // layout.Y is moved down 17 for each sub-caption and moved back up before the
                     // next group caption. These shifts must stay paired, or later captions will
@@ -219,7 +218,7 @@ namespace TalsaRo.Droid.Report
 
                     //Allocation Amount
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Amount", opt, layout);
@@ -227,13 +226,13 @@ namespace TalsaRo.Droid.Report
 
                     //Deduction Unit
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Y = layout.Y - 17;
                     layout.Width = 94 - (cellMargin * 2);
                     _page.Graphics.DrawString("Deduction", opt, layout);
 
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Y = layout.Y + 17;
                     layout.Width = 46 - (cellMargin * 2);
@@ -241,14 +240,14 @@ namespace TalsaRo.Droid.Report
 
                     //Deduction Amount
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Amounts", opt, layout);
 
                     //Withdraw
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 46, rowHeight, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Y = layout.Y - 17;
                     layout.Width = 46 - (cellMargin * 2);
@@ -256,13 +255,13 @@ namespace TalsaRo.Droid.Report
 
                     //At Year End
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY, 94, 15, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 94 - (cellMargin * 2);
                     _page.Graphics.DrawString("At Year End", opt, layout);
 
                     //At year end Unit
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Y = layout.Y + 17;
                     layout.Width = 46 - (cellMargin * 2);
@@ -270,12 +269,12 @@ namespace TalsaRo.Droid.Report
 
                     //At year end Amount
                     xVar = xVar + 48;
-                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, x + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
+                    DrawRectangle(_page, blueLightBrush, WHITE_PEN, xVar, currentY + 17, 46, 13, 0, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     layout.X = xVar;
                     layout.Width = 46 - (cellMargin * 2);
                     _page.Graphics.DrawString("Amount*", opt, layout);
 
-                    x = x + rowHeight;
+                    currentY = currentY + rowHeight;
                 }
 
                 layout.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -289,7 +288,7 @@ namespace TalsaRo.Droid.Report
                 //Date
                 layout.HorizontalAlign = PdfStringHorizontalAlign.Left;
                 layout.X = xVar;
-                layout.Y = x + 3;
+                layout.Y = currentY + 3;
                 layout.Width = 46 - (cellMargin * 2);
                 layout.Height = 10;
                 _page.Graphics.DrawString(item.Date.ToString("dd/MM/yyyy"), opt, layout);
@@ -381,11 +380,11 @@ namespace TalsaRo.Droid.Report
 
                 // The separator is drawn 10 below the row top, and the row pitch is 12. For
                 // example, a row at 200 has its line at 210, and the next row starts at 212.
-                _page.Graphics.DrawLine(lightGrayPen, marginLeft, x + 10, xVar, x + 10);
-                x = x + 12;
+                _page.Graphics.DrawLine(lightGrayPen, marginLeft, currentY + 10, xVar, currentY + 10);
+                currentY = currentY + 12;
 
                 //Check for next page
-                if (x + 70 >= _page.Height)
+                if (currentY + 70 >= _page.Height)
                 {
                     WarningFooter(viewModel);
                     ToBeContinued();
@@ -399,21 +398,21 @@ namespace TalsaRo.Droid.Report
                     PrintLetterHead(_page, viewModel.QuotationSetting.DisplayLogo, viewModel.QuotationSetting.PrinterFriendlyPdf);
                     PrintSubHeading(viewModel);
 
-                    x = PAGE_PRINT_START;
+                    currentY = PAGE_PRINT_START;
                     xVar = marginLeft;
                 }
             }
             
             //Summation(Footer of table)
             _unitLinkFooterItems = items;
-            UnitLinkSummaryFooter(viewModel, x);
+            UnitLinkSummaryFooter(viewModel, currentY);
             _unitLinkFooterItems = null;
-            x = x + GAP_BETWEEN_TWO_TABLES;
+            currentY = currentY + GAP_BETWEEN_TWO_TABLES;
 
-            _page.Graphics.DrawString("* The Value has been calculated using NAV at the end of year.", textFont, blackBrush, marginLeft, x);
-            x = x + 10;
+            _page.Graphics.DrawString("* The Value has been calculated using NAV at the end of year.", textFont, blackBrush, marginLeft, currentY);
+            currentY = currentY + 10;
 
-            return x;
+            return currentY;
         }
 
 
