@@ -31,18 +31,18 @@ namespace TalsaRo.Droid.Helpers
         }
 
         /// <summary>
-        /// Despite its name, contents is a source file path; both branches open it as a file.
+        /// Both branches open sourcePath as a file.
         /// Failures return false rather than throwing.
         /// </summary>
-        public bool ExportFile(string contents, string filename)
+        public bool ExportFile(string sourcePath, string filename)
         {
             if (DeviceInfo.Version.Major < 10)
             {
-                return WriteAPI28AndBelow(contents, filename);
+                return WriteAPI28AndBelow(sourcePath, filename);
             }
             else
             {
-                return WriteAPI29AndAbove(contents, filename);
+                return WriteAPI29AndAbove(sourcePath, filename);
             }
         }
 
