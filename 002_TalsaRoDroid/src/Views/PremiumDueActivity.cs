@@ -608,7 +608,7 @@ namespace TalsaRo.Droid.Views
             {
                 share_button.Click += (b, e) =>
                 {
-                    Calculate();
+                    HandOffToSave();
 
                 };
             }
@@ -633,10 +633,10 @@ namespace TalsaRo.Droid.Views
         #region My Methods
 
         /// <summary>
-        /// Despite its name, this only hands off to the activity's Save. Save finds this dialog by
+        /// Hands off to the activity's Save. Save finds this dialog by
         /// its tag, shares the message, and dismisses the dialog.
         /// </summary>
-        void Calculate()
+        void HandOffToSave()
         {
             PremiumDueViewModel _viewModel = (PremiumDueViewModel)ViewModel;
 
