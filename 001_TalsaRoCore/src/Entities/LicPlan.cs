@@ -469,7 +469,7 @@ namespace TalsaRo.Core.Entities
                 return _lastBasicPremium.Rate;
             }
 
-            BasicPremium bm = _basicPremiumService.BasicPremium(this.PremiumRateType, age, term, ppt, (int?)option);
+            BasicPremium bm = _basicPremiumService.BasicPremium(this.PremiumRateType, age, term, ppt, option);
             if (bm != null)
             {
                 if (_lastBasicPremium == null)
@@ -796,7 +796,7 @@ namespace TalsaRo.Core.Entities
                 }
                 // The rate is per 1000 a year, so the monthly divisor is 12000. For example, Sa
                 // 100000 at 40 for 6 months gives 2000.
-                interimBonus = (Int64)Math.Round((((long)policyDetail.Sa * futureBR / 12000) * cy));
+                interimBonus = (Int64)Math.Round(((policyDetail.Sa * futureBR / 12000) * cy));
             }
             return interimBonus;
         }        
@@ -827,14 +827,14 @@ namespace TalsaRo.Core.Entities
                 {
                     Decimal gaRate = this.GaRate(policyDetail, Helper.AddYears(policyDetail.Doc, iterYr));
                     // Each whole year is rounded separately before summing.
-                    guaranteedAdditionsAmt += (Int64)Math.Round(gaRate / 1000 * (Int64)policyDetail.Sa);                    
+                    guaranteedAdditionsAmt += (Int64)Math.Round(gaRate / 1000 * policyDetail.Sa);                    
                 }
                 if (includeFractionYear)
                 {
                     Decimal gaRate = this.GaRate(policyDetail, Helper.AddYears(policyDetail.Doc, yearsCompleted));
                     // Example: rate 50 on Sa 100000 for 4 remaining months gives 50/12000 * 100000
                     // * 4, about 1667.
-                    guaranteedAdditionsAmt += (Int64)Math.Round(gaRate / 12000 * (Int64)policyDetail.Sa * remainingMonths);
+                    guaranteedAdditionsAmt += (Int64)Math.Round(gaRate / 12000 * policyDetail.Sa * remainingMonths);
                 }                
             }
             return guaranteedAdditionsAmt;
@@ -943,7 +943,7 @@ namespace TalsaRo.Core.Entities
                 if (laRate > 0)
                 {
                     // The loyalty rate is per 1000 of Sa.
-                    loyaltyAdditionsAmt = (Int64)Math.Round(laRate * (Int64)policyDetail.Sa / 1000);
+                    loyaltyAdditionsAmt = (Int64)Math.Round(laRate * policyDetail.Sa / 1000);
                 }
             }
             return loyaltyAdditionsAmt;
@@ -988,7 +988,7 @@ namespace TalsaRo.Core.Entities
                         {
                             if (Helper.AddMonths(policyDetail.MaturityDate, monthsInMode * i) == calculationOn)
                             {
-                                amount = (Int64)Math.Round(MaturityInstallment.InstallmentAmount((Decimal)total, policyDetail.Installment, policyDetail.InstallmentMode));
+                                amount = (Int64)Math.Round(MaturityInstallment.InstallmentAmount(total, policyDetail.Installment, policyDetail.InstallmentMode));
                                 break;
                             }
                         }
@@ -1073,7 +1073,7 @@ namespace TalsaRo.Core.Entities
             if (yearsCompleted >= this.SsvApplicableFromYear(policyDetail))
             {
                 // Example: Sa 100000 with 30 of 60 premiums paid gives 50000.
-                pov = (Int64)Math.Round(((decimal)policyDetail.Sa / (decimal)policyDetail.TotalNoOfPremiums) * (decimal)policyDetail.NoOfPremiumPaid);
+                pov = (Int64)Math.Round((policyDetail.Sa / (decimal)policyDetail.TotalNoOfPremiums) * policyDetail.NoOfPremiumPaid);
                 pov = this.MinPaidupValue(pov, policyDetail.Sa, policyDetail.Doc, policyDetail.YearsCompleted(calculationOn));
             }            
 
@@ -1347,7 +1347,7 @@ namespace TalsaRo.Core.Entities
         /// </summary>
         public virtual Decimal VestedBonusCashValue(PolicyDetail policyDetail, DateTime calculationOn, Boolean includeFractionYear)
         {
-            Decimal vestedBonusCashValue = (Decimal)this.VestedBonus(policyDetail, calculationOn);
+            Decimal vestedBonusCashValue = this.VestedBonus(policyDetail, calculationOn);
             if (vestedBonusCashValue > Decimal.Zero)
             {
                 if (includeFractionYear)
@@ -1362,7 +1362,7 @@ namespace TalsaRo.Core.Entities
 
         public virtual Decimal GaAmountCashValue(PolicyDetail policyDetail, DateTime calculationOn, Boolean includeFractionYear)
         {
-            Decimal gaAmountCashValue = (Decimal)this.GaAmount(policyDetail, calculationOn, includeFractionYear);
+            Decimal gaAmountCashValue = this.GaAmount(policyDetail, calculationOn, includeFractionYear);
             if (gaAmountCashValue > Decimal.Zero)
             {
                 Decimal surrenderValueFactor = this.SurrenderValueFactor(policyDetail, calculationOn);
@@ -1415,7 +1415,7 @@ namespace TalsaRo.Core.Entities
             Int64 vestedBonus = this.VestedBonus(policyDetail, calculationOn);
             //Gurantee Additional
             Int64 guranteedAdditional = this.GaAmount(policyDetail, calculationOn, includeFractionYear);
-            Decimal specialSurrenderValue = (Decimal)(paidupValue + vestedBonus + guranteedAdditional);
+            Decimal specialSurrenderValue = paidupValue + vestedBonus + guranteedAdditional;
             Int64 interimBonusAmount = 0;
             if (includeFractionYear)
             {
@@ -1446,7 +1446,7 @@ namespace TalsaRo.Core.Entities
                     else if (policyDetail.Term > 10 && policyDetail.Term < 20)
                     {
                         // Terms of 11 to 19 need more than a tenth of all premiums paid.
-                        if ((Decimal)(policyDetail.NoOfPremiumPaid) > ((Decimal)policyDetail.TotalNoOfPremiums) / 10)
+                        if (policyDetail.NoOfPremiumPaid > ((Decimal)policyDetail.TotalNoOfPremiums) / 10)
                         {
                             allowGsv = true;
                         }
@@ -1679,11 +1679,11 @@ namespace TalsaRo.Core.Entities
             Decimal sa = 0;
             if (policyDetail.Ppt > 1)
             {
-                sa = ((Decimal)policyDetail.Sa * this.DeathMultiplier(policyDetail, policyDetail.Doc));                
+                sa = (policyDetail.Sa * this.DeathMultiplier(policyDetail, policyDetail.Doc));                
             }
             else
             {
-                sa = Math.Max(0, ((Decimal)policyDetail.Sa - this.PremiumWithoutRider(policyDetail, policyDetail.Doc, 0)));
+                sa = Math.Max(0, (policyDetail.Sa - this.PremiumWithoutRider(policyDetail, policyDetail.Doc, 0)));
             }
             return sa;
         }
@@ -1879,7 +1879,7 @@ namespace TalsaRo.Core.Entities
                     Int64 gaAmount = this.GaAmount(policyDetail, calculationOn, false);
                     Int64 laAmount = this.LaAmount(policyDetail, calculationOn, true);
 
-                    riskCover = (Int64)Math.Round((Decimal)riskCover + ((Decimal)policyDetail.Sa * this.DeathMultiplier(policyDetail, calculationOn)) + (Decimal)bonusAmount + (Decimal)fabAmount + (Decimal)gaAmount + (Decimal)laAmount, 0);
+                    riskCover = (Int64)Math.Round(riskCover + (policyDetail.Sa * this.DeathMultiplier(policyDetail, calculationOn)) + bonusAmount + fabAmount + gaAmount + laAmount, 0);
                 }
                 finally 
                 {
