@@ -131,7 +131,7 @@ namespace TalsaRo.Core.Entities
                 decimal gstRate;
                 // Works back from the amount paid with tax to the sum assured; the GST rate that
                 // comes out is not used.
-                policyOne.Sa = plan.PremiumWithTax2Sa(policyOne, (decimal)initialInvestmentAmount, out gstRate);
+                policyOne.Sa = plan.PremiumWithTax2Sa(policyOne, initialInvestmentAmount, out gstRate);
                 policyOne.Premium = plan.Premium(policyOne, policyOne.Doc, Decimal.Zero);
                 policies.Add(policyOne);
             }

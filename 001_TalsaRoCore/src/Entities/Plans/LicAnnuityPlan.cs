@@ -167,7 +167,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // calculationOn matches one exactly.
                     for (var date = policyDetail.AnnuityStartDate;
                         date <= calculationOn;
-                        date = date.AddMonths((int) Helper.MonthsInMode(policyDetail.AnnuityMode)))
+                        date = date.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode)))
                     {
                         if (date == calculationOn)
                         {
@@ -251,7 +251,7 @@ namespace TalsaRo.Core.Entities.Plans
                         Date = viewAt,
                         Amount = amount
                     });
-                    viewAt = viewAt.AddMonths((int)Helper.MonthsInMode(policyDetail.AnnuityMode));
+                    viewAt = viewAt.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode));
                 }
                 amount = SurvivalAmount(policyDetail, expiry);
                 // Once the loop ends, this entry is dated on expiry and takes the amount paid at
@@ -281,14 +281,14 @@ namespace TalsaRo.Core.Entities.Plans
             var annuityPayingYears = 100 - custAgeAtAnuityStartDate;
             var annuityEndingDate = policyDetail.AnnuityStartDate;
             annuityEndingDate = annuityEndingDate.AddYears(annuityPayingYears);
-            return annuityEndingDate.AddMonths(-1*(int) Helper.MonthsInMode(policyDetail.AnnuityMode));
+            return annuityEndingDate.AddMonths(-1*Helper.MonthsInMode(policyDetail.AnnuityMode));
         }
 
         public override DateTime PolicyExpiryDate(PolicyDetail policyDetail)
         {
             var annuityEndingDate = AnnuityEndDate(policyDetail);
             // Adds back the step removed in AnnuityEndDate, so expiry is the age-100 date itself.
-            annuityEndingDate = annuityEndingDate.AddMonths((int) Helper.MonthsInMode(policyDetail.AnnuityMode));
+            annuityEndingDate = annuityEndingDate.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode));
             return annuityEndingDate;
         }
 

@@ -200,7 +200,7 @@ namespace TalsaRo.Core.Entities.Plans
                 decimal tdIn = Helper.AgeHalfYear(policyDetail.Doc, calculationOn);
                 // The exponent is negative while tdIn is below the PPT, so the factor stays at or
                 // under 1.
-                double guarSurValue = Math.Pow(1.08, (double)-((decimal)policyDetail.Ppt - tdIn));
+                double guarSurValue = Math.Pow(1.08, (double)-(policyDetail.Ppt - tdIn));
                 guarSurValue = (double)(wholelifeSurrenderFactor / 100) * paidupValue * guarSurValue;
                 ssv = (int)Math.Round(base.SsvCalculation(policyDetail, calculationOn, includeFractionYear) + guarSurValue);
             }

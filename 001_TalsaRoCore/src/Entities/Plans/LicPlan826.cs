@@ -109,7 +109,7 @@ namespace TalsaRo.Core.Entities.Plans
             decimal rebate = Rebate(minMsa);
             // Expresses Sa in thousands of MSA-equivalent units, so the per-MSA rebate becomes a
             // rate per 1000 of Sa. Example: Sa 500,000 and MSA 100,000 give 5000.
-            decimal sa = (decimal)policyDetail.Sa / minMsa * 1000;
+            decimal sa = policyDetail.Sa / minMsa * 1000;
             // Example: MSA 400,000 gives rebate -20; with sa = 5000, the result is -20 / 5000 *
             // 1000 = -4.
             return rebate / sa * 1000;
@@ -439,7 +439,7 @@ namespace TalsaRo.Core.Entities.Plans
                 decimal addition = LaAmount(policyDetail, calculationOn, false);
                 // Survival payments already made are taken off the MSA before the factor, which is
                 // a percentage, hence the division by 100.
-                ssv = (long)(((decimal)(msa - SurvivalBenefitPaid(policyDetail, calculationOn)) * factor) / 100 + addition);
+                ssv = (long)(((msa - SurvivalBenefitPaid(policyDetail, calculationOn)) * factor) / 100 + addition);
             }
             else
             {
@@ -506,7 +506,7 @@ namespace TalsaRo.Core.Entities.Plans
 
             // Death cover is Sa times the multiplier plus loyalty; the loyalty is computed with
             // the death flag, which can move it to the next age band.
-            riskCover = (long)(Math.Round(riskCover + ((decimal)policyDetail.Sa) * DeathMultiplier(policyDetail, calculationOn) + laAmount, 0));
+            riskCover = (long)(Math.Round(riskCover + policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn) + laAmount, 0));
             return riskCover;
         }
         protected override bool LoyaltyAllowed(PolicyDetail policyDetail, DateTime calculationOn, bool death)
@@ -579,11 +579,11 @@ namespace TalsaRo.Core.Entities.Plans
         public override long Msa2Sa(PolicyDetail policyDetail, long msa)
         {
             // The rate lookup here is passed an Sa of 0, unlike Msa, which passes the policy's Sa.
-            decimal basicPremium = BasicPremium(policyDetail.Age, policyDetail.Term, policyDetail.Term, policyDetail.Ppt, 1, (long)(0));
+            decimal basicPremium = BasicPremium(policyDetail.Age, policyDetail.Term, policyDetail.Term, policyDetail.Ppt, 1, 0);
 
             // The inverse of Msa: premium = rate / 1000 * MSA, and Sa is stored as ten times the
             // premium. Example: rate 500 and MSA 100,000 give premium 50,000 and Sa 500,000.
-            decimal premium = (decimal)(basicPremium / 1000) * msa;
+            decimal premium = (basicPremium / 1000) * msa;
             // The cast truncates the premium to whole units before it is multiplied by 10, so Sa
             // is always a multiple of 10, matching SaMultipleOf.
             return (long)premium * 10;

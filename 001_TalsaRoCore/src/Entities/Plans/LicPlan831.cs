@@ -362,7 +362,7 @@ namespace TalsaRo.Core.Entities.Plans
         protected override decimal SucAmount(PolicyDetail policyDetail)
         {
             // This is Sa less the premium excluding riders, charged at commencement.
-            return (decimal)policyDetail.Sa - policyDetail.Plan.PremiumWithoutRider(policyDetail, policyDetail.Doc, default, true);
+            return policyDetail.Sa - policyDetail.Plan.PremiumWithoutRider(policyDetail, policyDetail.Doc, default, true);
         }
 
         public override long RiskCover(PolicyDetail policyDetail, DateTime calculationOn)
@@ -375,7 +375,7 @@ namespace TalsaRo.Core.Entities.Plans
             long loyalltyAmount = LaAmount(policyDetail, calculationOn, true);
             // Death cover is Sa times the death multiplier, plus the loyalty addition. LaAmount
             // returns 0 before year 5, so the loyalty part only counts after five years.
-            riskCover = (long)Math.Round(riskCover + (decimal)policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn) + loyalltyAmount, 0);
+            riskCover = (long)Math.Round(riskCover + policyDetail.Sa * DeathMultiplier(policyDetail, calculationOn) + loyalltyAmount, 0);
             return riskCover;
         }
         protected override bool LoyaltyAllowed(PolicyDetail policyDetail, DateTime calculationOn, bool death)

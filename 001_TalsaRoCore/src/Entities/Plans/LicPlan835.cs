@@ -336,7 +336,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // real FUP, so unpaid dues after the real FUP are never credited.
                     if (dueDate < policyDetail.Fup)
                     {
-                        policyDetailCopy.Fup = policyDetailCopy.Doc.AddMonths(i + (int)monthsInMode);
+                        policyDetailCopy.Fup = policyDetailCopy.Doc.AddMonths(i + monthsInMode);
                     }
                 }
 
@@ -652,8 +652,8 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 if (riderDetail.Rider.Id == Constants.DabRiderId)
                 {
-                    riderCharge = (decimal)riderDetail.Rider.Premium(policyDetail, riderDetail, calculationOn);
-                    riderCharge = (decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(riderCharge, policyDetail.Mode);
+                    riderCharge = riderDetail.Rider.Premium(policyDetail, riderDetail, calculationOn);
+                    riderCharge = TalsaRo.Core.Helpers.Helper.AnnualPremium(riderCharge, policyDetail.Mode);
                     riderCharge = riderCharge / 12;
                     if (includeServiceTax)
                     {
@@ -891,13 +891,13 @@ namespace TalsaRo.Core.Entities.Plans
                     // With 5 to 9 years of premiums paid, the fund must keep the greater of half
                     // its value and three annual premiums. Example: SV 300000 and annual premium
                     // 20000 leave 150000 withdrawable.
-                    maxWithdrawableAmount = (long)(surrenderValue - Math.Max(surrenderValue * 0.5m, (decimal)(Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * 3)));
+                    maxWithdrawableAmount = (long)(surrenderValue - Math.Max(surrenderValue * 0.5m, Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * 3));
                 }
                 else  // Greater than 9
                 {
                     // From 10 paid years the reserve drops to the greater of a quarter of the fund
                     // and three annual premiums.
-                    maxWithdrawableAmount = (long)(surrenderValue - Math.Max(surrenderValue * 0.25m, (decimal)(Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * 3)));
+                    maxWithdrawableAmount = (long)(surrenderValue - Math.Max(surrenderValue * 0.25m, Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * 3));
                 }
 
                 maxWithdrawableAmount = Math.Max(0, maxWithdrawableAmount);

@@ -59,7 +59,7 @@ namespace TalsaRo.Core.Entities.Plans
                         // Worked example: a sum assured of 200000 gives 30000 at 15%, or 24000 at
                         // 12% for a 24-year term. The result is rounded, then narrowed to int
                         // before being widened to long.
-                        survivalAmount = (int)Math.Round(((decimal)policyDetail.Sa * benefitPercentage));
+                        survivalAmount = (int)Math.Round((policyDetail.Sa * benefitPercentage));
                     }
                 }
                 else if (calculationOn == policyDetail.MaturityDate)
@@ -83,7 +83,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // Worked example: a 16-year term with a sum assured of 200000 gives 110000
                     // plus the loyalty addition. The fractional part is truncated by the cast, not
                     // rounded.
-                    survivalAmount = (long)((decimal)policyDetail.Sa * multiple + LaAmount(policyDetail, policyDetail.MaturityDate, false));
+                    survivalAmount = (long)(policyDetail.Sa * multiple + LaAmount(policyDetail, policyDetail.MaturityDate, false));
                 }
             }
             // The result is floored at 0, so a negative loyalty amount can never give a negative
@@ -152,11 +152,11 @@ namespace TalsaRo.Core.Entities.Plans
                     // The value is proportional to premiums paid. Worked example: with 5 of 10
                     // yearly premiums paid, a sum assured of 200000 and an annual premium of
                     // 15000, the floor is 150000, so 5/10 × 200000 = 100000.
-                    paidupValue = (long)((decimal)policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * (decimal)System.Math.Max(policyDetail.Sa, paidupValueMinimumPremiums));
+                    paidupValue = (long)(policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * System.Math.Max(policyDetail.Sa, paidupValueMinimumPremiums));
                 }
                 else if (calculationOn >= policyDetail.MaturityDate)
                 {
-                    paidupValue = (long)((decimal)policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.Sa);
+                    paidupValue = (long)(policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * policyDetail.Sa);
                     // On or after maturity, the floor is not used, and the survival benefits
                     // already paid are deducted from the proportional sum assured.
                     paidupValue -= SurvivalBenefitPaid(policyDetail, calculationOn);
@@ -341,17 +341,17 @@ namespace TalsaRo.Core.Entities.Plans
                 {
                     // The maturity share is truncated to whole units before the loyalty addition
                     // is added: 55% for a 16-year term, and 40% otherwise.
-                    Ewp = (decimal)(long)((decimal)policyDetail.Sa * .55m);
+                    Ewp = (long)(policyDetail.Sa * .55m);
                 }
                 else
                 {
-                    Ewp = (decimal)(long)((decimal)policyDetail.Sa * .4m);
+                    Ewp = (long)(policyDetail.Sa * .4m);
                 }
 
                 decimal A = Factor4(policyDetail, calculationOn);
                 decimal B = Factor2(policyDetail.Term, policyDetail.Age);
                 decimal C = Factor3(policyDetail.Term, policyDetail.Age);
-                decimal D = .5m * (decimal)policyDetail.Sa * B + C;
+                decimal D = .5m * policyDetail.Sa * B + C;
                 // E discounts over the years left to maturity at 9% a year. Worked example: a
                 // 20-year term with 19 completed years gives E = 1.09.
                 decimal E = (decimal)Math.Pow(1.09, policyDetail.Term - policyDetail.YearsCompleted(calculationOn));
@@ -367,7 +367,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 decimal B = Factor2(policyDetail.Term, policyDetail.Age);
                 decimal C = Factor3(policyDetail.Term, policyDetail.Age);
-                decimal D = .5m * (decimal)policyDetail.Sa * B + C;
+                decimal D = .5m * policyDetail.Sa * B + C;
 
 
                 // The extended cover lasts half the term, in whole years.
@@ -400,10 +400,10 @@ namespace TalsaRo.Core.Entities.Plans
             decimal factor = SSVFactorEndowment(duration, policyDetail.Term);
             // Worked example: with 6 of 12 premiums paid, a sum assured of 200000 and a factor of
             // 0.4386, the value is 0.5 × 200000 × 0.4386 = 43860.
-            Ewp = (decimal)policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.Sa * factor;
+            Ewp = policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * policyDetail.Sa * factor;
 
             // Survival benefits already paid are deducted, and the result is floored at 0 below.
-            Ewp = Ewp + (decimal)la - (decimal)SurvivalBenefitPaid(policyDetail, calculationOn);
+            Ewp = Ewp + la - SurvivalBenefitPaid(policyDetail, calculationOn);
             return (long)Math.Max(decimal.Zero, Ewp);
 
         }
@@ -413,11 +413,11 @@ namespace TalsaRo.Core.Entities.Plans
             decimal total = 0;
             decimal B = Factor2(policyDetail.Term, policyDetail.Age);
             decimal C = Factor3(policyDetail.Term, policyDetail.Age);
-            total = .5m * (decimal)policyDetail.Sa * B + C;
+            total = .5m * policyDetail.Sa * B + C;
             decimal E = (decimal)Math.Pow(1.09, policyDetail.Term - policyDetail.YearsCompleted(calculationOn));
             // The extended-cover value is scaled by the share of premiums paid and discounted by
             // 9% a year over the years left to maturity. It is then rounded to whole units.
-            total = (decimal)policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * total / E;
+            total = policyDetail.NoOfPremiumPaid / (decimal)policyDetail.TotalNoOfPremiums * total / E;
             return (long)Math.Round(total, 0);
         }
 
@@ -1840,7 +1840,7 @@ namespace TalsaRo.Core.Entities.Plans
         private int ExtendedCoverPeriod(PolicyDetail policyDetail)
         {
             // Integer halving: 16 gives 8, 20 gives 10 and 24 gives 12 years.
-            return (int)(policyDetail.Term / 2);
+            return policyDetail.Term / 2;
         }
 
         public override DateTime PolicyExpiryDate(PolicyDetail policyDetail)
@@ -1917,7 +1917,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // Death cover is the sum assured times the plan's death multiplier at that
                     // date, rounded to whole units.
                     riskCover += (long)Math.Round(
-                        (decimal)policyDetail.Sa * DeathMultiplier(policyDetail, calculationDate)
+                        policyDetail.Sa * DeathMultiplier(policyDetail, calculationDate)
                         , 0);
 
                     // A single-premium policy skips the floor. Otherwise cover is never below 10

@@ -475,7 +475,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // This treats half the yearly income as the interest that can be serviced,
                     // then divides by the rate in percent. For example, income 16000 at 10% gives
                     // 100/10*8000 = 80000.
-                    loan = (long)(((decimal)100 / LoanInterestRate(policyDetail, calculationOn)) * (loan / 2));
+                    loan = (long)((100 / LoanInterestRate(policyDetail, calculationOn)) * (loan / 2));
                     // The loan is rounded to the nearest 250; results of 1000 or below are dropped
                     // to 0.
                     loan = Convert.ToInt64(Math.Round(loan / 250d) * 250);

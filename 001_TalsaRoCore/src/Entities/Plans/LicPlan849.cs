@@ -412,7 +412,7 @@ namespace TalsaRo.Core.Entities.Plans
                 decimal hundrends = new decimal(10000);
                 // The integer cast truncates, so the product equals the premium only for exact
                 // multiples of 10,000.
-                if ((decimal)((int)(basePremium / hundrends)) * hundrends != basePremium)
+                if (((int)(basePremium / hundrends)) * hundrends != basePremium)
                 {
                     basePremium = default(decimal);
                 }
@@ -576,7 +576,7 @@ namespace TalsaRo.Core.Entities.Plans
                 decimal rate = MortalityRate(policyDetail, calculationOn);
                 // Sum at risk is Sa minus fund value, floored at zero, so a fund above Sa carries
                 // no mortality charge.
-                decimal at_risk = Math.Max(decimal.Zero, (decimal)policyDetail.Sa - fundValue);
+                decimal at_risk = Math.Max(decimal.Zero, policyDetail.Sa - fundValue);
                 foreach (TopupWithdrawal withdrawal in policyDetail.TopupWithdrawals)
                 {
                     // Withdrawals made in the two years before calculationOn lower the sum at
@@ -585,7 +585,7 @@ namespace TalsaRo.Core.Entities.Plans
                     {
                         if (withdrawal.Date.AddYears(2) > calculationOn)
                         {
-                            at_risk = Math.Max(decimal.Zero, at_risk - (decimal)withdrawal.CashOut);
+                            at_risk = Math.Max(decimal.Zero, at_risk - withdrawal.CashOut);
                         }
                     }
                 }
@@ -638,7 +638,7 @@ namespace TalsaRo.Core.Entities.Plans
                     res = rider.Rider.Premium(policyDetail, rider, calculationOn);
                     // Annualising through the policy mode keeps the monthly figure correct
                     // whatever mode the rider premium was quoted in.
-                    res = (decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(res, policyDetail.Mode);
+                    res = TalsaRo.Core.Helpers.Helper.AnnualPremium(res, policyDetail.Mode);
                     res /= new decimal(12);
                     if (includeServiceTax)
                     {
@@ -1168,15 +1168,15 @@ namespace TalsaRo.Core.Entities.Plans
                         case 6:
                             // AnnualPremium is applied to the single premium through the policy
                             // mode before the percentage is taken.
-                            return (long)Math.Round((decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(3, 0, 0, false, 2));
+                            return (long)Math.Round(TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(3, 0, 0, false, 2));
                         case 10:
-                            return (long)Math.Round((decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(4, 0, 0, false, 2));
+                            return (long)Math.Round(TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(4, 0, 0, false, 2));
                         case 15:
-                            return (long)Math.Round((decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(5, 0, 0, false, 2));
+                            return (long)Math.Round(TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(5, 0, 0, false, 2));
                         case 20:
-                            return (long)Math.Round((decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(6, 0, 0, false, 2));
+                            return (long)Math.Round(TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(6, 0, 0, false, 2));
                         case 25:
-                            return (long)Math.Round((decimal)TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(7, 0, 0, false, 2));
+                            return (long)Math.Round(TalsaRo.Core.Helpers.Helper.AnnualPremium(policyDetail.Premium, policyDetail.Mode) * new decimal(7, 0, 0, false, 2));
                         default:
                             break;
                     }

@@ -326,7 +326,7 @@ namespace TalsaRo.Core.Entities.Plans
 
                 // For regular or limited pay, death cover is the largest of 7 times the annual
                 // premium, 105% of total premium paid to date, and the option's sum assured.
-                saOnDeath = (long)Math.Round(Math.Max(annualPremium * multipliyingRate, (decimal)policyDetail.TotalPremiumPaid(true, true, calculationOn) * 1.05M));
+                saOnDeath = (long)Math.Round(Math.Max(annualPremium * multipliyingRate, policyDetail.TotalPremiumPaid(true, true, calculationOn) * 1.05M));
                 saOnDeath = (long)Math.Max(saOption, saOnDeath);
             }
             else

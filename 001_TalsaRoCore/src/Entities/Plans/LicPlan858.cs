@@ -555,7 +555,7 @@ namespace TalsaRo.Core.Entities.Plans
 							var regularRiskCover = RiskCoverGAAmount(policyDetail, calculationOn, true);
 							var annuity = Annuity(policyDetail, policyDetail.AnnuityStartDate, false);
 							var dod = annuityEndDate.AddMonths(-1 * Core.Helpers.Helper.MonthsInMode(policyDetail.AnnuityMode));
-							var totalAnnuityPaid = (decimal)Core.Helpers.Helper.Installments(policyDetail.AnnuityStartDate, dod, policyDetail.AnnuityMode) * annuity;
+							var totalAnnuityPaid = Core.Helpers.Helper.Installments(policyDetail.AnnuityStartDate, dod, policyDetail.AnnuityMode) * annuity;
 							response = Math.Max(Nco(policyDetail) + regularRiskCover - (long)totalAnnuityPaid, (long)(1.05 * Nco(policyDetail)));
                         }
                         else
@@ -568,7 +568,7 @@ namespace TalsaRo.Core.Entities.Plans
                 {
 					// An annuity is paid only when calculationOn falls exactly on an installment
 					// date stepped from the start date by the payout mode.
-					for (var i = policyDetail.AnnuityStartDate; i <= calculationOn; i = i.AddMonths((int)(Core.Helpers.Helper.MonthsInMode(policyDetail.AnnuityMode))))
+					for (var i = policyDetail.AnnuityStartDate; i <= calculationOn; i = i.AddMonths(Core.Helpers.Helper.MonthsInMode(policyDetail.AnnuityMode)))
 					{
 						if (i == calculationOn)
 						{
@@ -797,8 +797,8 @@ namespace TalsaRo.Core.Entities.Plans
                 var dsv = SurrenderValue(policyDetail, calculationOn);
                 // The loan is the smaller of 80% of the surrender value and half a year's annuity
                 // divided by the loan interest rate in percent.
-                var anyOne = (long)((100/LoanInterestRate(policyDetail, calculationOn)) * (decimal)(Core.Helpers.Helper.AnnualPremium(anAnnuity, policyDetail.AnnuityMode) /2));
-                R = (long)System.Math.Round(Math.Min((decimal)dsv * (decimal).8, anyOne));
+                var anyOne = (long)((100/LoanInterestRate(policyDetail, calculationOn)) * (Core.Helpers.Helper.AnnualPremium(anAnnuity, policyDetail.AnnuityMode) /2));
+                R = (long)System.Math.Round(Math.Min(dsv * (decimal).8, anyOne));
             }
             return R;
         }

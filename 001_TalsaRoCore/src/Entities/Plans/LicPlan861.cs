@@ -347,7 +347,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 // This annualises the modal premium before applying the 7 times multiple, so
                 // monthly and yearly policies compare on one basis.
-                var annualPremiumWithModalLoading = Helper.AnnualPremium((decimal)TabularPremiumWithModalLoading(policyDetail), policyDetail.Mode);
+                var annualPremiumWithModalLoading = Helper.AnnualPremium(TabularPremiumWithModalLoading(policyDetail), policyDetail.Mode);
                 suc = Math.Max(policyDetail.Sa, annualPremiumWithModalLoading * 7);
             }
 

@@ -355,7 +355,7 @@ namespace TalsaRo.Core.Entities.Plans
             // additions plus LaAmount.
             if (calculationOn == policyDetail.MaturityDate)
             {
-                survivalBenefit = (long)policyDetail.Sa + GaAmount(policyDetail, calculationOn, true) + LaAmount(policyDetail, calculationOn, false);
+                survivalBenefit = policyDetail.Sa + GaAmount(policyDetail, calculationOn, true) + LaAmount(policyDetail, calculationOn, false);
             }
 
             return survivalBenefit;
@@ -628,7 +628,7 @@ namespace TalsaRo.Core.Entities.Plans
                     bonus = policyDetail.Sa * 0.80m;
                 // Example: term 20 with Sa 200000 gives a bonus of 40000. With 4 of 10 premiums
                 // paid, (200000 + 40000) / 10 * 4 = 96000.
-                long maturityAmount = (long)Math.Round(((decimal)policyDetail.Sa + bonus) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid);
+                long maturityAmount = (long)Math.Round((policyDetail.Sa + bonus) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid);
                 decimal factor = SurrenderValueFactor(policyDetail, calculationOn);
                 long gaAmount = GaAmount(policyDetail, calculationOn, includeFractionYear);
                 ssv = maturityAmount + gaAmount;
@@ -758,7 +758,7 @@ namespace TalsaRo.Core.Entities.Plans
                         }
                         long ga = GaAmount(policyDetail, maxFup, true);
                         // The death benefit is Sa times 1.25, so Sa 200000 gives 250000.
-                        basicRisk = (long)Math.Round((decimal)basicRisk + policyDetail.Sa * DeathMultiplier(policyDetail, dt));
+                        basicRisk = (long)Math.Round(basicRisk + policyDetail.Sa * DeathMultiplier(policyDetail, dt));
                         if (policyDetail.Ppt != 1)
                         {
                             // Regular premium has a floor of RiskCoverTimesOfAnnualPremium (7)

@@ -234,7 +234,7 @@ namespace TalsaRo.Core.Entities.Plans
                         // It is priced at policy Doc, not calculationOn, so mode rebate and tax
                         // follow the start-date rules.
                         var memberPremium = base.PremiumWithoutRider(policyDetailCopy, policyDetail.Doc, basicPremium, false);
-                        var rebate = HcbRebate(member.MemberType, (long)member.Sa);
+                        var rebate = HcbRebate(member.MemberType, member.Sa);
                         // The yearly rebate is spread per month and then scaled to the months in
                         // the chosen mode; for a holder at IDB 3000 on half-yearly mode that is
                         // -1000 / 12 * 6 = -500.
@@ -913,7 +913,7 @@ namespace TalsaRo.Core.Entities.Plans
 
         protected override decimal SucAmount(PolicyDetail policyDetail)
         {
-            return (decimal)policyDetail.Sa;
+            return policyDetail.Sa;
         }
 
         public virtual int IdbMultipleOf => 1000;
@@ -1027,11 +1027,11 @@ namespace TalsaRo.Core.Entities.Plans
                 {
                     // Daily benefit grows 5% of IDB per completed year, capped at +50%; with IDB
                     // 2000 after 4 years that is 1.2 * 2000 = 2400.
-                    adbMultiplier = (1 + Math.Min(0.5M, 0.05M * yearsCompleted)) * (decimal)InitialDailyBenefit(sa);
+                    adbMultiplier = (1 + Math.Min(0.5M, 0.05M * yearsCompleted)) * InitialDailyBenefit(sa);
                     // A further 5% of IDB for every full three completed years, uncapped and taken
                     // by integer division; at 4 years 4 / 3 = 1 adds 100, giving 2500 before the
                     // +50% cap applies.
-                    adbMultiplier += (yearsCompleted / 3) * 0.05M * (decimal)InitialDailyBenefit(sa);
+                    adbMultiplier += (yearsCompleted / 3) * 0.05M * InitialDailyBenefit(sa);
                     if (idbType == IdbType.NonIcu)
                     {
                         if (idbAllowance == IdbAllowance.Daily)
@@ -1138,7 +1138,7 @@ namespace TalsaRo.Core.Entities.Plans
                     // Same daily-benefit growth as AdbAmount, scaled by 100 to give the surgical
                     // benefit; with IDB 2000 after 4 years the base is 2800, so Msb100 is 280000,
                     // Msb60 is 168000, Msb40 is 112000 and Msb20 is 56000.
-                    var idbMultiplier = ((1 + Math.Min(0.5M, 0.05M * yearsCompleted)) * (decimal)InitialDailyBenefit(sa) + (yearsCompleted / 3) * 0.05M * (decimal)InitialDailyBenefit(sa)) * 100;
+                    var idbMultiplier = ((1 + Math.Min(0.5M, 0.05M * yearsCompleted)) * InitialDailyBenefit(sa) + (yearsCompleted / 3) * 0.05M * InitialDailyBenefit(sa)) * 100;
 
                     if (msbType == MsbType.Msb100)
                     {

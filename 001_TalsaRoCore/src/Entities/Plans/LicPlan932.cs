@@ -262,7 +262,7 @@ namespace TalsaRo.Core.Entities.Plans
                     default:
                         // Each survival payout is 20% of Sa, rounded to a whole amount. With Sa =
                         // 100000 that is 20000, paid three times.
-                        result = (long)Math.Round((double)(policyDetail.Sa) * 0.2D);
+                        result = (long)Math.Round(policyDetail.Sa * 0.2D);
                         break;
                 }
             }
@@ -270,7 +270,7 @@ namespace TalsaRo.Core.Entities.Plans
             {
                 // At maturity, 40% of Sa is paid together with vested bonus and FAB. Here the
                 // status is not checked, unlike the survival dates above.
-                result = (long)Math.Round((double)(policyDetail.Sa) * 0.4D + VestedBonus(policyDetail, calculationOn) + FabAmount(policyDetail, calculationOn));
+                result = (long)Math.Round(policyDetail.Sa * 0.4D + VestedBonus(policyDetail, calculationOn) + FabAmount(policyDetail, calculationOn));
             }
 
             return result;

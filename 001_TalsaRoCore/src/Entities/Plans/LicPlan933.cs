@@ -376,7 +376,7 @@ namespace TalsaRo.Core.Entities.Plans
             else if (age == policyDetail.Term || age == policyDetail.Term - 1)
                 return 0.9m;
             else
-                return SurrenderGsvService.Factor(GsvType, policyDetail.Term, (int)age) / 100;
+                return SurrenderGsvService.Factor(GsvType, policyDetail.Term, age) / 100;
         }
 
         protected override bool AllowGsv(PolicyDetail policyDetail, DateTime calculationOn)

@@ -455,7 +455,7 @@ namespace TalsaRo.Core.Entities.Plans
             // The paid-up value is scaled by a percentage factor, and the loyalty amount is added
             // in full without scaling. The sum is rounded once at the end. For example, a value of
             // 100000 with factor 30 and a loyalty amount of 5000 gives 35000.
-            return (long)Math.Round(((decimal)value * factor) / 100 + (decimal)laAmount);
+            return (long)Math.Round((value * factor) / 100 + laAmount);
         }
     }
 }

@@ -126,7 +126,7 @@ namespace TalsaRo.Core.Entities.Plans
 						// The paid-up maturity amount is the reduced maturity SA plus accrued GA
 						// and LA; this matches the share PaidupValue uses, so both must change
 						// together.
-						value =  (long)Math.Round(((decimal)MaturitySA(policyDetail) / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid) + (decimal)this.GaAmount(policyDetail, calculationOn, true) + (decimal)this.LaAmount(policyDetail, calculationOn, false));
+						value =  (long)Math.Round((MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid) + this.GaAmount(policyDetail, calculationOn, true) + this.LaAmount(policyDetail, calculationOn, false));
 					}
 					else
 					{
@@ -155,7 +155,7 @@ namespace TalsaRo.Core.Entities.Plans
 				{
 					if (status == PolicyStatus.Paidup)
 					{
-						value = (long)Math.Round(((decimal)MaturitySA(policyDetail) / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid) + (decimal)this.GaAmount(policyDetail, calculationOn, true) + (decimal)this.LaAmount(policyDetail, calculationOn, false));
+						value = (long)Math.Round((MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid) + this.GaAmount(policyDetail, calculationOn, true) + this.LaAmount(policyDetail, calculationOn, false));
 					}
 					else
 					{
@@ -182,7 +182,7 @@ namespace TalsaRo.Core.Entities.Plans
 				{
 					if (status == PolicyStatus.Paidup)
 					{
-						value = (long)Math.Round(((decimal)MaturitySA(policyDetail) / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid) + (decimal)this.GaAmount(policyDetail, calculationOn, true) + (decimal)this.LaAmount(policyDetail, calculationOn, false));
+						value = (long)Math.Round((MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid) + this.GaAmount(policyDetail, calculationOn, true) + this.LaAmount(policyDetail, calculationOn, false));
 					}
 					else
 					{
@@ -209,7 +209,7 @@ namespace TalsaRo.Core.Entities.Plans
 				{
 					if (status == PolicyStatus.Paidup)
 					{
-						value = (long)Math.Round(((decimal)MaturitySA(policyDetail) / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid) + (decimal)this.GaAmount(policyDetail, calculationOn, true) + (decimal)this.LaAmount(policyDetail, calculationOn, false));
+						value = (long)Math.Round((MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid) + this.GaAmount(policyDetail, calculationOn, true) + this.LaAmount(policyDetail, calculationOn, false));
 					}
 					else
 					{
@@ -520,7 +520,7 @@ namespace TalsaRo.Core.Entities.Plans
 			{
 				// PaidupValue uses only the maturity share of Sa (e.g. 40% for term 14), because
 				// survival installments are dealt with on their own.
-				value = (long)Math.Round((decimal)MaturitySA(policyDetail) / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid);
+				value = (long)Math.Round(MaturitySA(policyDetail) / policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid);
 			}
 			return value;
 		}
@@ -659,7 +659,7 @@ namespace TalsaRo.Core.Entities.Plans
 			if (policyDetail.PremiumPaidInYears >= 1 && policyDetail.YearsCompleted(calculationOn) >= 1)
 			{
 				var basicSAonDeath = SAOnDeath(policyDetail, calculationOn);
-				value = (long) Math.Round(basicSAonDeath / (decimal)policyDetail.TotalNoOfPremiums * (decimal)policyDetail.NoOfPremiumPaid,0);
+				value = (long) Math.Round(basicSAonDeath / (decimal)policyDetail.TotalNoOfPremiums * policyDetail.NoOfPremiumPaid,0);
 			}
 
 			return value;

@@ -42,7 +42,7 @@ namespace TalsaRo.Core.Entities.Riders
             {
                 var age = Helper.Age(policyDetail.Plan.NearBirthday, riderDetail.Member.Dob, calculationOn);
                 // When no Sa is set, the full waivable premium is used as the Sa.
-                var sa = riderDetail.Sa == 0 ? (long)MaxAmount(policyDetail, null) : riderDetail.Sa;
+                var sa = riderDetail.Sa == 0 ? MaxAmount(policyDetail, null) : riderDetail.Sa;
                 var basicPremium = BasicPremium(policyDetail.Plan.Id, age, riderDetail.Term, riderDetail.Ppt, policyDetail.Holder.Gender);
 
                 // E.g. a waived premium of 20000 at rate 3.5 gives 700.

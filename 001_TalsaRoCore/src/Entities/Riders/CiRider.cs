@@ -57,7 +57,7 @@ namespace TalsaRo.Core.Entities.Riders
                 // Rates are per 1000 of cover. The annual amount is split by installments per
                 // year, so the result is the premium for one installment. Example: Sa 100000 at a
                 // rate of 5.10 gives 510 a year, or 42.50 per installment when the mode has 12.
-                return (decimal)(riderDetail.Sa * baseRate) / 1000M / Helper.InstallmentInMode(policyDetail.Mode);
+                return (riderDetail.Sa * baseRate) / 1000M / Helper.InstallmentInMode(policyDetail.Mode);
             }
 
             return decimal.Zero;
