@@ -41,7 +41,7 @@ namespace TalsaRo.Core.Helpers
             decimal result = 0;
             for (; i < years; i++)
             {
-                var fromDateNow = Helper.AddYears(fromDate,(int)(i));
+                var fromDateNow = Helper.AddYears(fromDate,i);
                 decimal currentBonus = 0;
                 // Years that start after valuationUpto use the given rate. Earlier years look up
                 // the recorded rate for that year.
@@ -67,7 +67,7 @@ namespace TalsaRo.Core.Helpers
             }
             if (months > 0 &  includeForRemainderMonths)
             {
-                var fromDateNow = Helper.AddYears(fromDate, (int)(i));
+                var fromDateNow = Helper.AddYears(fromDate, i);
                 decimal currentBonus = 0;
                 if (fromDateNow > valuationUpto)
                 {
@@ -107,7 +107,7 @@ namespace TalsaRo.Core.Helpers
             decimal result = 0;
             for (int i = 0; i <= years - 1; i++)
             {
-                var fromDateNow = Helper.AddYears(fromDate, (int)(i));
+                var fromDateNow = Helper.AddYears(fromDate, i);
                 decimal currentBonus = 0;
                 currentBonus = BonusRate(policyDetail.Term, policyDetail.Sa, fromDateNow, bonusRecords);
                 if (currentBonus == 0)

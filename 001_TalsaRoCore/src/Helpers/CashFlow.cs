@@ -160,7 +160,7 @@ namespace TalsaRo.Core.Helpers
                             while (start < end)
                             {
                                 returns += policyDetail.Plan.SurvivalAmountAsPerInstallment(policyDetail, start);
-                                start = start.AddMonths((int)Helper.MonthsInMode(policyDetail.AnnuityMode));
+                                start = start.AddMonths(Helper.MonthsInMode(policyDetail.AnnuityMode));
                             }
                         }
                         else

@@ -60,7 +60,7 @@ namespace TalsaRo.Core.Helpers
                 }
                 // Proportional rescale, assuming the premium grows roughly in line with SA. With
                 // SA 100000, premium 5000 and target 6000 this gives 120000.
-                decimal multiplyby = (decimal)sa / newPremium;
+                decimal multiplyby = sa / newPremium;
                 sa = (long)(premium * multiplyby);
                 sa = sa / copyDetail.Plan.SaMultipleOf(copyDetail) * copyDetail.Plan.SaMultipleOf(copyDetail);
                 copyDetail.Sa = sa;
@@ -140,8 +140,8 @@ namespace TalsaRo.Core.Helpers
 
                 // Proportional rescale: SA 100000 giving 150000 with a target of 300000 gives
                 // 200000.
-                decimal divideby = (decimal)sa / (decimal)newMaturity;
-                sa = (long)((decimal)maturity * divideby);
+                decimal divideby = sa / (decimal)newMaturity;
+                sa = (long)(maturity * divideby);
                 sa = sa / copyDetail.Plan.SaMultipleOf(copyDetail) * copyDetail.Plan.SaMultipleOf(copyDetail);
 
                 // A repeated SA would cycle, so step down once.

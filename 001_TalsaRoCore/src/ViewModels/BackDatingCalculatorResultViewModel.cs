@@ -231,7 +231,7 @@ namespace TalsaRo.Core.ViewModels
             OldPremium = _policyDetail.Plan.PremiumWithServiceTax(_policyDetail, _policyDetail.Doc,
                                                                   _policyDetail.Doc, premium);
             OldDoc = _policyDetail.Doc.ToString(Constants.DATEFORMAT);
-            OldTotalPremium = (decimal)_policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
+            OldTotalPremium = _policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
             decimal backDatingInterestRate = _policyDetail.Plan.BackDatingInterestRate();
             InterestRate = $"Interest @{backDatingInterestRate:P}";
             // The suggested date is written to the field directly so the NewDoc setter's
@@ -248,7 +248,7 @@ namespace TalsaRo.Core.ViewModels
             decimal backdatingPremium = _policyDetail.Plan.Premium(_policyDetail, _policyDetail.Doc, 0);
             NewPremium = _policyDetail.Plan.PremiumWithServiceTax(_policyDetail, _policyDetail.Doc,
                 _policyDetail.Doc, backdatingPremium);
-            NewTotalPremium = (decimal)_policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
+            NewTotalPremium = _policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
             Saving = OldTotalPremium - NewTotalPremium - InterestAmount;
             _policyDetail.Doc = doc;
             // A saving of exactly zero counts as not suggested.
@@ -279,7 +279,7 @@ namespace TalsaRo.Core.ViewModels
             summary.AppendLine($"Commencement Dt: {_policyDetail.Doc.ToString(Constants.DATEFORMAT)}");
             summary.AppendLine($"Plan: {_policyDetail.Plan.No}");
             summary.AppendLine($"Term/PPT/Mode: {_policyDetail.Term}/{_policyDetail.Ppt}/{_policyDetail.Mode.ToString()}");
-            summary.AppendLine($"SA: {Helper.CurrencyFormat((decimal)_policyDetail.Sa, false, false)}");
+            summary.AppendLine($"SA: {Helper.CurrencyFormat(_policyDetail.Sa, false, false)}");
             if (Saving > 0)
             {
                 summary.AppendLine($"Suggested that the above policy be back dated to {NewDoc}. " +
@@ -323,7 +323,7 @@ namespace TalsaRo.Core.ViewModels
                 decimal backdatingPremium = _policyDetail.Plan.Premium(_policyDetail, _policyDetail.Doc, 0);
                 NewPremium = _policyDetail.Plan.PremiumWithServiceTax(_policyDetail, _policyDetail.Doc,
                     _policyDetail.Doc, backdatingPremium);
-                NewTotalPremium = (decimal)_policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
+                NewTotalPremium = _policyDetail.TotalPremiumPaid(false, false, _policyDetail.MaxFupPossible);
                 Saving = OldTotalPremium - NewTotalPremium - InterestAmount;
                 if (Saving > 0)
                 {

@@ -443,7 +443,7 @@ namespace TalsaRo.Core.ViewModels
                 // Feet and inches are turned into total inches, then into centimetres at 2.54 per
                 // inch. For example, 5 ft 7 in is 67 in, and 67 × 2.54 = 170.18 cm. Any centimetre
                 // value entered earlier is overwritten.
-                _bmi.Cm = ((decimal)((_bmi.Feet * 12) + _bmi.Inches) * 2.54M);
+                _bmi.Cm = (((_bmi.Feet * 12) + _bmi.Inches) * 2.54M);
             }
 
             // Writing through the Cm property runs the Cm validation again, which parses this

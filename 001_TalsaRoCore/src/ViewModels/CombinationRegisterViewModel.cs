@@ -243,7 +243,7 @@ namespace TalsaRo.Core.ViewModels
         string SelectedCombination()
         {
             object code = _items.Where(x => x.Selected)
-                .Select(x => (object)x.Combination.Id).FirstOrDefault();
+                .Select(x => x.Combination.Id).FirstOrDefault();
             if (code != null)
             {
                 return code.ToString();

@@ -211,9 +211,9 @@ namespace TalsaRo.Core.ViewModels
         /// </summary>
         private string SelectedCombination()
         {
-            // The id is boxed so that an empty selection yields null instead of a default id.
+            // Id is an object, so an empty selection yields null instead of a default id.
             var selectedId = _items.Where(x => x.Selected)
-                .Select(x => (object)x.Combination.Id)
+                .Select(x => x.Combination.Id)
                 .FirstOrDefault();
             if (selectedId != null)
             {

@@ -1008,7 +1008,7 @@ namespace TalsaRo.Core.ViewModels
             {
                 // Each policy's premium with tax is converted to a yearly amount for its payment
                 // mode before summing.
-                _totalAnnualPremium = _totalAnnualPremium + (decimal)Helper.AnnualPremium(policyDetail.PremiumWithTax, policyDetail.Mode);
+                _totalAnnualPremium = _totalAnnualPremium + Helper.AnnualPremium(policyDetail.PremiumWithTax, policyDetail.Mode);
                 _totalSa = _totalSa + policyDetail.Sa;
                 PolicyDetailRecords.Add(policyDetail.CopyForNavigation());
             }

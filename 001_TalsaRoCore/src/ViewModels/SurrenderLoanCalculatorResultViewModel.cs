@@ -225,15 +225,15 @@ namespace TalsaRo.Core.ViewModels
             RaisePropertyChanged(() => PolicyMode);
             _calculationOn = policyDetailRecord.CalculationOn;
             PremiumPaidCount = $"Premium Paid ({_policyDetail.Mode.ToString()}) - {_policyDetail.NoOfPremiumPaid}";
-            // Plan methods return a non-decimal type, so each result is cast to decimal for
+            // Plan methods return a non-decimal type; each result widens to decimal for
             // currency display.
-            SurrenderValue = (decimal)_policyDetail.Plan.SurrenderValue(_policyDetail, _calculationOn);
-            Ssv = (decimal)_policyDetail.Plan.SpecialSurrenderValue(_policyDetail, _calculationOn, true);
-            Gsv = (decimal)_policyDetail.Plan.GuaranteedSurrenderValue(_policyDetail, _calculationOn, true);
-            Loan = (decimal)_policyDetail.Plan.LoanAmount(_policyDetail, _calculationOn);
-            VestedBonus = (decimal)_policyDetail.Plan.VestedBonus(_policyDetail, _calculationOn);
-            Ga = (decimal)_policyDetail.Plan.GaAmount(_policyDetail, _calculationOn, true);
-            PaidupValue = (decimal)_policyDetail.Plan.PaidupValue(_policyDetail, _calculationOn, true);
+            SurrenderValue = _policyDetail.Plan.SurrenderValue(_policyDetail, _calculationOn);
+            Ssv = _policyDetail.Plan.SpecialSurrenderValue(_policyDetail, _calculationOn, true);
+            Gsv = _policyDetail.Plan.GuaranteedSurrenderValue(_policyDetail, _calculationOn, true);
+            Loan = _policyDetail.Plan.LoanAmount(_policyDetail, _calculationOn);
+            VestedBonus = _policyDetail.Plan.VestedBonus(_policyDetail, _calculationOn);
+            Ga = _policyDetail.Plan.GaAmount(_policyDetail, _calculationOn, true);
+            PaidupValue = _policyDetail.Plan.PaidupValue(_policyDetail, _calculationOn, true);
         }
         public void DoShare()
         {
@@ -272,7 +272,7 @@ namespace TalsaRo.Core.ViewModels
             sms.AppendLine($"Commencement Dt: {_policyDetail.Doc.ToString(Constants.DATEFORMAT)}");
             sms.AppendLine($"Plan: {_policyDetail.Plan.No}");
             sms.AppendLine($"Term/PPT/Mode: {_policyDetail.Term}/{_policyDetail.Ppt}/{_policyDetail.Mode.ToString()}");
-            sms.AppendLine($"SA: {Helper.CurrencyFormat((decimal)_policyDetail.Sa, false, false)}");
+            sms.AppendLine($"SA: {Helper.CurrencyFormat(_policyDetail.Sa, false, false)}");
             sms.AppendLine($"Premium: {Helper.CurrencyFormat(_policyDetail.Premium, false, false)}");
             sms.AppendLine($"FUP: {_policyDetail.Fup.ToString(Constants.DATEFORMAT)}");
             sms.AppendLine($"Calc Dt: {_calculationOn.ToString(Constants.DATEFORMAT)}");
@@ -280,7 +280,7 @@ namespace TalsaRo.Core.ViewModels
             sms.AppendLine($"Vested Bonus: {Helper.CurrencyFormat(VestedBonus, false, false)}");
             // The interim bonus is computed here on demand rather than stored, using the same
             // calculation date as the rest.
-            sms.AppendLine($"Interim Bonus: {Helper.CurrencyFormat((decimal)_policyDetail.Plan.InterimBonusAmount(_policyDetail, _calculationOn), false, false)}");
+            sms.AppendLine($"Interim Bonus: {Helper.CurrencyFormat(_policyDetail.Plan.InterimBonusAmount(_policyDetail, _calculationOn), false, false)}");
             sms.AppendLine($"G.A.: {Helper.CurrencyFormat(Ga, false, false)}");
             sms.AppendLine($"Paidup Value: {Helper.CurrencyFormat(PaidupValue, false, false)}");
             sms.AppendLine($"GSV: {Helper.CurrencyFormat(Gsv, false, false)}");
