@@ -245,14 +245,14 @@ namespace TalsaRo.Droid.Report
                 // figures line up under their captions.
                 p.Width = 30 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.HcbNonIcuDaily, false, false);
+                printText = Helper.CurrencyFormat(x.HcbNonIcuDaily, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 30;
 
                 p.X = currentX;
                 p.Width = 50 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.HcbNonIcuYearly, false, false);
+                printText = Helper.CurrencyFormat(x.HcbNonIcuYearly, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 52;
 
@@ -260,14 +260,14 @@ namespace TalsaRo.Droid.Report
                 p.X = currentX;
                 p.Width = 30 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.HcbIcuDaily, false, false);
+                printText = Helper.CurrencyFormat(x.HcbIcuDaily, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 30;
 
                 p.X = currentX;
                 p.Width = 50 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.HcbIcuYearly, false, false);
+                printText = Helper.CurrencyFormat(x.HcbIcuYearly, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 52;
 
@@ -275,14 +275,14 @@ namespace TalsaRo.Droid.Report
                 p.X = currentX;
                 p.Width = 30 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.DcpbDaily, false, false);
+                printText = Helper.CurrencyFormat(x.DcpbDaily, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 30;
 
                 p.X = currentX;
                 p.Width = 50 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.DcpbYearly, false, false);
+                printText = Helper.CurrencyFormat(x.DcpbYearly, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 52;
 
@@ -290,14 +290,14 @@ namespace TalsaRo.Droid.Report
                 p.X = currentX;
                 p.Width = 30 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.OsbDaily, false, false);
+                printText = Helper.CurrencyFormat(x.OsbDaily, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 30;
 
                 p.X = currentX;
                 p.Width = 50 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.OsbYearly, false, false);
+                printText = Helper.CurrencyFormat(x.OsbYearly, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 52;
 
@@ -305,7 +305,7 @@ namespace TalsaRo.Droid.Report
                 p.X = currentX;
                 p.Width = 50 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Msb, false, false);
+                printText = Helper.CurrencyFormat(x.Msb, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 // currentX ends at the right edge of the table, and the row separator below is
                 // drawn out to that point.
@@ -529,42 +529,42 @@ namespace TalsaRo.Droid.Report
                 // the Premium and Returns captions above.
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario1Premium, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario1Premium, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 60;
 
                 p.X = currentX;
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario1Return, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario1Return, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 60;
 
                 p.X = currentX;
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario2Premium, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario2Premium, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 60;
 
                 p.X = currentX;
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario2Return, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario2Return, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 60;
 
                 p.X = currentX;
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario3Premium, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario3Premium, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 currentX += 60;
 
                 p.X = currentX;
                 p.Width = 60 - cellMargin * 2;
                 p.HorizontalAlign = Xfinium.Pdf.Graphics.PdfStringHorizontalAlign.Right;
-                printText = Helper.CurrencyFormat((decimal)x.Scenario3Return, false, false);
+                printText = Helper.CurrencyFormat(x.Scenario3Return, false, false);
                 _page.Graphics.DrawString(printText, txt, p);
                 // The last step is 58, which matches the width of the final header cell.
                 currentX += 58;

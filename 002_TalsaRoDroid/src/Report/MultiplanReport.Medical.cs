@@ -34,7 +34,7 @@ namespace TalsaRo.Droid.Report
             // When either SUC reaches 40000000 the medical text cells get twice the height (60
             // instead of 30), so the estimate rises to 180. This check runs after the both-rows
             // check and overrides it.
-            if (viewModel.NonHealthSuc >= (decimal)40000000 || viewModel.HealthSuc >= (decimal)40000000)
+            if (viewModel.NonHealthSuc >= 40000000 || viewModel.HealthSuc >= 40000000)
             {
                 paraDrawHeight = 60;
                 highHeight = 180;

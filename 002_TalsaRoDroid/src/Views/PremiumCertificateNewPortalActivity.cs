@@ -311,7 +311,7 @@ namespace TalsaRo.Droid.Views
                         ViewModel.DownloadCommand.Execute(null);
                     }
                 }
-                else if((int)resultCode == 0)
+                else if(resultCode == 0)
                 {
                     string errorString = data?.GetStringExtra("Message");
 

@@ -129,7 +129,7 @@ namespace TalsaRo.Droid.Views.PlanSummary
                         {
                             pathFragment = new PathFragment();
                         }
-                        pathFragment.ViewModel = (IMvxViewModel)_viewModel;
+                        pathFragment.ViewModel = _viewModel;
                         pathFragment.Show(SupportFragmentManager, EXPORT_PDF);
                     }
                     else
