@@ -361,15 +361,14 @@ namespace TalsaRo.Core.Entities.Plans
         /// </param>
         public override long PaidupValue(PolicyDetail policyDetail, DateTime calculationOn, bool includeFractionYear)
         {           
-            // The table index is the number of policy years, rounded to the nearest, from Doc to
-            // Fup. Despite the variable name, it is not the holder's age.
-            int ageNearBirthday = Helper.Age(false, policyDetail.Doc, policyDetail.Fup);
+            // The table index is the number of whole policy years from Doc to Fup.
+            int policyYears = Helper.Age(false, policyDetail.Doc, policyDetail.Fup);
             decimal paidupValue = 0;
             // The rates climb within each block of four years and drop back after each survival
             // payment (years 4, 8, 12). In a year that is a multiple of four, the value depends on
             // whether calculationOn falls before Fup. For example, in year 5 with Sa 100000 the
             // base is 11000.
-            switch (ageNearBirthday)
+            switch (policyYears)
             {                
                 case 2:
                     paidupValue = policyDetail.Sa * 0.220M;
@@ -445,14 +444,14 @@ namespace TalsaRo.Core.Entities.Plans
                     break;
             }
 
-            // Adds a monthly accrual for the part-year since the rounded anniversary. Up to year
+            // Adds a monthly accrual for the part-year since the last anniversary. Up to year
             // 12 the rate is 110 per 1000 Sa per year, or 9.1666 per month, and 120 per year after
             // that. For example, 3 months on Sa 100000 adds round(2750) = 2750.
             if (includeFractionYear)
             {
-                DateTime docNearestBirthday = policyDetail.Doc.AddYears(ageNearBirthday);
-                int noOfMonthsOfPolicyLastVisit = AgeInMonths(false, docNearestBirthday, policyDetail.Fup);
-                if (ageNearBirthday <= 12)
+                DateTime lastAnniversary = policyDetail.Doc.AddYears(policyYears);
+                int noOfMonthsOfPolicyLastVisit = AgeInMonths(false, lastAnniversary, policyDetail.Fup);
+                if (policyYears <= 12)
                 {
                     paidupValue += Math.Round((9.166666666666666666666666667m) * noOfMonthsOfPolicyLastVisit * policyDetail.Sa/1000m);
                 }
