@@ -438,9 +438,8 @@ namespace TalsaRo.Core.Entities.Plans
 
 		public override decimal SurrenderValueFactor(PolicyDetail policyDetail, DateTime calculationOn)
 		{
-			// Although named fup, this holds Ppt and is passed to the surrender table as its
-			// column.
-			var fup = policyDetail.Ppt;
+			// Ppt is passed to the surrender table as its column.
+			var ppt = policyDetail.Ppt;
 			policyDetail.AgeOnDate(calculationOn);
 			// Policy years are counted with half-year rounding. Up to the premium-paying period
 			// the factor comes from the "JU" table; after it the factor is fixed at 90.
@@ -448,7 +447,7 @@ namespace TalsaRo.Core.Entities.Plans
 
 			if (year <= policyDetail.Ppt)
 			{
-				return _surrenderService.SurrenderFactor(SurrenderTable, fup, year);
+				return _surrenderService.SurrenderFactor(SurrenderTable, ppt, year);
 			}
 
 			return 90;
