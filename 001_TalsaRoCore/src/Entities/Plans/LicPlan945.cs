@@ -494,7 +494,7 @@ namespace TalsaRo.Core.Entities.Plans
 					// For example, an income of 16,000 at a rate of 8 gives 100 / 8 * 8,000 =
 					// 100,000. Half is taken in long arithmetic, so an odd income loses its last
 					// rupee.
-					loanAmount = (long)((100 / (decimal)this.LoanInterestRate(policyDetail, calculationOn)) * (decimal)(loanAmount / 2));
+					loanAmount = (long)((100 / this.LoanInterestRate(policyDetail, calculationOn)) * (loanAmount / 2));
 
 					// Rounds to the nearest multiple of 250; for example 12,380 becomes 12,500. A
 					// result of 1,000 or less is then set to zero.
@@ -725,7 +725,7 @@ namespace TalsaRo.Core.Entities.Plans
 				}
 			}
 
-			var ssvAmount = (long)Math.Round((decimal)(paidUpValue + vestedBonus + fabAmount) * ssvFactor / 100);
+			var ssvAmount = (long)Math.Round((paidUpValue + vestedBonus + fabAmount) * ssvFactor / 100);
 
 			return ssvAmount;
 		}
