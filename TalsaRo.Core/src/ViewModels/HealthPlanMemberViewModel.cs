@@ -56,7 +56,7 @@ namespace TalsaRo.Core.ViewModels
 		}
 
         /// <summary>
-        /// The working PolicyDetail is a blank placeholder until InitializeAsync replaces it from
+        /// The working PolicyDetail is a blank placeholder until Initialize replaces it from
         /// the factory. Any exception here, including an unknown DataEntryType
         /// name, is swallowed, and the screen stays on the blank detail.
         /// </summary>
@@ -71,9 +71,8 @@ namespace TalsaRo.Core.ViewModels
                 // DataEntryType.Quotation.
                 _dataEntryType = (DataEntryType)Enum.Parse(typeof(DataEntryType), parameter.DataEntryType, true);
 
-                // This call is not awaited, but the plan, relationships and member list are
-                // loaded on the calling thread before it returns.
-                InitializeAsync(policyDetailRecord);
+                // The plan, relationships and member list are loaded on the calling thread.
+                Initialize(policyDetailRecord);
             }
             catch
             {
@@ -454,13 +453,6 @@ namespace TalsaRo.Core.ViewModels
             }
         }
 
-        async Task InitializeAsync(PolicyDetailRecord policyDetailRecord)
-        {
-            // Initialize runs on the calling thread, so the collection changes and property
-            // notifications it makes happen on that thread.
-            Initialize(policyDetailRecord);
-            await Task.CompletedTask;
-        }
         public override void Refresh()
         {
             Errors.Clear();
