@@ -48,6 +48,7 @@ namespace TalsaRo.Core.Helpers
                 var link = await GotoPolicyStatusPage(context, agencyType);
 
                 if (link == null) throw new Exception("Unable to load Policy Status Page");
+                if (agencyType != AgencyType.General && agencyType != AgencyType.Clia) throw new Exception(string.Format("Policy download is not supported for agent type {0}", agencyType));
 
                 foreach (var policyCode in policies)
                 {
@@ -78,6 +79,7 @@ namespace TalsaRo.Core.Helpers
                     }
                     catch
                     {
+                        token.ThrowIfCancellationRequested();
                         continue;
                     }
                 }
@@ -114,6 +116,7 @@ namespace TalsaRo.Core.Helpers
                 var link = await GotoPolicyStatusPage(context, agencyType);
 
                 if (link == null) throw new Exception("Unable to load Policy Status Page");
+                if (agencyType != AgencyType.General && agencyType != AgencyType.Clia) throw new Exception(string.Format("Policy download is not supported for agent type {0}", agencyType));
 
                 var imageBase64 = string.Empty;
 
