@@ -171,8 +171,8 @@ namespace TalsaRo.Core.ViewModels
 
                 var start = 0;
                 // If no "Branch Code:" field is found, the first record covers the first 8 fields,
-                // so a line with fewer than 8 fields throws.
-                var end = 8;
+                // or the whole line when it has fewer.
+                var end = Math.Min(8, parts.Length);
 
                 for (var i=0;i<2;i++)
                 {
@@ -272,7 +272,7 @@ namespace TalsaRo.Core.ViewModels
                 var parts = item.Split('\t');
 
                 var start = 0;
-                var end = 8;
+                var end = Math.Min(8, parts.Length);
 
                 for (var i = 0; i < 2; i++)
                 {
