@@ -782,7 +782,13 @@ namespace TalsaRo.Core.ViewModels
         {
             if (string.IsNullOrWhiteSpace(_destinationDirectory))
             {
-                throw new Exception("Directory Path not defined");
+                Acr.UserDialogs.UserDialogs.Instance.AlertAsync("Directory Path not defined");
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(ImageUrl))
+            {
+                Acr.UserDialogs.UserDialogs.Instance.AlertAsync("Nothing downloaded to save");
+                return;
             }
             _fileStore.EnsureFolderExists(_destinationDirectory);
             HttpClient client = new HttpClient();
@@ -824,7 +830,7 @@ namespace TalsaRo.Core.ViewModels
 
         private void FireDownloadFailed(Exception ex)
         {
-            throw new Exception(ex.Message);
+            Acr.UserDialogs.UserDialogs.Instance.AlertAsync(ex.GetBaseException().Message);
         }
 
         private void UpdateDates()
