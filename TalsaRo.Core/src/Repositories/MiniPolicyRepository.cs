@@ -428,7 +428,7 @@ namespace TalsaRo.Core.Repositories
         {
             var list = new List<MiniPolicy>();
 
-            foreach (var dto in Db.Table<MiniPolicyDto>().ToList().Where(x => new DateTime(DateTime.Today.Year, x.Dob.Month, x.Dob.Day) >= startDate && new DateTime(DateTime.Today.Year, x.Dob.Month, x.Dob.Day) <= endDate).OrderBy(x => x.Dob))
+            foreach (var dto in Db.Table<MiniPolicyDto>().ToList().Where(x => x.Dob.Date.AddYears(DateTime.Today.Year - x.Dob.Year) >= startDate && x.Dob.Date.AddYears(DateTime.Today.Year - x.Dob.Year) <= endDate).OrderBy(x => x.Dob))
             {
                 list.Add(ConvertToMiniPolicy(dto));
             }
