@@ -340,8 +340,8 @@ namespace TalsaRo.Core.Repositories
         }
 
         /// <summary>
-        /// Returns null for a null row. Doc fields not copied here, such as Incomplete, keep the
-        /// entity's defaults.
+        /// Returns null for a null row. Incomplete is not copied: the entity works it out from the
+        /// fields mapped here.
         /// </summary>
         private MiniPolicy ConvertToMiniPolicy(MiniPolicyDto q)
         {
@@ -413,8 +413,8 @@ namespace TalsaRo.Core.Repositories
 
             foreach (var item in list)
             {
-                // Each row is rebuilt from the entity read by FindAll, and that entity never has
-                // Incomplete set, so the rewritten row goes back with Incomplete false.
+                // Each row is rebuilt from the entity read by FindAll, whose Incomplete is worked
+                // out again from the same fields, so the stored flag stays as it was.
                 PersistUpdatedItem(item);
             }
         }
