@@ -682,8 +682,8 @@ namespace TalsaRo.Core.ViewModels
 
         private void DeleteAll()
         {
-            // The dialog shows _totalPolicies, the last SQL count. The service call deletes by the
-            // incomplete flag, not by the current filter.
+            // The dialog shows _totalPolicies, the last count, and the delete takes the same rows:
+            // the current filter, the status toggles and the incomplete flag.
             if (_items != null && _items.Count > 0)
             {
                 ConfirmConfig confirmConfig = new ConfirmConfig
@@ -695,7 +695,8 @@ namespace TalsaRo.Core.ViewModels
                     OnAction = x => {
                         if (x == true)
                         {
-                            _service.DeleteAll(_showIncomplete);
+                            _service.Delete(_service.FindAllStartingWith(WhereSql(), OrderBySql(), 0, int.MaxValue)
+                                .Where(p => _selectedPolicyStatus.IndexOf(new MiniPolicyRecord { MiniPolicy = p }.PolicyStatus) > -1 && (!_showIncomplete || p.Incomplete)).ToList());
                             Messenger.Publish(new TextMessage(this, string.Format("{0} Records(s) deleted successfully", _totalPolicies)));
                             FilterList();
                         }
