@@ -268,6 +268,20 @@ namespace TalsaRo.Tests
             Answer("Yes");
             register.DeleteCommand.Execute(null);
             Assert.Equal(new[] { "Bharat Rao", "Chitra Nair" }, register.Items.Select(i => i.MiniPolicy.Name));
+            // Delete-all takes only the rows the filter shows and the dialog counts.
+            register.SelectedAgency = register.Agencies.Single(a => a.Caption == "7777777B");
+            Customize();
+            register.DeleteAllCommand.Execute(null);
+            Assert.Equal("Chitra Nair", Assert.Single(Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue)).Name);
+            register.SelectedAgency = register.Agencies[0];
+            AddPolicy("444444444", "Dinesh Shah", "01/01/1980", "01/01/2020", Day(30));
+            register.Inforce = false;
+            Customize();
+            Assert.Equal("Chitra Nair", Assert.Single(register.Items).MiniPolicy.Name);
+            register.DeleteAllCommand.Execute(null);
+            Assert.Equal("Dinesh Shah", Assert.Single(Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue)).Name);
+            register.Inforce = true;
+            Customize();
             register.DeleteAllCommand.Execute(null);
             Assert.Empty(register.Items);
             Assert.Empty(Mvx.Resolve<IMiniPolicyService>().FindAll(0, int.MaxValue));
