@@ -3492,7 +3492,7 @@ namespace TalsaRo.Core.Entities.Plans
                 case 27: return 1.6243521m;
                 case 28: return 1.6242543m;
                 case 29: return 1.6240587m;
-                case 30: return 1.6603423m;
+                case 30: return 1.6237653m; // midway between ages 29 and 31
                 case 31: return 1.6234719m;
                 case 32: return 1.6231785m;
                 case 33: return 1.6227873m;
