@@ -359,11 +359,10 @@ namespace TalsaRo.Core.Helpers
                 int year = policyDetail.YearsCompleted(calculationOn) + 1;
                 if (year == 1) //first year
                 {
-                    // With a regular mode, year 1 here pays 1.5%, which is less than the 5% paid
-                    // in later years.
+                    // With a regular mode, year 1 here pays 15%, then 5% in later years.
                     if (policyDetail.Mode == Mode.Single)
                         return 0.02M;
-                    return 0.015M;
+                    return 0.15M;
                 }
                 else
                 {
