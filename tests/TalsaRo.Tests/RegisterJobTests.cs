@@ -355,10 +355,12 @@ namespace TalsaRo.Tests
         {
             AddPolicy("111111111", "Anil Joshi", "10/03/1985", "28/03/2015", "28/03/2025");
             AddPolicy("222222222", "Bharat Rao", "15/07/1990", "15/07/2020", Day(40), "7777777B", Mode.Hly, 6000);
+            AddPolicy("333333333", "Chitra Nair", "20/11/1980", "20/11/2012", Day(50), null);
             Option(Resource.Id.menu_mini_policyregister_export);
             var lines = File.ReadAllLines(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Constants.EXTERNAL_STORAGE_BIMITRA_FOLDER_NAME,
                 "PolicyRegiter" + DateTime.Today.ToString("yyyyMMdd") + ".txt"));
-            Assert.Equal(new[] { "111111111", "222222222" }, lines.Select(l => l.Substring(5, 9)).OrderBy(n => n));
+            Assert.Equal(new[] { "111111111", "222222222", "333333333" }, lines.Select(l => l.Substring(5, 9)).OrderBy(n => n));
+            Assert.EndsWith(new string(' ', 9 + 7), lines.Single(l => l.Contains("333333333")));
             var line = lines.Single(l => l.Contains("111111111"));
             Assert.Equal("O0000111111111" + new string(' ', 20) + "28032015814202000050000" + "0Y" + "0001000000" + "10031985" + "032025" + "30" + new string(' ', 4)
                 + "Anil Joshi".PadRight(40) + new string(' ', 113) + "0123456A".PadLeft(9, '0') + new string(' ', 7), line);

@@ -764,7 +764,10 @@ namespace TalsaRo.Core.ViewModels
                     line += new string(' ', 35);
                     line += new string(' ', 6);
                     line += new string(' ', 2);
-                    line += policy.Agency.PadLeft(9, '0');
+                    if (policy.Agency != null)
+                        line += policy.Agency.PadLeft(9, '0');
+                    else
+                        line += new string(' ', 9);
                     line += new string(' ', 6);
 
                     line += " ";
