@@ -456,6 +456,16 @@ namespace TalsaRo.Tests
             var wish = ((Droid.Views.BirthdayReportActivity)ExampleApp.View).SupportFragmentManager.Fragments.OfType<Droid.Views.BirthdayWishFragment>().Single();
             wish.View.FindViewById<Android.Widget.Button>(Resource.Id.share_button).PerformClick();
             Assert.Equal("Wishing you a day that is as special in every way as you are. Happy Birthday!!! - Agent Ravi", Shared());
+
+            // A 29 February birthday falls on 28 February in a year that is not a leap year.
+            AddClient("Esha Rao", "29/02/1988");
+            var year = Enumerable.Range(DateTime.Today.Year + 1, 4).First(y => !DateTime.IsLeapYear(y));
+            birthdays = Menu<BirthdayReportViewModel>(1940);
+            birthdays.FromDateString = "01/02/" + year;
+            birthdays.ToDateString = "31/03/" + year;
+            birthdays.Refresh();
+            Shown<BirthdayReportViewModel>();
+            Assert.Equal(new DateTime(year, 2, 28), birthdays.Items.Single(b => b.Name == "Esha Rao").Date);
         }
 
         [Fact]

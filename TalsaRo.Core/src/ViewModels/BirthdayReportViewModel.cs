@@ -274,9 +274,8 @@ namespace TalsaRo.Core.ViewModels
                 try
                 {
                     // Builds the birthday in the range start's year from the birth month and day; a 29 February
-                    // birth date throws in a non-leap year, and the empty catch below then leaves
-                    // that record out of the list.
-                    DateTime newDate = new DateTime(_fromDate.Year, record.Dob.Month, record.Dob.Day);
+                    // birth date falls on 28 February in a non-leap year.
+                    DateTime newDate = record.Dob.Date.AddYears(_fromDate.Year - record.Dob.Year);
                     // A birthday already before the range start is moved to next year, so a range
                     // that crosses the new year still finds it; for example, with a range from 25
                     // December to 10 January, a 3 January birthday becomes next year's 3 January.
@@ -317,7 +316,7 @@ namespace TalsaRo.Core.ViewModels
                 {
                     // Same date rules as for policy holders above, so the two loops must be kept
                     // in step.
-                    DateTime newDate = new DateTime(_fromDate.Year, record.Dob.Month, record.Dob.Day);
+                    DateTime newDate = record.Dob.Date.AddYears(_fromDate.Year - record.Dob.Year);
                     if (newDate < _fromDate)
                     {
                         newDate = newDate.AddYears(1);
