@@ -78,6 +78,13 @@ namespace TalsaRo.Tests
             vm.SummaryCommand.Execute(null);
             var r = Shown<PremiumCalculatorResultViewModel>();
             Assert.Equal(("855 - 20/20", 7525m), (r.PlanDetail, r.Premium));
+            // A plan paying out at intervals starts at its own payout mode, so its maturity is worked out.
+            ExampleApp.Navigation.Close(r);
+            Policy(pd, "01/06/2025", "865", "30", "10", "2000000");
+            pd.Option = pd.Options.Single(o => o.Name == "C (Single Prem - Level Income)");
+            vm.SummaryCommand.Execute(null);
+            r = Shown<PremiumCalculatorResultViewModel>();
+            Assert.Equal((1600000m, 293760L, 2), (r.Premium, r.MaturityAmount, r.MaturityBreakups.Count));
         }
 
         [Fact]

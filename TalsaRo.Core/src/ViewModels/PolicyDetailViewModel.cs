@@ -156,7 +156,7 @@ namespace TalsaRo.Core.ViewModels
             set { if (value != null) { _policyDetail.AnnuityOption = value.Id; RaisePropertyChanged(() => AnnuityOption); RaisePropertyChanged(() => Annuity); } }
         }
 
-        public IList<ModeRecord> AnnuityModes => (_policyDetail.Plan?.AnnuityModes ?? new List<Mode>())
+        public IList<ModeRecord> AnnuityModes => ((_policyDetail.Plan as IDhanSanchay)?.PayoutModes(_policyDetail) ?? _policyDetail.Plan?.AnnuityModes ?? new List<Mode>())
             .Select(m => new ModeRecord { Id = m, ModeString = m.ToString() }).ToList();
 
         public ModeRecord AnnuityMode
@@ -601,6 +601,9 @@ namespace TalsaRo.Core.ViewModels
                 _policyDetail.Nav = fund.Nav;
                 _policyDetail.AnnualReturn = fund.Growth;
             }
+            // A plan that pays out at intervals starts at its own payout mode.
+            if (plan is IDhanSanchay dhanSanchay)
+                _policyDetail.AnnuityMode = dhanSanchay.DefaultPayoutMode(_policyDetail);
             RaisePropertyChanged(() => PlanName);
             RaisePropertyChanged(() => IsHealthPlan);
             RaisePropertyChanged(() => JointHolderRequired);
